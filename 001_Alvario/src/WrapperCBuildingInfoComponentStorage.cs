@@ -1,0 +1,9 @@
+using MelveLio;
+using PRGCommonUnityBase;
+
+/// <summary>
+/// Adds nothing over the base class; change behaviour there.
+/// </summary>
+public class WrapperCBuildingInfoComponentStorage : CBuildingInfoComponentStorage
+{
+}

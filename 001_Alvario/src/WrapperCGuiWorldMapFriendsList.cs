@@ -1,0 +1,9 @@
+using MelveLio;
+using ClickerCruise;
+
+/// <summary>
+/// Declares nothing; the base class defines the list behaviour.
+/// </summary>
+public class WrapperCGuiWorldMapFriendsList : CGuiWorldMapFriendsList
+{
+}

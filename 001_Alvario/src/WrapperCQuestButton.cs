@@ -1,0 +1,10 @@
+using MelveLio;
+using ClickerCruise.Manager;
+using PRGCommonUnityBase;
+
+/// <summary>
+/// Empty subclass; button behaviour is entirely inherited.
+/// </summary>
+public class WrapperCQuestButton : CQuestButton
+{
+}

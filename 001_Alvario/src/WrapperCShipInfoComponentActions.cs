@@ -1,0 +1,10 @@
+using MelveLio;
+using ClickerCruise;
+using PRGCommonUnityBase;
+
+/// <summary>
+/// Declares nothing of its own; all actions come from the base class.
+/// </summary>
+public class WrapperCShipInfoComponentActions : CShipInfoComponentActions
+{
+}

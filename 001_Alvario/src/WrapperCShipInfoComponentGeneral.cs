@@ -1,0 +1,9 @@
+using MelveLio;
+using ClickerCruise;
+
+/// <summary>
+/// Empty subclass; every member is inherited from the base.
+/// </summary>
+public class WrapperCShipInfoComponentGeneral : CShipInfoComponentGeneral
+{
+}

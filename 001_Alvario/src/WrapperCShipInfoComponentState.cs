@@ -1,0 +1,9 @@
+using MelveLio;
+using ClickerCruise;
+
+/// <summary>
+/// Adds no members; state display is defined by the base class.
+/// </summary>
+public class WrapperCShipInfoComponentState : CShipInfoComponentState
+{
+}

@@ -1,0 +1,8 @@
+public class CEntityCargoPierMedium : CEntityCargoPier
+{
+	public CEntityCargoPierMedium()
+	{
+		// Docks only medium cargo ships.
+		allowedShipSizeMask = CRTypes.EShipSize.MEDIUM;
+	}
+}

@@ -1,0 +1,47 @@
+using Dralavia.Plugins.Alvario;
+using UnityEngine;
+
+namespace Dralavia.Plugins.Alvario
+{
+	public class CDummySollafenPluginWrapper : ISollafenPluginWrapper
+	{
+		public void Init(string _consumerKey, string _consumerSecret, string _portalUri)
+		{
+		}
+
+		/// <summary>
+		/// The callback is deferred rather than invoked inline, so callers see the same
+		/// asynchronous order as with the real plugin.
+		/// </summary>
+		public void OAuthLogin(string _username, string _password, OnOAuthLoginResponeDelegate _callback)
+		{
+			CTweenUtils.CallDelayed(delegate
+			{
+				_callback(true, string.Empty);
+			});
+		}
+
+		public void OAuthRegister(string _username, string _password, string _email, OnOAuthRegisterResponeDelegate _callback)
+		{
+			CTweenUtils.CallDelayed(delegate
+			{
+				_callback(true, string.Empty);
+			});
+		}
+
+		public string GetAccessToken()
+		{
+			return string.Empty;
+		}
+
+		public string GetAccessTokenSecret()
+		{
+			return string.Empty;
+		}
+
+		public string GetPortalId()
+		{
+			return string.Empty;
+		}
+	}
+}

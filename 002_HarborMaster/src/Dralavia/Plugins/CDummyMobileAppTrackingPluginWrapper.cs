@@ -1,0 +1,24 @@
+namespace Dralavia.Plugins
+{
+	/// <summary>
+	/// No-op tracking backend; every call is accepted and ignored.
+	/// </summary>
+	public class CDummyMobileAppTrackingPluginWrapper : IMobileAppTrackingPluginWrapper
+	{	
+		public void Init(string _advertiserId, string _conversionKey)
+		{
+		}
+	
+		public void Track(string _userId, bool _userExist)
+		{
+		}
+	
+		public void TrackEvent(EMobileAppTrackingEvent _event, params object[] _args)
+		{
+		}
+	
+		public void ResumeFromBackground()
+		{
+		}
+	}
+}

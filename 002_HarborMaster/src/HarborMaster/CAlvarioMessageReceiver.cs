@@ -1,0 +1,25 @@
+using UnityEngine;
+using SimpleJSON;
+
+namespace HarborMaster 
+{
+	public class CAlvarioMessageReceiver : MonoBehaviour
+	{
+		[HideInInspector]
+		public CExternalInterfaceManagerWeb manager;
+		
+		public void ReceiveParams(string arg)
+		{
+			Debug.Log("CAlvarioMessageReceiver: ReceiveParams: " + arg);
+			JSONNode srvSendJson = JSON.Parse(arg);
+			
+			manager.LoginResult(srvSendJson);
+		}
+
+
+		public void BeginLogout(string arg)
+		{
+			manager.BeginLogout();
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace Prime31
+{
+    public class JsonArray : List<object>
+    {
+        public JsonArray()
+        {
+        }
+
+        public override string ToString()
+        {
+            // Falls back to an empty string so ToString never returns null.
+            return JsonFormatter.prettyPrint( SimpleJson.encode(this) ) ?? string.Empty;
+        }
+    }
+}
