@@ -1,7 +1,4 @@
 using MelveLio;
-using ClickerCruise;
-using ClickerCruise.Common;
-using PRGCommonUnityBase;
 
 /// <summary>
 /// Declares nothing of its own; edit the base class to change behaviour.

@@ -1,5 +1,4 @@
 using MelveLio;
-using PRGCommonUnityBase;
 
 /// <summary>
 /// Adds nothing over the base class; change behaviour there.

@@ -1,7 +1,4 @@
 using MelveLio;
-using ClickerCruise;
-using ClickerCruise.Common;
-using ClickerCruise.Manager;
 
 /// <summary>
 /// Empty subclass; all logic is inherited from the base class.

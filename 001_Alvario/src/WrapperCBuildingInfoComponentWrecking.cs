@@ -1,6 +1,4 @@
 using MelveLio;
-using ClickerCruise;
-using PRGCommonUnityBase;
 
 /// <summary>
 /// Declares no members; the base class supplies all behaviour.

@@ -1,7 +1,5 @@
 using UnityEngine;
 using MelveLio;
-using ClickerCruise.Manager;
-using ClickerCruise;
 
 /// <summary>
 /// Adds no members; everything shown on screen comes from the base class.

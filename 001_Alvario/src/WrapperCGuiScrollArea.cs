@@ -1,7 +1,5 @@
 using UnityEngine;
 using MelveLio;
-using ClickerCruise.Manager;
-using ClickerCruise;
 
 /// <summary>
 /// Empty subclass; scrolling behaviour is defined in the base class.

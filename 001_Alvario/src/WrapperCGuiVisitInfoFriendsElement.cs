@@ -1,7 +1,5 @@
 using UnityEngine;
 using MelveLio;
-using ClickerCruise.Manager;
-using ClickerCruise;
 
 /// <summary>
 /// Declares no members; the base class supplies all behaviour.

@@ -1,6 +1,4 @@
 using MelveLio;
-using ClickerCruise.Manager;
-using ClickerCruise;
 
 /// <summary>
 /// Empty subclass; everything comes from the inherited list class.

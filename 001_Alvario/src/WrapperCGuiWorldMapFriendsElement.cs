@@ -1,8 +1,4 @@
 using MelveLio;
-using ClickerCruise;
-using ClickerCruise.Common.Econ;
-using ClickerCruise.External;
-using ClickerCruise.Manager;
 
 /// <summary>
 /// Adds no members; all behaviour is inherited from the base.

@@ -1,5 +1,4 @@
 using MelveLio;
-using ClickerCruise;
 
 /// <summary>
 /// Declares nothing; the base class defines the list behaviour.

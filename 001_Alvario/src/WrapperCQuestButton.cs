@@ -1,6 +1,4 @@
 using MelveLio;
-using ClickerCruise.Manager;
-using PRGCommonUnityBase;
 
 /// <summary>
 /// Empty subclass; button behaviour is entirely inherited.

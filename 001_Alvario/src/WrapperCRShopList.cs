@@ -1,5 +1,4 @@
 using MelveLio;
-using ClickerCruise.Manager;
 
 /// <summary>
 /// Adds no members; the shop list logic lives in the base class.

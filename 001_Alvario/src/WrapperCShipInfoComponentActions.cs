@@ -1,6 +1,4 @@
 using MelveLio;
-using ClickerCruise;
-using PRGCommonUnityBase;
 
 /// <summary>
 /// Declares nothing of its own; all actions come from the base class.

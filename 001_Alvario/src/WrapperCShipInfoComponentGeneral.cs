@@ -1,5 +1,4 @@
 using MelveLio;
-using ClickerCruise;
 
 /// <summary>
 /// Empty subclass; every member is inherited from the base.

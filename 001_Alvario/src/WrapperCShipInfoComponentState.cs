@@ -1,5 +1,4 @@
 using MelveLio;
-using ClickerCruise;
 
 /// <summary>
 /// Adds no members; state display is defined by the base class.

@@ -1,7 +1,5 @@
 using UnityEngine;
 using MelveLio;
-using ClickerCruise;
-using ClickerCruise.Manager;
 
 /// <summary>
 /// Declares nothing; upgrade behaviour is inherited unchanged.

@@ -47,7 +47,7 @@ public class CBuildingConstructionHUD : CBuildingHUDBase
 		m_OkButtonActive = _active;
 		
 		// Highlighted marks the construct button as usable; Normal marks it as unusable.
-		m_BtnConstruct.NextState = !_active ? CStateObjects.EState.Normal : CStateObjects.EState.Highlighted;
+		m_BtnConstruct.NextState = !_active ? CStateObjects.EState.STATE_DISABLED : CStateObjects.EState.STATE_NORMAL;
 	}
 
 	

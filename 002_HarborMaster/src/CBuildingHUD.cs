@@ -49,7 +49,7 @@ public class CBuildingHUD : CBuildingHUDBase
 	{
 		m_OkButtonActive = _active;
 		
-		m_BtnOk.NextState = !_active ? CStateObjects.EState.Normal : CStateObjects.EState.Highlighted;
+		m_BtnOk.NextState = !_active ? CStateObjects.EState.STATE_DISABLED : CStateObjects.EState.STATE_NORMAL;
 	}
 	
 	

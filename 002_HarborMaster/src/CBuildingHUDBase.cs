@@ -8,7 +8,7 @@ using UnityEngine;
 public class CBuildingHUDBase : CGuiLogicBase
 {
 	private CVisualStationary m_Stationary;
-	private HarborMaster.SGridPos m_GridPos = HarborMaster.SGridPos.Invalid;
+	private SGridPos m_GridPos = SGridPos.Invalid;
 	private bool m_Flipped;
 
 

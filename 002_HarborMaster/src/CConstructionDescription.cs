@@ -41,6 +41,10 @@ public class CConstructionDescription
 		}
 	}
 
+	public CConstructionDescription()
+	{
+	}
+
 	public CConstructionDescription(XmlNode _Node)
 	{
 		FromXML(_Node);

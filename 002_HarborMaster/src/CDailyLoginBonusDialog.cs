@@ -1,6 +1,5 @@
 using System;
 using HarborMaster;
-using PRG.Util;
 using UnityEngine;
 
 using Object = UnityEngine.Object;

@@ -1,4 +1,3 @@
-using PRG.Util;
 using HarborMaster;
 
 using UnityEngine;

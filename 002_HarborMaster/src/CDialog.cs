@@ -1,5 +1,4 @@
 using System;
-using PRG.Util;
 using UnityEngine;
 
 /// <summary>

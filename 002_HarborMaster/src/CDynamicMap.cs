@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// A dynamic map (either for exactly one path or as path cache for a number of paths)

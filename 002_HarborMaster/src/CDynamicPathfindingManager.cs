@@ -99,7 +99,7 @@ public partial class CDynamicPathfindingManager : CDralaviaManagerBase
 				{
 					try
 					{
-						mActiveMap.costArray = this.costArray;
+						mActiveMap.mGridCosts = this.costArray;
 						mActiveMap.StartSearch();
 					}
 
@@ -176,6 +176,36 @@ public partial class CDynamicPathfindingManager : CDralaviaManagerBase
 				}
 			}
 			m_IgnoreMessages.Clear ();
+		}
+	}
+
+	/// <summary>
+	/// Applies the cells reported through SetPathWalkable: a map that blocks a cell joins that
+	/// cell's queue in m_BlockedPathCounts, and leaves it when the cell is walkable again.
+	/// </summary>
+	void HandleLegacyMessages()
+	{
+		lock (m_BlockedMessages)
+		{
+			if (m_BlockedPathCounts != null)
+			{
+				lock (m_BlockedPathCounts)
+				{
+					foreach (PathChangedMessage message in m_BlockedMessages)
+					{
+						List<CDynamicMap> queue = m_BlockedPathCounts[message.pos.x * CEntityManager.Instance.Terrain.Grid.Height + message.pos.y];
+						if (message.Walkable)
+						{
+							queue.Remove(message.myMap);
+						}
+						else if (!queue.Contains(message.myMap))
+						{
+							queue.Add(message.myMap);
+						}
+					}
+				}
+			}
+			m_BlockedMessages.Clear();
 		}
 	}
 	

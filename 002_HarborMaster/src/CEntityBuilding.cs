@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using Dralavia2;
+using HarborMaster;
 
 
 /// <summary>
@@ -195,7 +195,7 @@ public class CEntityBuilding : CEntityStationary
 		// BuyStage consumes resources only when the check passes, so a failed attempt costs
 		// nothing.
 		CanConstructResultInfo result = m_DescriptionContainer.StationaryDescription.BuyStage( stage );
-		if( result.result != CanConstructResult.Ok )
+		if( result.result != CanConstructResult.Success )
 		{
 			HarborMaster.Gui.CDialogHelper.ShowCannotConstructDialog( result );
 			return( false );

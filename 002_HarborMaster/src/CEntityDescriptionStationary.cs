@@ -9,6 +9,11 @@ public class CEntityDescriptionStationary : CEntityDescription
 	public CHarborValuesDescription m_HarborValuesDesc = null;
 	public string purposeIcon;
 	
+	public CEntityDescriptionStationary( Dralavia.Xml.XmlNode _node )
+	{
+		FromXmlNode( _node );
+	}
+	
 	public override void FromXmlNode( Dralavia.Xml.XmlNode _Node )
 	{
 		base.FromXmlNode( _Node );
@@ -119,7 +124,7 @@ public class CEntityDescriptionStationary : CEntityDescription
 		// first.
 		CConstructionDescription constructionDesc = m_Stages[_Stage].constructionDesc;
 		CanConstructResultInfo canConstruct = constructionDesc.CanConstruct();
-		if( canConstruct.result == CanConstructResult.Ok )
+		if( canConstruct.result == CanConstructResult.Success )
 		{
 			constructionDesc.ConsumeResources( new HarborMaster.KPI.CResourceKPI( HarborMaster.KPI.EKPIReason.REASON_BUILDING_CONSTRUCTION, -1, GetId() ) );
 		}

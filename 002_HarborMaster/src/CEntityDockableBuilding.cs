@@ -1,5 +1,5 @@
 using UnityEngine;
-using Dralavia2;
+using HarborMaster;
 
 
 /// <summary> This building can be used as a base for cargo ships to usually dock on it and do stuff </summary>

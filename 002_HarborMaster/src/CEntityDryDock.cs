@@ -1,4 +1,3 @@
-using Dralavia.Debug;
 using Dralavia.Xml;
 using UnityEngine;
 
@@ -54,7 +53,7 @@ public abstract class CEntityDryDock : CEntityDockableBuilding
 		// Passing this dock lets the check take the dock into account; on failure nothing is
 		// charged and the dialog explains why.
 		CanConstructResultInfo canConstruct = _Desc.constructionDesc.CanConstruct(true, this);
-		if (canConstruct.result != CanConstructResult.SUCCESS) {
+		if (canConstruct.result != CanConstructResult.Success) {
 			HarborMaster.Gui.CDialogHelper.ShowCannotConstructDialog(canConstruct);
 			return false;
 		}

@@ -6,7 +6,6 @@ using UnityEngine;
 
 using Dralavia;
 using Dralavia.Xml;
-using Dralavia.Debug;
 using HarborMaster;
 
 
@@ -38,10 +37,15 @@ public class CEntityFactory : CDralaviaManagerBase
 	public Dictionary<int, CEntityDescription> EntityDescriptions { get { return m_EntityDescriptions; } }
 	public Dictionary<int, Type> RegisteredClasses { get { return m_RegisteredClasses; } }
 
+	// --- True once the entity classes are registered (when the manager is added).
+	public bool IsInitialized { get { return m_RegisteredClasses != null; } }
+
 	// This is called from CDralaviaManager as soon as the manager is added.
 	protected override void OnAddManager() {
 		// Instance stays null until the manager is added, and is reset to null on removal.
 		instance = this;
+		m_RegisteredClasses = new Dictionary<int,Type>();
+		AutoRegister();
 		base.OnAddManager();
 	}
 	
@@ -250,7 +254,7 @@ public class CEntityFactory : CDralaviaManagerBase
 		UnityEngine.Object prefab = UnityEngine.Resources.Load(m_BuildingPrefabPath + _PrefabName);
 		// Unlike ship visuals, a missing building prefab always throws, not just asserts.
 		if (prefab != null) {
-			UnityEngine.GameObject clone = (GameObject)Instantiate(prefab);
+			UnityEngine.GameObject clone = (GameObject)UnityEngine.Object.Instantiate(prefab);
 			return clone.GetComponent<CVisualStationary>();
 		}
 		throw new GameConfigException("CreateBuilingVisual(): " + _PrefabName + " not found!");
@@ -260,7 +264,7 @@ public class CEntityFactory : CDralaviaManagerBase
 	public CVisualShip CreateShipVisual(string _PrefabName) {
 		UnityEngine.Object prefab = UnityEngine.Resources.Load (m_ShipPrefabPath + _PrefabName);
 		CDralaviaDebug.Assert(prefab != null, "CreateShipVisual(): Prefab " + _PrefabName + " not found!");
-		UnityEngine.GameObject clone = (GameObject)Instantiate(prefab);
+		UnityEngine.GameObject clone = (GameObject)UnityEngine.Object.Instantiate(prefab);
 		CDralaviaDebug.Assert(clone != null, "CreateShipVisual(): " + _PrefabName + " could not be instantiated!");
 
 		// Ships are turned to the isometric rotation right after being instantiated.

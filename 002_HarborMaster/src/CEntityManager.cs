@@ -2084,7 +2084,7 @@ public class CEntityManager : CSerializableManagerBase
     private void countShipProducers(CEntity entity)
     {
         if (entity.Producers != null)
-            foreach (CProducer producer in entity.Producers)
+            foreach (CRProducerBase producer in entity.Producers)
             {
                 CShipProducer shipProducer = producer as CShipProducer;
                 if (shipProducer != null && shipProducer.IsRunning)

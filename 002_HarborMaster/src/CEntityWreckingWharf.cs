@@ -1,4 +1,5 @@
 using UnityEngine;
+using HarborMaster;
 
 public abstract class CEntityWreckingWharf : CEntityDockableBuilding
 {

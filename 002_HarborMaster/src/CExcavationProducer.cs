@@ -1,5 +1,6 @@
 using HarborMaster.KPI;
 using UnityEngine;
+using HarborMaster;
 
 internal class CExcavationProducer : CResourceProducer
 {

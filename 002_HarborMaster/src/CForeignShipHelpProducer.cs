@@ -1,3 +1,4 @@
+using HarborMaster;
 public class CForeignShipHelpProducer : CForeignHarborProducer 
 {
 	protected override void OnInit ()

@@ -1,4 +1,5 @@
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// Game logic for game example scene
@@ -20,7 +21,7 @@ public class CGameLogic : CLogicBase
     private float m_InitialQuestRuntime = 45f;
 
     private HarborMaster.Friend m_visitedFriend;
-    private HarborMaster.CSerializedGame m_bufferedOwnHarbor;
+    private CSerializedGame m_bufferedOwnHarbor;
 	
 	public const float ATMO_SEAGUL_INTERVAL_SECONDS = 4*60f;
 	public const float MUSIC_INTERVAL_SECONDS = 141.59999f;
@@ -516,7 +517,7 @@ public class CGameLogic : CLogicBase
 		{
 			CDralaviaDebug.Log("New daily login bonus available. Level: " + m_DailyLoginData.currentBonusLevel + " Days omitted: " + m_DailyLoginData.numDaysOmitted);
 
-			CQuestManager.Instance.CreateAndAddQuest(CRGlobals.DAILY_LOGIN_BONUS_QUEST_PREFAB_NAME);
+			CQuestManager.Instance.CreateAndAddQuest(CRGlobals.DAILY_LOGIN_BONUS_QUEST_PREFAB_NAME, true);
 
 			if (m_DailyLoginData.currentBonusLevel == -1)
 			{
@@ -704,9 +705,9 @@ public class CGameLogic : CLogicBase
         }
     }
 
-    private HarborMaster.CSerializedGame SerializeGameData()
+    private CSerializedGame SerializeGameData()
     {
-        HarborMaster.CSerializedGame gameData = new HarborMaster.CSerializedGame();
+        CSerializedGame gameData = new CSerializedGame();
 
         gameData.player = CPlayerManager.Instance.Serialize();
         gameData.harbor = CHarborManager.Instance.Serialize();
@@ -715,7 +716,7 @@ public class CGameLogic : CLogicBase
         HarborMaster.CEntityManagerSerialData entityManagerData = CEntityManager.Instance.Serialize();
         gameData.stationaries = entityManagerData.stationaries;
         gameData.ships = entityManagerData.ships;
-        HarborMaster.CProductionManagerSerialData producerManagerData = CProductionManager.Instance.Serialize();
+        CProductionManagerSerialData producerManagerData = CProductionManager.Instance.Serialize();
         gameData.producers = producerManagerData.producers;
         HarborMaster.CQuestManagerSerialData questManagerData = CQuestManager.Instance.Serialize();
         gameData.quests = questManagerData.quests;
@@ -731,14 +732,14 @@ public class CGameLogic : CLogicBase
         return gameData;
     }
 
-    private void LoadOwnHarbor(HarborMaster.CSerializedGame _data)
+    private void LoadOwnHarbor(CSerializedGame _data)
     {
         // Load managers that are tightly coupled (also marked serialization order dependent!)
         HarborMaster.CEntityManagerSerialData entityManagerData = new HarborMaster.CEntityManagerSerialData();
         entityManagerData.stationaries = _data.stationaries;
         entityManagerData.ships = _data.ships;
         CEntityManager.Instance.OnDeSerialize(entityManagerData);
-        HarborMaster.CProductionManagerSerialData producerManagerData = new HarborMaster.CProductionManagerSerialData();
+        CProductionManagerSerialData producerManagerData = new CProductionManagerSerialData();
         producerManagerData.producers = _data.producers;
         CProductionManager.Instance.OnDeSerialize(producerManagerData);
         HarborMaster.CQuestManagerSerialData questManagerData = new HarborMaster.CQuestManagerSerialData();
@@ -766,7 +767,7 @@ public class CGameLogic : CLogicBase
         m_ReloadGameDataDelay = 4;
     }
 
-    private void LoadForeignHarbor(HarborMaster.CSerializedGame _data)
+    private void LoadForeignHarbor(CSerializedGame _data)
     {
         // Load managers that are tightly coupled (also marked serialization order dependent!)
         HarborMaster.CEntityManagerSerialData entityManagerData = new HarborMaster.CEntityManagerSerialData();
@@ -778,14 +779,14 @@ public class CGameLogic : CLogicBase
         CHarborManager.Instance.OnDeSerialize(_data.harbor);
     }
 
-    private void RestoreBufferedOwnHarbor(HarborMaster.CSerializedGame _data)
+    private void RestoreBufferedOwnHarbor(CSerializedGame _data)
     {
         // Restore only the data replaced by the foreign harbor
         HarborMaster.CEntityManagerSerialData entityManagerData = new HarborMaster.CEntityManagerSerialData();
         entityManagerData.stationaries = _data.stationaries;
         entityManagerData.ships = _data.ships;
         CEntityManager.Instance.OnDeSerialize(entityManagerData);
-        HarborMaster.CProductionManagerSerialData producerManagerData = new HarborMaster.CProductionManagerSerialData();
+        CProductionManagerSerialData producerManagerData = new CProductionManagerSerialData();
         producerManagerData.producers = _data.producers;
         CProductionManager.Instance.OnDeSerialize(producerManagerData);
 

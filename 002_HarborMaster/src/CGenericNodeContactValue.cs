@@ -19,7 +19,7 @@ public class CGenericNodeContactValue<T> : CGenericNodeContact<T>
 	{
 		base.Update();
 		
-		if (ContactType == ContactTypeEnum.TypeInput)
+		if (ContactType == ContactTypeEnum.Input)
 		{
 			Boolean boolValue = false;
 			// Links whose start contact holds a different value type are skipped.
@@ -47,7 +47,7 @@ public class CGenericNodeContactValue<T> : CGenericNodeContact<T>
 				Value = (T)(object)boolValue;
 			}
 			// An input with no links falls back to its default value.
-			if (Connections.Count == 0 && ContactType == ContactTypeEnum.TypeInput)
+			if (Connections.Count == 0 && ContactType == ContactTypeEnum.Input)
 			{
 				Value = DefaultValue;
 			}
@@ -58,7 +58,7 @@ public class CGenericNodeContactValue<T> : CGenericNodeContact<T>
 	{
 		base.Serialize(myNode);
 		
-		if (ContactType == ContactTypeEnum.TypeInput)
+		if (ContactType == ContactTypeEnum.Input)
 		{
 			// Only value types, strings and image identifiers write a default; other class types
 			// save none.
@@ -73,7 +73,7 @@ public class CGenericNodeContactValue<T> : CGenericNodeContact<T>
 	{
 		base.DeSerialize(myNode);
 		
-		if (ContactType == ContactTypeEnum.TypeInput)
+		if (ContactType == ContactTypeEnum.Input)
 		{
 			// Only these six types restore a default; any other type keeps its current one.
 			CGenericNodeContactValue<Boolean> boolValue = this as CGenericNodeContactValue<Boolean>;

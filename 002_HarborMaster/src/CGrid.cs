@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using System.IO;
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// CGrid manages walkable areas of the harbor anchorage. 
@@ -40,6 +41,7 @@ public class CGrid
     [System.FlagsAttribute]
     public enum EMapFlags
     {
+        None = 0,
         Land = 1 << 0,
         Water = 1 << 1,
         AlwaysWalkable = 1 << 2,

@@ -111,30 +111,30 @@ public class CGuiAchievementsCollection : MonoBehaviour
 			m_BtnDisabledText = CUnityUtils.FindGameObject(CollectButton.gameObject, "GuiImageSliced_disable").GetComponentInChildren<CGuiTextBox>();
 		}
 
-		CStateObjects.EState nextState = CStateObjects.EState.None;
+		CStateObjects.EState nextState = CStateObjects.EState.STATE_EOL;
 
 		if (m_Achievement.IsDone == false)
 		{
-			if (CollectButton.State != CStateObjects.EState.Disabled)
+			if (CollectButton.State != CStateObjects.EState.STATE_DISABLED)
 			{
-				nextState = CStateObjects.EState.Disabled;
+				nextState = CStateObjects.EState.STATE_DISABLED;
 			}
 			m_BtnDisabledText.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get((int)CLocaKeys.ACHIEVEMENTS_COLLECT);
 		}
 		else if (m_Achievement.IsClaimed)
 		{
-			if (CollectButton.State != CStateObjects.EState.Disabled)
+			if (CollectButton.State != CStateObjects.EState.STATE_DISABLED)
 			{
-				nextState = CStateObjects.EState.Disabled;
+				nextState = CStateObjects.EState.STATE_DISABLED;
 			}
 			m_BtnDisabledText.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get((int)CLocaKeys.ACHIEVEMENTS_COLLECTED);
 		}
-		else if ((CollectButton.State == CStateObjects.EState.Disabled) || (CollectButton.State == CStateObjects.EState.None))
+		else if ((CollectButton.State == CStateObjects.EState.STATE_DISABLED) || (CollectButton.State == CStateObjects.EState.STATE_EOL))
 		{
-			nextState = CStateObjects.EState.Normal;
+			nextState = CStateObjects.EState.STATE_NORMAL;
 		}
 
-		if (nextState != CStateObjects.EState.None)
+		if (nextState != CStateObjects.EState.STATE_EOL)
 		{
 			CollectButton.NextState = nextState;
 			CollectButton.ScreenPostUpdate(CollectButton.transform.parent.GetComponent<CGuiElement>());

@@ -47,14 +47,14 @@ public class CGuiAddFriends :CGuiLogicBase
         // The search button is enabled only while the input is non-empty.
         if (CanSearch(GetSearchInput()))
         {
-            if (m_searchButton.State == CStateObjects.EState.Disabled)
+            if (m_searchButton.State == CStateObjects.EState.STATE_DISABLED)
             {
-                m_searchButton.NextState = CStateObjects.EState.Normal;
+                m_searchButton.NextState = CStateObjects.EState.STATE_NORMAL;
             }
         }
-        else if (m_searchButton.State != CStateObjects.EState.Disabled)
+        else if (m_searchButton.State != CStateObjects.EState.STATE_DISABLED)
         {
-            m_searchButton.NextState = CStateObjects.EState.Disabled;
+            m_searchButton.NextState = CStateObjects.EState.STATE_DISABLED;
         }
 
 
@@ -106,7 +106,7 @@ public class CGuiAddFriends :CGuiLogicBase
     {
         m_searchForName = name;
 
-        CFacebookManager.GetInstance().AddFriend(m_searchForName, InvitationAnswered);
+        CFriendsManager.GetInstance().AddFriend(m_searchForName, InvitationAnswered);
     }
 
     private void InvitationAnswered(CErrorResponse response)

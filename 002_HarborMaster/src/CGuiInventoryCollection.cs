@@ -117,13 +117,13 @@ public class CGuiInventoryCollection : MonoBehaviour
 
 		// State is changed only when it differs, so repeated updates do not restart the button
 		// transition; Default while items are missing, Dimed once all are owned.
-		if (MissingItems && CollectButton.State != CStateObjects.EState.Default)
+		if (MissingItems && CollectButton.State != CStateObjects.EState.STATE_DISABLED)
 		{
-			CollectButton.NextState = CStateObjects.EState.Default;
+			CollectButton.NextState = CStateObjects.EState.STATE_DISABLED;
 		}
-		else if (!MissingItems && CollectButton.State == CStateObjects.EState.Default)
+		else if (!MissingItems && CollectButton.State == CStateObjects.EState.STATE_DISABLED)
 		{
-			CollectButton.NextState = CStateObjects.EState.Dimed;
+			CollectButton.NextState = CStateObjects.EState.STATE_NORMAL;
 		}
 
 		// The element is only ever enabled here, never disabled, so it stays enabled once all

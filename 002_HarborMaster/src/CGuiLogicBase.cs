@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CCMath;
 using HarborMaster;
 using HarborMaster.Gui;
 using Holoville.HOTween;

@@ -176,7 +176,7 @@ internal sealed class CGuiLogicNews : CGuiLogicBase
 	{
 		base.OnGuiButtonEvent(_source, _nEvent, _nUID);
 
-		if (_nEvent == CStateObjects.EState.PRESSED) // button down
+		if (_nEvent == CStateObjects.EState.STATE_PRESSED) // button down
 		{
 			// Both small and big scroll buttons are matched by the uids "BtnUp" and "BtnDown".
 			if (_nUID == "BtnUp")
@@ -188,7 +188,7 @@ internal sealed class CGuiLogicNews : CGuiLogicBase
 				m_ScrollDown = true;
 			}
 		}
-		else if (_nEvent != CStateObjects.EState.PRESSED) // button up, released
+		else if (_nEvent != CStateObjects.EState.STATE_PRESSED) // button up, released
 		{
 			m_ScrollUp = false;
 			m_ScrollDown = false;

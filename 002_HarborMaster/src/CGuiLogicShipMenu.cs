@@ -156,7 +156,7 @@ internal sealed class CGuiLogicShipMenu : CGuiLogicBase
             if (iDiff != 0) return iDiff;
 
             // state is the same
-            if (buttonA.state == CShipMenuButton.EState.WORKING)
+            if (buttonA.state == CShipMenuButton.EState.READY_TO_ENTER_HARBOR)
             {
                 // both working differentiate them by returning remaining crafttime
 

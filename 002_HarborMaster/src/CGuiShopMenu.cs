@@ -121,7 +121,7 @@ internal sealed class CGuiShopMenu : CGuiLogicBase
             // Only stage 1 is checked, since buying the first stage is what placing a building
             // from the shop does.
             var lCanConstruct = entity.CanConstructStage( 1 );
-            if( lCanConstruct.result == CanConstructResult.OK )
+            if( lCanConstruct.result == CanConstructResult.Success )
             {
                 // Edit mode is turned on before spawning so the new building can be placed, and
                 // the shop closes right after.
@@ -263,7 +263,7 @@ internal sealed class CGuiShopMenu : CGuiLogicBase
             lTabFound = lTabFound || lTabMatch;
             shopTab.RootElement.RenderActive = lTabMatch;
             shopTab.RootElement.Enabled = lTabMatch;
-            shopTab.CategoryButton.NextState = ( !lTabMatch ) ? CStateObjects.EState.Normal : CStateObjects.EState.Selected;
+            shopTab.CategoryButton.NextState = ( !lTabMatch ) ? CStateObjects.EState.STATE_NORMAL : CStateObjects.EState.STATE_ALERT;
             if( lTabMatch )
             {
                 mTitleText.LocaId = shopTab.TitleLocaId;
@@ -280,7 +280,7 @@ internal sealed class CGuiShopMenu : CGuiLogicBase
             {
                 mTabs[ 0 ].RootElement.RenderActive = true;
                 mTabs[ 0 ].RootElement.Enabled = true;
-                mTabs[ 0 ].CategoryButton.NextState = CStateObjects.EState.Selected;
+                mTabs[ 0 ].CategoryButton.NextState = CStateObjects.EState.STATE_ALERT;
                 mTitleText.LocaId = mTabs[ 0 ].TitleLocaId;
             }
         }

@@ -6,6 +6,8 @@ using Random = UnityEngine.Random;
 // === CGuiTimeProgressBar                                                 ===
 // ===========================================================================
 
+namespace MelveLio
+{
 [dralaviaCreateWrapper]
 public class CGuiTimeProgressBar : CGuiElement
 {
@@ -107,5 +109,7 @@ public class CGuiTimeProgressBar : CGuiElement
 		m_RemainingTimeText.text = aRemainingTime.GetTimeString();
 		m_RemainingTimeText.Commit();
 	}
+
+}
 
 }

@@ -22,7 +22,7 @@ public class CGuiWorldMap : CGuiLogicBase
 	private CGuiElement mDestinationPlayerAvatar;
 	private CGuiTextBox mDestinationName;
 	private CGuiButton mTravelButton;
-	private MelveLio.CGuiWorldMapFriendsList mFriendsList;
+	private CGuiWorldMapFriendsList mFriendsList;
 
 	
 	public CGuiWorldMap() 
@@ -119,7 +119,7 @@ public class CGuiWorldMap : CGuiLogicBase
 		this.mTravelButton.Enabled = false;
 
 		
-		mFriendsList =  this.FindElement("FriendsList") as MelveLio.CGuiWorldMapFriendsList;
+		mFriendsList =  this.FindElement("FriendsList") as CGuiWorldMapFriendsList;
 		CDralaviaDebug.Assert(mFriendsList != null, "FriendsList is null");
 		
 		// The friends list gets a back reference so it can call SetSelectedFriend.

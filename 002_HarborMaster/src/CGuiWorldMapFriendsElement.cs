@@ -99,7 +99,7 @@ public class CGuiWorldMapFriendsElement : CGuiElement
 	{
 		// Selection only happens on a release while the button is still released and under the
 		// pointer, so dragging off the button cancels it.
-		if ( _eState == CStateObjects.EState.RELEASED && _Button.State == CStateObjects.EState.RELEASED && _Button.GetMouseOver() )
+		if ( _eState == CStateObjects.EState.STATE_NORMAL && _Button.State == CStateObjects.EState.STATE_PRESSED && _Button.GetMouseOver() )
 		{
 			if ( _EventIdentifier == "BtnSelectFriend" )
 			{

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using MelveLio;
 using HarborMaster.Gui;
 using UnityEngine;
+using HarborMaster;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using Math = System.Math;
 
@@ -26,7 +27,7 @@ public class CGuiWorldMapFriendsList : CClippedList<CGuiElement>
 	{
 		m_Background = _Background;
 		m_ParentGui = _Gui;
-		CreateListElements( CFriendsManager.Instance().GetFriends() );
+		CreateListElements( CFriendsManager.GetInstance().GetFriends() );
 		m_BackgroundDimensions = _Background.Size;
 		m_BarDimensions = Size;
 		m_SubtractedDimensions = m_BackgroundDimensions - m_BarDimensions;

@@ -24,7 +24,7 @@ public class CHarborValuesDescription
 		{
 			mHarborValues.Clear();
 			
-			XmlNamedNodeMap attrs = _Node.Attributes;
+			XmlAttributeCollection attrs = _Node.Attributes;
 			
 			XmlNodeList	children = ((XmlElement)_Node).GetChildElementsSafe("value");
 			for (int i = 0; i < children.Count; i++)

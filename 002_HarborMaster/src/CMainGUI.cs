@@ -515,7 +515,7 @@ public class CMainGUI : CGuiLogicBase
 			if(CUserInfoManager.Instance.IsAnonymous == true) {
 				CSollafenLinkAccountProcedureManager.Instance.ShowLinkAccountDialog(true);
 			} else {
-				CExternalInterfaceManager.Instance.Logout();
+				CExternalInterfaceManager.Instance.ShowLogoutDialog();
 			}
 		} else if(_EventIdentifier == "ZoomInBtn") {
 			CCamera2DSmooth.Instance.OrthoSizeTargetValue -= 300f;

@@ -69,7 +69,7 @@ public class CMessageHUD : CGuiLogicBase
             	_audioName != null &&
             	_audioName != string.Empty)
         	{
-            		CAudioManager.Instance.Play(_audioName, PlayType.SFX);
+            		CAudioManager.Instance.Play(_audioName, PlayType.Once);
         	}
 
 		CDralaviaDebug.Log("DisplayMessage: " + _message);

@@ -129,7 +129,7 @@ public class CMessageHUDExtended : CGuiLogicBase
 
         if (CAudioManager.Instance != null && !string.IsNullOrEmpty(_messageData.AudioName))
         {
-           CAudioManager.Instance.Play(_messageData.AudioName, PlayType.SFX);
+           CAudioManager.Instance.Play(_messageData.AudioName, PlayType.Once);
         }
         
 		CDralaviaDebug.Log("CMessageHUDExtended: DisplayMessage: " + _messageData.Message);

@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Dralavia.Xml;
 using UnityEngine;
 using SimpleJSON;
+using HarborMaster;
 
 using Debug = UnityEngine.Debug;
 

@@ -84,7 +84,7 @@ public class CMissingResourcesDialog : CGuiLogicBase
 		for (int i = 0; i < m_Parameters.missingResources.GetNumRows(); ++i)
 		{
 			CResourceTable.CTableRow row = m_Parameters.missingResources.GetRow(i);
-			if (row.type == CRTypes.EResourceType.GOLD || row.type == CRTypes.EResourceType.RC)
+			if (row.type == CRTypes.EResourceType.VC || row.type == CRTypes.EResourceType.RC)
 			{
 				resListMissingRC.AddResourceIcon(row);
 			}

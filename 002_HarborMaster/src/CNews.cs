@@ -1,5 +1,4 @@
 using System;
-using PRG_Common.DralaviaHttp;
 using SimpleJSON;
 
 /// <summary>

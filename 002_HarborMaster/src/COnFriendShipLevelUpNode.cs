@@ -1,4 +1,5 @@
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// Trigger node that passes on the friendship level reported by the player manager's friendship

@@ -1,4 +1,5 @@
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// Trigger node that passes on the new player level from the player manager's level-up event.

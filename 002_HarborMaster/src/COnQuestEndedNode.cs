@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// Trigger node that reports ended quests one at a time through its three outputs.

@@ -1,3 +1,4 @@
+using HarborMaster;
 /// <summary>
 /// Works out the level and in-level progress from total XP, lazily and cached until Xp changes.
 /// </summary>

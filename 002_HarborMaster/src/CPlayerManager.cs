@@ -5,10 +5,8 @@ using HarborMaster;
 using HarborMaster.Gui;
 using HarborMaster.KPI;
 using Dralavia.Plugins;
-using Dralavia.Unity.Managers;
 using SimpleJSON;
 using UnityEngine;
-using CDralaviaUnityGlobals=Dralavia.Unity.Components.CDralaviaUnityGlobals;
 using KPI = HarborMaster.KPI;
 
 public class CPlayerManager : CSerializableManagerBase
@@ -229,7 +227,7 @@ public class CPlayerManager : CSerializableManagerBase
     }
 
     public float GetHarborValueFloat(CRTypes.EHarborValue _harborValue) {
-		return m_r.GetHarborValueFloat(_harborValue);
+		return m_r.GetHarborValueCapFloat(_harborValue);
 	}
     #endregion
     #region Public Properties
@@ -365,34 +363,34 @@ public class CPlayerManager : CSerializableManagerBase
     // Current Harbor Values -----------------------------------
 
     public int EnergyMax {
-        get { return m_r.GetHarborValueInt(CRTypes.EHarborValue.MAXENERGY); }
+        get { return m_r.GetHarborValueCap(CRTypes.EHarborValue.MAXENERGY); }
     }
     
     public float ShipSpeedFactor {
-        get { return m_r.GetHarborValueFloat(CRTypes.EHarborValue.SHIPSPEEDFACTOR); }
+        get { return m_r.GetHarborValueCapFloat(CRTypes.EHarborValue.SHIPSPEEDFACTOR); }
     }
     
     public int OreMax {
-           get { return m_r.GetHarborValueInt(CRTypes.EHarborValue.STORAGE_ORE); }
+           get { return m_r.GetHarborValueCap(CRTypes.EHarborValue.STORAGE_ORE); }
     }
       
     public int CoalMax {
-           get { return m_r.GetHarborValueInt(CRTypes.EHarborValue.STORAGE_COAL); }
+           get { return m_r.GetHarborValueCap(CRTypes.EHarborValue.STORAGE_COAL); }
     }
       
     public int WoodMax {
-           get { return m_r.GetHarborValueInt(CRTypes.EHarborValue.STORAGE_WOOD); }
+           get { return m_r.GetHarborValueCap(CRTypes.EHarborValue.STORAGE_WOOD); }
     }
     public int OilMax {
-           get { return m_r.GetHarborValueInt(CRTypes.EHarborValue.STORAGE_OIL); }
+           get { return m_r.GetHarborValueCap(CRTypes.EHarborValue.STORAGE_OIL); }
     }
     
     public float TouristFactor {
-        get { return m_r.GetHarborValueFloat(CRTypes.EHarborValue.TOURISTSFACTOR); }
+        get { return m_r.GetHarborValueCapFloat(CRTypes.EHarborValue.TOURISTSFACTOR); }
     }
 
     public float IndustryFactor {
-        get { return m_r.GetHarborValueFloat(CRTypes.EHarborValue.INDUSTRYFACTOR); }
+        get { return m_r.GetHarborValueCapFloat(CRTypes.EHarborValue.INDUSTRYFACTOR); }
     }
 
 

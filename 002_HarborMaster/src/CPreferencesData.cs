@@ -1,4 +1,5 @@
 using System;
+using HarborMaster;
 
 /// <summary>
 /// Mute settings that notify listeners whenever a setter is used.

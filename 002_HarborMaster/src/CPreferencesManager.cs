@@ -1,12 +1,8 @@
 using System;
 
-using Dralavia.Token;
 using HarborMaster;
-using Dralavia.Language;
-using Dralavia.Language.Logic;
 using UnityEngine;
 using Dralavia;
-using Dralavia.Compatibility;
 
 /// <summary>
 /// Holds the mute settings, applies them to audio categories, and syncs changes to the game service

@@ -1,3 +1,4 @@
+using HarborMaster;
 /// <summary>
 /// data class 
 /// </summary>

@@ -1,10 +1,8 @@
 using System;
 using Dralavia.Xml;
-using Dralavia.Token;
 using HarborMaster;
 
 using UnityEngine;
-using Dralavia.Compatibility;
 
 /// <summary>
 /// Production-building settings read from one XML node; attributes that are missing keep their

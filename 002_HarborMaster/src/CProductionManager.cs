@@ -23,9 +23,9 @@ public class CProductionManager : CSerializableManagerBase
 	SRTimeSpan m_GAP; // generic Adaptation point :D
 
 	// public members
-	private HarborMaster.CProductionManagerSerialData m_SerialData = null;
+	private CProductionManagerSerialData m_SerialData = null;
 
-	public CDralaviaGenericDelegate<System.Action<HarborMaster.CProducedResource>> OnResourceProduced;
+	public CDralaviaGenericDelegate<System.Action<CProducedResource>> OnResourceProduced;
 
 	// private temporary
 	private int m_NextProducerUid = 0;
@@ -263,9 +263,9 @@ public class CProductionManager : CSerializableManagerBase
 	/// <summary>
 	/// Builds fresh serial data on each call; only active producers are included.
 	/// </summary>
-	public HarborMaster.CProductionManagerSerialData Serialize()
+	public CProductionManagerSerialData Serialize()
 	{
-		m_SerialData = new HarborMaster.CProductionManagerSerialData();
+		m_SerialData = new CProductionManagerSerialData();
 
 		CEntityManager.Instance.ForEachEntity(SerializeProducersIn);
 
@@ -300,7 +300,7 @@ public class CProductionManager : CSerializableManagerBase
 		StreamReader sr = new StreamReader(_Stream, Encoding.UTF8);
 
 		SimpleJSON.JSONNode jSerialData = SimpleJSON.JSON.Parse(sr.ReadToEnd());
-		HarborMaster.CProductionManagerSerialData serialData = new HarborMaster.CProductionManagerSerialData(jSerialData);
+		CProductionManagerSerialData serialData = new CProductionManagerSerialData(jSerialData);
 
 		OnDeSerialize(serialData);
 	}
@@ -310,7 +310,7 @@ public class CProductionManager : CSerializableManagerBase
 	/// producer whose owner entity or producer type no longer exists is marked destroyed and sent
 	/// to the server instead of being restored.
 	/// </summary>
-	public void OnDeSerialize(HarborMaster.CProductionManagerSerialData _serialData)
+	public void OnDeSerialize(CProductionManagerSerialData _serialData)
 	{
 		Clear();
 

@@ -1,4 +1,5 @@
 using SimpleJSON;
+using HarborMaster;
 
 
 

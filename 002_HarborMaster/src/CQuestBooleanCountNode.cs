@@ -1,4 +1,5 @@
 using System;
+using HarborMaster;
 
 [NodeOutputContact("All", typeof(CBoolContact))]
 [NodeEditor("Boolean Count", "Logic/")]

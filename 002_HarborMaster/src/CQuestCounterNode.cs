@@ -1,4 +1,5 @@
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// Persistent counter, saved in the save game under "c".

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Dralavia.Xml;
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// Converts the float input to an int using the rounding mode chosen in the editor.

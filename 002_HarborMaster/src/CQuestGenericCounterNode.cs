@@ -1,3 +1,4 @@
+using HarborMaster;
 /// <summary>
 /// Counts how many times the boolean trigger fired; the count lasts across saves.
 /// </summary>

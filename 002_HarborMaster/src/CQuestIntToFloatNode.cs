@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using HarborMaster;
 
 [NodeEditor("Int To Float", "Math/")]
 [NodeInputContact("Int", typeof(CIntContact))]

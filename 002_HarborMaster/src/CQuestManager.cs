@@ -280,7 +280,7 @@ public class CQuestManager : CSerializableManagerBase
 		
 		this.AddQuest (quest, _newQuest);
 		
-		CQuestKPI questKpi = new CQuestKPI (EKPIType.QUEST_STARTED, quest.uid);
+		CQuestKPI questKpi = new CQuestKPI (EKPIType.QUEST_STARTED, quest.uid, false);
 		CKPIManager.Instance.AddKPI (questKpi);
 		
 		return quest;

@@ -100,8 +100,8 @@ public class CRContextPopup : CRPopupObjectBase {
     // find out how many buttons are visible (and enabled)
     for (int i = 0; i < buttonsToEnable.Length; ++i) {
       if (buttonsToEnable[i].OwnRenderActive) {
-        if ((buttonsToEnable[i].NextState == CStateObjects.EState.DISABLED && buttonsToEnable[i].State != CStateObjects.EState.INVISIBLE) ||
-          (buttonsToEnable[i].NextState != CStateObjects.EState.DISABLED && buttonsToEnable[i].NextState != CStateObjects.EState.INVISIBLE )) {
+        if ((buttonsToEnable[i].NextState == CStateObjects.EState.STATE_DISABLED && buttonsToEnable[i].State != CStateObjects.EState.STATE_DISABLED) ||
+          (buttonsToEnable[i].NextState != CStateObjects.EState.STATE_DISABLED && buttonsToEnable[i].NextState != CStateObjects.EState.STATE_DISABLED )) {
           activeButtons.Add(buttonsToEnable[i]);
 
         }     

@@ -30,6 +30,10 @@ public class CRDialogIds : CLogicParams {
   public object userdata;
   public bool bAllowExit = true;
   public bool bCloseOnOk = true;
+  /// <summary>Loca id of the plain "OK" caption, used when a caller names no button text.</summary>
+  public const int OK_BUTTON_LOCA_ID = 10061;
+  public CRDialogIds(string _Identifier) : this(_Identifier, 0, 0, OK_BUTTON_LOCA_ID) {}
+  public CRDialogIds(string _Identifier, int titleID, int descriptionID) : this(_Identifier, titleID, descriptionID, OK_BUTTON_LOCA_ID) {}
   public CRDialogIds(string _Identifier, int titleID, int descriptionID, int okButtonID){
     // The identifier is stored in the base m_Identifier.
     m_Identifier = _Identifier;

@@ -2,12 +2,8 @@ using System;
 
 using UnityEngine;
 
-using PRGCommon;
 using Dralavia.Http;
-using Dralavia.Http.Json;
-using Dralavia.Common;
-using Dralavia.Rewards;
-using Dralavia.Prefs;
+using HarborMaster;
 
 public class CRGameInit : MonoBehaviour
 {
@@ -106,7 +102,7 @@ public class CRGameInit : MonoBehaviour
         HarborMaster.CExternalInterfaceManager.AddManager();
         HarborMaster.CAlvarioInteractionManager.AddManager();
         masterManager.AddManager<CUserInfoManager>("UserInfoManager");
-        masterManager.AddManager<CFriendManager>("FriendManager");
+        masterManager.AddManager<CFriendsManager>("FriendManager");
         masterManager.AddManager<HarborMaster.CGameServiceManager>("GameServiceManager");
         masterManager.AddManager<CKPIManager>("KPIManager");
         masterManager.AddManager<CQuestManager>("QuestManager");
@@ -177,13 +173,13 @@ public class CRGameInit : MonoBehaviour
 
         if( CLogicManager.Instance != null )
         {
-            if( CLogicManager.Instance.GetLogic<CRGuiErrorScreen>() != null )
+            if( CLogicManager.Instance.GetLogic<CErrorScreenLogic>() != null )
             {
                 return;
             }
 
             CErrorScreenParams errorScreenParams = new CErrorScreenParams(null, stackTrace);
-            CLogicManager.Instance.AddLogicExclusive<CRGuiErrorScreen>(errorScreenParams);
+            CLogicManager.Instance.AddLogicExclusive<CErrorScreenLogic>(errorScreenParams);
         }
     }
 }

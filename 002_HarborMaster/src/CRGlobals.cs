@@ -1,9 +1,6 @@
 using UnityEngine;
 
-using PRGCommon;
 using Dralavia.Http;
-using Dralavia.Common;
-using RewardType = Dralavia.Rewards.ERewardType;
 
 public static class CRGlobals
 {

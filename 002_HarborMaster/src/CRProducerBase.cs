@@ -3,7 +3,7 @@ using Holoville.HOTween;
 using HarborMaster;
 using HarborMaster.Gui;
 using HarborMaster.KPI;
-using CRTypes;
+using static CRTypes;
 
 /// <summary>
 /// Timed production job on an entity, driven by a state machine. m_ProducedValue is the progress

@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
+using HarborMaster;
 
 // Abstract base class for serialized versions of CEntityStationary and CShip
 public abstract class CSerializedEntity : ISerializable

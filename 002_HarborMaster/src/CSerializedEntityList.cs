@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SimpleJSON;
+using HarborMaster;
 
 /// <summary>
 /// Keeps insertion order for serialization, plus a uid index for lookups. Both must stay in step.

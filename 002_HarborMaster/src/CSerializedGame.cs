@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// Root save document. Each section is stored under a short key to keep the JSON compact.

@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// Wraps a stored entity with its own garage uid and an optional timestamp.

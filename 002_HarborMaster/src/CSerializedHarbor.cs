@@ -1,5 +1,6 @@
 using SimpleJSON;
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// Only one harbor record exists, so uniqueId is always 0.

@@ -1,6 +1,7 @@
 using UnityEngine;
 using MelveLio;
 using HarborMaster.Gui;
+using HarborMaster;
 
 /// <summary>
 /// Ship detail screen. Shows general info always; actions only for ships in the home harbor, state

@@ -1,3 +1,4 @@
+using HarborMaster;
 /// <summary>
 /// may be created with shipDesc or ship.
 /// </summary>

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using HarborMaster;
 
 /// <summary>
 /// Radar list entry for one ship. It switches between OFFSHORE and READY_TO_ENTER_HARBOR views and
@@ -154,9 +155,9 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 		// An action fires on release, not on press: the event must leave Pressed while the button
 		// was pressed and the pointer is still over it. Dragging off the button cancels the
 		// action.
-		if (_eState != CStateObjects.EState.Pressed)
+		if (_eState != CStateObjects.EState.STATE_PRESSED)
 		{
-			if (_Button.State == CStateObjects.EState.Pressed)
+			if (_Button.State == CStateObjects.EState.STATE_PRESSED)
 			{
 				if (_Button.GetMouseOver())
 				{
@@ -220,7 +221,7 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 				{
 					// A ship travelling to another player shows that player's resolved name in
 					// place of a location name.
-					string text = w.a().mp(this.ship.receiverPortalId);
+					string text = CFriendsManager.GetInstance().GetFriendNameFromID(this.ship.receiverPortalId);
 					this.m_travelDestinationText.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get(21100, new object[]
 					{
 						text
@@ -253,7 +254,7 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 				// visiting from another player, quest ship, then own cargo ship.
 				if (this.ship.IsReceiverOtherPlayer())
 				{
-					string text3 = w.a().mp(this.ship.receiverPortalId);
+					string text3 = CFriendsManager.GetInstance().GetFriendNameFromID(this.ship.receiverPortalId);
 					this.m_travelDestinationText.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get(21102, new object[]
 					{
 						text3
@@ -261,7 +262,7 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 				}
 				else if (this.ship.IsOwnerOtherPlayer())
 				{
-					string text4 = w.a().mp(this.ship.ownerPortalId);
+					string text4 = CFriendsManager.GetInstance().GetFriendNameFromID(this.ship.ownerPortalId);
 					this.m_travelDestinationText.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get(21103, new object[]
 					{
 						text4

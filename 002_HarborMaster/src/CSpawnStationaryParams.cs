@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using HarborMaster.Quests;
-using HarborMaster.Units;
 using HarborMaster;
 
 

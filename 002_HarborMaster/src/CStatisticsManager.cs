@@ -1,6 +1,5 @@
 using System;
 using HarborMaster;
-using HarborMaster.Quests;
 using UnityEngine;
 
 /// <summary>

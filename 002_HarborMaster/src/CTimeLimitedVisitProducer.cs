@@ -1,5 +1,5 @@
 using UnityEngine;
-using HarborMaster.Quests;
+using HarborMaster;
 
 /// <summary>
 /// Runs in auto-claim mode without a progress bar and starts inactive. A claim removes the ship

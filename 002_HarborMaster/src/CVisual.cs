@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using HarborMaster.Gui;
+using HarborMaster;
 
 /// <summary>
 /// Visual side of a CEntity: keeps overhead GUI elements, one progress bar and particle objects,

@@ -1,5 +1,4 @@
 using System;
-using PRGCommunity;
 using UnityEngine;
 
 /// <summary>
@@ -70,12 +69,12 @@ internal sealed class GuiLogicSettings: CGuiLogicBase
         base.OnGuiButtonReleased( button, elementName );
         if (elementName == "BtnMscOnOff")
         {
-            CAudioManager.Instance.ToggleCategoryMute(AudioCategory.MUSIC);
+            CAudioManager.Instance.ToggleCategoryMute(AudioCategory.eMusic);
             CPreferencesManager.Instance.MusicMuted = !CPreferencesManager.Instance.MusicMuted;
         }
         else if (elementName == "BtnSfxOnOff")
         {
-            CAudioManager.Instance.ToggleCategoryMute(AudioCategory.SFX);
+            CAudioManager.Instance.ToggleCategoryMute(AudioCategory.eFx);
             CPreferencesManager.Instance.SoundMuted = !CPreferencesManager.Instance.SoundMuted;                
         }        
         else if( elementName == "BtnFcbOnOff" )

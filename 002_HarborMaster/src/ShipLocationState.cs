@@ -1,3 +1,4 @@
+using HarborMaster;
 /// <summary>
 /// Pairs a ship with a world location. Both hold their default values until set.
 /// </summary>

@@ -1,4 +1,3 @@
-using PRGCommonIAP;
 
 /// <summary>
 /// Purchase data for moving ent to stage newStage. The values are only stored, not checked.

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using CoralTeam;
 
 public class CWaitingInfoPopup : CGuiLogicBase 
 {

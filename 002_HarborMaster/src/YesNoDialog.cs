@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using CoralTeam;
 
 public class CYesNoDialog : CGuiLogicBase 
 {

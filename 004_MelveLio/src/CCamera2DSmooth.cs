@@ -278,7 +278,7 @@ public class CCamera2DSmooth : CCamera2D
 				
 				// Both the camera and its target are moved, or the next position smoothing would
 				// pull the camera back to the old target.
-				if(Position != checkPos)
+				if(Position != (Vector2)checkPos)
 				{
 					AdjustCameraPosition(checkPos);
 					AdjustPositionTargetValue(checkPos);
@@ -332,7 +332,7 @@ public class CCamera2DSmooth : CCamera2D
 		Vector2 totalDistance = PositionTargetValue - (Vector2)Position;
 		float easeFactor = CUtils.GetEaseFactor(CUtils.EaseType.EaseOut, 0, totalDistance.magnitude, 500, 0.2f);
 		
-		Vector3 newVec = Position + ((Vector3)totalDistance) * easeFactor * adjustCamera;
+		Vector3 newVec = (Vector3)Position + ((Vector3)totalDistance) * easeFactor * adjustCamera;
 		
 		// Each axis is clamped separately so a big deltaTime cannot overshoot and oscillate.
 		if((Position.x < PositionTargetValue.x && newVec.x > PositionTargetValue.x) ||

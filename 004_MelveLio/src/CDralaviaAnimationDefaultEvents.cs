@@ -109,7 +109,7 @@ public class CDralaviaAnimationDefaultEvents : MonoBehaviour
     {
         if (CAudioManager.Instance != null)
         {
-            CAudioManager.Instance.PlayVariant(_ContainerName, PlayType.Once);
+            CAudioManager.Instance.PlayVariant(_ContainerName, PlayType.Once, 0.0f);
         }
     }
     private void AudioManager_StopRandomAudioContainer(string _ContainerName)

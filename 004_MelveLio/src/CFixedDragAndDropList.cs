@@ -939,7 +939,7 @@ public class CFixedDragAndDropList<T> : CGuiElement where T : CGuiElement
         ResetListPosition();
         foreach (T element in m_Elements)
         {
-            element.SetParent(null);
+            element.SetParent((CGuiElement)null);
             Destroy(element.gameObject);
         }
 

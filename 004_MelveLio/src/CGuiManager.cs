@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using DRALAVIA;
 
 
 public class CGuiManager : CDralaviaManagerBase
@@ -200,7 +199,7 @@ public class CGuiManager : CDralaviaManagerBase
 
 			// Rescale screens, if they need
 			foreach ( CGuiScreen Iterator in (CGuiScreen[])GameObject.FindObjectsOfType( typeof( CGuiScreen ) ) )
-				Iterator.UpdateScreenSize();
+				Iterator.OnResolutionChanged();
 
 			// If there is a OnResolutionChanged delegate registered, call it
 			if ( _onResolutionChanged.Valid )

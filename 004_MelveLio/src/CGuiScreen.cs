@@ -187,7 +187,7 @@ public class CGuiScreen : CGuiCallbackReceiver
 
 				if (_GLO != null)
 				{
-					_GLO.AddDependentScreenObject(this);
+					_GLO.AddGuiScreen(this);
 					GuiCallbackReceiver					 = _GLO;
 					_GLO.m_bScreenInit					 = true;
 				}

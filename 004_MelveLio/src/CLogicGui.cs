@@ -199,5 +199,17 @@ public class CLogicGui : CLogic, IGuiCallbackReceiver
 		GuiScreens.Add(_Screen);
 	}
 	
+	/// <summary>
+	/// Places a screen built at runtime (not found through its scene) in this logic, as
+	/// CGuiScreen.Start does for a scene's screen: the logic updates it, gets its events and may
+	/// be removed once it has it.
+	/// </summary>
+	public void PositionScreen(CGuiScreen _Screen)
+	{
+		AddGuiScreen(_Screen);
+		_Screen.GuiCallbackReceiver = this;
+		m_bScreenInit = true;
+	}
+	
 	//----------
 }

@@ -23,6 +23,10 @@ public class CLogicParams
 
     #region Constructor / Destructor
 
+    public CLogicParams()
+    {
+    }
+
     public CLogicParams(string _Identifier)
     {
         m_Identifier = _Identifier;

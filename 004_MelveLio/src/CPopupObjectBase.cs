@@ -1,4 +1,3 @@
-using DataTypeExtensions;
 using UnityEngine;
 
 /// <summary>

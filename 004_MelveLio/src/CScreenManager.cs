@@ -50,6 +50,6 @@ public class CScreenManager : CDralaviaManagerBase
 			mLogicGUI = new CLogicGui();
 		}
 
-		mLogicGUI.AddScreen(_Screen);
+		mLogicGUI.AddGuiScreen(_Screen);
 	}
 }

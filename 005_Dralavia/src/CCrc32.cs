@@ -11,9 +11,21 @@ public class CCrc32
     private int m_crc;
 
     /// <summary>
-    /// The table is allocated but never filled in the shown code, so every lookup yields 0.
+    /// The CRC-32 table of the reflected polynomial 0xEDB88320, filled once by the static
+    /// constructor.
     /// </summary>
     private static int[] m_crcTable = new int[256];
+
+    static CCrc32()
+    {
+        for (int n = 0; n < 256; n++)
+        {
+            uint c = (uint)n;
+            for (int k = 0; k < 8; k++)
+                c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
+            m_crcTable[n] = (int)c;
+        }
+    }
 
     public long getCrc()
     {

@@ -9,7 +9,11 @@ public class CDralaviaFileLoader : CSingleton<CDralaviaFileLoader>
 	public enum LoadMode
 	{
 		Resources,
-		WWW
+		WWW,
+		// Spellings some callers use; each is a synchronous load from Resources.
+		LM_ASSETS = Resources,
+		PREFER_ASSETBUNDLE = Resources,
+		SYNCHRONOUS = Resources
 	}
 
 	/// <summary>

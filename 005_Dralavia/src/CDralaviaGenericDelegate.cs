@@ -12,6 +12,10 @@ public partial class CDralaviaGenericDelegate<T> where T : class
 		}
 	}
 
+	public CDralaviaGenericDelegate()
+	{
+	}
+
 	public CDralaviaGenericDelegate(T deleg)
 	{
 		mDelegate = deleg;

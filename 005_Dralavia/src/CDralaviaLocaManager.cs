@@ -107,7 +107,7 @@ public class CDralaviaLocaManager : CSingleton<CDralaviaLocaManager>
     
     //##################################################################################################################
 
-    public string Get(int id, object[] args)
+    public string Get(int id, params object[] args)
     {
         return _IOManager.Get(id, args);
     }

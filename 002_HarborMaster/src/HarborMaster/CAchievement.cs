@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using HarborMaster.KPI;
-using HarborMaster.Economy;
-using HarborMaster.Quests;
 using UnityEngine;
 using Dralavia;
 using Dralavia.Xml;
@@ -191,7 +189,7 @@ public class CAchievement : MonoBehaviour
         CExecContact.DoExecutions = false;
         mAchievementAchievedNode.OnUpdate();
         CExecContact.DoExecutions = true;
-        foreach( var lNode in mNodeContainer.Nodes )
+        foreach( CQuestNode lNode in mNodeContainer.Nodes )
         {
             lNode.OnQuestAdded( false );
         }

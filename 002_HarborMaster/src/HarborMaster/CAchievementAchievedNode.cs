@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HarborMaster.Economy;
 using UnityEngine;
 
 namespace HarborMaster

@@ -1,10 +1,6 @@
 namespace HarborMaster
 {
-	using Tk2dImageIdentifier = HarborMaster.CAchievementTileImage.CTk2dImageIdentifier;
-	using Tk2dElementIdentifier = HarborMaster.CAchievementTileImage.CTk2dElementIdentifier;
 	using UnityEngine;
-	using Dralavia.Levels.Xml;
-	using Dralavia.Achievements;
 	
 	/// <summary>
 	/// Progress and completion state for one achievement condition, with the text and image used to
@@ -19,7 +15,7 @@ namespace HarborMaster
 		private string m_FormattedText;
 		private bool m_ConditionCompleted;
 		private bool m_IsDone;
-		private Tk2dImageIdentifier m_ImageIdentifier = new Tk2dImageIdentifier(Tk2dImageIdentifier.EDisplayType.None, string.Empty);
+		private Tk2dImageIdentifier m_ImageIdentifier = new Tk2dImageIdentifier(EDisplayType.None, string.Empty);
 
 
 		public bool HasProgress
@@ -107,7 +103,7 @@ namespace HarborMaster
 				m_ImageIdentifier = value;
 				if (m_ImageIdentifier == null)
 				{
-					m_ImageIdentifier = new Tk2dImageIdentifier(Tk2dImageIdentifier.EDisplayType.None, string.Empty);
+					m_ImageIdentifier = new Tk2dImageIdentifier(EDisplayType.None, string.Empty);
 				}
 			}
 

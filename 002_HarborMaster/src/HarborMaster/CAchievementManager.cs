@@ -9,7 +9,6 @@ namespace HarborMaster
 {
 	using System.Collections.Generic;
 	using CAchievementMap = System.Collections.Generic.Dictionary<int, CAchievement>;
-	using Signals;
 
 	/// <summary>
 	/// Owns all live achievements keyed by uid, updates them each frame, raises completion and
@@ -101,7 +100,7 @@ namespace HarborMaster
 			string resourcePath = "Data/Achievements/" + achievementName;
 			GameObject fabbed = Resources.Load(resourcePath, typeof(GameObject)) as GameObject;
 
-			GameObject achievementGameObject = Instantiate(fabbed) as GameObject;
+			GameObject achievementGameObject = UnityEngine.Object.Instantiate(fabbed) as GameObject;
 			achievementGameObject.transform.parent = ParentAchievementGameObject.transform;
 
 			int uid = CAchievementRegistry.Instance.GetAchievementId(achievementName);
@@ -118,7 +117,7 @@ namespace HarborMaster
 			{
 				m_Achievements.Remove(achievement.uid);
 			}
-			Destroy(achievement.gameObject);
+			UnityEngine.Object.Destroy(achievement.gameObject);
 		}
 
 		/// <summary>
@@ -173,7 +172,7 @@ namespace HarborMaster
 			
 			if (m_ParentAchievementGameObject != null)
 			{
-				Destroy(m_ParentAchievementGameObject);
+				UnityEngine.Object.Destroy(m_ParentAchievementGameObject);
 			}
 			
 			ms_Instance = null;

@@ -1,7 +1,6 @@
 namespace HarborMaster
 {
     using SimpleJSON;
-	using Dralavia.Quests.Conditions;
 
 	/// <summary>
 	/// Saved form of all achievements, stored in JSON under the key "a".

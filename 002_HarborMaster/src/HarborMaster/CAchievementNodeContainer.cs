@@ -2,7 +2,6 @@ namespace HarborMaster
 {
 	using Dralavia.Xml;
 	using System.Collections.Generic;
-	using Dralavia.Attributes;
 	using UnityEngine;
 	using SimpleJSON;
 	using System;

@@ -1,5 +1,3 @@
-using Dralavia.Misc;
-using Dralavia.Serialization.Json;
 
 namespace HarborMaster
 {

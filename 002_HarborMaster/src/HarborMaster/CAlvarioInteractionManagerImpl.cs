@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Security.Cryptography;
 using Dralavia.Http;
-using Dralavia.Misc;
 using SimpleJSON;
 
 namespace HarborMaster 

@@ -13,13 +13,13 @@ namespace HarborMaster
 			Debug.Log("CAlvarioMessageReceiver: ReceiveParams: " + arg);
 			JSONNode srvSendJson = JSON.Parse(arg);
 			
-			manager.LoginResult(srvSendJson);
+			manager.OnParamsReceived(srvSendJson);
 		}
 
 
 		public void BeginLogout(string arg)
 		{
-			manager.BeginLogout();
+			manager.ShowLogoutDialog();
 		}
 	}
 }

@@ -10,6 +10,10 @@ namespace HarborMaster
         /// </summary>
         private string m_Name;
         
+        public CAsyncResponse()
+        {
+        }
+
         public CAsyncResponse(string _name)
         {
             this.m_Name = _name;

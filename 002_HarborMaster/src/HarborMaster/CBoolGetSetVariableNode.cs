@@ -1,4 +1,3 @@
-using Dralavia.Serialization.Json;
 using Dralavia.Xml;
 using System;
 

@@ -2,8 +2,6 @@ namespace HarborMaster
 {
     using SimpleJSON;
 
-    using Dralavia.Config;
-    using Dralavia.Serialization.Json;
     using Dralavia.Xml;
 
     public class CEntityManagerSerialData

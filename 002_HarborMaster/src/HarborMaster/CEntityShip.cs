@@ -450,7 +450,7 @@ namespace HarborMaster
 			// sound
 			if (IsUndockingToLeaveHarbor())
 			{
-				CAudioManager.Instance.Play("sfx_ing_ship_arrivedepart", PlayType.NORMAL, 1f);
+				CAudioManager.Instance.Play("sfx_ing_ship_arrivedepart", PlayType.Once, 1f);
 			}
 		}
 		
@@ -492,7 +492,7 @@ namespace HarborMaster
 			// sound
 			if (IsUndockingToLeaveHarbor())
 			{
-				CAudioManager.Instance.Play("sfx_ing_ship_arrivedepart", PlayType.NORMAL, 1f);
+				CAudioManager.Instance.Play("sfx_ing_ship_arrivedepart", PlayType.Once, 1f);
 			}
 		}
 		

@@ -36,12 +36,12 @@ namespace HarborMaster {
         /// first connection.
         /// </summary>
         public override bool AllowsMultipleLinks {
-            get { return ContactType == ContactTypeEnum.OutputContact; }
+            get { return ContactType == ContactTypeEnum.Output; }
         }
 
         /// <summary>
-        /// Input contacts pass the execution on along their first link, while other contacts ask
-        /// their parent quest node to update.
+        /// Output contacts pass the execution on along their first link to the input at its end,
+        /// and an input contact asks its parent quest node to update.
         /// </summary>
         public void Execute() {
             if (DoExecutions) {
@@ -50,7 +50,7 @@ namespace HarborMaster {
                     OnExec.Invoke();
                 }
 
-                if (ContactType == ContactTypeEnum.InputContact) {
+                if (ContactType == ContactTypeEnum.Output) {
                     if (Connections.Count > 0) {
                         CExecContact execContact = Connections[0].EndContact as CExecContact;
                         if (execContact != null) {

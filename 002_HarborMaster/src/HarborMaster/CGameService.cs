@@ -33,6 +33,7 @@ namespace HarborMaster
     {
         IGNORE = 0,
         RECOVERABLE,
+        CRITICAL,
         NOTIFY_USER,
         RELOGIN,
         FATAL

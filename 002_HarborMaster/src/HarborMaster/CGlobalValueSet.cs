@@ -1,4 +1,3 @@
-using Dralavia.Utility;
 using Dralavia.Xml;
 using System.Collections.Generic;
 

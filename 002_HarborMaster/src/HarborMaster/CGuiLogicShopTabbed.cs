@@ -228,7 +228,7 @@ internal sealed class CGuiLogicShopTabbed : CGuiLogicBase
 			tab.RootElement.RenderActive = tabActive;
 			tab.RootElement.Enabled = tabActive;
 
-			tab.CategoryButton.NextState = tabActive ? CStateObjects.EState.OFF : CStateObjects.EState.INACTIVE;
+			tab.CategoryButton.NextState = tabActive ? CStateObjects.EState.STATE_ALERT : CStateObjects.EState.STATE_NORMAL;
 			if (tabActive)
 			{
 				m_ShopTitle.LocaId = tab.TitleLocaId;
@@ -243,7 +243,7 @@ internal sealed class CGuiLogicShopTabbed : CGuiLogicBase
 			if (m_Tabs.Count > 0) {
 				m_Tabs[0].RootElement.RenderActive = true;
 				m_Tabs[0].RootElement.Enabled = true;
-				m_Tabs[0].CategoryButton.NextState = CStateObjects.EState.OFF;
+				m_Tabs[0].CategoryButton.NextState = CStateObjects.EState.STATE_ALERT;
 				m_ShopTitle.LocaId = m_Tabs[0].TitleLocaId;
 			}
 		}

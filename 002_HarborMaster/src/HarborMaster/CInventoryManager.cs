@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Dralavia;
-using Dralavia.PrgCommon;
 using Dralavia.Xml;
-using Dralavia.Gui;
 using HarborMaster.KPI;
 using SimpleJSON;
 

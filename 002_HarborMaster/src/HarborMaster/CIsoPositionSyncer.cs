@@ -1,5 +1,4 @@
 using UnityEngine;
-using Dralavia.PrgCommon;
 using Dralavia;
 using HarborMaster.Gui;
 

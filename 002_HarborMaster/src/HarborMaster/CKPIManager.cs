@@ -1,5 +1,4 @@
 using SimpleJSON;
-using Dralavia.PrgCommon;
 using Dralavia;
 using HarborMaster.KPI;
 

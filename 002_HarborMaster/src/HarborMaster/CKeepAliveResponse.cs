@@ -1,5 +1,4 @@
 using SimpleJSON;
-using Dralavia.Serialization;
 
 
 namespace HarborMaster

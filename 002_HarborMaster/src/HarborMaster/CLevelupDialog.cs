@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using HarborMaster;
-using Dralavia.PrgCommon;
 using HarborMaster.Gui;
 using Dralavia;
-using InAppPurchaseService;
 
 namespace HarborMaster
 {
@@ -78,7 +76,7 @@ public class CLevelupDialog : CGuiLogicBase
 		AppendEntitiesToScrollBox(entityDescriptions);
 
 		// Sounds
-		CAudioManager.Instance.Play("sfx_hud_level_up", PlayType.PLAY_ONCE, true);
+		CAudioManager.Instance.Play("sfx_hud_level_up", PlayType.Once, true);
 	}
 	
 	/// <summary>

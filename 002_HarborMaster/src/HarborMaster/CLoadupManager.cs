@@ -386,9 +386,9 @@ namespace HarborMaster
 
                 // Friend requests are fired without waiting; only the friend list response
                 // advances the chain.
-                CFriendManager.Instance.GetFriendRequestsFromBackend();
-                CFriendManager.Instance.delegateFriendListResponse += OnReceivedFriendList;
-                CFriendManager.Instance.GetFriendListFromBackend();
+                CFriendsManager.GetInstance().DelayedInit();
+                CFriendsManager.GetInstance().AllFriendsObtainedDelegate += OnReceivedFriendList;
+                CFriendsManager.GetInstance().RequestFriends();
             }
 			else
 			{
@@ -402,13 +402,13 @@ namespace HarborMaster
 			CDralaviaDebug.Log("CLoadupManager: Retrieved friend list");
 
 			//unregister
-			CFriendManager.Instance.delegateFriendListResponse -= OnReceivedFriendList;
+			CFriendsManager.GetInstance().AllFriendsObtainedDelegate -= OnReceivedFriendList;
 
 			if (_response is COkResponse)
 			{
 				//Request/transmit news data
 				loadingScreen.targetProgress = 0.8f;
-				CNewsManager.Instance.RequestNewsList(OnReceivedNews);
+				CNewsManager.GetInstance().GetPlayerNews(OnReceivedNews);
 			}
 			else
 			{
@@ -533,7 +533,7 @@ namespace HarborMaster
 			CInventoryManager.Instance.Clear();
 			CWorldManager.Instance.Clear();
 			CVisitManager.Instance.Clear();
-			CFriendManager.Instance.Clear();
+			CFriendsManager.GetInstance().ResetFriendList();
 			CLogicQueueManager.Instance.ClearQueue();
 			CGameServiceManager.Instance.ClearAndReset();
 			CGarageManager.Instance.Clear();

@@ -1,9 +1,6 @@
 using UnityEngine;
-using Dralavia.PrgCommon;
 using HarborMaster;
 using Dralavia;
-using Dralavia.Gui;
-using Dralavia.Audio;
 
 namespace HarborMaster
 {	

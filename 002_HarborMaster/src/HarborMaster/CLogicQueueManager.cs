@@ -17,7 +17,7 @@ namespace HarborMaster
 
 		private static CLogicQueueManager dm = null;
 		
-		private List<CLogicQueueEntry> queuedLogic = new List<CLogicQueueEntry>();
+		private List<LogicQueueEntry> queuedLogic = new List<LogicQueueEntry>();
 
 		public static CLogicQueueManager Instance
 		{
@@ -31,12 +31,12 @@ namespace HarborMaster
 		public void ClearQueue()
 		{
 			// Only queued entries are dropped; logics that are already active stay.
-			queuedLogic = new List<CLogicQueueEntry>();
+			queuedLogic = new List<LogicQueueEntry>();
 		}
 
 		public void QueueLogic<T>(CLogicParams parameters)
 		{
-			CLogicQueueEntry entry = new CLogicQueueEntry();
+			LogicQueueEntry entry = new LogicQueueEntry();
 			entry.SetLogicType(typeof(T));
 			entry.SetParams(parameters);
 			queuedLogic.Add(entry);
@@ -44,21 +44,21 @@ namespace HarborMaster
 
 		public void QueueLogic<T>() where T : CLogic
 		{
-			CLogicQueueEntry entry = new CLogicQueueEntry();
+			LogicQueueEntry entry = new LogicQueueEntry();
 			entry.SetLogicType(typeof(T));
 			queuedLogic.Add(entry);
 		}
 
 		public void QueueLogic(Type logicType)
 		{
-			CLogicQueueEntry entry = new CLogicQueueEntry();
+			LogicQueueEntry entry = new LogicQueueEntry();
 			entry.SetLogicType(logicType);
 			queuedLogic.Add(entry);
 		}
 
 		public void QueueLogic(System.Type logicType, CLogicParams parameters)
 		{
-			CLogicQueueEntry entry = new CLogicQueueEntry();
+			LogicQueueEntry entry = new LogicQueueEntry();
 			entry.SetLogicType(logicType);
 			entry.SetParams(parameters);
 			queuedLogic.Add(entry);
@@ -75,7 +75,7 @@ namespace HarborMaster
 			{
 				for(int i = 0; i < queuedLogic.Count;i++)
 				{
-					CLogicQueueEntry entry = queuedLogic[i];
+					LogicQueueEntry entry = queuedLogic[i];
 
 					if(entry.GetParams() != null)
 					{
@@ -104,7 +104,7 @@ namespace HarborMaster
 				return true;
 			}
 
-			foreach (CLogicQueueEntry entry in queuedLogic)
+			foreach (LogicQueueEntry entry in queuedLogic)
 			{
                 if (entry.GetLogicType() == typeof(T))
                 {
@@ -122,7 +122,7 @@ namespace HarborMaster
 				return true;
 			}
 			
-			foreach (CLogicQueueEntry entry in queuedLogic)
+			foreach (LogicQueueEntry entry in queuedLogic)
 			{
 				if(entry.GetParams() == null)
 				{
@@ -143,7 +143,7 @@ namespace HarborMaster
 
 			if (logicsToBeDeactivated > logicsToBeActivated)
 			{
-				Dralavia.CDralaviaDebug.LogError("More Popup Logics were deactivated than activated!");
+				CDralaviaDebug.LogError("More Popup Logics were deactivated than activated!");
 			}
 		}
 
@@ -183,7 +183,7 @@ namespace HarborMaster
 			bool loadingScreenEnabled = (CRLoadingScreen.currentInstance != null && CRLoadingScreen.currentInstance.enabled == true);
 			if (Application.isLoadingLevel == false && loadingScreenEnabled == false && logicsToBeActivated == 0 && queuedLogic.Count > 0 && popupCooldown <= 0)
 			{
-				CLogicQueueEntry nextLogicEntry = queuedLogic[0];
+				LogicQueueEntry nextLogicEntry = queuedLogic[0];
 				queuedLogic.RemoveAt(0);
 				// set a minimal cooldown between two popup logics that get activated / dectivated right away.
 				popupCooldown = 10;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Dralavia.Xml;
 using EnumExtensions;
-using CRTypes;
 
 namespace HarborMaster
 {

@@ -223,16 +223,16 @@ namespace HarborMaster
 			{
 				// The button is enabled only when it is, or is going, disabled, so its state is
 				// not reset on every frame.
-				if (m_SubmitButton.NextState == CStateObjects.EState.e_DISABLED || m_SubmitButton.State == CStateObjects.EState.e_DISABLED)
+				if (m_SubmitButton.NextState == CStateObjects.EState.STATE_DISABLED || m_SubmitButton.State == CStateObjects.EState.STATE_DISABLED)
 				{
-					m_SubmitButton.NextState = CStateObjects.EState.e_NORMAL;
+					m_SubmitButton.NextState = CStateObjects.EState.STATE_NORMAL;
 					m_SubmitButton.RenderActive = true;
 				}
 			}
-			else if (!questCollectAble && m_SubmitButton.NextState != CStateObjects.EState.e_DISABLED && m_SubmitButton.State != CStateObjects.EState.e_DISABLED)
+			else if (!questCollectAble && m_SubmitButton.NextState != CStateObjects.EState.STATE_DISABLED && m_SubmitButton.State != CStateObjects.EState.STATE_DISABLED)
 			{
 				m_SubmitButton.RenderActive = false;
-				m_SubmitButton.NextState = CStateObjects.EState.e_DISABLED;
+				m_SubmitButton.NextState = CStateObjects.EState.STATE_DISABLED;
 			}
 
 			if (m_TextPositionCurOffset < m_TextPositionWantedOffset)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CRTypes;
 using Dralavia.Xml;
 
 namespace HarborMaster

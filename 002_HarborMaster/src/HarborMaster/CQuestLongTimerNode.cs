@@ -1,4 +1,3 @@
-using CRTypes;
 
 namespace HarborMaster
 {

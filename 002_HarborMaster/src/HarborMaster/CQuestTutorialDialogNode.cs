@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using HarborMaster.QuestActions;
 using Dralavia.Xml;
-using Dralavia.Interfaces;
 
 namespace HarborMaster
 {

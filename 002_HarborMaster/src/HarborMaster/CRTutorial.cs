@@ -13,6 +13,8 @@ namespace HarborMaster
     {
         public CQuestTutorialDialogNode TutDialogNode;
         public string SpriteName;
+
+        public CTutorialDialogLogicParams(string _Identifier, int titleID, int descriptionID) : base(_Identifier, titleID, descriptionID) {}
     }
 }
 

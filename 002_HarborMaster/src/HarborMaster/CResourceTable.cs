@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dralavia.Xml;
-using Dralavia.Services.Xml;
 using Dralavia.Utils;
 using SimpleJSON;
 

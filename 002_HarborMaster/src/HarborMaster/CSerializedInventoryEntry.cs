@@ -1,5 +1,4 @@
 using SimpleJSON;
-using PRG.UI;
 
 namespace HarborMaster
 {
@@ -13,6 +12,9 @@ namespace HarborMaster
 
 		public int uniqueId { get { return itemId; } }
 		public bool destroyed { get { return count == 0; } }
+
+		public CSerializedInventoryEntry()
+		{ }
 
 		public CSerializedInventoryEntry( JSONNode _node )
 		{

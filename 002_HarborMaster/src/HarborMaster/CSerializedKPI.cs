@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PRG.UI;
 using SimpleJSON;
 
 namespace HarborMaster

@@ -1,5 +1,4 @@
 using SimpleJSON;
-using PRG.UI;
 
 
 namespace HarborMaster
@@ -26,6 +25,9 @@ namespace HarborMaster
 
 		public int uniqueId { get { return 0; } }
 		public bool destroyed { get { return false; } }
+
+		public CSerializedPlayer()
+		{ }
 
 		public CSerializedPlayer( JSONNode _node )
 		{

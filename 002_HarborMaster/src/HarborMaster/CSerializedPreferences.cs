@@ -1,5 +1,4 @@
 using SimpleJSON;
-using PRG.UI;
 
 
 namespace HarborMaster
@@ -16,6 +15,9 @@ namespace HarborMaster
 		public int uniqueId { get { return 0; } }
 		public bool destroyed { get { return false; } }
 		
+		public CSerializedPreferences()
+		{ }
+
 		public CSerializedPreferences( JSONNode _node )
 		{
 			FromJSON( _node, true );

@@ -1,5 +1,4 @@
 using SimpleJSON;
-using PRG.UI;
 
 
 namespace HarborMaster

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SimpleJSON;
-using PRG.UI;
 
 namespace HarborMaster
 {

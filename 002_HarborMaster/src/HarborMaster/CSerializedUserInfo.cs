@@ -15,6 +15,10 @@ namespace HarborMaster
 		public string portalId;
         public string username;
 
+		public CSerializedUserInfo()
+		{
+		}
+
 		public CSerializedUserInfo(JSONNode _node)
 		{
 			FromJSON(_node);

@@ -1,7 +1,4 @@
 using System;
-using Dralavia.Debugging;
-using Dralavia.Reflection;
-using Dralavia.Serialization;
 using Dralavia.Xml;
 
 

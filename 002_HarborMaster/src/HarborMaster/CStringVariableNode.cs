@@ -1,7 +1,5 @@
 namespace HarborMaster
 {
-	using Dralavia.Debugging;
-	using Dralavia.Serialization;
 	using Dralavia.Xml;
 	using UnityEngine;
 

@@ -1,7 +1,6 @@
 #region
 
 using HarborMaster;
-using DralaviaHttp;
 
 #endregion
 

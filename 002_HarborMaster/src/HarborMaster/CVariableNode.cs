@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Dralavia.Xml;
-using Dralavia.Math;
 
 namespace HarborMaster
 {

@@ -45,11 +45,11 @@ namespace HarborMaster
 			
 			CSeededRandom r = new CSeededRandom(seed);
 			
-			int start = r.Random() % (int)CRTypes.EWorldLocation.WORLD_LOCATION_COUNT;
-			int step = r.Random() % ((int)CRTypes.EWorldLocation.WORLD_LOCATION_COUNT - 1);
+			int start = r.Random() % (int)CRTypes.EWorldLocation.NUM_COUNTRIES;
+			int step = r.Random() % ((int)CRTypes.EWorldLocation.NUM_COUNTRIES - 1);
 			for(int i = 0; i < numAffectedCountries; ++i)
 			{
-				int index = (start + i * step) % (int)CRTypes.EWorldLocation.WORLD_LOCATION_COUNT;
+				int index = (start + i * step) % (int)CRTypes.EWorldLocation.NUM_COUNTRIES;
 				
 				CRTypes.EWorldLocation location = (CRTypes.EWorldLocation) index;
 				

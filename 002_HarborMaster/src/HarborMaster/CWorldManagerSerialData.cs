@@ -1,6 +1,4 @@
 using SimpleJSON;
-using Dralavia.Core;
-using Alvario.Utility;
 
 namespace HarborMaster
 {

@@ -10,6 +10,7 @@ namespace HarborMaster
 		
 		public enum EState
 		{
+			NONE = -1,
 			UNFRIENDED,
 			FRIEND,
 			SENT_REQUEST,

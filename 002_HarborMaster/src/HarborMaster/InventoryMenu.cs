@@ -229,7 +229,7 @@ namespace HarborMaster
 				flag |= isSelected;
 				item.RootElement.RenderActive = isSelected;
 				item.RootElement.Enabled = isSelected;
-				item.CategoryButton.NextState = ((!isSelected) ? CStateObjects.EState.DE : CStateObjects.EState.IN);
+				item.CategoryButton.NextState = ((!isSelected) ? CStateObjects.EState.STATE_NORMAL : CStateObjects.EState.STATE_ALERT);
 				if (isSelected)
 				{
 					if (titleText != null)
@@ -249,7 +249,7 @@ namespace HarborMaster
 				{
 					this.tabs[0].RootElement.RenderActive = true;
 					this.tabs[0].RootElement.Enabled = true;
-					this.tabs[0].CategoryButton.NextState = CStateObjects.EState.IN;
+					this.tabs[0].CategoryButton.NextState = CStateObjects.EState.STATE_ALERT;
 					if (titleText != null)
 					{
 						titleText.LocaId = this.tabs[0].TitleLocaId;

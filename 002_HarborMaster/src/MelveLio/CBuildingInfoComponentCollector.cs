@@ -1,4 +1,5 @@
 using HarborMaster.Gui;
+using HarborMaster;
 
 namespace MelveLio
 {
@@ -17,7 +18,7 @@ public class CBuildingInfoComponentCollector : CBaseBuildingInfoComponent
         timeLeft = CUnityUtils.FindScript<CGuiTextBox>(gameObject, "TB_TimeLeft");        
         btnCollect = CUnityUtils.FindScript<CGuiButton>(gameObject, "BtnCollect");
         // Collect stays disabled until ScreenUpdate sees a finished producer.
-        btnCollect.NextState = CStateObjects.EState.INACTIVE;
+        btnCollect.NextState = CStateObjects.EState.STATE_DISABLED;
 
         FillResCostsTemplate();
     }
@@ -67,15 +68,15 @@ public class CBuildingInfoComponentCollector : CBaseBuildingInfoComponent
                 if (producer.state == CRProducerBase.EState.FINISHED)
                 {
                     timeLeft.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get(30262);
-                    if(btnCollect.State < CStateObjects.EState.ACTIVE)
-                        btnCollect.NextState = CStateObjects.EState.ACTIVE;
+                    if(btnCollect.State < CStateObjects.EState.STATE_NORMAL)
+                        btnCollect.NextState = CStateObjects.EState.STATE_NORMAL;
                 }
                 else
                 {
                     SRTimeSpan timemLeft = producer.GetTimeRemain();
                     timeLeft.Text  = CSingleton<CDralaviaLocaManager>.GetInstance().Get(30261, timemLeft.GetTimeString());
-                    if (btnCollect.State > CStateObjects.EState.INACTIVE)
-                        btnCollect.NextState = CStateObjects.EState.INACTIVE;
+                    if (btnCollect.State > CStateObjects.EState.STATE_DISABLED)
+                        btnCollect.NextState = CStateObjects.EState.STATE_DISABLED;
                 }
             }
         }
@@ -87,10 +88,10 @@ public class CBuildingInfoComponentCollector : CBaseBuildingInfoComponent
 
         // Acts on release only: the event must come from a non-PRESSED transition while the button
         // still reads PRESSED with the pointer over it, so dragging off cancels.
-        if (_eState == CStateObjects.EState.PRESSED)
+        if (_eState == CStateObjects.EState.STATE_PRESSED)
             return;
 
-        if (_Button.State != CStateObjects.EState.PRESSED || _Button.GetMouseOver() == false)
+        if (_Button.State != CStateObjects.EState.STATE_PRESSED || _Button.GetMouseOver() == false)
             return;
 
         if (_EventIdentifier == "BtnCollect")

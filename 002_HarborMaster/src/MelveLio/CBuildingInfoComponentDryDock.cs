@@ -1,4 +1,5 @@
 using HarborMaster.Gui;
+using HarborMaster;
 
 namespace MelveLio
 {
@@ -24,10 +25,10 @@ public class CBuildingInfoComponentDryDock : CBaseBuildingInfoComponent
     public override void OnGuiButtonEvent(CGuiButton _Button, CStateObjects.EState _eState, string _EventIdentifier)
     {
         base.OnGuiButtonEvent(_Button, _eState, _EventIdentifier);
-        if (_eState == CStateObjects.EState.PRESSED)
+        if (_eState == CStateObjects.EState.STATE_PRESSED)
             return;
 
-        if (_Button.State != CStateObjects.EState.PRESSED || _Button.GetMouseOver() == false)
+        if (_Button.State != CStateObjects.EState.STATE_PRESSED || _Button.GetMouseOver() == false)
             return;
 
         if (_EventIdentifier == "BtnOpenShipShop")

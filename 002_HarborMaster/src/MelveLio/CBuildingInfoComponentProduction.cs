@@ -87,9 +87,9 @@ public class CBuildingInfoComponentProduction : CBaseBuildingInfoComponent
       base.OnGuiButtonEvent(_Button, _eState, _EventIdentifier);
       // Acts only on the transition out of ENABLED (the release) while the button is still enabled
       // and under the pointer, so dragging off the button cancels the press.
-      if (_eState != CStateObjects.EState.ENABLED)
+      if (_eState != CStateObjects.EState.STATE_PRESSED)
       {
-         if (_Button.State == CStateObjects.EState.ENABLED && _Button.GetMouseOver() &&
+         if (_Button.State == CStateObjects.EState.STATE_PRESSED && _Button.GetMouseOver() &&
             _EventIdentifier == "BtnProduction")
          {
             // True means no raw-material output is at its limit, so production may start.

@@ -68,7 +68,7 @@ public class CBuildingInfoComponentUpgrade : CBaseBuildingInfoComponent
          CGuiHelper.SetSaturation(backGroundImage.gameObject, 0.25f);
 
          CGuiButton btnUpgrade = CUnityUtils.FindScript<CGuiButton>(gameObject, "BtnUpgrade");
-         btnUpgrade.NextState = CStateObjects.EState.DISABLED;
+         btnUpgrade.NextState = CStateObjects.EState.STATE_DISABLED;
       }
       else
       {
@@ -113,9 +113,9 @@ public class CBuildingInfoComponentUpgrade : CBaseBuildingInfoComponent
    {
       base.OnGuiButtonEvent(_Button, _eState, _EventIdentifier);
       // Acts on release only while the button is still enabled and under the pointer.
-      if( _eState != CStateObjects.EState.ENABLED )
+      if( _eState != CStateObjects.EState.STATE_PRESSED )
       {
-         if( _Button.State == CStateObjects.EState.ENABLED && _Button.GetMouseOver() &&
+         if( _Button.State == CStateObjects.EState.STATE_PRESSED && _Button.GetMouseOver() &&
             _EventIdentifier == "BtnUpgrade" )
          {
             // The menu closes only when TryBeginUpgrade returns true.

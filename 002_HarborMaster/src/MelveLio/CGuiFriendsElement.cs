@@ -1,5 +1,4 @@
 using UnityEngine;
-using PRG_CommonUnity;
 using HarborMaster;
 using HarborMaster.Gui;
 using System;
@@ -266,7 +265,7 @@ namespace MelveLio
 		{
 			// An action fires only when the button leaves HOVER while the pointer is still over
 			// it, which means a release on the button.
-			if ( _eState != CStateObjects.EState.HOVER && _Button.State == CStateObjects.EState.HOVER && _Button.GetMouseOver() )
+			if ( _eState != CStateObjects.EState.STATE_PRESSED && _Button.State == CStateObjects.EState.STATE_PRESSED && _Button.GetMouseOver() )
 			{
 				if ( _EventIdentifier == "BtnViewFriend" )
 				{
@@ -321,7 +320,7 @@ namespace MelveLio
 			if (  _result != null && _result.identifier == "RemoveFriendDialog" && _result.yesPressed )
 			{
 				CDralaviaDebug.Assert( m_Friend != null );
-				CGameApplication.Get().AsyncFriendRemove( m_Friend.Id, OnFriendRemoved );
+				CFriendsManager.GetInstance().RemoveFriend( m_Friend.Id, OnFriendRemoved );
 			}
 		}
 		

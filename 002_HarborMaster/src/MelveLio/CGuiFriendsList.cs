@@ -33,7 +33,7 @@ namespace MelveLio
 		{
 			m_MainGui = _Gui;
 			m_imgBackground = _Background;
-			CGameApplication.Get().delegateFriendListReceived += OnFriendsListReceived;
+			CFriendsManager.GetInstance().AllFriendsObtainedDelegate += OnFriendsListReceived;
 			// The call fills the list from the cached friends right away instead of waiting for
 			// the next network update.
 			OnFriendsListReceived( null );
@@ -51,21 +51,21 @@ namespace MelveLio
 		
 		public void DeInit()
 		{
-			if ( CGameApplication.Get() != null )
-				CGameApplication.Get().delegateFriendListReceived -= OnFriendsListReceived;
+			if ( CFriendsManager.GetInstance() != null )
+				CFriendsManager.GetInstance().AllFriendsObtainedDelegate -= OnFriendsListReceived;
 			
 			RemoveAllElements();
 		}
 		
 		public void OnFriendsListReceived( CAsyncResponse _response )
 		{
-			List<Friend> friends = CGameApplication.Get().GetFriends();
+			List<Friend> friends = CFriendsManager.GetInstance().GetFriends();
 			UpdateList( friends );
 		}
 		
 		public void ProcessFriendRequests()
 		{
-			m_CurrentFriendRequests = CGameApplication.Get().GetFriendsRequestsReceived();
+			m_CurrentFriendRequests = CFriendsManager.GetInstance().GetRequestingFriends();
 			
 			ProcessNextFriendsRequestReceived();
 		}
@@ -96,14 +96,14 @@ namespace MelveLio
 				// with 4 per page, friends fill slots 0 to 2 and slot 3 is an add slot.
 				if ( ( Elements.Count % NumElementsPerPage ) == ( NumElementsPerPage - 1 ) )
 				{
-					if ( CGameApplication.Get().IsFriendsEmpty() == false )
+					if ( CFriendsManager.GetInstance().GetFriends().Count > 0 )
 						AppendMockList();
 				}
 				
 				AppendFriendListElement( friend );
 			}
 			
-			if ( CGameApplication.Get().IsFriendsEmpty() == false )
+			if ( CFriendsManager.GetInstance().GetFriends().Count > 0 )
 			{
 				// Pads the final page with add slots up to a full page, for example 6 elements
 				// with 4 per page gives 2 more.
@@ -141,11 +141,11 @@ namespace MelveLio
 			{
 				if ( _Button == "BtnYes" )
 				{
-					CGameApplication.Get().AsyncFriendAccept( _FriendRequest.Id, OnFriendAccepted );
+					CFriendsManager.GetInstance().AcceptFriendRequest( _FriendRequest.Id, OnFriendAccepted );
 				}
 				else if ( _Button == "BtnNo" )
 				{
-					CGameApplication.Get().AsyncFriendReject( _FriendRequest.Id, OnFriendRejected );
+					CFriendsManager.GetInstance().RejectFriendRequest( _FriendRequest.Id, OnFriendRejected );
 				}
 				else if ( _Button == "BtnLater" )
 				{
@@ -233,7 +233,7 @@ namespace MelveLio
 			
 			base.OnResolutionChanged();
 			//We need to call this here, because we only know the real element number at this time
-			this.UpdateList(CGameApplication.Get().GetFriends());
+			this.UpdateList(CFriendsManager.GetInstance().GetFriends());
 		}
 	}
 }

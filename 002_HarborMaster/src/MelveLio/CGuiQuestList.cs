@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using HarborMaster;
 
 namespace MelveLio
 {
@@ -264,8 +265,8 @@ namespace MelveLio
 
             // Acts only on the release of a button still under the pointer, so dragging off a
             // button cancels the tap.
-            if (_eState == CStateObjects.EState.RELEASED) return;
-            if (_Button.State != CStateObjects.EState.RELEASED) return;
+            if (_eState == CStateObjects.EState.STATE_PRESSED) return;
+            if (_Button.State != CStateObjects.EState.STATE_PRESSED) return;
             if (!_Button.GetMouseOver())
                 return;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CCGlobalVariables;
 using System;
 using System.Collections.Generic;
 

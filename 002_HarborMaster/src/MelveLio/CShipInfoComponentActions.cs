@@ -1,3 +1,4 @@
+using HarborMaster;
 namespace MelveLio
 {
 	using UnityEngine;
@@ -205,9 +206,9 @@ namespace MelveLio
 
 			// Acts on release: the event is no longer Pressed, while the button was still pressed
 			// and the mouse is over it.
-			if (_eState != CStateObjects.EState.Pressed)
+			if (_eState != CStateObjects.EState.STATE_PRESSED)
 			{
-				if (_Button.State == CStateObjects.EState.Pressed && _Button.GetMouseOver())
+				if (_Button.State == CStateObjects.EState.STATE_PRESSED && _Button.GetMouseOver())
 				{
 					if (_EventIdentifier == "changeShipName")
 					{

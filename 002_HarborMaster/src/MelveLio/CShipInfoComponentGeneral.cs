@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using HarborMaster.Gui;
+using HarborMaster;
 
 namespace MelveLio
 {
@@ -43,7 +44,7 @@ namespace MelveLio
 				}
 				else if (ship.IsOwnerOtherPlayer())
 				{
-					string playerName = CAppMain.Instance.GetPlayerNameOrFallback(ship.ownerPortalId);
+					string playerName = CFriendsManager.GetInstance().GetFriendNameFromID(ship.ownerPortalId);
 					
 					textBox.Text = CDralaviaLocaManager.GetInstance().Get(21103, playerName);
 					textBox.Enabled = true;

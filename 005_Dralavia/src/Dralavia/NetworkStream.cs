@@ -1,4 +1,5 @@
 using Dralavia.IO;
+using System.IO;
 using UnityEngine;
 
 namespace Dralavia

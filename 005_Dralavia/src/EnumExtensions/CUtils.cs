@@ -75,6 +75,14 @@ public class CUtils {
         
         return privKey;
     }
+
+    /// <summary>
+    /// Gets a random string of the given length of letters and digits
+    /// </summary>
+    public static string GetRandomAlphaNumericString(int length)
+    {
+        return GetRandomString("ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789".ToCharArray(), length);
+    }
     
     /// <summary>
     /// Determine if a string is a valid email address

@@ -65,6 +65,22 @@ namespace Dralavia.Http
 		{
 			get { return this.mWWW; }
 		}
+
+		/// <summary>
+		/// The finished transfer; its text is the response body.
+		/// </summary>
+		public WWW m_Response
+		{
+			get { return this.mWWW; }
+		}
+
+		/// <summary>
+		/// The finished transfer read as a picture; its texture holds the image.
+		/// </summary>
+		public WWW GetPicture()
+		{
+			return this.mWWW;
+		}
 		
 		internal Action<CHttpRequest2> mCallback = null;
 		

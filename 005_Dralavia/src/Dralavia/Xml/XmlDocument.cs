@@ -7,6 +7,10 @@ namespace Dralavia.Xml
 {
     public class XmlDocument
     {
+        public XmlDocument()
+        {
+        }
+
         public XmlDocument(XmlElement rootElement)
         {
             mRootElem = rootElement;

@@ -1,0 +1,6 @@
+/// <summary>
+/// The storage for ore; its harbour values raise the ore cap.
+/// </summary>
+public class CEntityStorageOre : CEntityStorage
+{
+}

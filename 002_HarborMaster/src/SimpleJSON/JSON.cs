@@ -1,0 +1,13 @@
+namespace SimpleJSON
+{
+    public static class JSON
+    {
+        /// <summary>
+        /// Same as JSONNode.Parse: null for empty or malformed text.
+        /// </summary>
+        public static JSONNode Parse(string aJSON)
+        {
+            return JSONNode.Parse(aJSON);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A foreground scenario entry of CSceneControl, set in the inspector.
+/// </summary>
+[System.Serializable]
+public class SceneCollisionDefinition
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Priority of a scene effect group in CSceneManager's quality scaling.
+/// </summary>
+public enum ScenePrioLevel
+{
+	Low,
+	Normal,
+	High
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Text store behind CDralaviaLocaManager, implemented by CDralaviaLocaXmlIO and
+/// CDralaviaLocaBinaryIO.
+/// </summary>
+public interface IDralaviaLocaIOManager
+{
+	string Language { get; set; }
+	string DefaultLanguage { get; set; }
+
+	string Get(int id);
+	string Get(int id, object[] args);
+	Dictionary<string, string> GetAll(int id);
+	Dictionary<int, Dictionary<string, string>> Dump();
+
+	int Create(string comment);
+	int Create(string localizedText, string comment);
+	int Create(string localizedText, string comment, int lowerIdLimit, int upperIdLimit);
+	void Edit(int id, string newText);
+	void Edit(int id, string language, string newText);
+}
+
+/// <summary>
+/// Thrown when the texts of a language cannot be loaded.
+/// </summary>
+public class EDralaviaLanguageNotFound : Exception
+{
+	public EDralaviaLanguageNotFound(string message, Exception innerException) : base(message, innerException)
+	{
+	}
+}
