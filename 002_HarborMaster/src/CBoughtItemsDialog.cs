@@ -85,8 +85,8 @@ public class CBoughtItemsDialog : CGuiLogicBase
 		else if (_EventIdentifier == "btnOpenInventory")
 		{
 			CLogicManager.Instance.RemoveLogic(this);
-			CInventoryParams.Category = "Objects";
-			CLogicManager.Instance.AddLogicExclusive<CInventoryDialog>();
+			InventoryMenuParams.SelectedTab = "Objects";
+			CLogicManager.Instance.AddLogicExclusive<InventoryMenu>();
 		}
 	}
 

@@ -118,7 +118,7 @@ public class CDialog : CGuiLogicBase
 		// The Max particle is only cleared, not destroyed, and only when the small one exists.
 		if(m_ParticleA30Small != null)
 		{
-			Object.Destroy(m_ParticleA30Small);
+			UnityEngine.Object.Destroy(m_ParticleA30Small);
 
 			m_ParticleA30Small = null;
 			m_ParticleA30SmallMax = null;

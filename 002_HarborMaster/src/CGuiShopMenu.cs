@@ -7,7 +7,7 @@ using HarborMaster.Gui;
 /// Shop window logic: one tab per category, one button per stationary entity with more than one
 /// stage, placed into the list of the tab whose CategoryName matches the entity's m_ShopCategory.
 /// </summary>
-internal sealed class CGuiShopMenu : CGuiLogicBase
+internal sealed partial class CGuiShopMenu : CGuiLogicBase
 {
     private CGuiElement mTabsRoot;
     private List<CGuiShopTab> mTabs;
@@ -218,7 +218,7 @@ internal sealed class CGuiShopMenu : CGuiLogicBase
             }
 
             mShopButtons.Add( lShopButton );
-            lShopButton.gameObject.SetLayerRecursive( lCategoryScrollableList.gameObject.layer );
+            CUnityUtils.SetLayerRecursive( lShopButton.gameObject, lCategoryScrollableList.gameObject.layer );
             lCategoryScrollableList.AppendElement( lShopButton.rootElement );
             
             // Each listed button gets its status refreshed once after being added to its list.
@@ -245,7 +245,7 @@ internal sealed class CGuiShopMenu : CGuiLogicBase
     {
         foreach( var lScreen in GuiScreens )
         {
-            CGuiShopTab[] lShopTabs = lScreen.gameObject.GetScripts<CGuiShopTab>();
+            CGuiShopTab[] lShopTabs = CUnityUtils.GetScripts<CGuiShopTab>( lScreen.gameObject );
             mTabs.AddRange( lShopTabs );
         }
     }

@@ -25,7 +25,7 @@ public class CMainGUI : CGuiLogicBase
 	private CGuiButton m_BGMusicButton;
 	private CGuiElement m_sStartPos;
 	private CGuiElement m_sTargetPos;
-	private CSocialBar m_FriendsPopup;
+	private FriendActionPopup m_FriendsPopup;
 	private CGuiElement m_sPlayerInfo;
 	private CGuiElement m_sFriendshipInfo;
 	private CProgressBar m_ProgressBarXP;
@@ -54,7 +54,7 @@ public class CMainGUI : CGuiLogicBase
 	private CForeignHarborGUI m_ForeignHarborGUI;
 	private CGuiElement m_sTestButton;
 	private CGuiElement m_invitestatus;
-	private CSocialPopup m_SocialPopup;
+	private SocialElementsPopup m_SocialPopup;
 	private CGuiImage m_AchievementActiveImage;
 	private CGuiImage m_InventoryActiveImage;
 	private Dictionary<CRTypes.EResourceType, CGuiTextBox> m_sResourceTextBoxes = new Dictionary<CRTypes.EResourceType, CGuiTextBox>();
@@ -151,8 +151,8 @@ public class CMainGUI : CGuiLogicBase
 		m_FriendsList = FindElement("FriendsList") as MelveLio.CGuiFriendsList;
 		m_FriendsList.Init(this, FindElement("socialElementsBg") as CGuiImageSliced);
 		CGuiElement friendActions = FindElement("FriendActions");
-		m_FriendsPopup = new CSocialBar(friendActions);
-		m_SocialPopup = new CSocialPopup(FindElement("SocialElements"));
+		m_FriendsPopup = new FriendActionPopup(friendActions);
+		m_SocialPopup = new SocialElementsPopup(FindElement("SocialElements"));
 
 		CGuiElement bg = FindElement("HarborTitleBg");
 		bg.RenderActive = false;
@@ -494,12 +494,12 @@ public class CMainGUI : CGuiLogicBase
 				m_SocialPopup.Activate(null);
 			}
 		} else if(_EventIdentifier == "BtnBuild") {
-			CLogicQueueManager.Instance.QueueLogic<CBuildMenu>();
+			CLogicQueueManager.Instance.QueueLogic<CGuiShopMenu>();
 		} else if(_EventIdentifier == "BtnMaps") {
 			CLogicQueueManager.Instance.QueueLogic<CMapSelectLogic>();
 		} else if(_EventIdentifier == "BtnInventory") {
-			CCollectionParams.Level = "Collection";
-			CLogicQueueManager.Instance.QueueLogic<CCollectionLogic>();
+			InventoryMenuParams.SelectedTab = "Collection";
+			CLogicQueueManager.Instance.QueueLogic<InventoryMenu>();
 			
 			SetInventoryButtonStatus(false);
 		} else if(_EventIdentifier == "BtnAchievement") {
@@ -534,14 +534,14 @@ public class CMainGUI : CGuiLogicBase
 		} else if (_EventIdentifier == "BtnCloseFriendActions") {
 			CloseFriendActionBar();
 		} else if (_EventIdentifier == "BtnVisit") {
-			MelveLio.CGuiFriendsElement friend = m_FriendsPopup.GetTargetObject();
+			MelveLio.CGuiFriendsElement friend = m_FriendsPopup.GetFriendElement();
 			if (friend != null && friend.Friend != null) {
 				ClaimAllClaimIcons();
 				CGameLogic.currentInstance.VisitForeignHarbor (friend.Friend);
 			}
 			CloseFriendActionBar();
 		} else if (_EventIdentifier == "BtnRemoveFriend") {
-			MelveLio.CGuiFriendsElement friend = m_FriendsPopup.GetTargetObject();
+			MelveLio.CGuiFriendsElement friend = m_FriendsPopup.GetFriendElement();
 			if (friend != null && friend.Friend != null) {
 				friend.ProcessRemoveFriend();
 			}

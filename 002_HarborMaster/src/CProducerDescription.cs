@@ -26,6 +26,10 @@ public class CProducerDescription
 
 	#region public methods
 		
+	public CProducerDescription()
+	{
+	}
+
 	public CProducerDescription(XmlNode _Node)
 	{
 		FromXml(_Node);

@@ -156,7 +156,7 @@ protected override void OnAddManager()
         ParameterizedThreadStart st = new ParameterizedThreadStart(ThreadFunc);
         m_Threads[i] = new Thread(st);
         // Lowest priority keeps the search from competing with the game loop thread.
-        m_Threads[i].Priority = ThreadPriority.Lowest;
+        m_Threads[i].Priority = System.Threading.ThreadPriority.Lowest;
         m_Threads[i].Start(i);
     }
 

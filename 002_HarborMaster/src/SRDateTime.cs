@@ -11,7 +11,7 @@ public struct SRDateTime
 
 	public SRDateTime(int _SecondsSinceReferenceDate) { this.m_Seconds = _SecondsSinceReferenceDate; }
 
-	public int Seconds { get { return this.m_Seconds; } }
+	public int Seconds { get { return this.m_Seconds; } set { this.m_Seconds = value; } }
 
 	public static SRDateTime Now()
 	{
@@ -35,6 +35,7 @@ public struct SRDateTime
 	public static bool operator >=(SRDateTime _A, SRDateTime _B) { return _A.m_Seconds >= _B.m_Seconds; }
 	public static SRTimeSpan operator -(SRDateTime _A, SRDateTime _B) { return new SRTimeSpan(_A.m_Seconds - _B.m_Seconds); }
 	public static SRDateTime operator +(SRDateTime _A, SRTimeSpan _B) { return new SRDateTime(_A.m_Seconds + _B.SecondsTotal); }
+	public static SRDateTime operator -(SRDateTime _A, SRTimeSpan _B) { return new SRDateTime(_A.m_Seconds - _B.SecondsTotal); }
 
 	int m_Seconds;
 }

@@ -376,7 +376,7 @@ namespace UnityEngine
             {
                 if (e.Due > Time.time || !s_Invokes.Contains(e)) continue;
                 if (e.Repeat >= 0f) e.Due += Mathf.Max(e.Repeat, 0.001f); else s_Invokes.Remove(e);
-                if (!e.Owner.m_Destroyed && Messages.Find(e.Owner.GetType(), e.Method) != null) Messages.Send(e.Owner, e.Method);
+                if (!e.Owner.m_Destroyed && Messages.Find(e.Owner.GetType(), e.Method, false) != null) Messages.Send(e.Owner, e.Method);
                 else if (!e.Owner.m_Destroyed) Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Method + " couldn't be called.");
             }
         }

@@ -179,7 +179,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             MonoBehaviour mb = c as MonoBehaviour;
-            if (mb != null && activeInHierarchy)
+            if (mb != null && !m_IsTemplate && activeInHierarchy)
             {
                 mb.DoAwake();
                 if (mb.IsLive) Messages.Send(mb, "OnEnable");
@@ -392,17 +392,18 @@ namespace UnityEngine
         private static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_Cache = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
         private static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 
-        internal static MethodInfo Find(Type type, string name)
+        /// <summary>The most derived method of that name taking no parameter (or, with withArg, one parameter, else none).</summary>
+        internal static MethodInfo Find(Type type, string name, bool withArg = true)
         {
-            KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name);
+            KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name + (withArg ? "/1" : "/0"));
             MethodInfo m;
             lock (s_Cache)
             {
                 if (s_Cache.TryGetValue(key, out m)) return m;
                 for (Type t = type; t != null && m == null && t != typeof(Object); t = t.BaseType)
                     m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethodDefinition)
-                        .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+                        .Where(x => x.Name == name && x.GetParameters().Length <= (withArg ? 1 : 0) && !x.IsGenericMethodDefinition)
+                        .OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
                 s_Cache[key] = m;
             }
             return m;
@@ -411,10 +412,10 @@ namespace UnityEngine
         /// <summary>Calls the message if the object has it; an exception is logged, as the engine does.</summary>
         internal static bool Send(Object target, string name, object arg = null, bool hasArg = false)
         {
-            MethodInfo m = Find(target.GetType(), name);
+            MethodInfo m = Find(target.GetType(), name, hasArg);
             if (m == null) return false;
             ParameterInfo[] ps = m.GetParameters();
-            object[] args = ps.Length == 0 ? null : new[] { hasArg || arg != null ? arg : (ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null) };
+            object[] args = ps.Length == 0 ? null : new[] { arg == null && ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : arg };
             try
             {
                 object r = m.Invoke(target, args);
@@ -511,7 +512,7 @@ namespace UnityEngine
 
         private static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
         }
 
@@ -549,7 +550,7 @@ namespace UnityEngine
                 return r;
             }
             if (type.IsValueType) return v;
-            if (type.IsSerializable && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            if ((type.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Delegate).IsAssignableFrom(type) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
                 object r = Activator.CreateInstance(type, true);
                 CopyFields(v, r, map);

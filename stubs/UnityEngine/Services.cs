@@ -31,7 +31,7 @@ namespace UnityEngine
         private static LogCallback s_LogCallback;
         internal static string s_LoadedLevelName = "";
         internal static int s_LoadedLevel;
-        private static readonly List<string> s_Levels = new List<string>();
+        private static readonly List<string> s_Levels = new List<string> { "" };
 
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
         public static bool isEditor { get { return false; } }
@@ -153,7 +153,8 @@ namespace UnityEngine
         public override string ToString() { return text; }
     }
 
-    /// <summary>Loads assets from every Assets/**/Resources/ folder: text files as TextAsset, .prefab placeholders as GameObject templates.</summary>
+    /// <summary>Loads assets from every Assets/**/Resources/ folder: text files as TextAsset, .prefab placeholders as GameObject templates,
+    /// art files (.png .mat .wav ...) as blank placeholders of their asset type.</summary>
     public sealed partial class Resources
     {
         private static string s_Root;
@@ -186,9 +187,17 @@ namespace UnityEngine
         {
             Object o;
             if (s_Cache.TryGetValue(file, out o) && !ReferenceEquals(o, null) && !o.m_Destroyed) return o;
-            if (file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)) o = Prefab.Build(file);
-            else if (file.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) return null;
-            else o = new TextAsset(File.ReadAllBytes(file));
+            switch (Path.GetExtension(file).ToLowerInvariant())
+            {
+                case ".meta": return null;
+                case ".prefab": o = Prefab.Build(file); break;
+                case ".png": case ".jpg": case ".tga": case ".psd": o = new Texture2D(2, 2); break;
+                case ".mat": o = new Material((Shader)null); break;
+                case ".wav": case ".ogg": case ".mp3": o = new AudioClip(); break;
+                case ".anim": o = new AnimationClip(); break;
+                case ".fontsettings": o = new Font(); break;
+                default: o = new TextAsset(File.ReadAllBytes(file)); break;
+            }
             o.name = Path.GetFileNameWithoutExtension(file);
             s_Cache[file] = o;
             return o;

@@ -193,7 +193,7 @@ namespace HarborMaster
 
 			// Show the player the inventory button only if an
 			// Inventory Collection is completed.
-			CLogic logicOfType = CLogicManager.Instance.GetLogic<HarborMaster.CInventoryDialog>();
+			CLogic logicOfType = CLogicManager.Instance.GetLogic<HarborMaster.InventoryMenu>();
 			// While the inventory dialog is open the button check is skipped. The button is only
 			// ever switched on here, never off.
 			if (logicOfType == null)

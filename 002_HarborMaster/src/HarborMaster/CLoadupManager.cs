@@ -509,7 +509,7 @@ namespace HarborMaster
 		{
 			// Ignores notifications for any other logic; the listener stays registered until the
 			// matching one arrives.
-			if (_logic == m_pachInLogic && _action == CLogicManager.EAction.ACTIVATED)
+			if (_logic == m_pachInLogic && _action == CLogicManager.EAction.END)
 			{
 				m_pachInLogic = null;
 				CLogicManager.Instance.RemoveListener(OnLogicStateChange);

@@ -37,10 +37,10 @@ public class CBuildingInfoComponentDryDock : CBaseBuildingInfoComponent
             // to this dry dock.
             m_buildingInfoMenu.CloseSelf();
 
-            CCreateQueueParams category = new CCreateQueueParams();
-            category.shopCategory = "Freighters";
-            category.drydock = m_buildingInfoMenu.building as CEntityDryDock;
-            CLogicQueueManager.Instance.QueueLogic<CCreateQueueLogic>(category);
+            CShipShopTabParams category = new CShipShopTabParams();
+            category.tabName = "Freighters";
+            category.dryDock = m_buildingInfoMenu.building as CEntityDryDock;
+            CLogicQueueManager.Instance.QueueLogic<CGuiLogicShopTabbed>(category);
         }
 
         if (_EventIdentifier == "BtnInfo")

@@ -218,7 +218,7 @@ namespace MelveLio
                 bool paged = false;
                 // Only when the list reports paging are bubble visibilities recomputed; otherwise
                 // they stay as they are.
-                m_clippedList.PagePosition(ref paged);
+                m_clippedList.PagePosition(out paged);
                 if (paged)
                 {
                     //page num of first visible child in stackpanel -> we deactivate everything below it or above it plus offset

@@ -58,7 +58,7 @@ namespace MelveLio
 					textBox.Enabled = true;
 					textBox.RenderActive = true;
 				}
-				else if (ship.cargo > CRTypes.EResourceType.NONE)
+				else if (ship.cargo > CRTypes.EWorldLocation.NONE)
 				{
 					int cargoLocaId = CRTypes.GetLocaIdForLocation(ship.cargo);
                     string cargoString = CDralaviaLocaManager.GetInstance().Get(cargoLocaId);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Xunit;
 
 namespace HarborMaster.Tests.MelveLio
 {
@@ -27,6 +28,16 @@ namespace HarborMaster.Tests.MelveLio
         protected static T AddManager<T>() where T : CDralaviaManagerBase, new()
         {
             return CDralaviaMasterManager.Instance.AddManager<T>(typeof(T).Name);
+        }
+
+        /// <summary>
+        /// Adds a GUI logic and runs frames until its scene has loaded and the logic has started.
+        /// </summary>
+        protected static T StartGuiLogic<T>() where T : CLogicGui, new()
+        {
+            T logic = CLogicManager.Instance.AddLogic<T>();
+            Assert.True(EngineLoop.RunUntil(() => logic.m_bStarted, 10));
+            return logic;
         }
 
         /// <summary>
