@@ -29,6 +29,13 @@ public class CGuiLogicBase : CLogicGui {
     private List<CClaimIcon2> claimIcons = new List<CClaimIcon2>();
     private bool m_WasAllValidFinished = false;
 
+    public CGuiLogicBase() {
+    }
+
+    public CGuiLogicBase(string _scene) {
+        Scene = _scene;
+    }
+
     public void PopUp(string _rootElementName) {
     }
 

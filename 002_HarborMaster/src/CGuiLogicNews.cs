@@ -132,10 +132,10 @@ internal sealed class CGuiLogicNews : CGuiLogicBase
 		// Scrolling goes on every frame while a scroll button is held down, and Up wins if both
 		// flags are set.
 		if (m_ScrollUp) {
-			m_ScrollArea.ScrollUp ();
+			m_ScrollArea.PressUp ();
 		}
 		else if (m_ScrollDown) {
-			m_ScrollArea.ScrollDown ();
+			m_ScrollArea.PressDown ();
 		}
 		return;
 	}

@@ -25,7 +25,7 @@ public class CGuiTextInput {
     /// The first form is registered and made current; with _startTextModification the keyboard
     /// opens with that box's text.
     /// </summary>
-    public CGuiTextInput(CGuiTextInputForm _InputForm, bool _EnableCursor, float _CursorSpeed, bool _startTextModification) {
+    public CGuiTextInput(CGuiTextInputForm _InputForm, bool _EnableCursor = true, float _CursorSpeed = 0.3f, bool _startTextModification = false) {
         m_InputForms = new List<CGuiTextInputForm>();
         m_InputForms.Add(_InputForm);
 

@@ -258,7 +258,8 @@ namespace UnityEngine
         public static void UnloadAsset(Object assetToUnload) { }
     }
 
-    /// <summary>Builds a GameObject template from a .prefab placeholder: "component TypeName" lines, indented "member = value" lines under them.</summary>
+    /// <summary>Builds a GameObject template from a .prefab placeholder: "component TypeName" lines, indented "member = value" lines under them
+    /// (string, int, float, bool, enum; an asset-typed member takes the asset's resource path).</summary>
     internal static class Prefab
     {
         internal static GameObject Build(string file)
@@ -301,6 +302,7 @@ namespace UnityEngine
         {
             if (type == typeof(string)) return text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"' ? text.Substring(1, text.Length - 2) : text;
             if (type.IsEnum) return Enum.Parse(type, text, true);
+            if (typeof(Object).IsAssignableFrom(type)) return Resources.Load(Parse(typeof(string), text).ToString(), type);
             if (typeof(Object).IsAssignableFrom(type)) return Resources.Load(text, type); // an asset reference (e.g. a TextAsset), named by its resource path
             return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
         }

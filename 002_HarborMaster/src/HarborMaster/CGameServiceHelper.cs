@@ -229,7 +229,7 @@ namespace HarborMaster
 				{
 					CGameServiceManager.Instance.state = EGameServiceState.DISABLED;
 				}
-				CLogicManager.Instance.AddLogicExclusive<CPurchaseDoneDialog>(new CPurchaseDoneDialogParams("PurchaseDoneReLogin", 10000, 11306));
+				CLogicManager.Instance.AddLogicExclusive<CPurchaseDoneDialog>(new CPurchaseDoneDialogParams("PurchaseDoneReLogin", 10000, 11306, CRDialogIds.OK_BUTTON_LOCA_ID));
 				return;
 			}
 			// These codes force FATAL and -31 forces RELOGIN, whatever level the caller passed in.

@@ -46,7 +46,7 @@ namespace MelveLio
 
 			// init progressbar
 			CProgressBarWithBG progBar = new CProgressBarWithBG();
-			progBar.Init(progBarSprite, currProgBarElem.GetComponent<tk2dSprite>(), false);
+			progBar.Init(progBarSprite, currProgBarElem.GetComponent<tk2dSprite>(), false, EUVMode.EXTEND, EVertMode.CENTERED);
 			// Fill fraction is remaining over max: 3 / 10 gives 0.3, and the text reads "3/10".
 			progBar.SetValueNormalized((float)currentBeat / (float)maxTravelsBeforeRepair);
 
