@@ -53,7 +53,7 @@ public class CRGameInit : MonoBehaviour
 
     private void OnStartAppLogicEvent(CLogic _Logic, CLogicManager.EAction _Action)
     {
-        if (_Logic is CRLoadingScreen && _Action == CLogicManager.EAction.END)
+        if (_Logic is CRLoadingScreen && _Action == CLogicManager.EAction.START)
         {
             CLogicManager.Instance.RemoveListener(OnStartAppLogicEvent);
             HarborMaster.CLoadupManager.Instance.BeginLoadup();

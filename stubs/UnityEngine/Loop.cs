@@ -266,6 +266,7 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.frameCount++;
+            Input.BeginFrame();
             Time.unscaledDeltaTime = FrameTime;
             Time.deltaTime = FrameTime * Time.timeScale;
             Time.time += Time.deltaTime;

@@ -473,8 +473,8 @@ namespace UnityEngine
         public static Touch[] touches { get { return s_Touches.ToArray(); } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
         public static bool GetButton(string buttonName) { return s_Buttons.Contains(buttonName); }
-        public static bool GetButtonDown(string buttonName) { return false; }
-        public static bool GetButtonUp(string buttonName) { return false; }
+        public static bool GetButtonDown(string buttonName) { return s_ButtonsDown.Contains(buttonName); }
+        public static bool GetButtonUp(string buttonName) { return s_ButtonsUp.Contains(buttonName); }
         public static float GetAxis(string axisName) { return 0f; }
         public static float GetAxisRaw(string axisName) { return 0f; }
         public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
@@ -517,17 +517,18 @@ namespace UnityEngine
         public static int antiAliasing { get; set; }
     }
 
-    /// <summary>Android's Java bridge: no Java here, every call does nothing and answers the default.</summary>
+    /// <summary>Android's Java bridge: no Java here, every call does nothing and answers the default (an empty object where a Java object is asked for).</summary>
     public partial class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
+        private static T Answer<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(null) : default(T); }
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
+        public T Call<T>(string methodName, params object[] args) { return Answer<T>(); }
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-        public T Get<T>(string fieldName) { return default(T); }
+        public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(); }
+        public T Get<T>(string fieldName) { return Answer<T>(); }
         public void Set<T>(string fieldName, T val) { }
-        public T GetStatic<T>(string fieldName) { return default(T); }
+        public T GetStatic<T>(string fieldName) { return Answer<T>(); }
         public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
     }

@@ -29,7 +29,11 @@ namespace HarborMaster
         ///	NOTE: Levels (e.g.comic books) may only contain image files for those languages which are additionally supported
         ///	by the real game's UI (i.e. which do have text xml). 
         ///	</summary>
-        private List<CLanguageInfo> m_supportedLanguages;
+        private List<CLanguageInfo> m_supportedLanguages = new List<CLanguageInfo>
+        {
+            new CLanguageInfo(SystemLanguage.English, "en", "eng", true),
+            new CLanguageInfo(SystemLanguage.German, "de", "deu", true)
+        };
 
         ///	<summary>
         ///	Unity's SystemLanguage value corresponding to the forced default language valid for release builds
@@ -61,11 +65,10 @@ namespace HarborMaster
         public void Init()
         {
             CDralaviaLocaXmlIO.XmlPath = "Assets/Resources/Data/" + CRGlobals.TEXTS_XML;
+            CSingleton<CDralaviaLocaManager>.GetInstance().IO = CDralaviaLocaManager.IOType.XML;
 
             //	setup defaults
             m_defaultLanguage = FindBySystemLanguage(m_defaultLangCode);
-            // m_supportedLanguages must be filled before Init, since the Find methods iterate over
-            // it.
             CDralaviaDebug.Assert(m_defaultLanguage != null, "CLanguageInfo for default language " + m_defaultLangCode + " not found!");
 
             //	determine the CurrentLanguage...

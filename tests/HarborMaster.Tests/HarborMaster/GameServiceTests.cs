@@ -37,7 +37,7 @@ namespace HarborMaster.Tests.HarborMaster
             CLanguageManager.Instance.Init();
             m.AddManager<CRStaticDataManager>("StaticDataManager");
             m.AddManager<CEntityManager>("EntityManager");
-            m.AddManager<Dralavia.Http.CHttpRequestManager2>("HttpRequestManager2");
+            m.AddManager<global::Dralavia.Http.CHttpRequestManager2>("HttpRequestManager2");
             m.AddManager<CHarborManager>("HarborManager");
             m.AddManager<CVisitManager>("VisitManager");
             m.AddManager<CPlayerManager>("PlayerManager");

@@ -18,7 +18,7 @@ namespace HarborMaster.Tests.HarborMaster
         {
             CRGlobals.GAME_SERVICE_TYPE = "LOCAL";
             StartManagers();
-            CDralaviaMasterManager.Instance.AddManager<KPI.CKPIManager>("KPIManager");
+            CDralaviaMasterManager.Instance.AddManager<CKPIManager>("KPIManager");
             CDralaviaMasterManager.Instance.AddManager<CAchievementManager>("AchievementManager");
             CSignInData data = ((CSignInResponse)SignIn()).data;
             StartPlaying();

@@ -17,12 +17,20 @@ namespace HarborMaster.Tests.MelveLio
         protected MelveLioTest()
         {
             EngineLoop.Reset();
+            ClearInput();
             Resources.RootPath = Path.Combine(AppContext.BaseDirectory, "MelveLio", "Assets");
             CDralaviaMasterManager master = CDralaviaMasterManager.Instance;
             if (UnityEngine.Object.FindObjectOfType<CDralaviaMasterManagerUpdater>() == null)
             {
                 new GameObject("MasterManagerUpdater").AddComponent<CDralaviaMasterManagerUpdater>();
             }
+        }
+
+        static void ClearInput()
+        {
+            Input.s_Buttons.Clear();
+            Input.s_Touches.Clear();
+            Input.mousePosition = Vector3.zero;
         }
 
         protected static T AddManager<T>() where T : CDralaviaManagerBase, new()
@@ -66,6 +74,7 @@ namespace HarborMaster.Tests.MelveLio
             CDralaviaMasterManager.Instance.DestroyAllManagers();
             CGuiButton.ButtonFilter = null;
             EngineLoop.Reset();
+            ClearInput();
             Resources.RootPath = m_PreviousRoot;
         }
     }

@@ -1,0 +1,69 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace HarborMaster.Tests.HarborMaster
+{
+    /// <summary>
+    /// In-app payment (issue 10) against the billing stand-in (stubs/Billing), which pays nothing
+    /// unless the test says so. Data: Assets/Resources/Data/payment_packages.xml.
+    /// </summary>
+    public class PaymentTests : GameServiceTestBase
+    {
+        public PaymentTests()
+        {
+            HandlerReset.Reset();
+            PlayerPrefs.DeleteKey(CHMPaymentHandler.PLAYERPREFS_PURCHASE_DATA);
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            HandlerReset.Reset();
+            PlayerPrefs.DeleteKey(CHMPaymentHandler.PLAYERPREFS_PURCHASE_DATA);
+        }
+
+        [Fact]
+        public void InitPaymentReadsThePackagesAndOffersTheirProducts()
+        {
+            CHMPaymentHandler handler = CHMPaymentHandler.Instance;
+            handler.InitPayment();
+
+            Assert.True(handler.IsPaymentReady);
+            Assert.Equal(new[] { "rc_package_1", "rc_package_2", "rc_package_3" }, handler.GetProductIdentifiers());
+            Assert.Equal(new[] { 10, 50, 120 }, handler.products.Select(p => p.Diamonds));
+            Assert.All(handler.products, p => Assert.Equal(p.Product.FormattedPrice, p.FormattedPrice));
+        }
+
+        [Fact]
+        public void APurchaseTheStoreDoesNotPayFailsAndStoresNothing()
+        {
+            CRGlobals.GAME_SERVICE_TYPE = "LOCAL";
+            StartManagers();
+            CPlayerManager.Instance.OnDeSerialize(((CSignInResponse)SignIn()).data.game.player);
+            int rc = CPlayerManager.Instance.RC;
+            CHMPaymentHandler handler = CHMPaymentHandler.Instance;
+            handler.InitPayment();
+
+            handler.PurchaseProduct(1);
+            handler.Update();
+            EngineLoop.RunFrames(5);
+
+            Assert.True(CLogicQueueManager.Instance.IsLogicQueuedOrActive("PaymentIAPFailed"));
+            Assert.False(PlayerPrefs.HasKey(CHMPaymentHandler.PLAYERPREFS_PURCHASE_DATA));
+            Assert.True(handler.IsPaymentReady);
+            Assert.Equal(rc, CPlayerManager.Instance.RC);
+        }
+
+        /// <summary>
+        /// Drops the handler singleton, so each test builds it (and PaymentCommunication) anew.
+        /// </summary>
+        internal sealed class HandlerReset : CHMPaymentHandler
+        {
+            public static void Reset()
+            {
+                s_Instance = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+namespace HarborMaster.Tests.HarborMaster
+{
+    /// <summary>
+    /// The screens the menus open (issue 9). Engine scenes are not written, so a screen's own
+    /// elements are missing; the tests follow the logics the buttons add and their rules.
+    /// </summary>
+    public class ScreenTests : GameServiceTestBase
+    {
+        /// <summary>
+        /// The main menu's inventory button with its "active" mark, the one part of the MainGUI
+        /// scene the inventory button's handler touches.
+        /// </summary>
+        private static CGuiButton MainMenuInventoryButton(CMainGUI _gui)
+        {
+            GameObject screen = new GameObject("MainGUI");
+            UnityEngine.Object.DontDestroyOnLoad(screen);
+            _gui.GuiScreens.Add(screen.AddComponent<CGuiScreen>());
+            GameObject button = new GameObject("GuiButton_Inventory");
+            button.transform.parent = screen.transform;
+            GameObject mark = new GameObject("BullsEye_active");
+            mark.transform.parent = button.transform;
+            mark.AddComponent<CGuiImage>();
+            return button.AddComponent<CGuiButton>();
+        }
+
+        private static T Opened<T>() where T : CLogic
+        {
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<T>() != null, 30));
+            return CLogicManager.Instance.GetLogic<T>();
+        }
+
+        [Fact]
+        public void MainMenuButtonsOpenTheScreensTheyName()
+        {
+            StartManagers();
+            CMainGUI gui = new CMainGUI();
+            CGuiButton button = MainMenuInventoryButton(gui);
+
+            gui.OnGuiButtonReleased(button, "BtnBuild");
+            Opened<CGuiShopMenu>();
+            gui.OnGuiButtonReleased(button, "BtnMaps");
+            Opened<CMapSelectLogic>();
+            InventoryMenuParams.SelectedTab = "Objects";
+            gui.OnGuiButtonReleased(button, "BtnInventory");
+            Opened<InventoryMenu>();
+            Assert.Equal("Collection", InventoryMenuParams.SelectedTab);
+            gui.OnGuiButtonReleased(button, "addVC");
+            Assert.Equal("TradeRCToVC", Opened<CTradeRCToVCDialog>().Identifier);
+        }
+
+        [Fact]
+        public void TradingRCForVCPaysAtTheGlobalRateRecordsTheKPIAndRefusesTooLittleRC()
+        {
+            CRGlobals.GAME_SERVICE_TYPE = "LOCAL";
+            StartManagers();
+            CDralaviaMasterManager.Instance.AddManager<CKPIManager>("KPIManager");
+            CPlayerManager.Instance.OnDeSerialize(((CSignInResponse)SignIn()).data.game.player);
+            StartPlaying();
+            CPlayerManager player = CPlayerManager.Instance;
+            player.AdjustResourceAmount(CRTypes.EResourceType.RC, 3 - player.RC, false, null);
+            int vc = player.VC;
+            List<string> updates = new List<string>();
+            CDralaviaDebug.OnLogDelegate onLog = (o, t, l) => { if (o.ToString().Contains("UpdateGameData: ")) updates.Add(o.ToString()); };
+            CDralaviaDebug.AddLogEvent(onLog);
+
+            new CMainGUI().ShowTradeRCToVCDialog();
+            CTradeRCToVCDialog dialog = Opened<CTradeRCToVCDialog>();
+            for (int i = 0; i < 3; i++) dialog.OnGuiButtonReleased(null, "BtnPlus");
+            dialog.OnGuiButtonReleased(null, "BtnYes");
+            EngineLoop.RunFrames(2);
+            Assert.Same(dialog, CLogicManager.Instance.GetLogic<CTradeRCToVCDialog>());
+            Assert.Equal(3, player.RC);
+            Assert.Equal(vc, player.VC);
+
+            dialog.OnGuiButtonReleased(null, "BtnMinus");
+            dialog.OnGuiButtonReleased(null, "BtnYes");
+            Assert.Equal(0, player.RC);
+            Assert.Equal(vc + 300, player.VC); // Globals.xml RCExchangeRates/vc = 100
+
+            Assert.True(EngineLoop.RunUntil(() => TradeKPIs(updates) == 2, 400));
+            CDralaviaDebug.RemoveLogEvent(onLog);
+        }
+
+        /// <summary>
+        /// Resource KPIs with the trade reason in the updates the game service sent.
+        /// </summary>
+        private static int TradeKPIs(List<string> _updates)
+        {
+            int count = 0;
+            foreach (string update in _updates.ToArray())
+            {
+                JSONNode kpis = JSON.Parse(update.Substring(update.IndexOf('{')))["k"];
+                for (int i = 0; kpis != null && i < kpis.Count; i++)
+                {
+                    if (kpis[i]["d"]["r"].AsInt == (int)KPI.EKPIReason.REASON_TRADE_RC_To_VC) count++;
+                }
+            }
+            return count;
+        }
+
+        [Fact]
+        public void BoughtItemsDialogSendsThePlayerToTheInventoryObjectsTab()
+        {
+            StartManagers();
+            InventoryMenuParams.SelectedTab = "Collection";
+            CBoughtItemsDialog dialog = CLogicManager.Instance.AddLogicExclusive<CBoughtItemsDialog>(new CBoughtItemsDialogParams());
+            EngineLoop.RunFrames(2);
+
+            dialog.OnGuiButtonReleased(null, "btnOpenInventory");
+            Opened<InventoryMenu>();
+            Assert.Null(CLogicManager.Instance.GetLogic<CBoughtItemsDialog>());
+            Assert.Equal("Objects", InventoryMenuParams.SelectedTab);
+        }
+    }
+}
