@@ -157,6 +157,7 @@ protected override void OnAddManager()
         m_Threads[i] = new Thread(st);
         // Lowest priority keeps the search from competing with the game loop thread.
         m_Threads[i].Priority = System.Threading.ThreadPriority.Lowest;
+        m_Threads[i].IsBackground = true;
         m_Threads[i].Start(i);
     }
 
@@ -275,9 +276,9 @@ void ThreadFunc(object _ThreadIndex)
             }
             catch ( System.Exception ex )
             {
-                // Abort from OnRemoveManager arrives here first; break ends the loop instead of
+                // Interrupt from OnRemoveManager arrives here first; break ends the loop instead of
                 // logging it as an error.
-                if ( ex is ThreadAbortException )
+                if ( ex is ThreadInterruptedException )
                     break;
                 CDralaviaDebug.LogError("Exception in worker thread: " + ex.ToString());
             }
@@ -285,7 +286,7 @@ void ThreadFunc(object _ThreadIndex)
     }
     catch ( System.Exception ex )
     {
-        if ( !(ex is ThreadAbortException ) )
+        if ( !(ex is ThreadInterruptedException ) )
         {
             CDralaviaDebug.LogError("Unexpected Death: " + ex.ToString());
         }
@@ -305,9 +306,9 @@ protected override void OnRemoveManager()
 
     for ( int i=0; i<m_Threads.Length; ++i )
     {
-        // Workers loop forever, so Abort is the only way they stop; Join waits up to 5 s for each
+        // Workers loop forever, so Interrupt is the only way they stop; Join waits up to 5 s for each
         // one.
-        m_Threads[i].Abort();
+        m_Threads[i].Interrupt();
     }
     for ( int i=0; i<m_Threads.Length; ++i )
     {

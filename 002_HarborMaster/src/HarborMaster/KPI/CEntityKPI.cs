@@ -26,7 +26,7 @@ namespace HarborMaster.KPI {
 		public CEntityKPI( EKPIType _type, int _uid, int _entityId ) : base( _type ) {
 			
 			_uId = _uid;
-			_entityId = _entityId;
+			this._entityId = _entityId;
 		}
 
 		//-----------------------------------------------------------------------------------------------

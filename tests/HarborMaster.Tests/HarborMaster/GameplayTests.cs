@@ -1,0 +1,285 @@
+using System;
+using System.Linq;
+using Dralavia.Http;
+using Dralavia.Logging;
+using Dralavia.Plugins;
+using Dralavia.Plugins.Alvario;
+using GameServerStandIn;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+namespace HarborMaster.Tests.HarborMaster
+{
+    /// <summary>
+    /// A harbour on the engine stand-in: CRGameInit's managers, the tile map and entity roots the
+    /// "Terrain" scene holds, and the own harbour loaded from the server stand-in's sign-in as
+    /// CGameLogic.LoadOwnHarbor does. The MainGUI scene is not written, so nothing here may show an
+    /// overhead element, progress bar or claim icon: entity updates (CEntityManager.updatingEnabled,
+    /// the switch CGameLogic uses while loading) stay off while a producer with a progress bar runs.
+    /// </summary>
+    public abstract class HarbourTestBase : GameServiceTestBase
+    {
+        protected readonly GameServer Server;
+        protected string UserId;
+
+        protected HarbourTestBase()
+        {
+            Server = GameServer.Start();
+            Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
+            CRGlobals.SOLLAFEN_CONNECTION_ENABLED = false; // the code's own switch: CDummySollafenPluginWrapper
+            StartGameManagers();
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            CRGlobals.SOLLAFEN_CONNECTION_ENABLED = true;
+            Environment.SetEnvironmentVariable("http_proxy", null);
+            Server.Stop();
+        }
+
+        /// <summary>
+        /// CRGameInit.InitLocalization and StartManager, in their order, without payment and loadup.
+        /// </summary>
+        protected static void StartGameManagers()
+        {
+            CDralaviaMasterManager m = CDralaviaMasterManager.Instance;
+            m.AddManager<CLanguageManager>("LanguageManager");
+            CLanguageManager.Instance.Init();
+            m.AddManager<CInputManager>("InputManager");
+            m.AddManager<CAudioManager>("AudioManager").SetMuteAllCategories(true);
+            m.AddManager<CLogicManager>("LogicManager");
+            m.AddManager<CLogicQueueManager>("LogicQueueManager");
+            m.AddManager<CHTTPLogManager>("HTTPLogManager");
+            m.AddManager<CRStaticDataManager>("StaticDataManager");
+            m.AddManager<CEntityFactory>("EntityFactory");
+            m.AddManager<CEntityManager>("EntityManager");
+            m.AddManager<CProductionManager>("ProductionManager");
+            m.AddManager<CRPathfindingManager>("PathfindingManager");
+            m.AddManager<CHttpRequestManager2>("HttpRequestManager2");
+            m.AddManager<CPreferencesManager>("PreferencesManager");
+            m.AddManager<CHarborManager>("HarborManager");
+            m.AddManager<CVisitManager>("VisitManager");
+            m.AddManager<CPlayerManager>("PlayerManager");
+            m.AddManager<CWorldManager>("WorldManager");
+            m.AddManager<CInventoryManager>("InventoryManager");
+            m.AddManager<CGarageManager>("GarageManager");
+            CExternalInterfaceManager.AddManager();
+            CAlvarioInteractionManager.AddManager();
+            m.AddManager<CUserInfoManager>("UserInfoManager");
+            m.AddManager<CFriendsManager>("FriendManager");
+            m.AddManager<CGameServiceManager>("GameServiceManager");
+            m.AddManager<CKPIManager>("KPIManager");
+            m.AddManager<CQuestManager>("QuestManager");
+            m.AddManager<CAchievementManager>("AchievementManager");
+            m.AddManager<CStatisticsManager>("StatisticsManager");
+            m.AddManager<CLoginDataManager>("LoginDataManager");
+            m.AddManager<CSollafenManager>("SollafenManager");
+            m.AddManager<CSollafenLinkAccountProcedureManager>("SollafenLinkAccountProcedureManager");
+            m.AddManager<CNewsManager>("NewsManager");
+            m.AddManager<CMobileAppTrackingManager>("MobileAppTrackingManager");
+            CEntityFactory.Instance.LoadXMLData(); // CLoadupManager.BeginLoadup
+        }
+
+        /// <summary>
+        /// The loadup's user_info request for this device; the session id goes to the interaction manager.
+        /// </summary>
+        protected string RequestUserInfo(string _udid)
+        {
+            CRequestUserInfoParams p = new CRequestUserInfoParams();
+            p.deviceId = _udid;
+            CAsyncResponse response = null;
+            Action<CAsyncResponse> onUserInfo = r => response = r;
+            CAlvarioInteractionManager.Instance.delegateUserInfoResponse += onUserInfo;
+            CAlvarioInteractionManager.Instance.RequestUserInfo(p);
+            Assert.True(EngineLoop.RunUntil(() => response != null, 600));
+            CAlvarioInteractionManager.Instance.delegateUserInfoResponse -= onUserInfo;
+            CSerializedUserInfo info = ((CRequestUserInfoResponse)response).data;
+            CUserInfoManager.Instance.DeSerialize(info);
+            CAlvarioInteractionManager.Instance.ChangeSessionId(info.sessionId);
+            UserId = info.userId;
+            return UserId;
+        }
+
+        /// <summary>
+        /// What the "Terrain" scene holds for the grid: a 64 x 128 tk2dTileMap in the x/z plane, land
+        /// (tile 0, int value 1) in the lower left 32 x 32 tiles and water elsewhere, the highlight root
+        /// and the roots of buildings and ships. Then CGameLogic.OnStart's InitTerrain.
+        /// </summary>
+        protected static void BuildTerrain()
+        {
+            GameObject mapObject = new GameObject("TileMap");
+            mapObject.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
+            tk2dTileMap map = mapObject.AddComponent<tk2dTileMap>();
+            map.width = 64;
+            map.height = 128;
+            map.data.tileSize = new Vector3(10f, 10f, 0f);
+            map.data.tileInfo = new[] { new tk2dRuntime.TileMap.TileInfo { intVal = 1 } };
+            for (int x = 0; x < 32; x++)
+            {
+                for (int y = 0; y < 32; y++)
+                {
+                    map.SetTile(x, y, 0, 0);
+                }
+            }
+            new GameObject("HighlightRectangles");
+            CEntityStationary.EntityRootObject = new GameObject("Buildings");
+            CEntityShip.EntityRootObject = new GameObject("Ships");
+            CEntityManager.Instance.InitTerrain();
+        }
+
+        /// <summary>
+        /// The loadup's user info and sign-in with _game as the stored save, then CGameLogic's
+        /// LoadOwnHarbor and ReloadGameData. Core managers update except the entity manager; the
+        /// game service keeps the changes queued until the test lets them go (SyncNow).
+        /// </summary>
+        protected CSignInData LoadHarbour(CSerializedGame _game)
+        {
+            RequestUserInfo("device-" + Guid.NewGuid().ToString("N"));
+            Server.SetGame(UserId, _game.ToJSON().ToString());
+            CSignInData data = ((CSignInResponse)SignIn()).data;
+            BuildTerrain();
+
+            CEntityManagerSerialData entities = new CEntityManagerSerialData();
+            entities.stationaries = data.game.stationaries;
+            entities.ships = data.game.ships;
+            CEntityManager.Instance.OnDeSerialize(entities);
+            CProductionManagerSerialData producers = new CProductionManagerSerialData();
+            producers.producers = data.game.producers;
+            CProductionManager.Instance.OnDeSerialize(producers);
+            CQuestManagerSerialData quests = new CQuestManagerSerialData();
+            quests.quests = data.game.quests;
+            CQuestManager.Instance.OnDeSerialize(quests);
+            CPlayerManager.Instance.OnDeSerialize(data.game.player);
+            CHarborManager.Instance.OnDeSerialize(data.game.harbor);
+            CPreferencesManager.Instance.OnDeSerialize(data.game.preferences);
+            CGarageManagerSerialData garage = new CGarageManagerSerialData();
+            garage.entities = data.game.garage;
+            CGarageManager.Instance.OnDeSerialize(garage);
+            EngineLoop.RunFrame(); // the entities spawn
+            CPlayerManager.Instance.SetHarborValuesDirty();
+
+            CPlayerManager.Instance.updatingEnabled = true;
+            CHarborManager.Instance.updatingEnabled = true;
+            CProductionManager.Instance.updatingEnabled = true;
+            CGarageManager.Instance.updatingEnabled = true;
+            CGameServiceManager.Instance.SetPlayingModeEnabled();
+            return data;
+        }
+
+        /// <summary>
+        /// One entity update (stage switches, entity syncs), then the queued changes go to the server
+        /// as one "upd" and the test waits until it is stored.
+        /// </summary>
+        protected void SyncNow()
+        {
+            CEntityManager.Instance.updatingEnabled = true;
+            EngineLoop.RunFrame();
+            CEntityManager.Instance.updatingEnabled = false;
+            int updates = Server.Calls.Count(c => c.Path.EndsWith("gameService.php"));
+            StartPlaying();
+            Assert.True(EngineLoop.RunUntil(() => Server.Calls.Count(c => c.Path.EndsWith("gameService.php")) > updates, 3000));
+            EngineLoop.RunFrames(2);
+            CGameServiceManager.Instance.updatingEnabled = false;
+        }
+
+        /// <summary>
+        /// The KPI types the server stand-in received for this user, in order.
+        /// </summary>
+        protected int[] KpiTypes()
+        {
+            return Server.Kpis.Where(k => k.StartsWith(UserId + " ")).Select(k => JSON.Parse(k.Substring(UserId.Length + 1))["t"].AsInt).ToArray();
+        }
+
+        protected static CSerializedGame Save(int _vc, int _energy, int _xp)
+        {
+            CSerializedGame game = new CSerializedGame();
+            game.player.vc = _vc;
+            game.player.energy = _energy;
+            game.player.xp = _xp;
+            game.harbor.harborName = "Home";
+            AddBuilding(game, 0, 1, 1, new SGridPos(2, 2)); // the harbour master at stage 1
+            return game;
+        }
+
+        protected static CSerializedStationary AddBuilding(CSerializedGame _game, int _uid, int _id, int _stage, SGridPos _pos)
+        {
+            CSerializedStationary building = new CSerializedStationary();
+            building.uid = _uid;
+            building.id = _id;
+            building.stage = _stage;
+            building.gridPos = _pos;
+            _game.stationaries.Add(building);
+            return building;
+        }
+
+        /// <summary>
+        /// A quest the save holds as done, e.g. the last tutorial quest.
+        /// </summary>
+        protected static void AddDoneQuest(CSerializedGame _game, string _name)
+        {
+            CSerializedQuest quest = new CSerializedQuest();
+            quest.uid = CQuestManager.Instance.GetQuestId(_name);
+            quest.isDone = true;
+            _game.quests.Add(quest);
+        }
+    }
+
+    public class GameplayTests : HarbourTestBase
+    {
+        [Fact]
+        public void ABuildingIsBoughtConstructedAndUpgradedAndTheHarbourMasterStays()
+        {
+            LoadHarbour(Save(800, 10, 300)); // level 2 of levels.xml
+            CEntityManager entities = CEntityManager.Instance;
+            CPlayerManager player = CPlayerManager.Instance;
+            CEntityDescriptionStationary sawmill = CEntityFactory.Instance.GetStationaryDescription(40);
+
+            // MainGUI BtnChange (edit mode; its overlay is in the MainGUI scene), then the shop's
+            // BtnTemplate and the construction HUD's BtnConstruct.
+            entities.EditModeEnabled = true;
+            Assert.Equal(CanConstructResult.Success, sawmill.CanConstructStage(1).result);
+            entities.EnableAutomaticalEditMode();
+            CSpawnStationaryParams spawn = new CSpawnStationaryParams();
+            spawn.Description = sawmill;
+            spawn.Pos = new SGridPos(10, 10);
+            spawn.OnSuccess = CGuiShopMenu.OnBuildingBuildFinished;
+            CEntityFactory.Instance.CreateAndSpawnStationary(spawn);
+            Assert.True(entities.IsSelectedEntityPlaceable());
+            CEntityBuilding building = (CEntityBuilding)entities.SpawnedEntity;
+            entities.PlaceSelectedEntity();
+            entities.DisableAutomaticalEditMode();
+            Assert.Equal(650, player.VC); // Buildings.xml: 150 VC
+            Assert.Equal(9, player.Energy);
+
+            EngineLoop.RunFrame(); // placed; stage 0 upgrades itself to stage 1 (autoupgrade)
+            Assert.True(building.IsDuringConstruction());
+            building.GetProducer<CRBuildingUpdgrader>().SetTimeRemain(SRTimeSpan.Zero); // 90 s later
+            EngineLoop.RunFrames(3);
+            SyncNow();
+            Assert.Equal(1, building.CurrentStage);
+            Assert.Equal(new[] { (int)KPI.EKPIType.RESOURCE, (int)KPI.EKPIType.RESOURCE, (int)KPI.EKPIType.BUILDING_CONSTRUCTED, (int)KPI.EKPIType.BUILDING_UPGRADED },
+                KpiTypes().OrderBy(t => t).ToArray());
+
+            // The harbour master's next stage (BtnUpgrade): 500 VC, then the grid level rises.
+            CEntityHarborMaster master = entities.HarborMasterOffice;
+            Assert.True(master.TryBeginUpgrade());
+            Assert.Equal(150, player.VC);
+            master.GetProducer<CRBuildingUpdgrader>().SetTimeRemain(SRTimeSpan.Zero);
+            EngineLoop.RunFrames(3);
+            SyncNow();
+            Assert.Equal(2, master.CurrentStage);
+            Assert.Equal(1, CHarborManager.Instance.GridLevel);
+            Assert.Equal(2, JSON.Parse(Server.GetGame(UserId))["b"][0]["s"].AsInt);
+            Assert.False(master.TryBeginUpgrade()); // no stage 3
+
+            // BuildingHUD BtnRemove: the harbour master is refused.
+            entities.SelectEntity(master);
+            new CBuildingHUD().OnGuiButtonReleased(null, "BtnRemove");
+            EngineLoop.RunFrames(2);
+            Assert.True(CLogicQueueManager.Instance.IsLogicQueuedOrActive<CDialog>());
+            Assert.Same(master, entities.GetEntityByUIDOrNull(0));
+        }
+    }
+}
