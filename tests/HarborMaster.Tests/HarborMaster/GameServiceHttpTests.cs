@@ -55,7 +55,7 @@ namespace HarborMaster.Tests.HarborMaster
         public void SignInUpdateAndForeignHarborGoThroughTheSignedProtocol()
         {
             string userId = RequestUserInfo(Device("device-2"));
-            m_Server.SetGame(userId, "{\"d\":{\"wd\":7},\"h\":{\"na\":\"Home\",\"lv\":0}}");
+            m_Server.SetGame(userId, "{\"d\":{\"vc\":0,\"rc\":0,\"en\":0,\"wd\":7,\"co\":0,\"oi\":0,\"or\":0,\"xp\":0},\"h\":{\"na\":\"Home\",\"lv\":0}}");
             m_Server.AddUser("f1", "Anna");
             m_Server.SetGame("f1", "{\"h\":{\"na\":\"Anna's Harbor\",\"lv\":2}}");
 

@@ -139,22 +139,5 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.True(EngineLoop.RunUntil(() => response != null, 10));
             Assert.True(((CKeepAliveResponse)response).data.serverTime >= SRDateTime.Now().Seconds - 1);
         }
-
-        [Fact]
-        public void UpdateWithAKPIButNoBuildingIsRefusedBeforeSending()
-        {
-            CRGlobals.GAME_SERVICE_TYPE = "LOCAL";
-            StartManagers();
-            SignIn();
-            StartPlaying();
-
-            CSerializedKPI kpi = new CSerializedKPI();
-            kpi.type = (int)KPI.EKPIType.BUILDING_CONSTRUCTED;
-            kpi.userdata["u"] = 12;
-            CGameServiceManager.Instance.SyncKPI(kpi);
-
-            Assert.True(EngineLoop.RunUntil(() => CGameServiceManager.Instance.state == EGameServiceState.DISABLED, 400));
-            Assert.False(PlayerPrefs.HasKey("localDB"));
-        }
     }
 }

@@ -18,6 +18,7 @@ namespace HarborMaster.Tests.HarborMaster
 
         public override void Dispose()
         {
+            ScreenTests.CloseScreens();
             base.Dispose();
             HandlerReset.Reset();
             PlayerPrefs.DeleteKey(CHMPaymentHandler.PLAYERPREFS_PURCHASE_DATA);

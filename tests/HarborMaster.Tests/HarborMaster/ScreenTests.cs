@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -13,8 +14,9 @@ namespace HarborMaster.Tests.HarborMaster
     public class ScreenTests : GameServiceTestBase
     {
         /// <summary>
-        /// The main menu's inventory button with its "active" mark, the one part of the MainGUI
-        /// scene the inventory button's handler touches.
+        /// The parts of the MainGUI scene the buttons' handler touches: the inventory button with
+        /// its "active" mark, and the friends list that gets the events no button claims (its
+        /// OnStart would find it).
         /// </summary>
         private static CGuiButton MainMenuInventoryButton(CMainGUI _gui)
         {
@@ -26,13 +28,46 @@ namespace HarborMaster.Tests.HarborMaster
             GameObject mark = new GameObject("BullsEye_active");
             mark.transform.parent = button.transform;
             mark.AddComponent<CGuiImage>();
+            GameObject friends = new GameObject("FriendsList");
+            friends.transform.parent = screen.transform;
+            typeof(CMainGUI).GetField("m_FriendsList", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(_gui, friends.AddComponent<MelveLio.CGuiFriendsList>());
             return button.AddComponent<CGuiButton>();
         }
 
-        private static T Opened<T>() where T : CLogic
+        /// <summary>
+        /// The logic once it runs, marked as its scene's screen would mark it on attaching.
+        /// </summary>
+        internal static T Opened<T>() where T : CLogic
         {
             Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<T>() != null, 30));
-            return CLogicManager.Instance.GetLogic<T>();
+            T logic = CLogicManager.Instance.GetLogic<T>();
+            logic.m_bScreenInit = true;
+            return logic;
+        }
+
+        /// <summary>
+        /// Closes the screens while the managers their OnEnd uses still run; a logic still waiting
+        /// for its screen would hold back the removal.
+        /// </summary>
+        internal static void CloseScreens()
+        {
+            if (CLogicManager.Instance != null)
+            {
+                EngineLoop.RunFrame();
+                foreach (CLogic logic in CLogicManager.Instance.LogicList) logic.m_bScreenInit = true;
+                CLogicManager.Instance.RemoveAllLogics();
+                EngineLoop.RunFrame();
+            }
+        }
+
+        private CDralaviaDebug.OnLogDelegate m_OnLog;
+
+        public override void Dispose()
+        {
+            CDralaviaDebug.RemoveLogEvent(m_OnLog);
+            CloseScreens();
+            base.Dispose();
         }
 
         [Fact]
@@ -66,8 +101,8 @@ namespace HarborMaster.Tests.HarborMaster
             player.AdjustResourceAmount(CRTypes.EResourceType.RC, 3 - player.RC, false, null);
             int vc = player.VC;
             List<string> updates = new List<string>();
-            CDralaviaDebug.OnLogDelegate onLog = (o, t, l) => { if (o.ToString().Contains("UpdateGameData: ")) updates.Add(o.ToString()); };
-            CDralaviaDebug.AddLogEvent(onLog);
+            m_OnLog = (o, t, l) => { if (o.ToString().Contains("UpdateGameData: ")) updates.Add(o.ToString()); };
+            CDralaviaDebug.AddLogEvent(m_OnLog);
 
             new CMainGUI().ShowTradeRCToVCDialog();
             CTradeRCToVCDialog dialog = Opened<CTradeRCToVCDialog>();
@@ -84,7 +119,6 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(vc + 300, player.VC); // Globals.xml RCExchangeRates/vc = 100
 
             Assert.True(EngineLoop.RunUntil(() => TradeKPIs(updates) == 2, 400));
-            CDralaviaDebug.RemoveLogEvent(onLog);
         }
 
         /// <summary>
