@@ -129,6 +129,7 @@ namespace HarborMaster.Tests.HarborMaster
             int count = 0;
             foreach (string update in _updates.ToArray())
             {
+                if (update.IndexOf('{') < 0) continue;
                 JSONNode kpis = JSON.Parse(update.Substring(update.IndexOf('{')))["k"];
                 for (int i = 0; kpis != null && i < kpis.Count; i++)
                 {
