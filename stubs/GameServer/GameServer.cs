@@ -471,14 +471,15 @@ namespace GameServerStandIn
             }
         }
 
-        /// <summary>A new player's game: default data set 0 (Assets/**/Resources/Data/C*Manager_default_0.bytes), else empty.</summary>
+        /// <summary>
+        /// A new player's game: default data set 0 (Assets/**/Resources/Data/C*Manager_default_0.bytes under the
+        /// working directory, the repo root for the start), else empty.
+        /// </summary>
         private static JsonObject DefaultGame()
         {
             JsonObject game = new JsonObject();
-            string assets = null;
-            for (DirectoryInfo dir = new DirectoryInfo(Directory.GetCurrentDirectory()); dir != null && assets == null; dir = dir.Parent)
-                if (Directory.Exists(Path.Combine(dir.FullName, "Assets"))) assets = Path.Combine(dir.FullName, "Assets");
-            if (assets == null) return game;
+            string assets = Path.Combine(Directory.GetCurrentDirectory(), "Assets");
+            if (!Directory.Exists(assets)) return game;
             foreach (string file in Directory.GetFiles(assets, "C*Manager_default_0.bytes", SearchOption.AllDirectories))
             {
                 JsonObject data = JsonNode.Parse(File.ReadAllText(file)) as JsonObject;

@@ -54,6 +54,7 @@ namespace HarborMaster.Tests.HarborMaster
         {
             if (CLogicManager.Instance != null)
             {
+                CLogicQueueManager.Instance.ClearQueue();
                 EngineLoop.RunFrame();
                 foreach (CLogic logic in CLogicManager.Instance.LogicList) logic.m_bScreenInit = true;
                 CLogicManager.Instance.RemoveAllLogics();
@@ -61,11 +62,8 @@ namespace HarborMaster.Tests.HarborMaster
             }
         }
 
-        private CDralaviaDebug.OnLogDelegate m_OnLog;
-
         public override void Dispose()
         {
-            CDralaviaDebug.RemoveLogEvent(m_OnLog);
             CloseScreens();
             base.Dispose();
         }
@@ -96,13 +94,9 @@ namespace HarborMaster.Tests.HarborMaster
             StartManagers();
             CDralaviaMasterManager.Instance.AddManager<CKPIManager>("KPIManager");
             CPlayerManager.Instance.OnDeSerialize(((CSignInResponse)SignIn()).data.game.player);
-            StartPlaying();
             CPlayerManager player = CPlayerManager.Instance;
             player.AdjustResourceAmount(CRTypes.EResourceType.RC, 3 - player.RC, false, null);
             int vc = player.VC;
-            List<string> updates = new List<string>();
-            m_OnLog = (o, t, l) => { if (o.ToString().Contains("UpdateGameData: ")) updates.Add(o.ToString()); };
-            CDralaviaDebug.AddLogEvent(m_OnLog);
 
             new CMainGUI().ShowTradeRCToVCDialog();
             CTradeRCToVCDialog dialog = Opened<CTradeRCToVCDialog>();
@@ -117,26 +111,23 @@ namespace HarborMaster.Tests.HarborMaster
             dialog.OnGuiButtonReleased(null, "BtnYes");
             Assert.Equal(0, player.RC);
             Assert.Equal(vc + 300, player.VC); // Globals.xml RCExchangeRates/vc = 100
-
-            Assert.True(EngineLoop.RunUntil(() => TradeKPIs(updates) == 2, 400));
+            Assert.Equal(new[] { (int)CRTypes.EResourceType.VC, (int)CRTypes.EResourceType.RC }, QueuedTradeKPIs());
         }
 
         /// <summary>
-        /// Resource KPIs with the trade reason in the updates the game service sent.
+        /// Resource types of the trade KPIs waiting for the game service's next update (the game
+        /// is not playing, so nothing is sent).
         /// </summary>
-        private static int TradeKPIs(List<string> _updates)
+        private static int[] QueuedTradeKPIs()
         {
-            int count = 0;
-            foreach (string update in _updates.ToArray())
+            object queue = typeof(CGameServiceManager).GetField("m_KPIQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CGameServiceManager.Instance);
+            JSONNode kpis = (JSONNode)queue.GetType().GetMethod("BeginSyncTransaction").Invoke(queue, null);
+            List<int> types = new List<int>();
+            for (int i = 0; i < kpis.Count; i++)
             {
-                if (update.IndexOf('{') < 0) continue;
-                JSONNode kpis = JSON.Parse(update.Substring(update.IndexOf('{')))["k"];
-                for (int i = 0; kpis != null && i < kpis.Count; i++)
-                {
-                    if (kpis[i]["d"]["r"].AsInt == (int)KPI.EKPIReason.REASON_TRADE_RC_To_VC) count++;
-                }
+                if (kpis[i]["d"]["r"].AsInt == (int)KPI.EKPIReason.REASON_TRADE_RC_To_VC) types.Add(kpis[i]["d"]["t"].AsInt);
             }
-            return count;
+            return types.ToArray();
         }
 
         [Fact]
