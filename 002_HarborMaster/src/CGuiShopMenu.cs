@@ -7,7 +7,7 @@ using HarborMaster.Gui;
 /// Shop window logic: one tab per category, one button per stationary entity with more than one
 /// stage, placed into the list of the tab whose CategoryName matches the entity's m_ShopCategory.
 /// </summary>
-public sealed partial class CGuiShopMenu : CGuiLogicBase
+internal sealed partial class CGuiShopMenu : CGuiLogicBase
 {
     private CGuiElement mTabsRoot;
     private List<CGuiShopTab> mTabs;

@@ -5,7 +5,7 @@ using HarborMaster;
 /// The building shop the main menu's build button opens (scene "ShopMenu"). With no params it opens
 /// on the first tab.
 /// </summary>
-public sealed partial class CGuiShopMenu
+internal sealed partial class CGuiShopMenu
 {
     public CGuiShopMenu()
     {

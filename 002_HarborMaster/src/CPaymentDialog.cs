@@ -16,6 +16,15 @@ public class CPaymentDialog : CGuiLogicBase
 	}
 
 	/// <summary>
+	/// The pack buttons' events are the prefix followed by the product index.
+	/// </summary>
+	public CPaymentDialog()
+	{
+		Scene = "PaymentDialog";
+		m_EventIdentifierPrefix = "BtnPaymentProduct";
+	}
+
+	/// <summary>
 	/// This does nothing while a payment dialog is open or when no payment handler exists.
 	/// </summary>
 	public static void OpenDialog()

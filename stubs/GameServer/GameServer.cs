@@ -3,7 +3,8 @@
 // gameService.php, errorLogService.php, mobilepay.php). A plain HTTP/1.1 proxy on 127.0.0.1 that the
 // game reaches through the http_proxy variable: it takes absolute and plain request URIs, matches on
 // the path's file name, keeps what the game sends in memory and answers from it. Payment answers
-// unpaid ("refused") unless a test sets PaymentAnswer.
+// unpaid ("refused") unless a test sets PaymentAnswer; an "ok" credits the RC a test set in
+// PaymentPackages to the user's save.
 // Usage: dotnet run --project stubs/GameServer -- [--port N]   (prints the proxy URL, serves until killed)
 using System;
 using System.Collections.Generic;
@@ -65,12 +66,15 @@ namespace GameServerStandIn
         private readonly List<string> m_Kpis = new List<string>();
         private readonly List<string> m_Log = new List<string>();
         private readonly List<Call> m_Calls = new List<Call>();
+        private readonly HashSet<string> m_PaidReceipts = new HashSet<string>();
         private int m_NextId = 1000;
         private volatile bool m_Stopped;
 
         public string ProxyUrl { get; private set; }
         public bool BreakChecksum { get; set; }
         public string PaymentAnswer { get; set; } = Refused;
+        /// <summary>RC of each payment package id, as the payment backend knows them (set by a test).</summary>
+        public Dictionary<string, int> PaymentPackages { get; } = new Dictionary<string, int>();
 
         public IReadOnlyList<Call> Calls { get { lock (m_Lock) return m_Calls.ToArray(); } }
         public IReadOnlyList<string> Kpis { get { lock (m_Lock) return m_Kpis.ToArray(); } }
@@ -248,11 +252,29 @@ namespace GameServerStandIn
                     foreach (JsonNode entry in (JsonArray)JsonNode.Parse(msg)) m_Log.Add(Json(entry));
                     text = "1";
                     break;
-                case "mobilepay.php": text = PaymentAnswer; break;
+                case "mobilepay.php": text = Payment(_call.Form); break;
                 default:
                     return file.EndsWith(".png") || file.EndsWith(".jpg") ? s_Png : null; // avatars
             }
             return Encoding.UTF8.GetBytes(text);
+        }
+
+        /// <summary>
+        /// An "ok" credits the package's RC to the paying user's save, once per receipt.
+        /// </summary>
+        private string Payment(IReadOnlyDictionary<string, string> _form)
+        {
+            User user;
+            int rc;
+            if (PaymentAnswer == "ok" && m_Users.TryGetValue(Get(_form, "user") ?? "", out user)
+                && PaymentPackages.TryGetValue(Get(_form, "packid") ?? "", out rc) && m_PaidReceipts.Add(Get(_form, "request") ?? ""))
+            {
+                if (user.Game == null) user.Game = new JsonObject();
+                JsonObject player = user.Game["d"] as JsonObject;
+                if (player == null) user.Game["d"] = player = new JsonObject();
+                player["rc"] = (player["rc"] != null ? (int)player["rc"] : 0) + rc;
+            }
+            return PaymentAnswer;
         }
 
         private string UserInfo(string _cmd, User _user, IReadOnlyDictionary<string, string> _form, string _origin)

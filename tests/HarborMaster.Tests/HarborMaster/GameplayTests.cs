@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using Dralavia.Http;
 using Dralavia.Logging;
 using Dralavia.Plugins;
@@ -33,6 +35,15 @@ namespace HarborMaster.Tests.HarborMaster
 
         public override void Dispose()
         {
+            // Logics whose scenes are not written never get their screen, and removing them waits for
+            // it; they end in a frame while the managers their OnEnd uses still run.
+            if (CLogicManager.Instance != null)
+            {
+                CLogicQueueManager.Instance.ClearQueue();
+                foreach (CLogic logic in CLogicManager.Instance.LogicList) logic.m_bScreenInit = true;
+                CLogicManager.Instance.RemoveAllLogics();
+                EngineLoop.RunFrame();
+            }
             base.Dispose();
             CRGlobals.SOLLAFEN_CONNECTION_ENABLED = true;
             Environment.SetEnvironmentVariable("http_proxy", null);
@@ -49,6 +60,8 @@ namespace HarborMaster.Tests.HarborMaster
             CLanguageManager.Instance.Init();
             m.AddManager<CInputManager>("InputManager");
             m.AddManager<CAudioManager>("AudioManager").SetMuteAllCategories(true);
+            CGuiManager.PreventGuiScalingOnResolutionChange = true;
+            m.AddManager<CGuiManager>("GuiManager");
             m.AddManager<CLogicManager>("LogicManager");
             m.AddManager<CLogicQueueManager>("LogicQueueManager");
             m.AddManager<CHTTPLogManager>("HTTPLogManager");
@@ -123,9 +136,15 @@ namespace HarborMaster.Tests.HarborMaster
                     map.SetTile(x, y, 0, 0);
                 }
             }
-            new GameObject("HighlightRectangles");
+            GameObject highlights = new GameObject("HighlightRectangles");
             CEntityStationary.EntityRootObject = new GameObject("Buildings");
             CEntityShip.EntityRootObject = new GameObject("Ships");
+            // No CGameLogic holds the Terrain scene here, so a dialog would be the only logic and load
+            // its scene alone; the Terrain objects are kept across that load.
+            foreach (GameObject root in new[] { mapObject, highlights, CEntityStationary.EntityRootObject, CEntityShip.EntityRootObject })
+            {
+                UnityEngine.Object.DontDestroyOnLoad(root);
+            }
             CEntityManager.Instance.InitTerrain();
         }
 
@@ -140,6 +159,7 @@ namespace HarborMaster.Tests.HarborMaster
             Server.SetGame(UserId, _game.ToJSON().ToString());
             CSignInData data = ((CSignInResponse)SignIn()).data;
             BuildTerrain();
+            CGarageManager.Instance.UpdateLastNotificationDate(new SRDateTime(data.timeLastLogin));
 
             CEntityManagerSerialData entities = new CEntityManagerSerialData();
             entities.stationaries = data.game.stationaries;
@@ -166,6 +186,21 @@ namespace HarborMaster.Tests.HarborMaster
             CGarageManager.Instance.updatingEnabled = true;
             CGameServiceManager.Instance.SetPlayingModeEnabled();
             return data;
+        }
+
+        /// <summary>
+        /// Runs frames until _done holds: producers advance once per second of real time
+        /// (CProductionManager steps when SRDateTime.Now changes).
+        /// </summary>
+        protected static void RunUntil(Func<bool> _done)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!_done() && clock.Elapsed.TotalSeconds < 10)
+            {
+                EngineLoop.RunFrame();
+                Thread.Sleep(20);
+            }
+            Assert.True(_done());
         }
 
         /// <summary>
@@ -255,8 +290,9 @@ namespace HarborMaster.Tests.HarborMaster
 
             EngineLoop.RunFrame(); // placed; stage 0 upgrades itself to stage 1 (autoupgrade)
             Assert.True(building.IsDuringConstruction());
-            building.GetProducer<CRBuildingUpdgrader>().SetTimeRemain(SRTimeSpan.Zero); // 90 s later
-            EngineLoop.RunFrames(3);
+            CRBuildingUpdgrader construction = building.GetProducer<CRBuildingUpdgrader>();
+            construction.SetTimeRemain(SRTimeSpan.Zero); // 90 s later
+            RunUntil(() => !construction.IsRunning);
             SyncNow();
             Assert.Equal(1, building.CurrentStage);
             Assert.Equal(new[] { (int)KPI.EKPIType.RESOURCE, (int)KPI.EKPIType.RESOURCE, (int)KPI.EKPIType.BUILDING_CONSTRUCTED, (int)KPI.EKPIType.BUILDING_UPGRADED },
@@ -266,8 +302,9 @@ namespace HarborMaster.Tests.HarborMaster
             CEntityHarborMaster master = entities.HarborMasterOffice;
             Assert.True(master.TryBeginUpgrade());
             Assert.Equal(150, player.VC);
-            master.GetProducer<CRBuildingUpdgrader>().SetTimeRemain(SRTimeSpan.Zero);
-            EngineLoop.RunFrames(3);
+            CRBuildingUpdgrader upgrade = master.GetProducer<CRBuildingUpdgrader>();
+            upgrade.SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => !upgrade.IsRunning);
             SyncNow();
             Assert.Equal(2, master.CurrentStage);
             Assert.Equal(1, CHarborManager.Instance.GridLevel);
@@ -280,6 +317,39 @@ namespace HarborMaster.Tests.HarborMaster
             EngineLoop.RunFrames(2);
             Assert.True(CLogicQueueManager.Instance.IsLogicQueuedOrActive<CDialog>());
             Assert.Same(master, entities.GetEntityByUIDOrNull(0));
+        }
+
+        [Fact]
+        public void APremiumBuildingGoesIntoTheGarageAndComesOutAgain()
+        {
+            CSerializedGame save = Save(100, 10, 0);
+            AddBuilding(save, 1, 50, 1, new SGridPos(6, 6)); // Buildings.xml: the premium Lighthouse
+            AddDoneQuest(save, "Tutorial_01");
+            AddDoneQuest(save, "Tutorial_02"); // Globals.xml LastTutorialQuest
+            LoadHarbour(save);
+            CEntityManager entities = CEntityManager.Instance;
+            CGarageManager garage = CGarageManager.Instance;
+
+            // BuildingHUD BtnInventory on the selected premium building, past the tutorial.
+            entities.EditModeEnabled = true;
+            entities.SelectEntity(entities.GetEntityByUID(1));
+            Assert.True(CQuestManager.Instance.IsTutorialCompleted());
+            Assert.True(entities.GarageSelectedEntity());
+            SyncNow();
+            Assert.Null(entities.GetEntityByUIDOrNull(1));
+            Assert.Equal(1, garage.GetNumEntities());
+            Assert.Equal(50, JSON.Parse(Server.GetGame(UserId))["g"][0]["e"]["i"].AsInt);
+
+            // InventoryMenu BtnGarage, the player drags it to (12, 12), then BtnConstruct.
+            Assert.True(garage.TryCreateEntityFromGarage(garage.GetEntity(0)));
+            CEntityStationary placed = (CEntityStationary)entities.SpawnedEntity;
+            placed.SnapToGrid(CTerrain.TileMap, new SGridPos(12, 12));
+            entities.PlaceSelectedEntity();
+            SyncNow();
+            Assert.Equal(0, garage.GetNumEntities());
+            Assert.Equal(1, placed.CurrentStage);
+            Assert.Equal(new SGridPos(12, 12), placed.GridPosition);
+            Assert.Equal(new[] { 18, 19, 20, 21 }, KpiTypes().OrderBy(t => t).ToArray()); // entry added/claimed, added from/put into garage
         }
     }
 }

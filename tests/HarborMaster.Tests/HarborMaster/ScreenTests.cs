@@ -1,6 +1,7 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using GameServerStandIn;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -31,7 +32,7 @@ namespace HarborMaster.Tests.HarborMaster
             GameObject friends = new GameObject("FriendsList");
             friends.transform.parent = screen.transform;
             typeof(CMainGUI).GetField("m_FriendsList", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(_gui, friends.AddComponent<MelveLio.CGuiFriendsList>());
+                .SetValue(_gui, friends.AddComponent<global::MelveLio.CGuiFriendsList>());
             return button.AddComponent<CGuiButton>();
         }
 
@@ -55,10 +56,12 @@ namespace HarborMaster.Tests.HarborMaster
             if (CLogicManager.Instance != null)
             {
                 CLogicQueueManager.Instance.ClearQueue();
-                EngineLoop.RunFrame();
-                foreach (CLogic logic in CLogicManager.Instance.LogicList) logic.m_bScreenInit = true;
                 CLogicManager.Instance.RemoveAllLogics();
-                EngineLoop.RunFrame();
+                for (int i = 0; i < 5 && CLogicManager.Instance.NumLogics > 0; i++)
+                {
+                    foreach (CLogic logic in CLogicManager.Instance.LogicList) logic.m_bScreenInit = true;
+                    EngineLoop.RunFrame();
+                }
             }
         }
 
@@ -90,44 +93,48 @@ namespace HarborMaster.Tests.HarborMaster
         [Fact]
         public void TradingRCForVCPaysAtTheGlobalRateRecordsTheKPIAndRefusesTooLittleRC()
         {
-            CRGlobals.GAME_SERVICE_TYPE = "LOCAL";
-            StartManagers();
-            CDralaviaMasterManager.Instance.AddManager<CKPIManager>("KPIManager");
-            CPlayerManager.Instance.OnDeSerialize(((CSignInResponse)SignIn()).data.game.player);
-            CPlayerManager player = CPlayerManager.Instance;
-            player.AdjustResourceAmount(CRTypes.EResourceType.RC, 3 - player.RC, false, null);
-            int vc = player.VC;
+            GameServer server = GameServer.Start();
+            Environment.SetEnvironmentVariable("http_proxy", server.ProxyUrl);
+            try
+            {
+                StartManagers();
+                CDralaviaMasterManager.Instance.AddManager<CKPIManager>("KPIManager");
+                CSerializedPlayer saved = new CSerializedPlayer();
+                saved.rc = 3;
+                server.SetGame(PaymentTests.RequestUserInfo("device-trade"), "{\"d\":" + saved.ToJSON().ToString() + "}");
+                CPlayerManager.Instance.OnDeSerialize(((CSignInResponse)SignIn()).data.game.player);
+                StartPlaying();
+                CPlayerManager player = CPlayerManager.Instance;
+                int vc = player.VC;
 
-            new CMainGUI().ShowTradeRCToVCDialog();
-            CTradeRCToVCDialog dialog = Opened<CTradeRCToVCDialog>();
-            for (int i = 0; i < 3; i++) dialog.OnGuiButtonReleased(null, "BtnPlus");
-            dialog.OnGuiButtonReleased(null, "BtnYes");
-            EngineLoop.RunFrames(2);
-            Assert.Same(dialog, CLogicManager.Instance.GetLogic<CTradeRCToVCDialog>());
-            Assert.Equal(3, player.RC);
-            Assert.Equal(vc, player.VC);
+                new CMainGUI().ShowTradeRCToVCDialog();
+                CTradeRCToVCDialog dialog = Opened<CTradeRCToVCDialog>();
+                for (int i = 0; i < 3; i++) dialog.OnGuiButtonReleased(null, "BtnPlus");
+                dialog.OnGuiButtonReleased(null, "BtnYes");
+                EngineLoop.RunFrames(2);
+                Assert.Same(dialog, CLogicManager.Instance.GetLogic<CTradeRCToVCDialog>());
+                Assert.Equal(3, player.RC);
+                Assert.Equal(vc, player.VC);
 
-            dialog.OnGuiButtonReleased(null, "BtnMinus");
-            dialog.OnGuiButtonReleased(null, "BtnYes");
-            Assert.Equal(0, player.RC);
-            Assert.Equal(vc + 300, player.VC); // Globals.xml RCExchangeRates/vc = 100
-            Assert.Equal(new[] { (int)CRTypes.EResourceType.VC, (int)CRTypes.EResourceType.RC }, QueuedTradeKPIs());
+                dialog.OnGuiButtonReleased(null, "BtnMinus");
+                dialog.OnGuiButtonReleased(null, "BtnYes");
+                Assert.Equal(0, player.RC);
+                Assert.Equal(vc + 300, player.VC); // Globals.xml RCExchangeRates/vc = 100
+                Assert.True(EngineLoop.RunUntil(() => TradeKPIs(server) == 2, 3000));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("http_proxy", null);
+                server.Stop();
+            }
         }
 
         /// <summary>
-        /// Resource types of the trade KPIs waiting for the game service's next update (the game
-        /// is not playing, so nothing is sent).
+        /// Resource KPIs with the trade reason the game server received.
         /// </summary>
-        private static int[] QueuedTradeKPIs()
+        private static int TradeKPIs(GameServer _server)
         {
-            object queue = typeof(CGameServiceManager).GetField("m_KPIQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CGameServiceManager.Instance);
-            JSONNode kpis = (JSONNode)queue.GetType().GetMethod("BeginSyncTransaction").Invoke(queue, null);
-            List<int> types = new List<int>();
-            for (int i = 0; i < kpis.Count; i++)
-            {
-                if (kpis[i]["d"]["r"].AsInt == (int)KPI.EKPIReason.REASON_TRADE_RC_To_VC) types.Add(kpis[i]["d"]["t"].AsInt);
-            }
-            return types.ToArray();
+            return _server.Kpis.Count(k => JSON.Parse(k.Substring(k.IndexOf(' ') + 1))["d"]["r"].AsInt == (int)KPI.EKPIReason.REASON_TRADE_RC_To_VC);
         }
 
         [Fact]
@@ -135,8 +142,8 @@ namespace HarborMaster.Tests.HarborMaster
         {
             StartManagers();
             InventoryMenuParams.SelectedTab = "Collection";
-            CBoughtItemsDialog dialog = CLogicManager.Instance.AddLogicExclusive<CBoughtItemsDialog>(new CBoughtItemsDialogParams());
-            EngineLoop.RunFrames(2);
+            CLogicManager.Instance.AddLogicExclusive<CBoughtItemsDialog>(new CBoughtItemsDialogParams());
+            CBoughtItemsDialog dialog = Opened<CBoughtItemsDialog>();
 
             dialog.OnGuiButtonReleased(null, "btnOpenInventory");
             Opened<InventoryMenu>();
