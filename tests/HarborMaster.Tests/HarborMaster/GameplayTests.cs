@@ -92,6 +92,7 @@ namespace HarborMaster.Tests.HarborMaster
             m.AddManager<CSollafenLinkAccountProcedureManager>("SollafenLinkAccountProcedureManager");
             m.AddManager<CNewsManager>("NewsManager");
             m.AddManager<CMobileAppTrackingManager>("MobileAppTrackingManager");
+            m.AddManager<CLoadupManager>("LoadupManager");
             CEntityFactory.Instance.LoadXMLData(); // CLoadupManager.BeginLoadup
         }
 
@@ -185,6 +186,7 @@ namespace HarborMaster.Tests.HarborMaster
             CProductionManager.Instance.updatingEnabled = true;
             CGarageManager.Instance.updatingEnabled = true;
             CGameServiceManager.Instance.SetPlayingModeEnabled();
+            EngineLoop.RunFrame();
             return data;
         }
 
@@ -207,9 +209,9 @@ namespace HarborMaster.Tests.HarborMaster
         /// One entity update (stage switches, entity syncs), then the queued changes go to the server
         /// as one "upd" and the test waits until it is stored.
         /// </summary>
-        protected void SyncNow()
+        protected void SyncNow(bool _entityUpdate = true)
         {
-            CEntityManager.Instance.updatingEnabled = true;
+            CEntityManager.Instance.updatingEnabled = _entityUpdate;
             EngineLoop.RunFrame();
             CEntityManager.Instance.updatingEnabled = false;
             int updates = Server.Calls.Count(c => c.Path.EndsWith("gameService.php"));
@@ -217,6 +219,15 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.True(EngineLoop.RunUntil(() => Server.Calls.Count(c => c.Path.EndsWith("gameService.php")) > updates, 3000));
             EngineLoop.RunFrames(2);
             CGameServiceManager.Instance.updatingEnabled = false;
+        }
+
+        /// <summary>
+        /// The KPIs of a type the server stand-in received for this user, their data as sent.
+        /// </summary>
+        protected JSONNode[] Kpis(KPI.EKPIType _type)
+        {
+            return Server.Kpis.Where(k => k.StartsWith(UserId + " ")).Select(k => JSON.Parse(k.Substring(UserId.Length + 1)))
+                .Where(k => k["t"].AsInt == (int)_type).Select(k => k["d"]).ToArray();
         }
 
         /// <summary>
@@ -315,7 +326,8 @@ namespace HarborMaster.Tests.HarborMaster
             entities.SelectEntity(master);
             new CBuildingHUD().OnGuiButtonReleased(null, "BtnRemove");
             EngineLoop.RunFrames(2);
-            Assert.True(CLogicQueueManager.Instance.IsLogicQueuedOrActive<CDialog>());
+            Assert.True(CLogicQueueManager.Instance.IsLogicQueuedOrActive("cannotRemoveBuilding"));
+            Assert.Null(CLogicManager.Instance.GetLogic<CYesNoDialog>());
             Assert.Same(master, entities.GetEntityByUIDOrNull(0));
         }
 
@@ -350,6 +362,40 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(1, placed.CurrentStage);
             Assert.Equal(new SGridPos(12, 12), placed.GridPosition);
             Assert.Equal(new[] { 18, 19, 20, 21 }, KpiTypes().OrderBy(t => t).ToArray()); // entry added/claimed, added from/put into garage
+        }
+
+        [Fact]
+        public void AProducerPaysItsInputMakesItsOutputAndTheClaimStopsAtTheStorageLimit()
+        {
+            CSerializedGame save = Save(100, 10, 0);
+            AddBuilding(save, 1, 40, 1, new SGridPos(6, 6)); // the Sawmill: 1 energy in, 10 wood out, 300 s
+            CSignInData data = LoadHarbour(save);
+            CPlayerManager player = CPlayerManager.Instance;
+
+            // CGameLogic.ReloadGameData after a sign-in whose last update was 2 intervals and 10 s
+            // ago: CEnergySpawner gives one energy per Globals.xml EnergyRegeneration (300 s).
+            data.timeLastUpdate = SRDateTime.Now().Seconds - 610;
+            player.CalculateOfflineProgress(data);
+            Assert.Equal(12, player.Energy);
+
+            // BuildingInfoMenu's production button.
+            CEntityBuilding sawmill = (CEntityBuilding)CEntityManager.Instance.GetEntityByUID(1);
+            CBuildingResourceProducer producer = sawmill.GetProducer<CBuildingResourceProducer>();
+            player.AdjustResourceAmount(CRTypes.EResourceType.WOOD, player.WoodMax - 4, false, null);
+            Assert.True(sawmill.TryStartResourceProduction());
+            Assert.Equal(11, player.Energy);
+            Assert.True(producer.IsRunning);
+
+            // 300 s later it finishes and claims itself: 10 wood, of which 4 fit into the storage.
+            // The claim icon then goes to the MainGUI scene (not written), so production stops there.
+            producer.SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => player.Wood == player.WoodMax);
+            CProductionManager.Instance.updatingEnabled = false;
+            SyncNow(false);
+            JSONNode wood = Kpis(KPI.EKPIType.RESOURCE).Single(k => k["t"].AsInt == (int)CRTypes.EResourceType.WOOD && k["r"].AsInt == (int)KPI.EKPIReason.REASON_PRODUCTION);
+            Assert.Equal(4, wood["d"].AsInt);
+            Assert.Equal(producer.uid, wood["u"].AsInt);
+            Assert.Equal(player.WoodMax, JSON.Parse(Server.GetGame(UserId))["d"]["wd"].AsInt);
         }
     }
 }

@@ -1,0 +1,220 @@
+using System;
+using System.Linq;
+using Dralavia.Logging;
+using Dralavia.Plugins;
+using Dralavia.Plugins.Alvario;
+using GameServerStandIn;
+using HarborMaster.KPI;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+namespace HarborMaster.Tests.HarborMaster
+{
+    /// <summary>
+    /// KPIs, error logging, settings, the account and the external interface with app tracking,
+    /// on CRGameInit's managers against the server stand-in.
+    /// </summary>
+    public class AccountAndServiceTests : HarbourTestBase
+    {
+        /// <summary>
+        /// The loadup's anonymous user info and sign-in; the game service then sends what is queued.
+        /// </summary>
+        private CSignInData SignInAnonymously()
+        {
+            RequestUserInfo(CLoginDataManager.Instance.GetOrCreateDeviceId());
+            CSignInData data = ((CSignInResponse)SignIn()).data;
+            StartPlaying();
+            return data;
+        }
+
+        private static string Form(GameServer.Call _call, string _key)
+        {
+            string value;
+            return _call.Form != null && _call.Form.TryGetValue(_key, out value) ? value : null;
+        }
+
+        [Fact]
+        public void EveryKpiKindIsSerialisedAndSyncedAndAnIncompleteOneIsRefused()
+        {
+            SignInAnonymously();
+            CKPIManager kpis = CKPIManager.Instance;
+            kpis.AddKPI(new CEntityKPI(EKPIType.SHIP_DESTROYED, 7, 500));
+            CGarageEntityKPI garage = new CGarageEntityKPI(EKPIType.GARAGE_ENTRY_CLAIMED, EKPIReason.REASON_BUILDING_CONSTRUCTION, 50);
+            garage.garageEntryUID = 3;
+            garage.entityUID = 9;
+            kpis.AddKPI(garage);
+            kpis.AddKPI(new CCollectionKPI(2));
+            kpis.AddKPI(new CQuestKPI(EKPIType.QUEST_COMPLETED, 11, true));
+            kpis.AddKPI(new CTravelKPI(CRTypes.EWorldLocation.CYPRUS));
+            kpis.AddKPI(new CTravelKPI("friend-1"));
+            kpis.AddKPI(new CLevelupKPI(2));
+            kpis.AddKPI(new CFriendshipLevelupKPI(3));
+            kpis.AddKPI(new CHarborLevelupKPI(1));
+            kpis.AddKPI(new CSimpleKPI(EKPIType.EVB_CLAIMED));
+            // CPlayerManager fills in the resource KPI: type, old value and the difference really made.
+            string rcBefore = CPlayerManager.Instance.RC.ToString();
+            CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.RC, 4, false, new CResourceKPI(EKPIReason.REASON_QUEST));
+            Assert.Throws<AssertionFailedException>(() => kpis.AddKPI(new CResourceKPI(EKPIReason.REASON_QUEST))); // no resource type
+
+            Assert.True(EngineLoop.RunUntil(() => KpiTypes().Length == 11, 3000));
+            Assert.Equal(new[] { 8, 19, 11, 10, 12, 12, 1, 2, 3, 13, 0 }, KpiTypes());
+            Assert.Equal("500", Kpis(EKPIType.SHIP_DESTROYED)[0]["id"].Value);
+            JSONNode claimed = Kpis(EKPIType.GARAGE_ENTRY_CLAIMED)[0];
+            Assert.Equal(new[] { "50", "7", "3", "9" }, new[] { claimed["id"].Value, claimed["r"].Value, claimed["gu"].Value, claimed["u"].Value });
+            Assert.Equal("1", Kpis(EKPIType.QUEST_COMPLETED)[0]["c"].Value);
+            Assert.Equal(new[] { "2", "friend-1" }, Kpis(EKPIType.TRAVEL).Select(k => k["l"] != null ? k["l"].Value : k["r"].Value).ToArray());
+            JSONNode rc = Kpis(EKPIType.RESOURCE)[0];
+            Assert.Equal(new[] { "1", "2", "4", rcBefore }, new[] { rc["t"].Value, rc["r"].Value, rc["d"].Value, rc["o"].Value });
+        }
+
+        [Fact]
+        public void ErrorsAreQueuedAndPostedSignedWithinTheLogLimits()
+        {
+            SignInAnonymously();
+            string userId = UserId;
+            for (int i = 0; i < 7; i++)
+            {
+                CGameServiceHelper.HTTPLogError("error " + i, false);
+            }
+            CGameServiceHelper.HTTPLogError("error 0", false); // already queued
+            CHTTPLogManager.Instance.Started = true; // CLoadupManager, once the user info is in
+
+            // Every 5 s the queue (at most 5 entries) goes to errorLogService.php, which keeps only
+            // signed batches.
+            Assert.True(EngineLoop.RunUntil(() => Server.LogEntries.Count == 5, 300));
+            GameServer.Call post = Server.Calls.Single(c => c.Path.EndsWith("errorLogService.php"));
+            Assert.Equal(CMiscUtils.MD5(Form(post, "msg") + CMiscUtils.Calculate(CHTTPLogManager.NAME)), Form(post, "sum"));
+            JSONNode first = JSON.Parse(Server.LogEntries[0]);
+            Assert.Equal(new[] { "error%200", CRGlobals.BUILD_ID, userId }, new[] { first["d"]["m"].Value, first["d"]["ver"].Value, first["d"]["unr"].Value });
+
+            // After 20 entries the manager stops logging.
+            for (int i = 0; i < 20; i++)
+            {
+                CGameServiceHelper.HTTPLogError("late " + i, true);
+            }
+            Assert.True(EngineLoop.RunUntil(() => Server.LogEntries.Count == 20, 600));
+            EngineLoop.RunFrames(200);
+            Assert.Equal(20, Server.LogEntries.Count);
+        }
+
+        [Fact]
+        public void MutingAndRenamingReachTheAudioAndTheHarbourAndAreSynced()
+        {
+            CSignInData data = SignInAnonymously();
+            CPreferencesManager.Instance.OnDeSerialize(data.game.preferences); // CGameLogic.LoadOwnHarbor
+            CHarborManager.Instance.OnDeSerialize(data.game.harbor);
+            CHarborManager.Instance.updatingEnabled = true;
+            CAudioManager audio = CAudioManager.Instance;
+            Assert.False(audio.GetCategoryMute(AudioCategory.eFx));
+            string renamed = null;
+            CHarborManager.Instance.HarborNameChanged += n => renamed = n;
+
+            // MainGUI SFXBtn, SndBtn and AmbientBtn; ProfileMenu's name dialog (its screen is not written).
+            CPreferencesManager.Instance.SoundMuted = true;
+            CPreferencesManager.Instance.MusicMuted = true;
+            CPreferencesManager.Instance.AmbientMuted = true;
+            CHarborManager.Instance.HarborName = "Seaport";
+
+            Assert.True(audio.GetCategoryMute(AudioCategory.eFx) && audio.GetCategoryMute(AudioCategory.eMusic) && audio.GetCategoryMute(AudioCategory.eAmbient));
+            Assert.Equal("Seaport", renamed);
+            Assert.True(EngineLoop.RunUntil(() => JSON.Parse(Server.GetGame(UserId))["h"]["na"].Value == "Seaport", 3000));
+            JSONNode prefs = JSON.Parse(Server.GetGame(UserId))["x"];
+            Assert.True(prefs["s"].AsBool && prefs["m"].AsBool && prefs["a"].AsBool);
+        }
+
+        [Fact]
+        public void AnAnonymousAccountAsksToBeLinkedAndIsDeleted()
+        {
+            SignInAnonymously();
+            CLoginDataManager login = CLoginDataManager.Instance;
+            login.lastLogin = CLoginDataManager.ELastLogin.ANON;
+
+            // The create-account dialog's input (LoginCreateAccount_Dialog is not written), then the
+            // link procedure: portal login (the project's dummy plug-in) and user_info.php?cmd=link.
+            login.portalUsername = "skipper";
+            login.portalPassword = "s3cret";
+            login.portalEmail = "skipper@mail.example";
+            CSollafenLinkAccountProcedureManager.Instance.BeginLinkProcedure();
+            Assert.True(EngineLoop.RunUntil(() => Server.Calls.Any(c => c.Query.Contains("cmd=link")), 600));
+            GameServer.Call link = Server.Calls.Single(c => c.Query.Contains("cmd=link"));
+            Assert.Equal(login.deviceId, JSON.Parse(Form(link, "p"))["udid"].Value);
+            Assert.Equal(CMiscUtils.MD5(Form(link, "p") + CMiscUtils.Calculate(CAlvarioInteractionManagerImpl.NAME)), Form(link, "s"));
+            // The dummy portal gives no access token, so the server refuses to link: the password is dropped.
+            Assert.True(EngineLoop.RunUntil(() => login.portalPassword == string.Empty, 60));
+
+            // ProfileMenu BtnDelete: an anonymous user confirms with yes.
+            CExternalInterfaceManager.Instance.ProcessDeleteAccount();
+            EngineLoop.RunFrame();
+            CLogicManager.Instance.GetLogic<CYesNoDialog>().OnGuiButtonReleased(null, "BtnYes");
+            Assert.True(EngineLoop.RunUntil(() => login.lastLogin == CLoginDataManager.ELastLogin.NONE, 600));
+            Assert.Contains(Server.Calls, c => c.Query.Contains("cmd=delete"));
+            Assert.Equal(string.Empty, login.portalUsername);
+            Assert.NotEqual(UserId, RequestUserInfo(login.deviceId)); // the server forgot the account
+        }
+
+        [Fact]
+        public void LoggingOutSendsWhatIsQueuedAndClearsTheLoginData()
+        {
+            CRequestUserInfoParams portal = new CRequestUserInfoParams();
+            portal.oauthToken = "token";
+            portal.oauthSecret = "secret";
+            CAsyncResponse response = null;
+            CAlvarioInteractionManager.Instance.delegateUserInfoResponse += r => response = r;
+            CAlvarioInteractionManager.Instance.RequestUserInfo(portal);
+            Assert.True(EngineLoop.RunUntil(() => response != null, 600));
+            CSerializedUserInfo info = ((CRequestUserInfoResponse)response).data;
+            CUserInfoManager.Instance.DeSerialize(info);
+            CAlvarioInteractionManager.Instance.ChangeSessionId(info.sessionId);
+            UserId = info.userId;
+            CSignInData data = ((CSignInResponse)SignIn()).data;
+            StartPlaying();
+            CLoginDataManager login = CLoginDataManager.Instance;
+            login.portalUsername = "skipper";
+            login.portalPassword = "s3cret";
+            login.lastLogin = CLoginDataManager.ELastLogin.SUCCESS;
+            CSerializedPlayer player = (CSerializedPlayer)data.game.player.Clone();
+            player.vc = 77;
+            CGameServiceManager.Instance.SyncPlayerData(player);
+
+            // MainGUI LogoutBtn for a portal user: the logout dialog, yes.
+            Assert.False(CUserInfoManager.Instance.IsAnonymous);
+            CExternalInterfaceManager.Instance.ShowLogoutDialog();
+            EngineLoop.RunFrame();
+            CLogicManager.Instance.GetLogic<CYesNoDialog>().OnGuiButtonReleased(null, "BtnYes");
+            Assert.True(EngineLoop.RunUntil(() => login.lastLogin == CLoginDataManager.ELastLogin.NONE, 600));
+            Assert.Equal(77, JSON.Parse(Server.GetGame(UserId))["d"]["vc"].AsInt);
+            Assert.Equal(EGameServiceState.LOGGING_OUT, CGameServiceManager.Instance.state);
+            Assert.False(login.HasUsernameAndPassword());
+        }
+
+        [Fact]
+        public void TheDeviceIdStaysAndTrackingGetsSignInLevelUpAndPayment()
+        {
+            PlayerPrefs.DeleteKey("RALDARIXMobile_SSID");
+            string deviceId = CExternalInterfaceManager.Instance.GetUniqueDeviceIdentifier();
+            Assert.Equal(128, deviceId.Length); // SHA512 hex
+            Assert.Equal(deviceId, new CExternalInterfaceManagerMobile().GetUniqueDeviceIdentifier());
+            Assert.Equal(deviceId, CLoginDataManager.Instance.GetOrCreateDeviceId());
+
+            MobileAppTrackingPluginWrapper plugin = UnityEngine.Object.FindObjectOfType<MobileAppTrackingPluginWrapper>();
+            SignInAnonymously();
+            CMobileAppTrackingManager.Instance.Track(UserId, false); // CLoadupManager after the sign-in
+            CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.XP, 150, false, new CResourceKPI(EKPIReason.REASON_QUEST));
+            PaymentTests.HandlerReset.Reset();
+            CHMPaymentHandler.Instance.InitPayment();
+            GooglePurchase purchase = new GooglePurchase();
+            purchase.orderId = "order-1";
+            purchase.productId = "rc_package_2";
+            purchase.originalJson = "{\"orderId\":\"order-1\",\"productId\":\"rc_package_2\"}";
+            GoogleIAB.TestPayNextPurchase(purchase); // only the test's own call lets the store pay
+            CHMPaymentHandler.Instance.PurchaseProduct(1);
+
+            Assert.Equal(new[] { "Init", "Track", "LevelUp", "Payment" }, plugin.Calls.Select(c => (string)c[0]).ToArray());
+            Assert.Equal(UserId, plugin.Calls[1][1]);
+            Assert.Equal(1, ((object[])plugin.Calls[2][1])[0]); // levels.xml level 1 at 100 XP
+            Assert.Equal("rc_package_2", ((CMobileAppTrackingPurchaseEvent)((object[])plugin.Calls[3][1])[0]).packageId);
+            PlayerPrefs.DeleteKey(CHMPaymentHandler.PLAYERPREFS_PURCHASE_DATA);
+        }
+    }
+}
