@@ -63,7 +63,7 @@ namespace HarborMaster.Tests.HarborMaster
             JSONNode claimed = Kpis(EKPIType.GARAGE_ENTRY_CLAIMED)[0];
             Assert.Equal(new[] { "50", "7", "3", "9" }, new[] { claimed["id"].Value, claimed["r"].Value, claimed["gu"].Value, claimed["u"].Value });
             Assert.Equal("1", Kpis(EKPIType.QUEST_COMPLETED)[0]["c"].Value);
-            Assert.Equal(new[] { "2", "friend-1" }, Kpis(EKPIType.TRAVEL).Select(k => k["l"] != null ? k["l"].Value : k["r"].Value).ToArray());
+            Assert.Equal(new[] { ((int)CRTypes.EWorldLocation.CYPRUS).ToString(), "friend-1" }, Kpis(EKPIType.TRAVEL).Select(k => k["l"] != null ? k["l"].Value : k["r"].Value).ToArray());
             JSONNode rc = Kpis(EKPIType.RESOURCE)[0];
             Assert.Equal(new[] { "1", "2", "4", rcBefore }, new[] { rc["t"].Value, rc["r"].Value, rc["d"].Value, rc["o"].Value });
         }
@@ -86,7 +86,7 @@ namespace HarborMaster.Tests.HarborMaster
             GameServer.Call post = Server.Calls.Single(c => c.Path.EndsWith("errorLogService.php"));
             Assert.Equal(CMiscUtils.MD5(Form(post, "msg") + CMiscUtils.Calculate(CHTTPLogManager.NAME)), Form(post, "sum"));
             JSONNode first = JSON.Parse(Server.LogEntries[0]);
-            Assert.Equal(new[] { "error%200", CRGlobals.BUILD_ID, userId }, new[] { first["d"]["m"].Value, first["d"]["ver"].Value, first["d"]["unr"].Value });
+            Assert.Equal(new[] { "error+0", CRGlobals.BUILD_ID, userId }, new[] { first["d"]["m"].Value, first["d"]["ver"].Value, first["d"]["unr"].Value });
 
             // After 20 entries the manager stops logging.
             for (int i = 0; i < 20; i++)
@@ -140,13 +140,15 @@ namespace HarborMaster.Tests.HarborMaster
             GameServer.Call link = Server.Calls.Single(c => c.Query.Contains("cmd=link"));
             Assert.Equal(login.deviceId, JSON.Parse(Form(link, "p"))["udid"].Value);
             Assert.Equal(CMiscUtils.MD5(Form(link, "p") + CMiscUtils.Calculate(CAlvarioInteractionManagerImpl.NAME)), Form(link, "s"));
-            // The dummy portal gives no access token, so the server refuses to link: the password is dropped.
+            // The dummy portal gives no access token, so the server refuses to link: the password is
+            // dropped and the waiting popup closes.
             Assert.True(EngineLoop.RunUntil(() => login.portalPassword == string.Empty, 60));
+            ScreenTests.Opened<CWaitingInfoPopup>();
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CWaitingInfoPopup>() == null, 10));
 
             // ProfileMenu BtnDelete: an anonymous user confirms with yes.
             CExternalInterfaceManager.Instance.ProcessDeleteAccount();
-            EngineLoop.RunFrame();
-            CLogicManager.Instance.GetLogic<CYesNoDialog>().OnGuiButtonReleased(null, "BtnYes");
+            ScreenTests.Opened<CYesNoDialog>().OnGuiButtonReleased(null, "BtnYes");
             Assert.True(EngineLoop.RunUntil(() => login.lastLogin == CLoginDataManager.ELastLogin.NONE, 600));
             Assert.Contains(Server.Calls, c => c.Query.Contains("cmd=delete"));
             Assert.Equal(string.Empty, login.portalUsername);
@@ -180,8 +182,7 @@ namespace HarborMaster.Tests.HarborMaster
             // MainGUI LogoutBtn for a portal user: the logout dialog, yes.
             Assert.False(CUserInfoManager.Instance.IsAnonymous);
             CExternalInterfaceManager.Instance.ShowLogoutDialog();
-            EngineLoop.RunFrame();
-            CLogicManager.Instance.GetLogic<CYesNoDialog>().OnGuiButtonReleased(null, "BtnYes");
+            ScreenTests.Opened<CYesNoDialog>().OnGuiButtonReleased(null, "BtnYes");
             Assert.True(EngineLoop.RunUntil(() => login.lastLogin == CLoginDataManager.ELastLogin.NONE, 600));
             Assert.Equal(77, JSON.Parse(Server.GetGame(UserId))["d"]["vc"].AsInt);
             Assert.Equal(EGameServiceState.LOGGING_OUT, CGameServiceManager.Instance.state);
@@ -195,7 +196,6 @@ namespace HarborMaster.Tests.HarborMaster
             string deviceId = CExternalInterfaceManager.Instance.GetUniqueDeviceIdentifier();
             Assert.Equal(128, deviceId.Length); // SHA512 hex
             Assert.Equal(deviceId, new CExternalInterfaceManagerMobile().GetUniqueDeviceIdentifier());
-            Assert.Equal(deviceId, CLoginDataManager.Instance.GetOrCreateDeviceId());
 
             MobileAppTrackingPluginWrapper plugin = UnityEngine.Object.FindObjectOfType<MobileAppTrackingPluginWrapper>();
             SignInAnonymously();

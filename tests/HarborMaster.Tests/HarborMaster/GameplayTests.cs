@@ -16,9 +16,10 @@ namespace HarborMaster.Tests.HarborMaster
     /// <summary>
     /// A harbour on the engine stand-in: CRGameInit's managers, the tile map and entity roots the
     /// "Terrain" scene holds, and the own harbour loaded from the server stand-in's sign-in as
-    /// CGameLogic.LoadOwnHarbor does. The MainGUI scene is not written, so nothing here may show an
-    /// overhead element, progress bar or claim icon: entity updates (CEntityManager.updatingEnabled,
-    /// the switch CGameLogic uses while loading) stay off while a producer with a progress bar runs.
+    /// CGameLogic.LoadOwnHarbor does. The MainGUI scene is not written: an overhead element, progress
+    /// bar or claim icon has nowhere to go, so a job stops where it would show one, and entity updates
+    /// (CEntityManager.updatingEnabled, the switch CGameLogic uses while loading) stay off while a
+    /// producer with a progress bar runs.
     /// </summary>
     public abstract class HarbourTestBase : GameServiceTestBase
     {
@@ -35,15 +36,7 @@ namespace HarborMaster.Tests.HarborMaster
 
         public override void Dispose()
         {
-            // Logics whose scenes are not written never get their screen, and removing them waits for
-            // it; they end in a frame while the managers their OnEnd uses still run.
-            if (CLogicManager.Instance != null)
-            {
-                CLogicQueueManager.Instance.ClearQueue();
-                foreach (CLogic logic in CLogicManager.Instance.LogicList) logic.m_bScreenInit = true;
-                CLogicManager.Instance.RemoveAllLogics();
-                EngineLoop.RunFrame();
-            }
+            ScreenTests.CloseScreens();
             base.Dispose();
             CRGlobals.SOLLAFEN_CONNECTION_ENABLED = true;
             Environment.SetEnvironmentVariable("http_proxy", null);
@@ -51,7 +44,7 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         /// <summary>
-        /// CRGameInit.InitLocalization and StartManager, in their order, without payment and loadup.
+        /// CRGameInit.InitLocalization and StartManager, in their order, without the payment and tween init.
         /// </summary>
         protected static void StartGameManagers()
         {
@@ -93,6 +86,7 @@ namespace HarborMaster.Tests.HarborMaster
             m.AddManager<CNewsManager>("NewsManager");
             m.AddManager<CMobileAppTrackingManager>("MobileAppTrackingManager");
             m.AddManager<CLoadupManager>("LoadupManager");
+            CRPathfindingManager.Instance.AddGridChangedHandler();
             CEntityFactory.Instance.LoadXMLData(); // CLoadupManager.BeginLoadup
         }
 
@@ -117,7 +111,7 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         /// <summary>
-        /// What the "Terrain" scene holds for the grid: a 64 x 128 tk2dTileMap in the x/z plane, land
+        /// What the "Terrain" scene holds for the grid: a 64 x 128 isometric tk2dTileMap in the x/z plane, land
         /// (tile 0, int value 1) in the lower left 32 x 32 tiles and water elsewhere, the highlight root
         /// and the roots of buildings and ships. Then CGameLogic.OnStart's InitTerrain.
         /// </summary>
@@ -128,7 +122,8 @@ namespace HarborMaster.Tests.HarborMaster
             tk2dTileMap map = mapObject.AddComponent<tk2dTileMap>();
             map.width = 64;
             map.height = 128;
-            map.data.tileSize = new Vector3(10f, 10f, 0f);
+            map.data.tileType = tk2dTileMapData.TileType.Isometric;
+            map.data.tileSize = new Vector3(20f, 10f, 0f);
             map.data.tileInfo = new[] { new tk2dRuntime.TileMap.TileInfo { intVal = 1 } };
             for (int x = 0; x < 32; x++)
             {
@@ -154,7 +149,7 @@ namespace HarborMaster.Tests.HarborMaster
         /// LoadOwnHarbor and ReloadGameData. Core managers update except the entity manager; the
         /// game service keeps the changes queued until the test lets them go (SyncNow).
         /// </summary>
-        protected CSignInData LoadHarbour(CSerializedGame _game)
+        protected CSignInData LoadHarbour(CSerializedGame _game, Action _beforeSpawn = null)
         {
             RequestUserInfo("device-" + Guid.NewGuid().ToString("N"));
             Server.SetGame(UserId, _game.ToJSON().ToString());
@@ -178,6 +173,10 @@ namespace HarborMaster.Tests.HarborMaster
             CGarageManagerSerialData garage = new CGarageManagerSerialData();
             garage.entities = data.game.garage;
             CGarageManager.Instance.OnDeSerialize(garage);
+            if (_beforeSpawn != null)
+            {
+                _beforeSpawn();
+            }
             EngineLoop.RunFrame(); // the entities spawn
             CPlayerManager.Instance.SetHarborValuesDirty();
 
@@ -396,6 +395,82 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(4, wood["d"].AsInt);
             Assert.Equal(producer.uid, wood["u"].AsInt);
             Assert.Equal(player.WoodMax, JSON.Parse(Server.GetGame(UserId))["d"]["wd"].AsInt);
+        }
+
+        [Fact]
+        public void AShipComesBackFromItsTripDocksUnloadsAndThenWantsRepairOrWrecking()
+        {
+            CSerializedGame save = Save(100, 10, 0);
+            AddBuilding(save, 1, 10, 1, new SGridPos(20, 30)); // a small cargo pier on the shore
+            CSerializedShip ship = new CSerializedShip();
+            ship.uid = 5;
+            ship.id = 500; // Ships.xml: small cargo ship
+            ship.state = CEntityShip.EState.OFFSHORE;
+            ship.numTravelsDone = 4; // Globals.xml ShipTravelsUntilRepairRequired: 5
+            save.ships.Add(ship);
+            CSerializedProducer trip = new CSerializedProducer();
+            trip.uid = 0;
+            trip.ownerUid = 5;
+            trip.typeId = CEntityFactory.GetTypeId(typeof(COffshoreProducer));
+            trip.state = CRProducerBase.EState.RUNNING;
+            trip.beginTime = SRDateTime.Now().Seconds - 10;
+            trip.duration = 600;
+            trip.userdata2 = (int)CRTypes.EWorldLocation.CYPRUS;
+            save.producers.Add(trip);
+            // What the prefabs hold beyond a placeholder: the ship's model and effects children, the
+            // pier's visit points (berth and approach, on the water).
+            LoadHarbour(save, () =>
+            {
+                CVisual visual = CEntityManager.Instance.GetEntityByUID(5).Visual;
+                new GameObject("Model").transform.parent = visual.transform;
+                new GameObject("EffectsRoot").transform.parent = visual.transform;
+                ((CEntityStationary)CEntityManager.Instance.GetEntityByUID(1)).VisualStationary.visitPoints = new[] { new Vector2(0f, 3f), new Vector2(0f, 6f) };
+            });
+            CEntityShip cargoShip = (CEntityShip)CEntityManager.Instance.GetEntityByUID(5);
+            CEntityDockableBuilding pier = (CEntityDockableBuilding)CEntityManager.Instance.GetEntityByUID(1);
+
+            // The trip ends: the ship brings its destination as cargo and waits on the radar.
+            cargoShip.GetProducer<COffshoreProducer>().SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => cargoShip.IsReadyToEnterHarbor());
+            Assert.Equal(CRTypes.EWorldLocation.CYPRUS, cargoShip.cargo);
+            Assert.True(cargoShip.IsNeedingRepair());
+
+            // The radar's entry: a path through the water to the pier, then the berth. The unloading
+            // button it shows there goes to the MainGUI scene (not written).
+            Assert.True(cargoShip.TryEnterHarbor());
+            CEntityManager.Instance.updatingEnabled = true;
+            Assert.True(EngineLoop.RunUntil(() => cargoShip.state == CEntityShip.EState.READY_FOR_UNLOADING, 3000));
+            CEntityManager.Instance.updatingEnabled = false;
+            Assert.Same(pier, cargoShip.pier);
+            Assert.Equal(pier.GetDockingPosition(), cargoShip.GridPosition);
+
+            // The button pressed: unloading takes Ships.xml's 60 s at the pier's stage efficiency.
+            cargoShip.OnOverheadButtonPressed("shipUnloading");
+            CShipUnloader unloader = cargoShip.GetProducer<CShipUnloader>();
+            Assert.Equal(CEntityShip.EState.UNLOADING, cargoShip.state);
+            Assert.Equal(60, unloader.SecondsForProduction);
+            unloader.SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => cargoShip.state != CEntityShip.EState.UNLOADING);
+            Assert.Equal(CEntityShip.EState.READY_FOR_REPAIR_OR_WRECKING, cargoShip.state);
+            Assert.Equal(CRTypes.EWorldLocation.NONE, cargoShip.cargo);
+        }
+
+        [Fact]
+        public void TheDailyLoginBonusQuestPaysTheRewardOfTheNextLevel()
+        {
+            CSignInData data = LoadHarbour(Save(100, 10, 0));
+            Assert.Equal(-1, data.dailyLoginBonusLevel); // a first sign-in: no bonus claimed yet
+            Assert.Equal(-1, data.timeLastDailyLoginBonusClaimed);
+            CQuestManager.Instance.updatingEnabled = true;
+            CQuestManager.Instance.SetQuestUpdatesEnabled(true);
+
+            // CGameLogic.TriggerDailyLoginBonus's quest. CGameLogic (Terrain scene) would hand in the
+            // level; without it the quest's level stays 0 and it pays level 1 of daily_login_bonus.xml.
+            CQuestManager.Instance.CreateAndAddQuest(CRGlobals.DAILY_LOGIN_BONUS_QUEST_PREFAB_NAME, true);
+            CQuest quest = CQuestManager.Instance.GetActiveQuest(CQuestManager.Instance.GetQuestId(CRGlobals.DAILY_LOGIN_BONUS_QUEST_PREFAB_NAME));
+            Assert.True(EngineLoop.RunUntil(() => quest.RewardCollectable, 30));
+            quest.CollectReward();
+            Assert.Equal(100 + CRStaticDataManager.Instance.GetDailyLoginBonusLevelDesc(1).resourceReward.GetRowByType(CRTypes.EResourceType.VC).amount, CPlayerManager.Instance.VC);
         }
     }
 }
