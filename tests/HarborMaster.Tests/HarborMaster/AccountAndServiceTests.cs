@@ -39,7 +39,7 @@ namespace HarborMaster.Tests.HarborMaster
         {
             SignInAnonymously();
             CKPIManager kpis = CKPIManager.Instance;
-            kpis.AddKPI(new CEntityKPI(EKPIType.SHIP_DESTROYED, 7, 500));
+            kpis.AddKPI(new CEntityKPI(EKPIType.SHIP_DESTROYED, 7, 1000000));
             CGarageEntityKPI garage = new CGarageEntityKPI(EKPIType.GARAGE_ENTRY_CLAIMED, EKPIReason.REASON_BUILDING_CONSTRUCTION, 50);
             garage.garageEntryUID = 3;
             garage.entityUID = 9;
@@ -59,7 +59,7 @@ namespace HarborMaster.Tests.HarborMaster
 
             Assert.True(EngineLoop.RunUntil(() => KpiTypes().Length == 11, 3000));
             Assert.Equal(new[] { 8, 19, 11, 10, 12, 12, 1, 2, 3, 13, 0 }, KpiTypes());
-            Assert.Equal("500", Kpis(EKPIType.SHIP_DESTROYED)[0]["id"].Value);
+            Assert.Equal("1000000", Kpis(EKPIType.SHIP_DESTROYED)[0]["id"].Value);
             JSONNode claimed = Kpis(EKPIType.GARAGE_ENTRY_CLAIMED)[0];
             Assert.Equal(new[] { "50", "7", "3", "9" }, new[] { claimed["id"].Value, claimed["r"].Value, claimed["gu"].Value, claimed["u"].Value });
             Assert.Equal("1", Kpis(EKPIType.QUEST_COMPLETED)[0]["c"].Value);

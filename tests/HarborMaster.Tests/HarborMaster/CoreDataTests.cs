@@ -51,7 +51,7 @@ namespace HarborMaster.Tests.HarborMaster
             CEntityDescriptionStationary pier = CEntityFactory.Instance.GetStationaryDescription(10);
             Assert.Equal(CEntityFactory.GetTypeId(typeof(CEntityCargoPierSmall)), pier.m_ClassId);
             Assert.Equal(100, pier.GetStageResourceCosts(1).GetRowByType(CRTypes.EResourceType.VC).amount);
-            Assert.Equal(CRTypes.EShipSize.SMALL, CEntityFactory.Instance.GetShipDescription(500).size);
+            Assert.Equal(CRTypes.EShipSize.SMALL, CEntityFactory.Instance.GetShipDescription(1000000).size);
             Assert.Equal(3, CInventoryManager.Instance.GetItemsForCollection(1).Count);
 
             Assert.Throws<GameConfigException>(() => CEntityFactory.Instance.AddDescription(pier));
@@ -72,7 +72,7 @@ namespace HarborMaster.Tests.HarborMaster
             game.stationaries.Add(building);
             CSerializedShip ship = new CSerializedShip();
             ship.uid = 8;
-            ship.id = 500;
+            ship.id = 1000000;
             ship.state = CEntityShip.EState.OFFSHORE;
             ship.cargo = CRTypes.EWorldLocation.DENMARK;
             game.ships.Add(ship);

@@ -404,7 +404,7 @@ namespace HarborMaster.Tests.HarborMaster
             AddBuilding(save, 1, 10, 1, new SGridPos(20, 30)); // a small cargo pier on the shore
             CSerializedShip ship = new CSerializedShip();
             ship.uid = 5;
-            ship.id = 500; // Ships.xml: small cargo ship
+            ship.id = 1000000; // Ships.xml: small cargo ship
             ship.state = CEntityShip.EState.OFFSHORE;
             ship.numTravelsDone = 4; // Globals.xml ShipTravelsUntilRepairRequired: 5
             save.ships.Add(ship);
