@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -15,14 +14,14 @@ namespace HarborMaster.Tests.HarborMaster
     {
         public CoreDataTests()
         {
-            MasterReset.Reset();
+            GameServiceTestBase.MasterManagerReset.Reset();
             EngineLoop.Reset();
-            Resources.RootPath = RepoAssets();
+            Resources.RootPath = GameServiceTestBase.RepoAssets();
         }
 
         public void Dispose()
         {
-            MasterReset.Reset();
+            GameServiceTestBase.MasterManagerReset.Reset();
             EngineLoop.Reset();
         }
 
@@ -148,30 +147,12 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.DoesNotContain("s3cret", stored);
             Assert.DoesNotContain("skipper", stored);
 
-            MasterReset.Reset();
+            GameServiceTestBase.MasterManagerReset.Reset();
             CDralaviaMasterManager.Instance.AddManager<CLoginDataManager>("LoginDataManager");
             Assert.True(CLoginDataManager.Instance.HasUsernameAndPassword());
             Assert.Equal("skipper", CLoginDataManager.Instance.portalUsername);
             Assert.Equal("s3cret", CLoginDataManager.Instance.portalPassword);
             Assert.Throws<Exception>(() => CEncryptionUtils.DecryptString("plain text"));
-        }
-
-        private static string RepoAssets([CallerFilePath] string _thisFile = "")
-        {
-            // tests/HarborMaster.Tests/HarborMaster/<file> -> repo root
-            return Path.Combine(Path.GetDirectoryName(_thisFile), "..", "..", "..", "Assets");
-        }
-
-        private sealed class MasterReset : CDralaviaMasterManager
-        {
-            public static void Reset()
-            {
-                if (instance != null)
-                {
-                    instance.DestroyAllManagers();
-                }
-                instance = null;
-            }
         }
     }
 }

@@ -75,13 +75,13 @@ namespace HarborMaster.Tests.HarborMaster
             CGameServiceManager.Instance.SetPlayingModeEnabled();
         }
 
-        private static string RepoAssets([CallerFilePath] string _thisFile = "")
+        internal static string RepoAssets([CallerFilePath] string _thisFile = "")
         {
             // tests/HarborMaster.Tests/HarborMaster/<file> -> repo root
             return Path.Combine(Path.GetDirectoryName(_thisFile), "..", "..", "..", "Assets");
         }
 
-        private sealed class MasterManagerReset : CDralaviaMasterManager
+        internal sealed class MasterManagerReset : CDralaviaMasterManager
         {
             public static void Reset()
             {
