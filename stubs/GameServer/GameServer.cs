@@ -73,6 +73,8 @@ namespace GameServerStandIn
         public string ProxyUrl { get; private set; }
         public bool BreakChecksum { get; set; }
         public string PaymentAnswer { get; set; } = Refused;
+        /// <summary>The harbour (save JSON) a player new to the server starts with; the default saves under Assets when null.</summary>
+        public string NewUserGame { get; set; }
         /// <summary>RC of each payment package id, as the payment backend knows them (set by a test).</summary>
         public Dictionary<string, int> PaymentPackages { get; } = new Dictionary<string, int>();
 
@@ -308,6 +310,7 @@ namespace GameServerStandIn
             {
                 user = GetOrAddUser((m_NextId++).ToString());
                 user.Udid = udid;
+                if (NewUserGame != null) user.Game = (JsonObject)JsonNode.Parse(NewUserGame);
                 if (token != null) MakePortalUser(user, token);
             }
             if (user.Img == null) user.Img = _origin + "/img/avatar_" + user.Id + ".png";

@@ -241,13 +241,16 @@ namespace UnityEngine
         internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, float>> s_Destroys = new List<KeyValuePair<Object, float>>();
-        private static PendingLevel s_PendingLevel;
+        private static readonly Queue<PendingLevel> s_PendingLevels = new Queue<PendingLevel>();
         internal static float s_LevelLoadTime;
         private static bool s_QuitSent;
 
         public static float FrameTime { get; set; } = 1f / 30f;
         public static bool QuitRequested { get; internal set; }
-        internal static bool IsLoadingLevel { get { return s_PendingLevel != null; } }
+        internal static bool IsLoadingLevel { get { return s_PendingLevels.Count > 0; } }
+        /// <summary>Called with a scene's name when it loads, before OnLevelWasLoaded: the host gives the scene's objects here
+        /// (scenes are engine assets and are not written).</summary>
+        public static event Action<string> LevelLoaded;
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }
 
@@ -282,7 +285,7 @@ namespace UnityEngine
             RunCoroutines(true);
             foreach (KeyValuePair<Object, float> d in s_Destroys.ToArray())
                 if (d.Value <= Time.time) { s_Destroys.Remove(d); DestroyNow(d.Key); }
-            if (s_PendingLevel != null) LoadPendingLevel();
+            while (s_PendingLevels.Count > 0) LoadPendingLevel();
             if (QuitRequested && !s_QuitSent)
             {
                 s_QuitSent = true;
@@ -304,7 +307,8 @@ namespace UnityEngine
         public static void Reset()
         {
             s_Destroys.Clear();
-            s_PendingLevel = null;
+            s_PendingLevels.Clear();
+            LevelLoaded = null;
             foreach (GameObject go in s_Objects.ToArray()) if (go.transform.m_Parent == null) DestroyNow(go);
             s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroys.Clear();
             Time.frameCount = 0; Time.deltaTime = 0f; Time.time = 0f; Time.unscaledTime = 0f; Time.unscaledDeltaTime = 0f; Time.realtimeSinceStartup = 0f; Time.timeScale = 1f;
@@ -444,14 +448,13 @@ namespace UnityEngine
         internal static AsyncOperation QueueLevel(string name, int index, bool additive)
         {
             AsyncOperation op = new AsyncOperation();
-            s_PendingLevel = new PendingLevel { Name = name, Index = index, Additive = additive, Op = op };
+            s_PendingLevels.Enqueue(new PendingLevel { Name = name, Index = index, Additive = additive, Op = op });
             return op;
         }
 
         private static void LoadPendingLevel()
         {
-            PendingLevel level = s_PendingLevel;
-            s_PendingLevel = null;
+            PendingLevel level = s_PendingLevels.Dequeue();
             if (!level.Additive)
             {
                 foreach (GameObject go in s_Objects.ToArray())
@@ -462,6 +465,7 @@ namespace UnityEngine
             Application.s_LoadedLevel = level.Index;
             level.Op.progress = 1f;
             level.Op.isDone = true;
+            if (LevelLoaded != null) LevelLoaded(level.Name);
             SendToAll("OnLevelWasLoaded", level.Index, true);
         }
     }

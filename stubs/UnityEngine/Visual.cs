@@ -78,7 +78,9 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; foreach (KeyValuePair<string, object> kv in source.m_Props) m_Props[kv.Key] = kv.Value; renderQueue = source.renderQueue; }
         public Material(string contents) { }
-        public Shader shader { get; set; }
+        private Shader m_Shader;
+        /// <summary>Never null, as in the engine: a material without a shader has a blank one.</summary>
+        public Shader shader { get { return m_Shader ?? (m_Shader = new Shader { name = "" }); } set { m_Shader = value; } }
         public int renderQueue { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }

@@ -20,8 +20,17 @@ public class tk2dBaseSprite : MonoBehaviour
 	// The plug-in's sprites require a MeshFilter and a MeshRenderer on their object.
 	protected void Awake()
 	{
-		if (GetComponent<MeshFilter>() == null) gameObject.AddComponent<MeshFilter>();
+		if (GetComponent<MeshFilter>() == null) gameObject.AddComponent<MeshFilter>().mesh = Quad();
 		if (GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>();
+	}
+
+	// A sprite's mesh is one quad: corners bottom left, bottom right, top left, top right, with their uvs.
+	private static Mesh Quad()
+	{
+		Mesh mesh = new Mesh();
+		mesh.vertices = new[] { new Vector3(0f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(0f, 1f, 0f), new Vector3(1f, 1f, 0f) };
+		mesh.uv = new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
+		return mesh;
 	}
 
 	/// <summary>The sprite's id in its collection; 0 when the name is not there, as in the plug-in.</summary>

@@ -1,3 +1,4 @@
+// SimpleJSON (outside code the game holds in part): written here from its callers in the five parts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

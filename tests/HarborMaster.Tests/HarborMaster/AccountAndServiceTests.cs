@@ -15,7 +15,7 @@ namespace HarborMaster.Tests.HarborMaster
     /// KPIs, error logging, settings, the account and the external interface with app tracking,
     /// on CRGameInit's managers against the server stand-in.
     /// </summary>
-    public class AccountAndServiceTests : HarbourTestBase
+    public class AccountAndServiceTests : HarbourByHandTestBase
     {
         /// <summary>
         /// The loadup's anonymous user info and sign-in; the game service then sends what is queued.

@@ -21,12 +21,12 @@ namespace HarborMaster.Tests.HarborMaster
     /// (CEntityManager.updatingEnabled, the switch CGameLogic uses while loading) stay off while a
     /// producer with a progress bar runs.
     /// </summary>
-    public abstract class HarbourTestBase : GameServiceTestBase
+    public abstract class HarbourByHandTestBase : GameServiceTestBase
     {
         protected readonly GameServer Server;
         protected string UserId;
 
-        protected HarbourTestBase()
+        protected HarbourByHandTestBase()
         {
             Server = GameServer.Start();
             Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
@@ -271,7 +271,7 @@ namespace HarborMaster.Tests.HarborMaster
         }
     }
 
-    public class GameplayTests : HarbourTestBase
+    public class GameplayTests : HarbourByHandTestBase
     {
         [Fact]
         public void ABuildingIsBoughtConstructedAndUpgradedAndTheHarbourMasterStays()

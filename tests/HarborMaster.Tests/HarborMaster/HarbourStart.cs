@@ -1,0 +1,303 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using GameServerStandIn;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+namespace HarborMaster.Tests.HarborMaster
+{
+    /// <summary>
+    /// The engine scenes' objects, given when the engine stand-in loads a scene (scenes are engine
+    /// assets and are not written): each GUI scene's screen with the elements its logic looks up,
+    /// and the Terrain scene's roots and tile map.
+    /// </summary>
+    internal static class Scenes
+    {
+        /// <summary>
+        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d).
+        /// </summary>
+        private static readonly Dictionary<string, string[]> s_Screens = new Dictionary<string, string[]>
+        {
+            { "LoadingScreen", new[] { "ProgressBarBG:CGuiImageSliced", "ProgressBar:CGuiImageSliced" } },
+            { "TitleScreen", new[] { "BtnLogin:CGuiButton", "BtnPlayAnon:CGuiButton" } },
+            { "MainGUI", new[] { "QuestArea:CGuiQuestList", "QuestArea/BtnQuestTemplate:CQuestButton", "QuestArea/BtnQuestTemplate/Button:CGuiButton",
+                "QuestArea/BtnQuestTemplate/ImgIconDone:CGuiImage", "QuestArea/BtnQuestTemplate/QuestGiverPortrait_01:CGuiImage", "QuestArea/BtnQuestTemplate/QuestBubble:CGuiImageSliced",
+                "QuestArea/BtnQuestTemplate/TxQuestBubble:CGuiTextBox", "QuestArea/BtnQuestTemplate/QuestGiverBg:CGuiElement+Animation", "QuestArea/BtnQuestTemplate/Shine:CGuiElement+Animation", "QuestArea/QuestListRoot:CRShopList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3", "QuestArea/BtnArrowUp:CGuiButton", "QuestArea/BtnArrowDown:CGuiButton",
+                "GuiButton_Inventory:CGuiButton", "GuiButton_Inventory/BullsEye_active:CGuiImage",
+                "GuiButton_Achievments:CGuiButton", "GuiButton_Achievments/BullsEye_active:CGuiImage", "TB_PlayerLevel:CGuiTextBox", "TB_PlayerFPLevel:CGuiTextBox", "SettingsBg:CGuiImageSliced",
+                "StartPos:CGuiElement", "TargetPos:CGuiElement", "GuiElement_RadarActive:CGuiElement", "Lvl_PlayerInfo:CGuiElement",
+                "Fillbar_XP:CGuiImage", "FP_PlayerInfo:CGuiElement", "Fillbar_PlayerFP:CGuiImage", "Energy_PlayerInfo:CGuiElement",
+                "Fillbar_Energy:CGuiImage", "TB_EnergyTime:CGuiTextBox", "FP_Energy_PlayerInfo:CGuiElement", "Fillbar_FPEnergy:CGuiImage",
+                "TB_FPEnergy:CGuiTextBox", "TB_PlayerFP:CGuiTextBox", "TB_PlayerXP:CGuiTextBox", "TB_RC:CGuiTextBox", "TB_VC:CGuiTextBox",
+                "TB_Energy:CGuiTextBox", "TB_Wood:CGuiTextBox", "TB_Coal:CGuiTextBox", "TB_Ore:CGuiTextBox", "TB_Oil:CGuiTextBox",
+                "RootClaimIcons:CGuiElement", "RootClaimIconsFront:CGuiElement", "RootOverheadButtons:CGuiElement", "RootOverheadProgressBars:CGuiElement",
+                "FriendsList:CGuiFriendsList|m_ArrowLeftGameObject=FriendsList/ArrowLeft|m_iNumElementsHorizontal=5|m_NumElementsPerPage=5", "FriendsList/ArrowLeft:CGuiButton", "FriendActions:CGuiElement", "FriendActions/ButtonsRoot:CGuiElement",
+                "FriendActions/ButtonsRoot/GuiButton_Visit:CGuiButton", "FriendActions/ButtonsRoot/GuiButton_Remove:CGuiButton", "SocialElements:CGuiElement", "SocialElements/socialElementsBg:CGuiImageSliced",
+                "HarborTitleBg:CGuiElement", "TB_Testmode:CGuiTextBox", "GuiTextBox_invite:CGuiTextBox", "ImgAvatar:CGuiImage",
+                "ActionElements:CGuiElement", "Profile:CGuiElement", "SettingsElement:CGuiElement", "SettingsElement/AmbientButton:CGuiButton",
+                "SettingsElement/SndButton:CGuiButton", "SettingsElement/SFXButton:CGuiButton", "MOBILESettingsElement:CGuiElement" } },
+            { "BuildingHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonOK:CGuiButton", "ButtonInventory:CGuiButton", "ButtonRemove:CGuiButton" } },
+            { "BuildingConstructionHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonConstruct:CGuiButton", "GuiImageEnergyCost:CGuiElement" } },
+            { "ForeignHarborGUI", new string[0] },
+            { "ShopMenu", new[] { "TB_HarborShopTitel:CGuiTextBox", "TabProduction:CGuiShopTab+CGuiElement|ShopList=TabProduction/List|RootElement=TabProduction|CategoryName=production|CategoryButton=TabProduction/BtnTab",
+                "TabProduction/BtnTab:CGuiButton", "TabProduction/List:CGuiList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=6" } },
+            { "MessageHUD", new[] { "TB_Message:CGuiTextBox" } },
+            { "MessageHUDExtended", new[] { "MessageAnchor:CGuiElement", "AchievementObject:CGuiElement", "AchievementObject/tbHEADLINE:CGuiTextBox",
+                "AchievementObject/TB_Message:CGuiTextBox", "MessageObject:CGuiElement", "MessageObject/tbHEADLINE:CGuiTextBox", "MessageObject/TB_Message:CGuiTextBox" } },
+        };
+
+        /// <summary>
+        /// Gives the loaded scene's objects, if the scene is one of those the tests know.
+        /// </summary>
+        internal static void Give(string _scene)
+        {
+            string[] elements;
+            if (_scene == "Terrain")
+            {
+                Terrain();
+            }
+            else if (s_Screens.TryGetValue(_scene, out elements))
+            {
+                Screen(_scene, elements);
+            }
+        }
+
+        /// <summary>
+        /// A GUI scene's screen object with its elements; the screen attaches to its logic on Start.
+        /// </summary>
+        internal static GameObject Screen(string _scene, params string[] _elements)
+        {
+            GameObject screen = new GameObject(_scene);
+            SetField(screen.AddComponent<CGuiScreen>(), "m_SceneName", _scene);
+            List<KeyValuePair<GameObject, string>> links = new List<KeyValuePair<GameObject, string>>();
+            foreach (string element in _elements)
+            {
+                string[] parts = element.Split('|');
+                string[] nameAndTypes = parts[0].Split(':');
+                string[] path = nameAndTypes[0].Split('/');
+                GameObject go = new GameObject(path[path.Length - 1]);
+                go.transform.parent = path.Length > 1 ? Find(screen, nameAndTypes[0].Substring(0, nameAndTypes[0].LastIndexOf('/'))).transform : screen.transform;
+                foreach (string type in nameAndTypes[1].Split('+'))
+                {
+                    go.AddComponent(ElementType(type));
+                }
+                // An image draws a sprite of a (blank) sprite collection.
+                if (go.GetComponent<CGuiImage>() != null && go.GetComponent<tk2dBaseSprite>() == null)
+                {
+                    go.AddComponent<tk2dSprite>();
+                }
+                if (go.GetComponent<tk2dBaseSprite>() != null)
+                {
+                    go.GetComponent<tk2dBaseSprite>().collection = new GameObject("SpriteCollection").AddComponent<tk2dSpriteCollectionData>();
+                }
+                for (int i = 1; i < parts.Length; i++)
+                {
+                    links.Add(new KeyValuePair<GameObject, string>(go, parts[i]));
+                }
+            }
+            // "|m_Field=Value": a field of the element's first component, a number or another scene object's path.
+            foreach (KeyValuePair<GameObject, string> link in links)
+            {
+                string[] fieldAndPath = link.Value.Split('=');
+                Component owner = link.Key.GetComponents<Component>()[1];
+                FieldInfo field = Field(owner.GetType(), fieldAndPath[0]);
+                if (field.FieldType.IsPrimitive || field.FieldType == typeof(string))
+                {
+                    field.SetValue(owner, Convert.ChangeType(fieldAndPath[1], field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                    continue;
+                }
+                GameObject target = Find(screen, fieldAndPath[1]);
+                field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(field.FieldType));
+            }
+            return screen;
+        }
+
+        private static GameObject Find(GameObject _screen, string _path)
+        {
+            Transform t = _screen.transform;
+            foreach (string name in _path.Split('/'))
+            {
+                t = CUnityUtils.FindGameObject(t.gameObject, name).transform;
+            }
+            return t.gameObject;
+        }
+
+        private static FieldInfo Field(Type _type, string _name)
+        {
+            for (Type t = _type; t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(_name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (f != null) return f;
+            }
+            throw new ArgumentException(_name);
+        }
+
+        internal static void SetField(object _owner, string _name, object _value)
+        {
+            Field(_owner.GetType(), _name).SetValue(_owner, _value);
+        }
+
+        private static Type ElementType(string _name)
+        {
+            return typeof(CGuiElement).Assembly.GetTypes().Concat(typeof(CMainGUI).Assembly.GetTypes()).Concat(typeof(tk2dSprite).Assembly.GetTypes()).Concat(typeof(Animation).Assembly.GetTypes())
+                .First(t => t.Name == _name && typeof(Component).IsAssignableFrom(t));
+        }
+
+        /// <summary>
+        /// The Terrain scene: the roots of ships, buildings and water, the grid decorations, the
+        /// camera under its iso-rotated root, and a 64 x 128 isometric tile map in the x/z plane with land (tile 0, int value 1)
+        /// in the lower left 32 x 32 tiles and water elsewhere.
+        /// </summary>
+        private static void Terrain()
+        {
+            foreach (string root in new[] { "SceneRoot_Terrain", "Ships", "Buildings", "WaterRoot", "HighlightRectangles" })
+            {
+                new GameObject(root);
+            }
+            for (int i = 1; i < 12; i++)
+            {
+                new GameObject("DecorationBeforeLvl" + i);
+            }
+            GameObject camRoot = new GameObject("CamRoot");
+            GameObject camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.parent = camRoot.transform;
+            camera.AddComponent<Camera>();
+            camRoot.transform.rotation = CRGlobals.ISO_ROTATION_QUAT;
+            GameObject mapObject = new GameObject("TileMap");
+            mapObject.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
+            mapObject.transform.position = new Vector3(1555f, 0f, 3681f); // tile (10, 10) at the screen's centre
+            tk2dTileMap map = mapObject.AddComponent<tk2dTileMap>();
+            map.width = 64;
+            map.height = 128;
+            map.data.tileType = tk2dTileMapData.TileType.Isometric;
+            map.data.tileSize = new Vector3(20f, 10f, 0f);
+            map.data.tileInfo = new[] { new tk2dRuntime.TileMap.TileInfo { intVal = 1 } };
+            for (int x = 0; x < 32; x++)
+            {
+                for (int y = 0; y < 32; y++)
+                {
+                    map.SetTile(x, y, 0, 0);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// The program from its start: a GameObject carrying CRGameInit, the engine scenes' objects
+    /// given as each scene loads, the game server stand-in reached through http_proxy, the title
+    /// screen's BtnPlayAnon, then the loadup and CGameLogic bringing up the harbour that the
+    /// server holds for the new player (Save, when set).
+    /// </summary>
+    public abstract class HarbourTestBase : GameServiceTestBase
+    {
+        protected readonly GameServer Server;
+        protected string UserId;
+
+        protected HarbourTestBase()
+        {
+            Server = GameServer.Start();
+            Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
+            EngineLoop.LevelLoaded += Scenes.Give;
+            PlayerPrefs.DeleteKey(CLoginDataManager.PLAYERPREFS_KEY_LAST_LOGIN);
+        }
+
+        public override void Dispose()
+        {
+            ScreenTests.CloseScreens();
+            base.Dispose();
+            Environment.SetEnvironmentVariable("http_proxy", null);
+            Server.Stop();
+        }
+
+        /// <summary>
+        /// Starts the program and plays anonymously; returns once the harbour is up
+        /// (HandleLoadupAfterSignInComplete ran). _save, if given, is the new player's harbour on the server.
+        /// </summary>
+        protected CGameLogic StartHarbour(CSerializedGame _save = null)
+        {
+            if (_save != null)
+            {
+                Server.NewUserGame = _save.ToJSON().ToString();
+            }
+            new GameObject("GameInit").AddComponent<CRGameInit>();
+            CTitleScreen title = null;
+            Assert.True(EngineLoop.RunUntil(() => (title = CLogicManager.Instance.GetLogic<CTitleScreen>()) != null && title.m_bStarted, 30));
+            title.OnGuiButtonReleased(null, "BtnPlayAnon");
+            Assert.True(EngineLoop.RunUntil(() => CGameLogic.currentInstance != null && CGameLogic.currentInstance.LoadupAfterSignInComplete, 3000));
+            Assert.Null(CLogicManager.Instance.GetLogic<CErrorScreenLogic>());
+            UserId = CUserInfoManager.Instance.userId;
+            return CGameLogic.currentInstance;
+        }
+
+        /// <summary>
+        /// The GUI logic of type T once it has started with its screen.
+        /// </summary>
+        protected static T Started<T>() where T : CLogicGui
+        {
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<T>() != null && CLogicManager.Instance.GetLogic<T>().m_bStarted, 30));
+            return CLogicManager.Instance.GetLogic<T>();
+        }
+
+        /// <summary>
+        /// The player presses the button named _button on _logic's screen: its handler gets the button's event.
+        /// </summary>
+        protected static void Press(CLogicGui _logic, string _button)
+        {
+            CGuiButton button = _logic.FindElement<CGuiButton>(_button);
+            Assert.NotNull(button);
+            _logic.OnGuiButtonReleased(button, button.EventIdentifier);
+            EngineLoop.RunFrame();
+        }
+
+        /// <summary>
+        /// Runs frames until _done holds: producers advance once per second of real time
+        /// (CProductionManager steps when SRDateTime.Now changes).
+        /// </summary>
+        protected static void RunUntil(Func<bool> _done)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!_done() && clock.Elapsed.TotalSeconds < 10)
+            {
+                EngineLoop.RunFrame();
+                Thread.Sleep(20);
+            }
+            Assert.True(_done());
+        }
+
+        /// <summary>
+        /// The KPI types the server stand-in received for this user, in order.
+        /// </summary>
+        protected int[] KpiTypes()
+        {
+            return Server.Kpis.Where(k => k.StartsWith(UserId + " ")).Select(k => JSON.Parse(k.Substring(UserId.Length + 1))["t"].AsInt).ToArray();
+        }
+
+        protected static CSerializedGame Save(int _vc, int _energy, int _xp)
+        {
+            CSerializedGame game = new CSerializedGame();
+            game.player.vc = _vc;
+            game.player.energy = _energy;
+            game.player.xp = _xp;
+            game.harbor.harborName = "Home";
+            AddBuilding(game, 0, 1, 1, new SGridPos(2, 2)); // the harbour master at stage 1
+            return game;
+        }
+
+        protected static CSerializedStationary AddBuilding(CSerializedGame _game, int _uid, int _id, int _stage, SGridPos _pos)
+        {
+            CSerializedStationary building = new CSerializedStationary();
+            building.uid = _uid;
+            building.id = _id;
+            building.stage = _stage;
+            building.gridPos = _pos;
+            _game.stationaries.Add(building);
+            return building;
+        }
+    }
+}
