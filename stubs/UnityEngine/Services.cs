@@ -259,49 +259,94 @@ namespace UnityEngine
     }
 
     /// <summary>Builds a GameObject template from a .prefab placeholder: "component TypeName" lines, indented "member = value" lines under them
-    /// (string, int, float, bool, enum; an asset-typed member takes the asset's resource path).</summary>
+    /// (string, int, float, bool, enum; Vector2/Vector3 as "x, y[, z]"; an array as its elements separated by ";"; an asset-typed member takes the
+    /// asset's resource path; a GameObject- or component-typed member names an object of the prefab by its child path, "." for the root),
+    /// and "child Name" lines: a named child object, holding the component and child lines indented under it.</summary>
     internal static class Prefab
     {
         internal static GameObject Build(string file)
         {
             GameObject go = new GameObject(Path.GetFileNameWithoutExtension(file), true);
+            List<KeyValuePair<int, GameObject>> open = new List<KeyValuePair<int, GameObject>>(); // child lines by their indentation
+            List<Action> links = new List<Action>(); // members naming objects of the prefab, set once all are built
             Component current = null;
             foreach (string raw in File.ReadAllLines(file))
             {
                 string line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
-                if (line.StartsWith("component "))
+                int indent = raw.Length - raw.TrimStart().Length;
+                if (line.StartsWith("component ") || line.StartsWith("child "))
                 {
+                    while (open.Count > 0 && open[open.Count - 1].Key >= indent) open.RemoveAt(open.Count - 1);
+                    GameObject owner = open.Count > 0 ? open[open.Count - 1].Value : go;
+                    if (line.StartsWith("child "))
+                    {
+                        GameObject child = new GameObject(line.Substring(6).Trim(), true);
+                        child.transform.m_Parent = owner.transform;
+                        owner.transform.m_Children.Add(child.transform);
+                        open.Add(new KeyValuePair<int, GameObject>(indent, child));
+                        current = null;
+                        continue;
+                    }
                     string typeName = line.Substring(10).Trim();
                     Type t = Messages.FindType(typeName);
                     if (t == null) throw new InvalidOperationException(file + ": no component type " + typeName);
-                    current = go.GetComponent(t) is Transform ? go.transform : go.AddComponent(t);
+                    current = owner.GetComponent(t) is Transform ? owner.transform : owner.AddComponent(t);
                     continue;
                 }
                 int eq = line.IndexOf('=');
                 if (current == null || eq < 0) throw new InvalidOperationException(file + ": cannot read line '" + raw + "'");
-                SetMember(current, line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim());
+                SetMember(current, line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim(), go, links);
             }
+            foreach (Action link in links) link();
             return go;
         }
 
-        private static void SetMember(object target, string member, string text)
+        private static void SetMember(object target, string member, string text, GameObject root, List<Action> links)
         {
             const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
                 System.Reflection.FieldInfo f = t.GetField(member, flags | System.Reflection.BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, Parse(f.FieldType, text)); return; }
-                System.Reflection.PropertyInfo p = t.GetProperty(member, flags | System.Reflection.BindingFlags.DeclaredOnly);
-                if (p != null && p.CanWrite) { p.SetValue(target, Parse(p.PropertyType, text)); return; }
+                System.Reflection.PropertyInfo p = f == null ? t.GetProperty(member, flags | System.Reflection.BindingFlags.DeclaredOnly) : null;
+                if (f == null && (p == null || !p.CanWrite)) continue;
+                Type type = f != null ? f.FieldType : p.PropertyType;
+                Action<object> set = v => { if (f != null) f.SetValue(target, v); else p.SetValue(target, v); };
+                if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) links.Add(() => set(Find(root, text, type)));
+                else set(Parse(type, text));
+                return;
             }
             throw new InvalidOperationException("no field or property " + member + " on " + target.GetType().Name);
+        }
+
+        private static object Find(GameObject root, string path, Type type)
+        {
+            Transform t = root.transform;
+            if (path != ".")
+                foreach (string name in path.Split('/'))
+                {
+                    t = t.m_Children.FirstOrDefault(c => c.m_GameObject.name == name);
+                    if (t == null) throw new InvalidOperationException(root.name + ": no object " + path);
+                }
+            return type == typeof(GameObject) ? (object)t.gameObject : t.GetComponent(type);
         }
 
         private static object Parse(Type type, string text)
         {
             if (type == typeof(string)) return text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"' ? text.Substring(1, text.Length - 2) : text;
             if (type.IsEnum) return Enum.Parse(type, text, true);
+            if (type.IsArray)
+            {
+                string[] items = text.Length == 0 ? new string[0] : text.Split(';');
+                Array a = Array.CreateInstance(type.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++) a.SetValue(Parse(type.GetElementType(), items[i].Trim()), i);
+                return a;
+            }
+            if (type == typeof(Vector2) || type == typeof(Vector3))
+            {
+                float[] v = text.Split(',').Select(x => float.Parse(x.Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                return type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v[2]);
+            }
             if (typeof(Object).IsAssignableFrom(type)) return Resources.Load(Parse(typeof(string), text).ToString(), type);
             if (typeof(Object).IsAssignableFrom(type)) return Resources.Load(text, type); // an asset reference (e.g. a TextAsset), named by its resource path
             return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
