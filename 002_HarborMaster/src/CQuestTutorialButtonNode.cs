@@ -1,9 +1,9 @@
 /// <summary>
-/// The tutorial's button lock: the names of the GUI buttons that stay usable while a tutorial step
-/// locks the GUI (CQuestTutorialWaitForBuildingRemoved.ButtonAllowed). The scenes that name them are
-/// engine assets and are not written here, so the list is empty.
+/// The tutorial's button lock: the GUI buttons that stay usable while a tutorial step locks the GUI
+/// (CQuestTutorialWaitForBuildingRemoved.ButtonAllowed), so that a dialog can still be closed: the
+/// dialog's buttons that CDialog looks up.
 /// </summary>
 public class CQuestTutorialButtonNode
 {
-	public static string[] AlwaysAllowedButtons = new string[0];
+	public static string[] AlwaysAllowedButtons = new string[] { "GuiButton_Ok", "GuiButton_CloseBg" };
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Dralavia.Http;
 using Dralavia.Logging;
 using Dralavia.Plugins;
 using Dralavia.Plugins.Alvario;
@@ -12,10 +13,120 @@ using Xunit;
 namespace HarborMaster.Tests.HarborMaster
 {
     /// <summary>
+    /// CRGameInit's managers against the server stand-in, for the service jobs that need no harbour.
+    /// </summary>
+    public abstract class ServiceTestBase : GameServiceTestBase
+    {
+        protected readonly GameServer Server;
+        protected string UserId;
+
+        protected ServiceTestBase()
+        {
+            Server = GameServer.Start();
+            Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
+            CRGlobals.SOLLAFEN_CONNECTION_ENABLED = false; // the code's own switch: CDummySollafenPluginWrapper
+            StartGameManagers();
+        }
+
+        public override void Dispose()
+        {
+            ScreenTests.CloseScreens();
+            base.Dispose();
+            CRGlobals.SOLLAFEN_CONNECTION_ENABLED = true;
+            Environment.SetEnvironmentVariable("http_proxy", null);
+            Server.Stop();
+        }
+
+        /// <summary>
+        /// CRGameInit.InitLocalization and StartManager, in their order, without the payment and tween init.
+        /// </summary>
+        protected static void StartGameManagers()
+        {
+            CDralaviaMasterManager m = CDralaviaMasterManager.Instance;
+            m.AddManager<CLanguageManager>("LanguageManager");
+            CLanguageManager.Instance.Init();
+            m.AddManager<CInputManager>("InputManager");
+            m.AddManager<CAudioManager>("AudioManager").SetMuteAllCategories(true);
+            CGuiManager.PreventGuiScalingOnResolutionChange = true;
+            m.AddManager<CGuiManager>("GuiManager");
+            m.AddManager<CLogicManager>("LogicManager");
+            m.AddManager<CLogicQueueManager>("LogicQueueManager");
+            m.AddManager<CHTTPLogManager>("HTTPLogManager");
+            m.AddManager<CRStaticDataManager>("StaticDataManager");
+            m.AddManager<CEntityFactory>("EntityFactory");
+            m.AddManager<CEntityManager>("EntityManager");
+            m.AddManager<CProductionManager>("ProductionManager");
+            m.AddManager<CRPathfindingManager>("PathfindingManager");
+            m.AddManager<CHttpRequestManager2>("HttpRequestManager2");
+            m.AddManager<CPreferencesManager>("PreferencesManager");
+            m.AddManager<CHarborManager>("HarborManager");
+            m.AddManager<CVisitManager>("VisitManager");
+            m.AddManager<CPlayerManager>("PlayerManager");
+            m.AddManager<CWorldManager>("WorldManager");
+            m.AddManager<CInventoryManager>("InventoryManager");
+            m.AddManager<CGarageManager>("GarageManager");
+            CExternalInterfaceManager.AddManager();
+            CAlvarioInteractionManager.AddManager();
+            m.AddManager<CUserInfoManager>("UserInfoManager");
+            m.AddManager<CFriendsManager>("FriendManager");
+            m.AddManager<CGameServiceManager>("GameServiceManager");
+            m.AddManager<CKPIManager>("KPIManager");
+            m.AddManager<CQuestManager>("QuestManager");
+            m.AddManager<CAchievementManager>("AchievementManager");
+            m.AddManager<CStatisticsManager>("StatisticsManager");
+            m.AddManager<CLoginDataManager>("LoginDataManager");
+            m.AddManager<CSollafenManager>("SollafenManager");
+            m.AddManager<CSollafenLinkAccountProcedureManager>("SollafenLinkAccountProcedureManager");
+            m.AddManager<CNewsManager>("NewsManager");
+            m.AddManager<CMobileAppTrackingManager>("MobileAppTrackingManager");
+            m.AddManager<CLoadupManager>("LoadupManager");
+            CRPathfindingManager.Instance.AddGridChangedHandler();
+            CEntityFactory.Instance.LoadXMLData(); // CLoadupManager.BeginLoadup
+        }
+
+        /// <summary>
+        /// The loadup's user_info request for this device; the session id goes to the interaction manager.
+        /// </summary>
+        protected string RequestUserInfo(string _udid)
+        {
+            CRequestUserInfoParams p = new CRequestUserInfoParams();
+            p.deviceId = _udid;
+            CAsyncResponse response = null;
+            Action<CAsyncResponse> onUserInfo = r => response = r;
+            CAlvarioInteractionManager.Instance.delegateUserInfoResponse += onUserInfo;
+            CAlvarioInteractionManager.Instance.RequestUserInfo(p);
+            Assert.True(EngineLoop.RunUntil(() => response != null, 600));
+            CAlvarioInteractionManager.Instance.delegateUserInfoResponse -= onUserInfo;
+            CSerializedUserInfo info = ((CRequestUserInfoResponse)response).data;
+            CUserInfoManager.Instance.DeSerialize(info);
+            CAlvarioInteractionManager.Instance.ChangeSessionId(info.sessionId);
+            UserId = info.userId;
+            return UserId;
+        }
+
+        /// <summary>
+        /// The KPIs of a type the server stand-in received for this user, their data as sent.
+        /// </summary>
+        protected JSONNode[] Kpis(KPI.EKPIType _type)
+        {
+            return Server.Kpis.Where(k => k.StartsWith(UserId + " ")).Select(k => JSON.Parse(k.Substring(UserId.Length + 1)))
+                .Where(k => k["t"].AsInt == (int)_type).Select(k => k["d"]).ToArray();
+        }
+
+        /// <summary>
+        /// The KPI types the server stand-in received for this user, in order.
+        /// </summary>
+        protected int[] KpiTypes()
+        {
+            return Server.Kpis.Where(k => k.StartsWith(UserId + " ")).Select(k => JSON.Parse(k.Substring(UserId.Length + 1))["t"].AsInt).ToArray();
+        }
+    }
+
+    /// <summary>
     /// KPIs, error logging, settings, the account and the external interface with app tracking,
     /// on CRGameInit's managers against the server stand-in.
     /// </summary>
-    public class AccountAndServiceTests : HarbourByHandTestBase
+    public class AccountAndServiceTests : ServiceTestBase
     {
         /// <summary>
         /// The loadup's anonymous user info and sign-in; the game service then sends what is queued.

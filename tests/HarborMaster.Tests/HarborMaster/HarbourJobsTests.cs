@@ -18,11 +18,13 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.NotNull(CEntityManager.Instance.HarborMasterOffice);
 
             // MainGUI BtnBuild, then the shop's template buttons: the wood storage needs level 2.
-            CMainGUI.currentInstance.OnGuiButtonReleased(null, "BtnBuild");
+            Press(CMainGUI.currentInstance, "BtnBuild");
             CGuiShopMenu shop = Started<CGuiShopMenu>();
             Press(shop, "BtnShop_20");
-            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CDialog>() != null, 30));
-            Assert.Equal("LevelTooLow", CLogicManager.Instance.GetLogic<CDialog>().Identifier);
+            CDialog refused = Started<CDialog>();
+            Assert.Equal("LevelTooLow", refused.Identifier);
+            Press(refused, "GuiButton_Ok");
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CDialog>() == null, 30));
             Assert.Equal(800, player.VC);
 
             Press(shop, "BtnShop_40");
@@ -36,7 +38,7 @@ namespace HarborMaster.Tests.HarborMaster
             // Stage 0 upgrades itself to stage 1; its progress bar shows over it until the 90 s are over.
             RunUntil(() => sawmill.IsDuringConstruction());
             EngineLoop.RunFrames(2);
-            Assert.NotEmpty(CMainGUI.currentInstance.FindElement("RootOverheadProgressBars").GetComponentsInChildren<CGuiTimeprogressBar>());
+            Assert.NotEmpty(CMainGUI.currentInstance.FindElement("RootOverheadProgressBars").GetComponentsInChildren<global::MelveLio.CGuiTimeProgressBar>());
             int xp = player.XP;
             sawmill.GetProducer<CRBuildingUpdgrader>().SetTimeRemain(SRTimeSpan.Zero);
             RunUntil(() => sawmill.CurrentStage == 1);

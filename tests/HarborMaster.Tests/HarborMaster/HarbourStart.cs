@@ -39,11 +39,13 @@ namespace HarborMaster.Tests.HarborMaster
                 "FriendsList:CGuiFriendsList|m_ArrowLeftGameObject=FriendsList/ArrowLeft|m_iNumElementsHorizontal=5|m_NumElementsPerPage=5", "FriendsList/ArrowLeft:CGuiButton", "FriendActions:CGuiElement", "FriendActions/ButtonsRoot:CGuiElement",
                 "FriendActions/ButtonsRoot/GuiButton_Visit:CGuiButton", "FriendActions/ButtonsRoot/GuiButton_Remove:CGuiButton", "SocialElements:CGuiElement", "SocialElements/socialElementsBg:CGuiImageSliced",
                 "HarborTitleBg:CGuiElement", "TB_Testmode:CGuiTextBox", "GuiTextBox_invite:CGuiTextBox", "ImgAvatar:CGuiImage",
-                "ActionElements:CGuiElement", "Profile:CGuiElement", "SettingsElement:CGuiElement", "SettingsElement/AmbientButton:CGuiButton",
+                "ActionElements:CGuiElement", "ActionElements/BtnBuild:CGuiButton", "Profile:CGuiElement", "SettingsElement:CGuiElement", "SettingsElement/AmbientButton:CGuiButton",
                 "SettingsElement/SndButton:CGuiButton", "SettingsElement/SFXButton:CGuiButton", "MOBILESettingsElement:CGuiElement" } },
-            { "BuildingHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonOK:CGuiButton", "ButtonInventory:CGuiButton", "ButtonRemove:CGuiButton" } },
-            { "BuildingConstructionHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonConstruct:CGuiButton", "GuiImageEnergyCost:CGuiElement" } },
+            { "BuildingHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonOK:CGuiButton|m_EventIdentifier=BtnOK", "ButtonInventory:CGuiButton|m_EventIdentifier=BtnInventory", "ButtonRemove:CGuiButton|m_EventIdentifier=BtnRemove" } },
+            { "BuildingConstructionHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonConstruct:CGuiButton|m_EventIdentifier=BtnConstruct", "GuiImageEnergyCost:CGuiElement" } },
             { "ForeignHarborGUI", new string[0] },
+            { "SmallDialog", new[] { "TB_smallDialogTitel:CGuiTextBox", "TB_Info:CGuiTextBox", "GuiButton_CloseBg:CGuiButton|m_EventIdentifier=BtnBGClose",
+                "GuiButton_Ok:CGuiButton|m_EventIdentifier=BtnOk", "GuiButton_Ok/TB:CGuiTextBox" } },
             { "ShopMenu", new[] { "TB_HarborShopTitel:CGuiTextBox", "TabProduction:CGuiShopTab+CGuiElement|ShopList=TabProduction/List|RootElement=TabProduction|CategoryName=production|CategoryButton=TabProduction/BtnTab",
                 "TabProduction/BtnTab:CGuiButton", "TabProduction/List:CGuiList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=6" } },
             { "MessageHUD", new[] { "TB_Message:CGuiTextBox" } },
@@ -85,6 +87,11 @@ namespace HarborMaster.Tests.HarborMaster
                 foreach (string type in nameAndTypes[1].Split('+'))
                 {
                     go.AddComponent(ElementType(type));
+                }
+                // A button sends its name as its event.
+                if (go.GetComponent<CGuiButton>() != null)
+                {
+                    go.GetComponent<CGuiButton>().EventIdentifier = go.name;
                 }
                 // An image draws a sprite of a (blank) sprite collection.
                 if (go.GetComponent<CGuiImage>() != null && go.GetComponent<tk2dBaseSprite>() == null)
@@ -209,6 +216,7 @@ namespace HarborMaster.Tests.HarborMaster
 
         public override void Dispose()
         {
+            Application.RegisterLogCallback(null); // CRGameInit's
             ScreenTests.CloseScreens();
             base.Dispose();
             Environment.SetEnvironmentVariable("http_proxy", null);
