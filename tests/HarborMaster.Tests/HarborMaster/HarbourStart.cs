@@ -54,18 +54,21 @@ namespace HarborMaster.Tests.HarborMaster
         };
 
         /// <summary>
-        /// Gives the loaded scene's objects, if the scene is one of those the tests know.
+        /// Gives the loaded scene's objects, if the scene is one of those the tests know: the
+        /// elements listed here and _more, the elements a test class lists for its own scenes.
         /// </summary>
-        internal static void Give(string _scene)
+        internal static void Give(string _scene, Dictionary<string, string[]> _more)
         {
-            string[] elements;
+            string[] elements, more;
             if (_scene == "Terrain")
             {
                 Terrain();
+                return;
             }
-            else if (s_Screens.TryGetValue(_scene, out elements))
+            bool known = s_Screens.TryGetValue(_scene, out elements) | _more.TryGetValue(_scene, out more);
+            if (known)
             {
-                Screen(_scene, elements);
+                Screen(_scene, (elements ?? new string[0]).Concat(more ?? new string[0]).ToArray());
             }
         }
 
@@ -205,12 +208,16 @@ namespace HarborMaster.Tests.HarborMaster
     {
         protected readonly GameServer Server;
         protected string UserId;
+        /// <summary>
+        /// The elements of the scenes a test class's jobs open, beyond those Scenes lists (same format).
+        /// </summary>
+        protected readonly Dictionary<string, string[]> MoreScenes = new Dictionary<string, string[]>();
 
         protected HarbourTestBase()
         {
             Server = GameServer.Start();
             Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
-            EngineLoop.LevelLoaded += Scenes.Give;
+            EngineLoop.LevelLoaded += _scene => Scenes.Give(_scene, MoreScenes);
             PlayerPrefs.DeleteKey(CLoginDataManager.PLAYERPREFS_KEY_LAST_LOGIN);
         }
 
