@@ -448,6 +448,7 @@ public class CGameLogic : CLogicBase
         }
 
         HandleDailyLoginBonus();
+        CNewsManager.GetInstance().Activate();
 
         CQuestManager.Instance.SetQuestUpdatesEnabled(true);
         // Enable updating after game data load
