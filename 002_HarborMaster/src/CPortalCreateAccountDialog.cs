@@ -293,9 +293,9 @@ public class CPortalCreateAccountDialog: CGuiLogicBase
 
 
 
-		string username = _clTextInput.GetInputText (_UsernameInputTextBox);
-		string password = _clTextInput.GetInputText (_UserPasswordInputTextBox);
-		string email = _clTextInput.GetInputText (_UserEmailInputTextBox);
+		string username = _clTextInput.GetInputText (_UsernameInputTextBox, true);
+		string password = _clTextInput.GetInputText (_UserPasswordInputTextBox, true);
+		string email = _clTextInput.GetInputText (_UserEmailInputTextBox, true);
 		bool enableSave = _SaveDataButton.Selected;
 		bool agbAccepted = _GTCButton.Selected;
 

@@ -168,8 +168,8 @@ public class CPortalLoginDialog : CGuiLogicBase
 			return;
 		}
 
-		string username = _clTextInput.GetInputText (_UsernameInputTextBox);
-		string password = _clTextInput.GetInputText (_UserPasswordInputTextBox);
+		string username = _clTextInput.GetInputText (_UsernameInputTextBox, true);
+		string password = _clTextInput.GetInputText (_UserPasswordInputTextBox, true);
 
 		// Empty fields only log and return, and the player sees no error message.
 		if(string.IsNullOrEmpty(username))
