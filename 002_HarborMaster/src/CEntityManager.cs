@@ -1759,6 +1759,48 @@ public class CEntityManager : CSerializableManagerBase
         return null;
     }
 
+    /// <summary>
+    /// A ship another player sends comes in as a time-limited visitor, as a quest spawns one; a ship
+    /// rejected there comes home with rejected cargo.
+    /// </summary>
+    public void HandleShipTransferMessage( CSerializedShipTransferMessage _message )
+    {
+        if ( _message.type == CSerializedShipTransferMessage.EMessageType.SENDING )
+        {
+            CEntityShip ship = (CEntityShip) CEntityFactory.Instance.CreateEntity( new CEntityDescriptionContainer( CEntityFactory.Instance.GetShipDescription( _message.shipDescId ) ) );
+            AddEntity( ship );
+
+            CSerializedShip sship = new CSerializedShip();
+            sship.uid = ship.uid;
+            sship.state = CEntityShip.EState.READY_TO_ENTER_HARBOR;
+            sship.ownerPortalId = _message.shipOwnerPortalId;
+            sship.transferedLocalUID = _message.shipUID;
+            sship.numTravelsDone = 0;
+            ship.OnDeSerialize( sship );
+            ship.dirty = true;
+
+            CKPIManager.Instance.AddKPI( new HarborMaster.KPI.CEntityKPI( HarborMaster.KPI.EKPIType.TEMPORARY_SHIP_ADDED, ship.uid, ship.EntityId ) );
+
+            CSerializedProducer serializedProducer = new CSerializedProducer();
+            serializedProducer.beginTime = _message.startTime.Seconds;
+            serializedProducer.duration = _message.travelDuration.SecondsTotal;
+            serializedProducer.state = CRProducerBase.EState.RUNNING;
+            CTimeLimitedVisitProducer visitProducer = ship.GetProducer<CTimeLimitedVisitProducer>();
+            visitProducer.OnDeSerialize( serializedProducer );
+            visitProducer.dirty = true;
+        }
+        else if ( _message.shipState == CSerializedShipTransferMessage.ETransferShipState.REJECTED )
+        {
+            CEntityShip ship = GetEntityByUIDOrNull( _message.shipUID ) as CEntityShip;
+            if ( ship != null )
+            {
+                COffshoreProducer offshoreProducer = ship.GetProducer<COffshoreProducer>();
+                offshoreProducer.destination = CRTypes.EWorldLocation.OTHER_PLAYER_REJECTED;
+                offshoreProducer.dirty = true;
+            }
+        }
+    }
+
     public List<T> FindDockableBuildings<T>( CRTypes.EShipSize _size, CRTypes.EShipType _type )
     where T : CEntityDockableBuilding
     {

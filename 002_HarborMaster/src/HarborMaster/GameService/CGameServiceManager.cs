@@ -523,6 +523,12 @@ namespace HarborMaster
 			{
 				CGameServiceHelper.HandleErrorResponse(EGameServiceErrorLevel.RECOVERABLE, _response);
 			}
+
+			CKeepAliveResponse keepAliveResponse = _response as CKeepAliveResponse;
+			for (int i = 0; keepAliveResponse != null && i < keepAliveResponse.data.shipTransferMessages.Count; i++)
+			{
+				CEntityManager.Instance.HandleShipTransferMessage(keepAliveResponse.data.shipTransferMessages[i]);
+			}
 		}
 
 		private static void DestroyRequest(IGameServiceRequest _request)
