@@ -156,6 +156,24 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         [Fact]
+        public void TheSignInStandInLetsOnlyARegisteredNameWithItsPasswordIn()
+        {
+            SollafenPluginWrapper portal = new GameObject("SollafenPluginWrapper").AddComponent<SollafenPluginWrapper>();
+            string name = "captain-" + Guid.NewGuid().ToString("N");
+            bool? registered = null, wrong = null, right = null;
+            portal.OAuthRegister(name, "harbour7", "captain@mail.example", (ok, error) => registered = ok);
+            string token = portal.GetAccessToken();
+            portal.OAuthLogin(name, "harbour8", (ok, error) => wrong = ok);
+            Assert.Equal(string.Empty, portal.GetAccessToken());
+            portal.OAuthLogin(name, "harbour7", (ok, error) => right = ok);
+            Assert.True(EngineLoop.RunUntil(() => right != null, 10));
+            Assert.True(registered.Value && right.Value);
+            Assert.False(wrong.Value);
+            Assert.NotEqual(string.Empty, token);
+            Assert.Equal(token, portal.GetAccessToken());
+        }
+
+        [Fact]
         public void LoggingOutSendsWhatIsQueuedAndClearsTheLoginData()
         {
             CRequestUserInfoParams portal = new CRequestUserInfoParams();
