@@ -3,8 +3,8 @@
 // gameService.php, errorLogService.php, mobilepay.php). A plain HTTP/1.1 proxy on 127.0.0.1 that the
 // game reaches through the http_proxy variable: it takes absolute and plain request URIs, matches on
 // the path's file name, keeps what the game sends in memory and answers from it. Payment answers
-// unpaid ("refused") unless a test sets PaymentAnswer; an "ok" credits the RC a test set in
-// PaymentPackages to the user's save.
+// unpaid ("refused") unless a test sets PaymentAnswer; an "ok" credits the package's RC, read from
+// Assets/Resources/Data/payment_packages.xml, to the user's save.
 // Usage: dotnet run --project stubs/GameServer -- [--port N]   (prints the proxy URL, serves until killed)
 using System;
 using System.Collections.Generic;
@@ -17,6 +17,7 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
+using System.Xml.Linq;
 
 namespace GameServerStandIn
 {
@@ -73,8 +74,8 @@ namespace GameServerStandIn
         public string ProxyUrl { get; private set; }
         public bool BreakChecksum { get; set; }
         public string PaymentAnswer { get; set; } = Refused;
-        /// <summary>RC of each payment package id, as the payment backend knows them (set by a test).</summary>
-        public Dictionary<string, int> PaymentPackages { get; } = new Dictionary<string, int>();
+        /// <summary>RC of each payment package id, as the payment backend knows them: the products of payment_packages.xml.</summary>
+        public Dictionary<string, int> PaymentPackages { get; } = LoadPaymentPackages();
 
         public IReadOnlyList<Call> Calls { get { lock (m_Lock) return m_Calls.ToArray(); } }
         public IReadOnlyList<string> Kpis { get { lock (m_Lock) return m_Kpis.ToArray(); } }
@@ -275,6 +276,24 @@ namespace GameServerStandIn
                 player["rc"] = (player["rc"] != null ? (int)player["rc"] : 0) + rc;
             }
             return PaymentAnswer;
+        }
+
+        /// <summary>
+        /// Each product's RC from Assets/Resources/Data/payment_packages.xml, the Assets folder found as the engine
+        /// stand-in finds it (walking up from the working directory, else from the program's folder); none without it.
+        /// </summary>
+        private static Dictionary<string, int> LoadPaymentPackages()
+        {
+            Dictionary<string, int> packages = new Dictionary<string, int>();
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+                for (DirectoryInfo dir = new DirectoryInfo(start); dir != null && packages.Count == 0; dir = dir.Parent)
+                {
+                    string file = Path.Combine(dir.FullName, "Assets", "Resources", "Data", "payment_packages.xml");
+                    if (File.Exists(file))
+                        foreach (XElement product in XDocument.Load(file).Root.Elements("packagelist").Elements())
+                            packages[(string)product.Attribute("id")] = (int)product.Attribute("rc");
+                }
+            return packages;
         }
 
         private string UserInfo(string _cmd, User _user, IReadOnlyDictionary<string, string> _form, string _origin)

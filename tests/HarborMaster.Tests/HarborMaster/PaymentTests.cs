@@ -72,7 +72,6 @@ namespace HarborMaster.Tests.HarborMaster
                 CSerializedPlayer player = new CSerializedPlayer();
                 player.rc = 5;
                 server.SetGame(userId, "{\"d\":" + player.ToJSON().ToString() + "}");
-                server.PaymentPackages["rc_package_2"] = 50;
                 CHMPaymentHandler handler = CHMPaymentHandler.Instance;
                 handler.InitPayment();
                 // What the loadup sets: the service location's "ovr" and the user's payment data.
@@ -96,7 +95,7 @@ namespace HarborMaster.Tests.HarborMaster
                 EngineLoop.RunFrames(30);
                 Assert.Equal(2, server.Calls.Count(c => c.Path.EndsWith("/mobilepay.php")));
                 Assert.True(CLogicQueueManager.Instance.IsLogicQueuedOrActive("PaymentSuccess"));
-                Assert.Equal(55, SignedInRC());
+                Assert.Equal(55, SignedInRC()); // payment_packages.xml: rc_package_2 gives 50 RC
             }
             finally
             {
