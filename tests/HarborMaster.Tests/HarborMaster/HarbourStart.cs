@@ -78,9 +78,14 @@ namespace HarborMaster.Tests.HarborMaster
         internal static GameObject Screen(string _scene, params string[] _elements)
         {
             GameObject screen = new GameObject(_scene);
+            // ".:Camera": the screen's own GUI camera (orthographic), there before its CGuiScreen wakes.
+            if (_elements.Contains(".:Camera"))
+            {
+                screen.AddComponent<Camera>().orthographic = true;
+            }
             SetField(screen.AddComponent<CGuiScreen>(), "m_SceneName", _scene);
             List<KeyValuePair<GameObject, string>> links = new List<KeyValuePair<GameObject, string>>();
-            foreach (string element in _elements)
+            foreach (string element in _elements.Where(e => e != ".:Camera"))
             {
                 string[] parts = element.Split('|');
                 string[] nameAndTypes = parts[0].Split(':');
@@ -268,6 +273,32 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.NotNull(button);
             _logic.OnGuiButtonReleased(button, button.EventIdentifier);
             EngineLoop.RunFrame();
+        }
+
+        /// <summary>
+        /// The player taps _button where its screen's camera shows it: the button itself takes the
+        /// press and sends its event up through its parents (a screen with a camera: ".:Camera").
+        /// </summary>
+        protected static void Tap(CGuiButton _button)
+        {
+            Input.mousePosition = _button.GetCamera().WorldToScreenPoint(_button.transform.position);
+            Input.s_Buttons.Add("Fire1");
+            EngineLoop.RunFrame();
+            Input.s_Buttons.Remove("Fire1");
+            EngineLoop.RunFrames(2);
+        }
+
+        /// <summary>
+        /// The player taps the harbour's tile _tile: the pointer over its centre as the main camera
+        /// shows it, pressed for a frame and let go.
+        /// </summary>
+        protected static void TapTile(SGridPos _tile)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(CTerrain.TileMap.GetTileCenterPosition(_tile.x, _tile.y));
+            Input.s_Buttons.Add("Fire1");
+            EngineLoop.RunFrame();
+            Input.s_Buttons.Remove("Fire1");
+            EngineLoop.RunFrames(2);
         }
 
         /// <summary>

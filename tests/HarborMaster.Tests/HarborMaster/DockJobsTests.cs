@@ -1,0 +1,92 @@
+using System.Linq;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+namespace HarborMaster.Tests.HarborMaster
+{
+    /// <summary>
+    /// The docks' jobs: the dry dock building ships, the floating dock repairing and the wrecking
+    /// wharf wrecking them, entered from the program's start (HarbourTestBase).
+    /// </summary>
+    public class DockJobsTests : HarbourTestBase
+    {
+        public DockJobsTests()
+        {
+            MoreScenes["BuildingInfoMenu"] = new[] { ".:Camera", "BuildingInfo_BG:CGuiImageSliced", "ContentBg:CGuiImageSliced", "SafeKlicks:CGuiElement",
+                "GeneralRoot:CBuildingInfoComponentGeneral", "GeneralRoot/TB_Titel:CGuiTextBox", "GeneralRoot/ObjectInfoTxt:CGuiTextBox", "GeneralRoot/IconLvl:CGuiElement", "GeneralRoot/ObjectImage:CGuiImage",
+                "UpgradeRoot:CBuildingInfoComponentUpgrade", "ProductionRoot:CBuildingInfoComponentProduction", "HarborMasterRoot:CBuildingInfoComponentHarborMaster",
+                "DryDockRoot:CBuildingInfoComponentDryDock", "DryDockRoot/TB_SHIP:CGuiTextBox", "DryDockRoot/TB_SHIP_max:CGuiTextBox", "DryDockRoot/BtnOpenShipShop:CGuiButton",
+                "InfoStorageRoot:CBuildingInfoComponentStorage", "InfoPierRoot:CBuildingInfoComponentPier", "InfoDecoRoot:CBuildingInfoComponentDecoration",
+                "InfoWreckingWharfRoot:CBuildingInfoComponentWrecking", "InfoRepairRoot:CBuildingInfoComponentRepair", "InfoEnergyRoot:CBuildingInfoComponentEnergy",
+                "InfoNavigationRoot:CBuildingInfoComponentNavigation", "InfoProductionRoot:CBuildingInfoComponentInfoProduction", "CollectorRoot:CBuildingInfoComponentCollector", "BtnCloseBg:CGuiButton" };
+            MoreScenes["ShipShopTabbed"] = new[] { "TB_HarborShopTitel:CGuiTextBox", "TabFreighters:CGuiShopTab+CGuiElement|ShopList=TabFreighters/List|RootElement=TabFreighters|CategoryName=Freighters|CategoryButton=TabFreighters/BtnTab",
+                "TabFreighters/BtnTab:CGuiButton", "TabFreighters/List:CGuiList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=6" };
+        }
+
+        /// <summary>A ship of the save out on a trip (Ships.xml: small cargo ship).</summary>
+        private static void AddShipOnTrip(CSerializedGame _save, int _uid)
+        {
+            CSerializedShip ship = new CSerializedShip();
+            ship.uid = _uid;
+            ship.id = 1000000;
+            ship.state = CEntityShip.EState.OFFSHORE;
+            ship.numTravelsDone = 0;
+            _save.ships.Add(ship);
+            CSerializedProducer trip = new CSerializedProducer();
+            trip.uid = _uid;
+            trip.ownerUid = _uid;
+            trip.typeId = CEntityFactory.GetTypeId(typeof(COffshoreProducer));
+            trip.state = CRProducerBase.EState.RUNNING;
+            trip.beginTime = SRDateTime.Now().Seconds - 10;
+            trip.duration = 600;
+            trip.userdata2 = (int)CRTypes.EWorldLocation.CYPRUS;
+            _save.producers.Add(trip);
+        }
+
+        [Fact]
+        public void TheDryDockBuildsAShipThenTheFullFleetRefusesTheNext()
+        {
+            CSerializedGame save = Save(800, 10, 100); // level 1 of levels.xml: a fleet of 2
+            AddBuilding(save, 1, 60, 1, new SGridPos(10, 31)); // the small dry dock on the shore
+            AddShipOnTrip(save, 5);
+            StartHarbour(save);
+            CPlayerManager player = CPlayerManager.Instance;
+            CEntityDryDock dock = (CEntityDryDock)CEntityManager.Instance.GetEntityByUID(1);
+
+            // The player taps the dock: its info menu with the dry dock's panel.
+            TapTile(new SGridPos(10, 31));
+            CBuildingInfoMenu2 info = Started<CBuildingInfoMenu2>();
+            Assert.Equal("1", info.FindElement<CGuiTextBox>("TB_SHIP").Text);
+            Assert.Equal("/2", info.FindElement<CGuiTextBox>("TB_SHIP_max").Text);
+
+            // Its panel's button opens the dock's ship shop; the cargo ship's template button builds it.
+            Tap(info.FindElement<CGuiButton>("BtnOpenShipShop"));
+            CGuiLogicShopTabbed shop = Started<CGuiLogicShopTabbed>();
+            Assert.Null(CLogicManager.Instance.GetLogic<CBuildingInfoMenu2>());
+            Press(shop, "BtnShop_1000000");
+            Assert.Null(CLogicManager.Instance.GetLogic<CGuiLogicShopTabbed>());
+            Assert.Equal(600, player.VC); // Ships.xml: 200 VC
+            CShipProducer build = dock.GetProducer<CShipProducer>();
+            Assert.True(build.IsRunning);
+            build.SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => CEntityManager.Instance.GetNumShips() == 2);
+
+            // The new ship lies at the dock's berth, and the server hears of it.
+            CEntityShip ship = dock.dockedShip;
+            Assert.Equal(CEntityShip.EState.IDLING, ship.state);
+            Assert.NotEqual(5, ship.uid);
+            Assert.Equal(new SGridPos(11, 32), ship.GridPosition);
+            RunUntil(() => KpiTypes().Contains((int)KPI.EKPIType.SHIP_CONSTRUCTED) && KpiTypes().Contains((int)KPI.EKPIType.SHIP_CONSTRUCTION_COMPLETED));
+            RunUntil(() => JSON.Parse(Server.GetGame(UserId))["s"].Count == 2);
+
+            // Two ships: the fleet of level 1 is full, the next build is refused with the fleet's info.
+            TapTile(new SGridPos(10, 31));
+            Tap(Started<CBuildingInfoMenu2>().FindElement<CGuiButton>("BtnOpenShipShop"));
+            Press(Started<CGuiLogicShopTabbed>(), "BtnShop_1000000");
+            Assert.Equal("FleetInfo", Started<CDialog>().Identifier);
+            Assert.False(build.IsRunning);
+            Assert.Equal(600, player.VC);
+        }
+    }
+}
