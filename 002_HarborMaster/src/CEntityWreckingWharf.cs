@@ -20,6 +20,8 @@ public abstract class CEntityWreckingWharf : CEntityDockableBuilding
 		cProducerDescription.m_Time = Mathf.RoundToInt (descriptionShip.constructionDesc.durationSeconds * durationFactor);
 		// The wrecker producer lives on the ship, not on the wharf.
 		CShipWrecker producer = _ship.GetProducer<CShipWrecker> ();
+		// Neutral: CShipWrecker.OnClaim scales the payback by this wharf's efficiency itself.
+		producer.efficiency = 1f;
 		producer.FromDescription (cProducerDescription);
 		bool result = producer.TryStartProduction ();
 		return result;

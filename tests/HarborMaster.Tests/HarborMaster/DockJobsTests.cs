@@ -22,6 +22,8 @@ namespace HarborMaster.Tests.HarborMaster
                 "InfoNavigationRoot:CBuildingInfoComponentNavigation", "InfoProductionRoot:CBuildingInfoComponentInfoProduction", "CollectorRoot:CBuildingInfoComponentCollector", "BtnCloseBg:CGuiButton" };
             MoreScenes["ShipShopTabbed"] = new[] { "TB_HarborShopTitel:CGuiTextBox", "TabFreighters:CGuiShopTab+CGuiElement|ShopList=TabFreighters/List|RootElement=TabFreighters|CategoryName=Freighters|CategoryButton=TabFreighters/BtnTab",
                 "TabFreighters/BtnTab:CGuiButton", "TabFreighters/List:CGuiList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=6" };
+            MoreScenes["YesNoDialog"] = new[] { "TB_Title:CGuiTextBox", "TB_Info:CGuiTextBox", "GuiButton_Yes:CGuiButton|m_EventIdentifier=BtnYes", "GuiButton_Yes/TB:CGuiTextBox",
+                "GuiButton_No:CGuiButton|m_EventIdentifier=BtnNo", "GuiButton_No/TB:CGuiTextBox" };
         }
 
         /// <summary>A ship of the save out on a trip (Ships.xml: small cargo ship).</summary>
@@ -87,6 +89,61 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal("FleetInfo", Started<CDialog>().Identifier);
             Assert.False(build.IsRunning);
             Assert.Equal(600, player.VC);
+        }
+
+        /// <summary>A ship of the save worn out by its trips, unloaded at a cargo pier and waiting there.</summary>
+        private static void AddWornShipAtPier(CSerializedGame _save, int _uid, int _pierUid)
+        {
+            CSerializedShip ship = new CSerializedShip();
+            ship.uid = _uid;
+            ship.id = 1000000;
+            ship.state = CEntityShip.EState.READY_FOR_REPAIR_OR_WRECKING;
+            ship.destinationUID = _pierUid;
+            ship.numTravelsDone = 5; // Globals.xml ShipTravelsUntilRepairRequired
+            _save.ships.Add(ship);
+        }
+
+        [Fact]
+        public void OneShipIsRepairedAtTheFloatingDockAndAnotherWreckedAtTheWharf()
+        {
+            CSerializedGame save = Save(800, 10, 100);
+            AddBuilding(save, 1, 10, 1, new SGridPos(20, 31)); // two small cargo piers
+            AddBuilding(save, 2, 10, 1, new SGridPos(24, 31));
+            AddBuilding(save, 3, 70, 1, new SGridPos(14, 34)); // the small floating dock on the water
+            AddBuilding(save, 4, 80, 1, new SGridPos(4, 31)); // the small wrecking wharf on the shore
+            AddWornShipAtPier(save, 5, 1);
+            AddWornShipAtPier(save, 6, 2);
+            StartHarbour(save);
+            CPlayerManager player = CPlayerManager.Instance;
+            CEntityShip repaired = (CEntityShip)CEntityManager.Instance.GetEntityByUID(5);
+            CEntityShip wrecked = (CEntityShip)CEntityManager.Instance.GetEntityByUID(6);
+
+            // Each ship's overhead element: repair sends one to the floating dock, wreck the other to the wharf.
+            PressOverhead(repaired, "shipRepair");
+            PressOverhead(wrecked, "shipWreck");
+            Assert.True(EngineLoop.RunUntil(() => repaired.state == CEntityShip.EState.READY_FOR_REPAIRING && wrecked.state == CEntityShip.EState.READY_FOR_WRECKING, 5000));
+            Assert.Equal(3, repaired.pier.uid);
+            Assert.Equal(4, wrecked.pier.uid);
+
+            // At the dock, repair: Ships.xml's 200 VC at repair 0.25 for a fully worn ship; its build reward back.
+            int xp = player.XP;
+            PressOverhead(repaired, "shipRepair");
+            Assert.Equal(CEntityShip.EState.REPAIRING, repaired.state);
+            Assert.Equal(750, player.VC);
+            repaired.GetProducer<CShipRepairer>().SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => repaired.state == CEntityShip.EState.IDLING);
+            Assert.Equal(0, repaired.numTravelsDone);
+            Assert.Equal(xp + 10, player.XP);
+
+            // At the wharf, wreck, and yes to the question: half the ship's costs come back, the ship is gone.
+            PressOverhead(wrecked, "shipWreck");
+            Press(Started<CYesNoDialog>(), "GuiButton_Yes");
+            Assert.Equal(CEntityShip.EState.WRECKING, wrecked.state);
+            wrecked.GetProducer<CShipWrecker>().SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => CEntityManager.Instance.GetNumShips() == 1);
+            Assert.Equal(850, player.VC);
+            RunUntil(() => KpiTypes().Contains((int)KPI.EKPIType.SHIP_DESTROYED));
+            RunUntil(() => JSON.Parse(Server.GetGame(UserId))["s"].Count == 1);
         }
     }
 }

@@ -276,6 +276,18 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         /// <summary>
+        /// The player presses the button of _entity's overhead element (under MainGUI's
+        /// RootOverheadButtons) that sends _event: MainGUI's handler gets it.
+        /// </summary>
+        protected static void PressOverhead(CEntity _entity, string _event)
+        {
+            CGuiButton button = CMainGUI.currentInstance.FindElement("RootOverheadButtons").GetComponentsInChildren<CIsoPositionSyncer>()
+                .Where(s => s.syncToEntity == _entity).SelectMany(s => s.GetComponentsInChildren<CGuiButton>()).Single(b => b.EventIdentifier == _event);
+            CMainGUI.currentInstance.OnGuiButtonReleased(button, button.EventIdentifier);
+            EngineLoop.RunFrame();
+        }
+
+        /// <summary>
         /// The player taps _button where its screen's camera shows it: the button itself takes the
         /// press and sends its event up through its parents (a screen with a camera: ".:Camera").
         /// </summary>
