@@ -326,6 +326,7 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(1, ((object[])plugin.Calls[2][1])[0]); // levels.xml level 1 at 100 XP
             Assert.Equal("rc_package_2", ((CMobileAppTrackingPurchaseEvent)((object[])plugin.Calls[3][1])[0]).packageId);
             PlayerPrefs.DeleteKey(CHMPaymentHandler.PLAYERPREFS_PURCHASE_DATA);
+            PaymentTests.HandlerReset.Reset(); // its open purchase would be sent again by a later test's harbour
         }
     }
 }
