@@ -28,7 +28,7 @@ namespace HarborMaster.Tests.HarborMaster
             { "MainGUI", new[] { "QuestArea:CGuiQuestList", "QuestArea/BtnQuestTemplate:CQuestButton", "QuestArea/BtnQuestTemplate/Button:CGuiButton",
                 "QuestArea/BtnQuestTemplate/ImgIconDone:CGuiImage", "QuestArea/BtnQuestTemplate/QuestGiverPortrait_01:CGuiImage", "QuestArea/BtnQuestTemplate/QuestBubble:CGuiImageSliced",
                 "QuestArea/BtnQuestTemplate/TxQuestBubble:CGuiTextBox", "QuestArea/BtnQuestTemplate/QuestGiverBg:CGuiElement+Animation", "QuestArea/BtnQuestTemplate/Shine:CGuiElement+Animation", "QuestArea/QuestListRoot:CRShopList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3", "QuestArea/BtnArrowUp:CGuiButton", "QuestArea/BtnArrowDown:CGuiButton",
-                "GuiButton_Inventory:CGuiButton", "GuiButton_Inventory/BullsEye_active:CGuiImage",
+                "GuiButton_Inventory:CGuiButton|m_EventIdentifier=BtnInventory", "GuiButton_Inventory/BullsEye_active:CGuiImage",
                 "GuiButton_Achievments:CGuiButton", "GuiButton_Achievments/BullsEye_active:CGuiImage", "TB_PlayerLevel:CGuiTextBox", "TB_PlayerFPLevel:CGuiTextBox", "SettingsBg:CGuiImageSliced",
                 "StartPos:CGuiElement", "TargetPos:CGuiElement", "GuiElement_RadarActive:CGuiElement", "Lvl_PlayerInfo:CGuiElement",
                 "Fillbar_XP:CGuiImage", "FP_PlayerInfo:CGuiElement", "Fillbar_PlayerFP:CGuiImage", "Energy_PlayerInfo:CGuiElement",
@@ -79,14 +79,20 @@ namespace HarborMaster.Tests.HarborMaster
         {
             GameObject screen = new GameObject(_scene);
             SetField(screen.AddComponent<CGuiScreen>(), "m_SceneName", _scene);
+            // As a scene loads: the objects awake once all of them and their fields are there.
+            screen.SetActive(false);
             List<KeyValuePair<GameObject, string>> links = new List<KeyValuePair<GameObject, string>>();
             foreach (string element in _elements)
             {
                 string[] parts = element.Split('|');
                 string[] nameAndTypes = parts[0].Split(':');
                 string[] path = nameAndTypes[0].Split('/');
-                GameObject go = new GameObject(path[path.Length - 1]);
-                go.transform.parent = path.Length > 1 ? Find(screen, nameAndTypes[0].Substring(0, nameAndTypes[0].LastIndexOf('/'))).transform : screen.transform;
+                // "." is the screen object itself (e.g. ".:Camera", the screen's GUI camera).
+                GameObject go = nameAndTypes[0] == "." ? screen : new GameObject(path[path.Length - 1]);
+                if (go != screen)
+                {
+                    go.transform.parent = path.Length > 1 ? Find(screen, nameAndTypes[0].Substring(0, nameAndTypes[0].LastIndexOf('/'))).transform : screen.transform;
+                }
                 foreach (string type in nameAndTypes[1].Split('+'))
                 {
                     go.AddComponent(ElementType(type));
@@ -124,6 +130,7 @@ namespace HarborMaster.Tests.HarborMaster
                 GameObject target = Find(screen, fieldAndPath[1]);
                 field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(field.FieldType));
             }
+            screen.SetActive(true);
             return screen;
         }
 
@@ -271,6 +278,26 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         /// <summary>
+        /// The player clicks where _camera shows the world point _at: the pointer there, Fire1 down for a frame, then up.
+        /// </summary>
+        protected static void Click(Camera _camera, Vector3 _at)
+        {
+            Input.mousePosition = _camera.WorldToScreenPoint(_at);
+            Input.s_Buttons.Add("Fire1");
+            EngineLoop.RunFrame();
+            Input.s_Buttons.Remove("Fire1");
+            EngineLoop.RunFrame();
+        }
+
+        /// <summary>
+        /// The player taps the terrain's tile _pos at its centre.
+        /// </summary>
+        protected static void Tap(SGridPos _pos)
+        {
+            Click(CCamera2DSmooth.Instance.camera, CTerrain.TileMap.GetTileCenterPosition(_pos.x, _pos.y));
+        }
+
+        /// <summary>
         /// Runs frames until _done holds: producers advance once per second of real time
         /// (CProductionManager steps when SRDateTime.Now changes).
         /// </summary>
@@ -313,6 +340,17 @@ namespace HarborMaster.Tests.HarborMaster
             building.gridPos = _pos;
             _game.stationaries.Add(building);
             return building;
+        }
+
+        /// <summary>
+        /// A quest the save holds as done, e.g. the last tutorial quest (its id: the checksum of its name).
+        /// </summary>
+        protected static void AddDoneQuest(CSerializedGame _game, string _name)
+        {
+            CSerializedQuest quest = new CSerializedQuest();
+            quest.uid = CChecksumCalculator.Instance.ComputeChecksum(_name);
+            quest.isDone = true;
+            _game.quests.Add(quest);
         }
     }
 }

@@ -1,0 +1,140 @@
+using System.Linq;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+namespace HarborMaster.Tests.HarborMaster
+{
+    /// <summary>
+    /// The jobs on placed buildings, from the program's start (HarbourTestBase): the harbour master's
+    /// upgrade, the garage, the daily login bonus.
+    /// </summary>
+    public class HarbourBuildingTests : HarbourTestBase
+    {
+        public HarbourBuildingTests()
+        {
+            MoreScenes["MainGUI"] = new[] { "ActionElements/BtnChange:CGuiButton" };
+            // The inventory: the collections tab and the objects tab with the garage list and its row template.
+            MoreScenes["Inventory_02"] = new[] { "RootClaimIcons:CGuiElement", "TB_Empty:CGuiTextBox", "BtnTabCollection:CGuiButton", "BtnTabObjects:CGuiButton",
+                "TabCollection:CGuiShopTab+CGuiElement|ShopList=TabCollection/CollectionList|RootElement=TabCollection|CategoryName=Collection|CategoryButton=BtnTabCollection",
+                "TabCollection/CollectionList:CGuiList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3",
+                "TabObjects:CGuiShopTab+CGuiElement|ShopList=TabObjects/ObjList|RootElement=TabObjects|CategoryName=Objects|CategoryButton=BtnTabObjects",
+                "TabObjects/ObjList:CGuiList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=6", "InventoryObjectsTemplate:CGuiElement", "InventoryObjectsTemplate/BtnGarage:CGuiButton",
+                "InventoryObjectsTemplate/ButtonInfo:CGuiButton|m_EventIdentifier=BtnInfo", "InventoryObjectsTemplate/Tx_Object_Name:CGuiTextBox", "InventoryObjectsTemplate/Img_Object:CGuiImage" };
+            // The harbour master's info menu: its panels, the upgrade panel's cost list and button
+            // (a GUI camera on the screen takes the pointer).
+            MoreScenes["BuildingInfoMenu"] = new[] { ".:Camera", "BuildingInfo_BG:CGuiImageSliced", "ContentBg:CGuiImageSliced", "BtnCloseBg:CGuiButton|m_EventIdentifier=BtnBGClose", "SafeKlicks:CGuiElement",
+                "GeneralRoot:CBuildingInfoComponentGeneral", "GeneralRoot/TB_Titel:CGuiTextBox", "GeneralRoot/ObjectInfoTxt:CGuiTextBox", "GeneralRoot/CurLvlTxt:CGuiTextBox",
+                "GeneralRoot/MaxLvlTxt:CGuiTextBox", "GeneralRoot/ObjectImage:CGuiImage",
+                "UpgradeRoot:CBuildingInfoComponentUpgrade", "UpgradeRoot/BtnUpgrade:CGuiButton|m_Priority=1", "UpgradeRoot/EfficiencyTxt:CGuiTextBox", "UpgradeRoot/Locked:CGuiElement",
+                "UpgradeRoot/UpgradeBg:CGuiImageSliced", "UpgradeRoot/TB_Locked:CGuiTextBox", "UpgradeRoot/PurposeIconImage:CGuiImage",
+                "UpgradeRoot/ResCostsTemplate:CGuiResourceList|m_iconTemplate=UpgradeRoot/ResCostsTemplate/Icon|m_resourceListRoot=UpgradeRoot/ResCostsTemplate/Root",
+                "UpgradeRoot/ResCostsTemplate/Root:CGuiElement",
+                "UpgradeRoot/ResCostsTemplate/Icon:CGuiResourceIcon+CGuiElement|ResourceImage=UpgradeRoot/ResCostsTemplate/Icon/Image|RCButton=UpgradeRoot/ResCostsTemplate/Icon/RCButton|ResourceTextBox=UpgradeRoot/ResCostsTemplate/Icon/TB",
+                "UpgradeRoot/ResCostsTemplate/Icon/Image:CGuiImage", "UpgradeRoot/ResCostsTemplate/Icon/TB:CGuiTextBox", "UpgradeRoot/ResCostsTemplate/Icon/RCButton:CGuiButton",
+                "UpgradeRoot/ResCostsTemplate/Icon/RCButton/TB_RCBuy:CGuiTextBox",
+                "HarborMasterRoot:CBuildingInfoComponentHarborMaster", "HarborMasterRoot/TB_COAL:CGuiTextBox", "HarborMasterRoot/Fillbar_COAL:CGuiImage", "HarborMasterRoot/TB_ORE:CGuiTextBox",
+                "HarborMasterRoot/Fillbar_ORE:CGuiImage", "HarborMasterRoot/TB_OIL:CGuiTextBox", "HarborMasterRoot/Fillbar_OIL:CGuiImage", "HarborMasterRoot/TB_WOOD:CGuiTextBox",
+                "HarborMasterRoot/Fillbar_WOOD:CGuiImage", "HarborMasterRoot/TB_TOURIST:CGuiTextBox", "HarborMasterRoot/TB_TOURIST_max:CGuiTextBox", "HarborMasterRoot/TB_INDUSTRY:CGuiTextBox",
+                "HarborMasterRoot/TB_INDUSTRY_max:CGuiTextBox", "HarborMasterRoot/TB_MaxEnergy:CGuiTextBox", "HarborMasterRoot/TB_MaxEnergy_max:CGuiTextBox",
+                "HarborMasterRoot/TB_SHIPSPEED:CGuiTextBox", "HarborMasterRoot/TB_SHIPSPEED_max:CGuiTextBox",
+                "ProductionRoot:CBuildingInfoComponentProduction", "DryDockRoot:CBuildingInfoComponentDryDock", "InfoStorageRoot:CBuildingInfoComponentStorage",
+                "InfoPierRoot:CBuildingInfoComponentPier", "InfoDecoRoot:CBuildingInfoComponentDecoration", "InfoWreckingWharfRoot:CBuildingInfoComponentWrecking",
+                "InfoRepairRoot:CBuildingInfoComponentRepair", "InfoEnergyRoot:CBuildingInfoComponentEnergy", "InfoNavigationRoot:CBuildingInfoComponentNavigation",
+                "InfoProductionRoot:CBuildingInfoComponentInfoProduction", "CollectorRoot:CBuildingInfoComponentCollector" };
+        }
+
+        [Fact]
+        public void APremiumBuildingGoesIntoTheGarageAndComesOutAgain()
+        {
+            CSerializedGame save = Save(100, 10, 0);
+            AddBuilding(save, 1, 50, 1, new SGridPos(6, 6)); // Buildings.xml: the premium Lighthouse
+            AddDoneQuest(save, "Tutorial_01");
+            AddDoneQuest(save, "Tutorial_02"); // Globals.xml LastTutorialQuest
+            StartHarbour(save);
+            CEntityManager entities = CEntityManager.Instance;
+            CEntity lighthouse = entities.GetEntityByUID(1);
+
+            // Edit mode, the lighthouse tapped, the BuildingHUD's BtnInventory.
+            Press(CMainGUI.currentInstance, "BtnChange");
+            Tap(lighthouse.GridPosition);
+            Press(CLogicManager.Instance.GetLogic<CBuildingHUD>(), "ButtonInventory");
+            CDialog stored = Started<CDialog>();
+            Assert.Equal("garagingSuccess", stored.Identifier);
+            Press(stored, "GuiButton_Ok");
+            Assert.Null(entities.GetEntityByUIDOrNull(1));
+            RunUntil(() => JSON.Parse(Server.GetGame(UserId))["g"].Count == 1);
+            Assert.Equal(50, JSON.Parse(Server.GetGame(UserId))["g"][0]["e"]["i"].AsInt);
+
+            // MainGUI BtnInventory, the objects tab, the lighthouse's BtnGarage: it spawns at the
+            // screen's centre, and the construction HUD's BtnConstruct places it there.
+            Press(CMainGUI.currentInstance, "GuiButton_Inventory");
+            CLogicGui inventory = null;
+            Assert.True(EngineLoop.RunUntil(() => (inventory = CLogicManager.Instance.LogicList.OfType<CLogicGui>().FirstOrDefault(l => l.GetType().Name == "InventoryMenu" && l.m_bStarted)) != null, 30));
+            Press(inventory, "BtnTabObjects");
+            CGarageButton item = inventory.FindElement("ObjList").GetComponentsInChildren<CGarageButton>().Single();
+            inventory.OnGuiButtonReleased(CUnityUtils.FindScript<CGuiButton>(item.gameObject, "BtnGarage"), "BtnGarage");
+            CEntityStationary placed = (CEntityStationary)entities.SpawnedEntity;
+            Assert.Equal(50, placed.EntityId);
+            SGridPos centre;
+            CTerrain.TileMap.GetTileAtScreenPosition(CCamera2DSmooth.Instance.camera, new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f), out centre.x, out centre.y);
+            Assert.Equal(centre, placed.GridPosition);
+            EngineLoop.RunFrames(2);
+            Press(CLogicManager.Instance.GetLogic<CBuildingConstructionHUD>(), "ButtonConstruct");
+            RunUntil(() => JSON.Parse(Server.GetGame(UserId))["g"].Count == 0);
+            RunUntil(() => JSON.Parse(Server.GetGame(UserId))["b"].Count == 2);
+            JSONNode back = JSON.Parse(Server.GetGame(UserId))["b"][1];
+            Assert.Equal(new[] { 50, 1, centre.x, centre.y }, new[] { back["i"].AsInt, back["s"].AsInt, back["x"].AsInt, back["y"].AsInt });
+            Assert.Same(placed, entities.GetEntityByUID(back["u"].AsInt));
+            Assert.Equal(new[] { (int)KPI.EKPIType.GARAGE_ENTRY_ADDED, (int)KPI.EKPIType.GARAGE_ENTRY_CLAIMED, (int)KPI.EKPIType.ENTITY_ADDED_FROM_GARAGE, (int)KPI.EKPIType.ENTITY_PUT_INTO_GARAGE },
+                KpiTypes().Where(t => t >= (int)KPI.EKPIType.GARAGE_ENTRY_ADDED && t <= (int)KPI.EKPIType.ENTITY_PUT_INTO_GARAGE).OrderBy(t => t).ToArray());
+        }
+
+        [Fact]
+        public void TheHarbourMasterIsUpgradedOnceAndCannotBeRemoved()
+        {
+            StartHarbour(Save(800, 10, 300)); // level 2 of levels.xml
+            CPlayerManager player = CPlayerManager.Instance;
+            CEntityHarborMaster master = CEntityManager.Instance.HarborMasterOffice;
+
+            // A tap on the harbour master opens its info menu; the upgrade panel's BtnUpgrade.
+            Tap(master.GridPosition);
+            CBuildingInfoMenu2 menu = Started<CBuildingInfoMenu2>();
+            CGuiButton upgrade = menu.FindElement<CGuiButton>("BtnUpgrade");
+            Click(upgrade.GetCamera(), upgrade.transform.position);
+            Assert.Equal(300, player.VC); // Buildings.xml: stage 2 costs 500 VC
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CBuildingInfoMenu2>() == null, 30));
+
+            // 600 s later: stage 2, the next grid level, and its decoration gone.
+            GameObject decoration1 = GameObject.Find("DecorationBeforeLvl1"), decoration2 = GameObject.Find("DecorationBeforeLvl2");
+            master.GetProducer<CRBuildingUpdgrader>().SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => master.CurrentStage == 2);
+            Assert.Equal(1, CHarborManager.Instance.GridLevel);
+            Assert.False(decoration1.activeSelf);
+            Assert.True(decoration2.activeSelf);
+            RunUntil(() => JSON.Parse(Server.GetGame(UserId))["b"][0]["s"].AsInt == 2);
+            CDialog levelUp = Started<CDialog>();
+            Assert.Equal("GridLevelChanged", levelUp.Identifier);
+            Press(levelUp, "GuiButton_Ok");
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CDialog>() == null, 30));
+
+            // No stage 3: the info menu comes without its upgrade panel.
+            Tap(master.GridPosition);
+            menu = Started<CBuildingInfoMenu2>();
+            Assert.False(menu.FindElement("UpgradeRoot").Enabled);
+            Press(menu, "BtnCloseBg");
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CBuildingInfoMenu2>() == null, 30));
+
+            // MainGUI BtnChange (edit mode), the master tapped, then the BuildingHUD's BtnRemove: refused.
+            Press(CMainGUI.currentInstance, "BtnChange");
+            Tap(master.GridPosition);
+            Assert.Same(master, CEntityManager.Instance.SelectedEntity);
+            Press(CLogicManager.Instance.GetLogic<CBuildingHUD>(), "ButtonRemove");
+            CDialog refused = Started<CDialog>();
+            Assert.Equal("cannotRemoveBuilding", refused.Identifier);
+            Assert.Null(CLogicManager.Instance.GetLogic<CYesNoDialog>());
+            EngineLoop.RunFrames(2);
+            Assert.Same(master, CEntityManager.Instance.GetEntityByUIDOrNull(0));
+        }
+    }
+}
