@@ -14,6 +14,13 @@ namespace HarborMaster.Tests.HarborMaster
         public HarbourBuildingTests()
         {
             MoreScenes["MainGUI"] = new[] { "ActionElements/BtnChange:CGuiButton" };
+            // The daily bonus dialog and the quest window.
+            MoreScenes["DailyBonusDialog"] = ResourceList("ResListMissing").Concat(new[] { "HarborShopBG:CGuiImageSliced", "TB_HarborShopTitel:CGuiTextBox", "TB_MainQuestText:CGuiTextBox",
+                "QuestSucceedBtn:CGuiButton|m_EventIdentifier=Btn_FinishQuest" }).ToArray();
+            MoreScenes["HarborQuests"] = new[] { "HarborShopBG:CGuiImageSliced", "background:CGuiImage", "TB_HarborShopTitel:CGuiTextBox", "TB_MainQuestText:CGuiTextBox",
+                "Task_00:CGuiElement", "Task_00/TB_QuestText:CGuiTextBox", "Task_00/TaskCompletedArrow:CGuiElement", "Task_00/IconBuildings:CGuiImage", "Task_00/IconResources:CGuiImage",
+                "QuestSucceedBtn:CGuiButton|m_EventIdentifier=Btn_FinishQuest", "QuestGiver:CGuiImage", "RewardList:CRShopList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=3",
+                "ClaimIconsRoot:CGuiElement" };
             // The inventory: the collections tab and the objects tab with the garage list and its row template.
             MoreScenes["Inventory_02"] = new[] { "RootClaimIcons:CGuiElement", "TB_Empty:CGuiTextBox", "BtnTabCollection:CGuiButton", "BtnTabObjects:CGuiButton",
                 "TabCollection:CGuiShopTab+CGuiElement|ShopList=TabCollection/CollectionList|RootElement=TabCollection|CategoryName=Collection|CategoryButton=BtnTabCollection",
@@ -28,11 +35,6 @@ namespace HarborMaster.Tests.HarborMaster
                 "GeneralRoot/MaxLvlTxt:CGuiTextBox", "GeneralRoot/ObjectImage:CGuiImage",
                 "UpgradeRoot:CBuildingInfoComponentUpgrade", "UpgradeRoot/BtnUpgrade:CGuiButton|m_Priority=1", "UpgradeRoot/EfficiencyTxt:CGuiTextBox", "UpgradeRoot/Locked:CGuiElement",
                 "UpgradeRoot/UpgradeBg:CGuiImageSliced", "UpgradeRoot/TB_Locked:CGuiTextBox", "UpgradeRoot/PurposeIconImage:CGuiImage",
-                "UpgradeRoot/ResCostsTemplate:CGuiResourceList|m_iconTemplate=UpgradeRoot/ResCostsTemplate/Icon|m_resourceListRoot=UpgradeRoot/ResCostsTemplate/Root",
-                "UpgradeRoot/ResCostsTemplate/Root:CGuiElement",
-                "UpgradeRoot/ResCostsTemplate/Icon:CGuiResourceIcon+CGuiElement|ResourceImage=UpgradeRoot/ResCostsTemplate/Icon/Image|RCButton=UpgradeRoot/ResCostsTemplate/Icon/RCButton|ResourceTextBox=UpgradeRoot/ResCostsTemplate/Icon/TB",
-                "UpgradeRoot/ResCostsTemplate/Icon/Image:CGuiImage", "UpgradeRoot/ResCostsTemplate/Icon/TB:CGuiTextBox", "UpgradeRoot/ResCostsTemplate/Icon/RCButton:CGuiButton",
-                "UpgradeRoot/ResCostsTemplate/Icon/RCButton/TB_RCBuy:CGuiTextBox",
                 "HarborMasterRoot:CBuildingInfoComponentHarborMaster", "HarborMasterRoot/TB_COAL:CGuiTextBox", "HarborMasterRoot/Fillbar_COAL:CGuiImage", "HarborMasterRoot/TB_ORE:CGuiTextBox",
                 "HarborMasterRoot/Fillbar_ORE:CGuiImage", "HarborMasterRoot/TB_OIL:CGuiTextBox", "HarborMasterRoot/Fillbar_OIL:CGuiImage", "HarborMasterRoot/TB_WOOD:CGuiTextBox",
                 "HarborMasterRoot/Fillbar_WOOD:CGuiImage", "HarborMasterRoot/TB_TOURIST:CGuiTextBox", "HarborMasterRoot/TB_TOURIST_max:CGuiTextBox", "HarborMasterRoot/TB_INDUSTRY:CGuiTextBox",
@@ -41,7 +43,17 @@ namespace HarborMaster.Tests.HarborMaster
                 "ProductionRoot:CBuildingInfoComponentProduction", "DryDockRoot:CBuildingInfoComponentDryDock", "InfoStorageRoot:CBuildingInfoComponentStorage",
                 "InfoPierRoot:CBuildingInfoComponentPier", "InfoDecoRoot:CBuildingInfoComponentDecoration", "InfoWreckingWharfRoot:CBuildingInfoComponentWrecking",
                 "InfoRepairRoot:CBuildingInfoComponentRepair", "InfoEnergyRoot:CBuildingInfoComponentEnergy", "InfoNavigationRoot:CBuildingInfoComponentNavigation",
-                "InfoProductionRoot:CBuildingInfoComponentInfoProduction", "CollectorRoot:CBuildingInfoComponentCollector" };
+                "InfoProductionRoot:CBuildingInfoComponentInfoProduction", "CollectorRoot:CBuildingInfoComponentCollector" }.Concat(ResourceList("UpgradeRoot/ResCostsTemplate")).ToArray();
+        }
+
+        /// <summary>
+        /// A resource list at _path: its root and its icon template (image, text, RC button).
+        /// </summary>
+        private static string[] ResourceList(string _path)
+        {
+            return new[] { _path + ":CGuiResourceList|m_iconTemplate=" + _path + "/Icon|m_resourceListRoot=" + _path + "/Root", _path + "/Root:CGuiElement",
+                _path + "/Icon:CGuiResourceIcon+CGuiElement|ResourceImage=" + _path + "/Icon/Image|RCButton=" + _path + "/Icon/RCButton|ResourceTextBox=" + _path + "/Icon/TB",
+                _path + "/Icon/Image:CGuiImage", _path + "/Icon/TB:CGuiTextBox", _path + "/Icon/RCButton:CGuiButton", _path + "/Icon/RCButton/TB_RCBuy:CGuiTextBox" };
         }
 
         [Fact]
@@ -88,6 +100,50 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Same(placed, entities.GetEntityByUID(back["u"].AsInt));
             Assert.Equal(new[] { (int)KPI.EKPIType.GARAGE_ENTRY_ADDED, (int)KPI.EKPIType.GARAGE_ENTRY_CLAIMED, (int)KPI.EKPIType.ENTITY_ADDED_FROM_GARAGE, (int)KPI.EKPIType.ENTITY_PUT_INTO_GARAGE },
                 KpiTypes().Where(t => t >= (int)KPI.EKPIType.GARAGE_ENTRY_ADDED && t <= (int)KPI.EKPIType.ENTITY_PUT_INTO_GARAGE).OrderBy(t => t).ToArray());
+        }
+
+        [Fact]
+        public void TheFirstDailyLoginBonusIsAQuestThatPaysLevel0()
+        {
+            CSerializedGame save = Save(100, 10, 0);
+            AddBuilding(save, 1, 10, 1, new SGridPos(20, 31)); // a cargo pier on the last land row
+            AddDoneQuest(save, "Tutorial_01");
+            AddDoneQuest(save, "Tutorial_02");
+            // The MainGUI's GUI camera takes the pointer, for the quest list's buttons.
+            MoreScenes["MainGUI"] = new[] { ".:Camera" };
+            StartHarbour(save); // the server's first sign-in: dlb_level -1, never claimed
+
+            // CGameLogic's first bonus: the quest, and the dialog telling of it.
+            CQuest quest = CQuestManager.Instance.GetActiveQuest(CQuestManager.Instance.GetQuestId(CRGlobals.DAILY_LOGIN_BONUS_QUEST_PREFAB_NAME));
+            Assert.NotNull(quest);
+            CDailyLoginBonusDialog dialog = Started<CDailyLoginBonusDialog>();
+            Press(dialog, "QuestSucceedBtn");
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CDailyLoginBonusDialog>() == null, 30));
+
+            // Its quest button in the MainGUI's quest list, then the quest window's finish button:
+            // daily_login_bonus.xml level 0 (the level after -1), 50 VC.
+            Assert.True(EngineLoop.RunUntil(() => quest.RewardCollectable, 30));
+            CGuiButton questButton = CMainGUI.currentInstance.FindElement("QuestArea").GetComponentsInChildren<CGuiButton>().Single(b => b.UserData == quest);
+            Click(questButton.GetCamera(), questButton.transform.position);
+            CQuestLogic window = Started<CQuestLogic>();
+            Assert.Same(quest, window.Quest);
+            Press(window, "QuestSucceedBtn");
+            Assert.Equal(150, CPlayerManager.Instance.VC);
+            RunUntil(() => JSON.Parse(Server.GetGame(UserId))["d"]["vc"].AsInt == 150);
+            CDailyLoginBonusDialog paid = Started<CDailyLoginBonusDialog>();
+            Assert.Equal("50", paid.FindElement("ResListMissing").GetComponentsInChildren<CGuiResourceIcon>().Single(i => i.name == "icon_VC").ResourceTextBox.Text);
+        }
+
+        [Fact]
+        public void WithoutACargoPierThereIsNoDailyLoginBonus()
+        {
+            CSerializedGame save = Save(100, 10, 0);
+            AddDoneQuest(save, "Tutorial_01");
+            AddDoneQuest(save, "Tutorial_02");
+            StartHarbour(save);
+            EngineLoop.RunFrames(30);
+            Assert.Null(CQuestManager.Instance.GetActiveQuest(CQuestManager.Instance.GetQuestId(CRGlobals.DAILY_LOGIN_BONUS_QUEST_PREFAB_NAME)));
+            Assert.False(CLogicQueueManager.Instance.IsLogicQueuedOrActive<CDailyLoginBonusDialog>());
         }
 
         [Fact]

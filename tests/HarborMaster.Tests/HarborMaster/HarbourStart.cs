@@ -25,7 +25,7 @@ namespace HarborMaster.Tests.HarborMaster
         {
             { "LoadingScreen", new[] { "ProgressBarBG:CGuiImageSliced", "ProgressBar:CGuiImageSliced" } },
             { "TitleScreen", new[] { "BtnLogin:CGuiButton", "BtnPlayAnon:CGuiButton" } },
-            { "MainGUI", new[] { "QuestArea:CGuiQuestList", "QuestArea/BtnQuestTemplate:CQuestButton", "QuestArea/BtnQuestTemplate/Button:CGuiButton",
+            { "MainGUI", new[] { "QuestArea:CGuiQuestList", "QuestArea/BtnQuestTemplate:CQuestButton", "QuestArea/BtnQuestTemplate/Button:CGuiButton|m_EventIdentifier=BtnQuest|m_Priority=1",
                 "QuestArea/BtnQuestTemplate/ImgIconDone:CGuiImage", "QuestArea/BtnQuestTemplate/QuestGiverPortrait_01:CGuiImage", "QuestArea/BtnQuestTemplate/QuestBubble:CGuiImageSliced",
                 "QuestArea/BtnQuestTemplate/TxQuestBubble:CGuiTextBox", "QuestArea/BtnQuestTemplate/QuestGiverBg:CGuiElement+Animation", "QuestArea/BtnQuestTemplate/Shine:CGuiElement+Animation", "QuestArea/QuestListRoot:CRShopList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3", "QuestArea/BtnArrowUp:CGuiButton", "QuestArea/BtnArrowDown:CGuiButton",
                 "GuiButton_Inventory:CGuiButton|m_EventIdentifier=BtnInventory", "GuiButton_Inventory/BullsEye_active:CGuiImage",
@@ -101,6 +101,12 @@ namespace HarborMaster.Tests.HarborMaster
                 if (go.GetComponent<CGuiButton>() != null)
                 {
                     go.GetComponent<CGuiButton>().EventIdentifier = go.name;
+                }
+                // A screen's GUI camera is orthographic, as CGuiCreator.CreateGuiScreen makes it.
+                if (go.GetComponent<Camera>() != null)
+                {
+                    go.GetComponent<Camera>().orthographic = true;
+                    go.GetComponent<Camera>().orthographicSize = 384;
                 }
                 // An image draws a sprite of a (blank) sprite collection.
                 if (go.GetComponent<CGuiImage>() != null && go.GetComponent<tk2dBaseSprite>() == null)
@@ -262,7 +268,8 @@ namespace HarborMaster.Tests.HarborMaster
         /// </summary>
         protected static T Started<T>() where T : CLogicGui
         {
-            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<T>() != null && CLogicManager.Instance.GetLogic<T>().m_bStarted, 30));
+            // The logic queue lets a popup start 10 frames after the last one at the earliest.
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<T>() != null && CLogicManager.Instance.GetLogic<T>().m_bStarted, 60));
             return CLogicManager.Instance.GetLogic<T>();
         }
 
