@@ -57,7 +57,7 @@ namespace HarborMaster.Tests.HarborMaster
             CEntityDryDock dock = (CEntityDryDock)CEntityManager.Instance.GetEntityByUID(1);
 
             // The player taps the dock: its info menu with the dry dock's panel.
-            TapTile(new SGridPos(10, 31));
+            Tap(new SGridPos(10, 31));
             CBuildingInfoMenu2 info = Started<CBuildingInfoMenu2>();
             Assert.Equal("1", info.FindElement<CGuiTextBox>("TB_SHIP").Text);
             Assert.Equal("/2", info.FindElement<CGuiTextBox>("TB_SHIP_max").Text);
@@ -83,7 +83,7 @@ namespace HarborMaster.Tests.HarborMaster
             RunUntil(() => JSON.Parse(Server.GetGame(UserId))["s"].Count == 2);
 
             // Two ships: the fleet of level 1 is full, the next build is refused with the fleet's info.
-            TapTile(new SGridPos(10, 31));
+            Tap(new SGridPos(10, 31));
             Tap(Started<CBuildingInfoMenu2>().FindElement<CGuiButton>("BtnOpenShipShop"));
             Press(Started<CGuiLogicShopTabbed>(), "BtnShop_1000000");
             Assert.Equal("FleetInfo", Started<CDialog>().Identifier);

@@ -19,16 +19,16 @@ namespace HarborMaster.Tests.HarborMaster
     internal static class Scenes
     {
         /// <summary>
-        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d).
+        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d); "." is the screen object.
         /// </summary>
         private static readonly Dictionary<string, string[]> s_Screens = new Dictionary<string, string[]>
         {
             { "LoadingScreen", new[] { "ProgressBarBG:CGuiImageSliced", "ProgressBar:CGuiImageSliced" } },
             { "TitleScreen", new[] { "BtnLogin:CGuiButton", "BtnPlayAnon:CGuiButton" } },
-            { "MainGUI", new[] { "QuestArea:CGuiQuestList", "QuestArea/BtnQuestTemplate:CQuestButton", "QuestArea/BtnQuestTemplate/Button:CGuiButton",
+            { "MainGUI", new[] { "QuestArea:CGuiQuestList", "QuestArea/BtnQuestTemplate:CQuestButton", "QuestArea/BtnQuestTemplate/Button:CGuiButton|m_EventIdentifier=BtnQuest|m_Priority=1",
                 "QuestArea/BtnQuestTemplate/ImgIconDone:CGuiImage", "QuestArea/BtnQuestTemplate/QuestGiverPortrait_01:CGuiImage", "QuestArea/BtnQuestTemplate/QuestBubble:CGuiImageSliced",
                 "QuestArea/BtnQuestTemplate/TxQuestBubble:CGuiTextBox", "QuestArea/BtnQuestTemplate/QuestGiverBg:CGuiElement+Animation", "QuestArea/BtnQuestTemplate/Shine:CGuiElement+Animation", "QuestArea/QuestListRoot:CRShopList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3", "QuestArea/BtnArrowUp:CGuiButton", "QuestArea/BtnArrowDown:CGuiButton",
-                "GuiButton_Inventory:CGuiButton", "GuiButton_Inventory/BullsEye_active:CGuiImage",
+                "GuiButton_Inventory:CGuiButton|m_EventIdentifier=BtnInventory", "GuiButton_Inventory/BullsEye_active:CGuiImage",
                 "GuiButton_Achievments:CGuiButton", "GuiButton_Achievments/BullsEye_active:CGuiImage", "TB_PlayerLevel:CGuiTextBox", "TB_PlayerFPLevel:CGuiTextBox", "SettingsBg:CGuiImageSliced",
                 "StartPos:CGuiElement", "TargetPos:CGuiElement", "GuiElement_RadarActive:CGuiElement", "Lvl_PlayerInfo:CGuiElement",
                 "Fillbar_XP:CGuiImage", "FP_PlayerInfo:CGuiElement", "Fillbar_PlayerFP:CGuiImage", "Energy_PlayerInfo:CGuiElement",
@@ -78,12 +78,16 @@ namespace HarborMaster.Tests.HarborMaster
         internal static GameObject Screen(string _scene, params string[] _elements)
         {
             GameObject screen = new GameObject(_scene);
-            // ".:Camera": the screen's own GUI camera (orthographic), there before its CGuiScreen wakes.
+            // ".:Camera": the screen's own GUI camera, there before its CGuiScreen wakes; orthographic,
+            // as CGuiCreator.CreateGuiScreen makes it.
             if (_elements.Contains(".:Camera"))
             {
                 screen.AddComponent<Camera>().orthographic = true;
+                screen.GetComponent<Camera>().orthographicSize = 384;
             }
             SetField(screen.AddComponent<CGuiScreen>(), "m_SceneName", _scene);
+            // As a scene loads: the objects awake once all of them and their fields are there.
+            screen.SetActive(false);
             List<KeyValuePair<GameObject, string>> links = new List<KeyValuePair<GameObject, string>>();
             foreach (string element in _elements.Where(e => e != ".:Camera"))
             {
@@ -129,6 +133,7 @@ namespace HarborMaster.Tests.HarborMaster
                 GameObject target = Find(screen, fieldAndPath[1]);
                 field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(field.FieldType));
             }
+            screen.SetActive(true);
             return screen;
         }
 
@@ -260,7 +265,8 @@ namespace HarborMaster.Tests.HarborMaster
         /// </summary>
         protected static T Started<T>() where T : CLogicGui
         {
-            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<T>() != null && CLogicManager.Instance.GetLogic<T>().m_bStarted, 30));
+            // The logic queue lets a popup start 10 frames after the last one at the earliest.
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<T>() != null && CLogicManager.Instance.GetLogic<T>().m_bStarted, 60));
             return CLogicManager.Instance.GetLogic<T>();
         }
 
@@ -288,12 +294,11 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         /// <summary>
-        /// The player taps _button where its screen's camera shows it: the button itself takes the
-        /// press and sends its event up through its parents (a screen with a camera: ".:Camera").
+        /// The player clicks where _camera shows the world point _at: the pointer there, Fire1 down for a frame, then up.
         /// </summary>
-        protected static void Tap(CGuiButton _button)
+        protected static void Click(Camera _camera, Vector3 _at)
         {
-            Input.mousePosition = _button.GetCamera().WorldToScreenPoint(_button.transform.position);
+            Input.mousePosition = _camera.WorldToScreenPoint(_at);
             Input.s_Buttons.Add("Fire1");
             EngineLoop.RunFrame();
             Input.s_Buttons.Remove("Fire1");
@@ -301,16 +306,20 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         /// <summary>
-        /// The player taps the harbour's tile _tile: the pointer over its centre as the main camera
-        /// shows it, pressed for a frame and let go.
+        /// The player taps _button where its screen's camera shows it: the button itself takes the
+        /// press and sends its event up through its parents (a screen with a camera: ".:Camera").
         /// </summary>
-        protected static void TapTile(SGridPos _tile)
+        protected static void Tap(CGuiButton _button)
         {
-            Input.mousePosition = Camera.main.WorldToScreenPoint(CTerrain.TileMap.GetTileCenterPosition(_tile.x, _tile.y));
-            Input.s_Buttons.Add("Fire1");
-            EngineLoop.RunFrame();
-            Input.s_Buttons.Remove("Fire1");
-            EngineLoop.RunFrames(2);
+            Click(_button.GetCamera(), _button.transform.position);
+        }
+
+        /// <summary>
+        /// The player taps the terrain's tile _pos at its centre.
+        /// </summary>
+        protected static void Tap(SGridPos _pos)
+        {
+            Click(CCamera2DSmooth.Instance.camera, CTerrain.TileMap.GetTileCenterPosition(_pos.x, _pos.y));
         }
 
         /// <summary>
@@ -356,6 +365,17 @@ namespace HarborMaster.Tests.HarborMaster
             building.gridPos = _pos;
             _game.stationaries.Add(building);
             return building;
+        }
+
+        /// <summary>
+        /// A quest the save holds as done, e.g. the last tutorial quest (its id: the checksum of its name).
+        /// </summary>
+        protected static void AddDoneQuest(CSerializedGame _game, string _name)
+        {
+            CSerializedQuest quest = new CSerializedQuest();
+            quest.uid = CChecksumCalculator.Instance.ComputeChecksum(_name);
+            quest.isDone = true;
+            _game.quests.Add(quest);
         }
     }
 }
