@@ -19,7 +19,7 @@ namespace HarborMaster.Tests.HarborMaster
     internal static class Scenes
     {
         /// <summary>
-        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d); "." is the screen object.
+        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d); ".:Camera" gives the screen its GUI camera.
         /// </summary>
         private static readonly Dictionary<string, string[]> s_Screens = new Dictionary<string, string[]>
         {
