@@ -23,7 +23,6 @@ namespace UnityEngine
         Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown, Hungarian = 18
     }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
     public sealed partial class Application
     {
@@ -36,16 +35,9 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isWebPlayer { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static bool isLoadingLevel { get { return EngineLoop.IsLoadingLevel; } }
         public static string loadedLevelName { get { return s_LoadedLevelName; } }
-        public static int loadedLevel { get { return s_LoadedLevel; } }
-        public static int levelCount { get { return s_Levels.Count; } }
-        public static string unityVersion { get { return "4.6.0f3"; } }
         public static string dataPath { get { return Resources.RootPath ?? AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "UnityTempCache"); } }
         public static string persistentDataPath
         {
             get
@@ -60,9 +52,6 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
-        public static ThreadPriority backgroundLoadingPriority { get; set; }
-        public static string bundleIdentifier { get { return ""; } }
-        public static string version { get { return ""; } }
 
         private static int LevelIndex(string name)
         {
@@ -70,22 +59,12 @@ namespace UnityEngine
             if (i < 0) { s_Levels.Add(name); i = s_Levels.Count - 1; }
             return i;
         }
-        private static string LevelName(int index) { return index >= 0 && index < s_Levels.Count ? s_Levels[index] : "Level" + index; }
-        public static void LoadLevel(string name) { EngineLoop.QueueLevel(name, LevelIndex(name), false); }
-        public static void LoadLevel(int index) { EngineLoop.QueueLevel(LevelName(index), index, false); }
         public static AsyncOperation LoadLevelAsync(string name) { return EngineLoop.QueueLevel(name, LevelIndex(name), false); }
-        public static AsyncOperation LoadLevelAsync(int index) { return EngineLoop.QueueLevel(LevelName(index), index, false); }
-        public static void LoadLevelAdditive(string name) { EngineLoop.QueueLevel(name, LevelIndex(name), true); }
-        public static void LoadLevelAdditive(int index) { EngineLoop.QueueLevel(LevelName(index), index, true); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return EngineLoop.QueueLevel(name, LevelIndex(name), true); }
-        public static AsyncOperation LoadLevelAdditiveAsync(int index) { return EngineLoop.QueueLevel(LevelName(index), index, true); }
         public static void Quit() { EngineLoop.QuitRequested = true; }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
         public static void ExternalCall(string functionName, params object[] args) { }
-        public static void ExternalEval(string script) { }
-        public static void CaptureScreenshot(string filename) { }
         public static void RegisterLogCallback(LogCallback handler) { s_LogCallback = handler; }
-        public static void RegisterLogCallbackThreaded(LogCallback handler) { s_LogCallback = handler; }
         internal static void CallLogCallback(string condition, string stackTrace, LogType type)
         {
             LogCallback cb = s_LogCallback;
@@ -95,7 +74,6 @@ namespace UnityEngine
 
     public sealed partial class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         private static void Write(LogType type, string message, string stackTrace)
         {
             string line = type == LogType.Log ? message : type + ": " + message;
@@ -104,42 +82,23 @@ namespace UnityEngine
         }
         private static string Str(object message) { return message == null ? "Null" : message.ToString(); }
         public static void Log(object message) { Write(LogType.Log, Str(message), null); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Write(LogType.Warning, Str(message), null); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Write(LogType.Error, Str(message), null); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message), null); }
         public static void Break() { }
-        public static void ClearDeveloperConsole() { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
     }
 
     public sealed partial class Profiler
     {
-        public static bool enabled { get; set; }
         public static void BeginSample(string name) { }
-        public static void BeginSample(string name, Object targetObject) { }
         public static void EndSample() { }
     }
 
     public partial class TextAsset : Object
     {
         private readonly byte[] m_Bytes;
-        public TextAsset() : this(new byte[0]) { }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
         public string text
         {
@@ -223,7 +182,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
@@ -253,9 +211,7 @@ namespace UnityEngine
             found.AddRange(s_Cache.Values.Where(o => !(o is GameObject) && !ReferenceEquals(o, null) && type.IsInstanceOfType(o)));
             return found.ToArray();
         }
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object { return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray(); }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     /// <summary>Builds a GameObject template from a .prefab placeholder: "component TypeName" lines, indented "member = value" lines under them
@@ -393,16 +349,12 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { Set(key, "s" + value); }
         public static void SetInt(string key, int value) { Set(key, "i" + value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string key, float value) { Set(key, "f" + value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { string v = Get(key); return v != null && v[0] == 's' ? v.Substring(1) : defaultValue; }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { string v = Get(key); return v != null && v[0] == 'i' ? int.Parse(v.Substring(1), System.Globalization.CultureInfo.InvariantCulture) : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { string v = Get(key); return v != null && v[0] == 'f' ? float.Parse(v.Substring(1), System.Globalization.CultureInfo.InvariantCulture) : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
             Dictionary<string, string> v = Values;
@@ -420,13 +372,6 @@ namespace UnityEngine
         public void AddField(string fieldName, string value) { AddField(fieldName, value, Encoding.UTF8); }
         public void AddField(string fieldName, string value, Encoding e) { m_Fields.Add(new KeyValuePair<string, byte[]>(fieldName, e.GetBytes(value ?? ""))); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, fieldName + ".dat", "application/octet-stream"); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-        {
-            m_Files.Add(new[] { fieldName, fileName, mimeType ?? "application/octet-stream" });
-            m_FileData.Add(contents);
-        }
         public Dictionary<string, string> headers
         {
             get
@@ -476,15 +421,12 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
             System.Threading.Interlocked.Increment(ref s_Pending);
             System.Threading.Tasks.Task.Run(() => Fetch(url, postData, headers));
         }
-        public WWW(string url, byte[] postData, System.Collections.Hashtable headers)
-            : this(url, postData, headers == null ? null : headers.Keys.Cast<object>().ToDictionary(k => k.ToString(), k => Convert.ToString(headers[k]))) { }
 
         private void Fetch(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -532,13 +474,7 @@ namespace UnityEngine
         public string text { get { return m_Done ? Encoding.UTF8.GetString(m_Bytes) : ""; } }
         public int size { get { return bytes.Length; } }
         public float progress { get { return m_Done ? 1f : 0f; } }
-        public float uploadProgress { get { return m_Done ? 1f : 0f; } }
-        public int bytesDownloaded { get { return size; } }
-        public Dictionary<string, string> responseHeaders { get { return m_Done ? m_ResponseHeaders : new Dictionary<string, string>(); } }
-        public ThreadPriority threadPriority { get; set; }
         public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-        public AudioClip audioClip { get { return new AudioClip(); } }
-        public AssetBundle assetBundle { get { return null; } }
         public void Dispose() { if (!m_Done) m_Cancel.Cancel(); }
 
         private const string Forbidden = "@&;:<>=?\"'/\\!#%+$,{}|^[]`";
@@ -571,13 +507,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed partial class AssetBundle : Object
-    {
-        public Object Load(string name) { return null; }
-        public Object Load(string name, Type type) { return null; }
-        public void Unload(bool unloadAllLoadedObjects) { }
-    }
-
     public sealed partial class SystemInfo
     {
         public static string deviceUniqueIdentifier
@@ -589,17 +518,6 @@ namespace UnityEngine
             }
         }
         public static string deviceModel { get { return "PC"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static string processorType { get { return "CPU"; } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static int systemMemorySize { get { return 4096; } }
-        public static int graphicsMemorySize { get { return 512; } }
-        public static string graphicsDeviceName { get { return "Null Device"; } }
-        public static string graphicsDeviceVendor { get { return ""; } }
-        public static string graphicsDeviceVersion { get { return ""; } }
-        public static int graphicsShaderLevel { get { return 30; } }
-        public static bool supportsRenderTextures { get { return false; } }
-        public static int maxTextureSize { get { return 4096; } }
     }
 }
