@@ -1,4 +1,4 @@
-// Stands in for the Unity engine (UnityEngine): MonoBehaviour, Transform, coroutines, Invoke, Time and the frame loop the engine runs (EngineLoop).
+// Stands in for the Unity engine (UnityEngine): MonoBehaviour, Transform, coroutines, Time and the frame loop the engine runs (EngineLoop).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,8 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public partial class MonoBehaviour : Behaviour
     {
         internal bool m_Awoken;
@@ -19,33 +17,8 @@ namespace UnityEngine
             m_Awoken = true;
             Messages.Send(this, "Awake");
         }
-        public bool useGUILayout { get; set; }
-        public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.Start(this, routine, null); }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = Messages.Find(GetType(), methodName);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            return EngineLoop.Start(this, routine, methodName);
-        }
-        public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutines(this, c => c.m_Root == routine); }
-        public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutines(this, c => c == routine); }
-        public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, c => c.m_Name == methodName); }
-        public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, null); }
-
-        public void Invoke(string methodName, float time) { EngineLoop.s_Invokes.Add(new EngineLoop.InvokeEntry { Owner = this, Method = methodName, Due = Time.time + time, Repeat = -1f }); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            EngineLoop.s_Invokes.Add(new EngineLoop.InvokeEntry { Owner = this, Method = methodName, Due = Time.time + time, Repeat = repeatRate });
-        }
-        public void CancelInvoke() { EngineLoop.s_Invokes.RemoveAll(e => e.Owner == this); }
-        public void CancelInvoke(string methodName) { EngineLoop.s_Invokes.RemoveAll(e => e.Owner == this && e.Method == methodName); }
-        public bool IsInvoking() { return EngineLoop.s_Invokes.Any(e => e.Owner == this); }
-        public bool IsInvoking(string methodName) { return EngineLoop.s_Invokes.Any(e => e.Owner == this && e.Method == methodName); }
     }
 
     public partial class YieldInstruction { }
@@ -55,7 +28,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
     public sealed partial class WaitForEndOfFrame : YieldInstruction { }
-    public sealed partial class WaitForFixedUpdate : YieldInstruction { }
     public sealed partial class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
@@ -71,8 +43,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public partial class Transform : Component, IEnumerable
@@ -101,8 +71,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
         public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
         public Matrix4x4 localToWorldMatrix
         {
             get
@@ -111,8 +79,6 @@ namespace UnityEngine
                 return m_Parent == null ? local : m_Parent.localToWorldMatrix * local;
             }
         }
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-        public bool hasChanged { get; set; }
 
         private static Vector3 Divide(Vector3 a, Vector3 b)
         {
@@ -129,45 +95,9 @@ namespace UnityEngine
             Vector3 q = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
             return Divide(Quaternion.Inverse(m_LocalRotation) * (q - m_LocalPosition), m_LocalScale);
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v)
-        {
-            Vector3 local = m_LocalRotation * Vector3.Scale(m_LocalScale, v);
-            return m_Parent == null ? local : m_Parent.TransformVector(local);
-        }
-        public Vector3 InverseTransformVector(Vector3 v)
-        {
-            Vector3 q = m_Parent == null ? v : m_Parent.InverseTransformVector(v);
-            return Divide(Quaternion.Inverse(m_LocalRotation) * q, m_LocalScale);
-        }
-
-        public void Translate(Vector3 t) { Translate(t, Space.Self); }
-        public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.World ? t : TransformDirection(t); }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
-        public void Rotate(Vector3 euler, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(euler);
-            if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q; else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 axis, float angle) { m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis); }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void LookAt(Transform target) { LookAt(target.position); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp) { rotation = Quaternion.LookRotation(worldPosition - position, worldUp); }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, m_Parent)) return;
@@ -197,19 +127,7 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string name) { return Find(name); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (ReferenceEquals(t, p)) return true; return false; }
-        public void DetachChildren() { foreach (Transform c in m_Children.ToArray()) c.parent = null; }
-        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent == null) return;
-            m_Parent.m_Children.Remove(this);
-            m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
-        }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
-        public int GetChildCount() { return childCount; }
     }
 
     public static partial class Time
@@ -219,15 +137,8 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - EngineLoop.s_LevelLoadTime; } }
         public static int frameCount { get; internal set; }
-        public static int renderedFrameCount { get { return frameCount; } }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
-        public static float maximumDeltaTime { get; set; } = 0.333333343f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static int captureFramerate { get; set; }
     }
 
     /// <summary>The frame loop the engine runs; the start and the tests call it.</summary>
@@ -292,11 +203,6 @@ namespace UnityEngine
                 SendToAll("OnApplicationQuit", null, false);
             }
         }
-
-        /// <summary>Sends OnApplicationPause(paused) to every live behaviour, as the engine does when the app goes to the background.</summary>
-        public static void ApplicationPause(bool paused) { SendToAll("OnApplicationPause", paused, true); }
-        /// <summary>Sends OnApplicationFocus(focus) to every live behaviour.</summary>
-        public static void ApplicationFocus(bool focus) { SendToAll("OnApplicationFocus", focus, true); }
 
         private static void SendToAll(string message, object arg, bool hasArg)
         {
