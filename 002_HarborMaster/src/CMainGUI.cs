@@ -497,6 +497,8 @@ public class CMainGUI : CGuiLogicBase
 			CLogicQueueManager.Instance.QueueLogic<CGuiShopMenu>();
 		} else if(_EventIdentifier == "BtnMaps") {
 			CLogicQueueManager.Instance.QueueLogic<CMapSelectLogic>();
+		} else if(_EventIdentifier == "BtnRadar") {
+			CLogicQueueManager.Instance.QueueLogic<CGuiLogicShipMenu>();
 		} else if(_EventIdentifier == "BtnInventory") {
 			InventoryMenuParams.SelectedTab = "Collection";
 			CLogicQueueManager.Instance.QueueLogic<InventoryMenu>();

@@ -78,6 +78,8 @@ namespace HarborMaster.Tests.HarborMaster
         internal static GameObject Screen(string _scene, params string[] _elements)
         {
             GameObject screen = new GameObject(_scene);
+            screen.SetActive(false); // the scene's objects wake once all of them are loaded
+            screen.AddComponent<Camera>().orthographic = true; // the GUI camera that CGuiScreen finds on itself
             SetField(screen.AddComponent<CGuiScreen>(), "m_SceneName", _scene);
             List<KeyValuePair<GameObject, string>> links = new List<KeyValuePair<GameObject, string>>();
             foreach (string element in _elements)
@@ -124,6 +126,7 @@ namespace HarborMaster.Tests.HarborMaster
                 GameObject target = Find(screen, fieldAndPath[1]);
                 field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(field.FieldType));
             }
+            screen.SetActive(true);
             return screen;
         }
 
@@ -267,6 +270,19 @@ namespace HarborMaster.Tests.HarborMaster
             CGuiButton button = _logic.FindElement<CGuiButton>(_button);
             Assert.NotNull(button);
             _logic.OnGuiButtonReleased(button, button.EventIdentifier);
+            EngineLoop.RunFrame();
+        }
+
+        /// <summary>
+        /// The player taps _button: the pointer over it, the mouse button down for a frame and up
+        /// again; the button's events go to its receiver, as a tap's do.
+        /// </summary>
+        protected static void Click(CGuiButton _button)
+        {
+            Input.mousePosition = _button.GetCamera().WorldToScreenPoint(_button.transform.position);
+            Input.s_Buttons.Add("Fire1");
+            EngineLoop.RunFrame();
+            Input.s_Buttons.Remove("Fire1");
             EngineLoop.RunFrame();
         }
 
