@@ -20,7 +20,7 @@ namespace HarborMaster.Tests.HarborMaster
             // MainGUI BtnBuild, then the shop's template buttons: the wood storage needs level 2.
             Press(CMainGUI.currentInstance, "BtnBuild");
             CGuiShopMenu shop = Started<CGuiShopMenu>();
-            Press(shop, "BtnShop_20");
+            Press(shop, "BtnShop_148");
             CDialog refused = Started<CDialog>();
             Assert.Equal("LevelTooLow", refused.Identifier);
             Press(refused, "GuiButton_Ok");

@@ -112,10 +112,17 @@ namespace HarborMaster.Tests.HarborMaster
                     links.Add(new KeyValuePair<GameObject, string>(go, parts[i]));
                 }
             }
-            // "|m_Field=Value": a field of the element's first component, a number or another scene object's path.
+            // "|m_Field=Value": a field of the element's first component, a number or another scene object's path;
+            // "|pos=x,y": the element's place in its parent (elements sit at the parent's origin otherwise).
             foreach (KeyValuePair<GameObject, string> link in links)
             {
                 string[] fieldAndPath = link.Value.Split('=');
+                if (fieldAndPath[0] == "pos")
+                {
+                    float[] xy = fieldAndPath[1].Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    link.Key.transform.localPosition = new Vector3(xy[0], xy[1], 0f);
+                    continue;
+                }
                 Component owner = link.Key.GetComponents<Component>()[1];
                 FieldInfo field = Field(owner.GetType(), fieldAndPath[0]);
                 if (field.FieldType.IsPrimitive || field.FieldType == typeof(string))
@@ -221,7 +228,8 @@ namespace HarborMaster.Tests.HarborMaster
             Server = GameServer.Start();
             Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
             EngineLoop.LevelLoaded += _scene => Scenes.Give(_scene, MoreScenes);
-            PlayerPrefs.DeleteKey(CLoginDataManager.PLAYERPREFS_KEY_LAST_LOGIN);
+            PlayerPrefs.DeleteAll(); // a new player's device: no last login, no pending purchase
+            PaymentTests.HandlerReset.Reset(); // a program that starts has no payment handler yet
         }
 
         public override void Dispose()
@@ -274,12 +282,21 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         /// <summary>
-        /// The player taps _button: the pointer over it, the mouse button down for a frame and up
-        /// again; the button's events go to its receiver, as a tap's do.
+        /// The player taps _button; the button's events go to its receiver, as a tap's do.
         /// </summary>
         protected static void Click(CGuiButton _button)
         {
-            Input.mousePosition = _button.GetCamera().WorldToScreenPoint(_button.transform.position);
+            Tap(_button.GetCamera().WorldToScreenPoint(_button.transform.position));
+        }
+
+        /// <summary>
+        /// The player taps the screen at _position (pixels): the pointer there, then the mouse button
+        /// down for a frame and up again.
+        /// </summary>
+        protected static void Tap(Vector3 _position)
+        {
+            Input.mousePosition = _position;
+            EngineLoop.RunFrame();
             Input.s_Buttons.Add("Fire1");
             EngineLoop.RunFrame();
             Input.s_Buttons.Remove("Fire1");
