@@ -13,7 +13,7 @@ namespace HarborMaster.Tests.HarborMaster
     {
         public DockJobsTests()
         {
-            MoreScenes["BuildingInfoMenu"] = new[] { ".:Camera", "BuildingInfo_BG:CGuiImageSliced", "ContentBg:CGuiImageSliced", "SafeKlicks:CGuiElement",
+            MoreScenes["BuildingInfoMenu"] = new[] { "BuildingInfo_BG:CGuiImageSliced", "ContentBg:CGuiImageSliced", "SafeKlicks:CGuiElement",
                 "GeneralRoot:CBuildingInfoComponentGeneral", "GeneralRoot/TB_Titel:CGuiTextBox", "GeneralRoot/ObjectInfoTxt:CGuiTextBox", "GeneralRoot/IconLvl:CGuiElement", "GeneralRoot/ObjectImage:CGuiImage",
                 "UpgradeRoot:CBuildingInfoComponentUpgrade", "ProductionRoot:CBuildingInfoComponentProduction", "HarborMasterRoot:CBuildingInfoComponentHarborMaster",
                 "DryDockRoot:CBuildingInfoComponentDryDock", "DryDockRoot/TB_SHIP:CGuiTextBox", "DryDockRoot/TB_SHIP_max:CGuiTextBox", "DryDockRoot/BtnOpenShipShop:CGuiButton",

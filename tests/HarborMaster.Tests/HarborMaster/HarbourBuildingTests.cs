@@ -30,7 +30,7 @@ namespace HarborMaster.Tests.HarborMaster
                 "InventoryObjectsTemplate/ButtonInfo:CGuiButton|m_EventIdentifier=BtnInfo", "InventoryObjectsTemplate/Tx_Object_Name:CGuiTextBox", "InventoryObjectsTemplate/Img_Object:CGuiImage" };
             // The harbour master's info menu: its panels, the upgrade panel's cost list and button
             // (a GUI camera on the screen takes the pointer).
-            MoreScenes["BuildingInfoMenu"] = new[] { ".:Camera", "BuildingInfo_BG:CGuiImageSliced", "ContentBg:CGuiImageSliced", "BtnCloseBg:CGuiButton|m_EventIdentifier=BtnBGClose", "SafeKlicks:CGuiElement",
+            MoreScenes["BuildingInfoMenu"] = new[] { "BuildingInfo_BG:CGuiImageSliced", "ContentBg:CGuiImageSliced", "BtnCloseBg:CGuiButton|m_EventIdentifier=BtnBGClose", "SafeKlicks:CGuiElement",
                 "GeneralRoot:CBuildingInfoComponentGeneral", "GeneralRoot/TB_Titel:CGuiTextBox", "GeneralRoot/ObjectInfoTxt:CGuiTextBox", "GeneralRoot/CurLvlTxt:CGuiTextBox",
                 "GeneralRoot/MaxLvlTxt:CGuiTextBox", "GeneralRoot/ObjectImage:CGuiImage",
                 "UpgradeRoot:CBuildingInfoComponentUpgrade", "UpgradeRoot/BtnUpgrade:CGuiButton|m_Priority=1", "UpgradeRoot/EfficiencyTxt:CGuiTextBox", "UpgradeRoot/Locked:CGuiElement",
@@ -109,8 +109,6 @@ namespace HarborMaster.Tests.HarborMaster
             AddBuilding(save, 1, 10, 1, new SGridPos(20, 31)); // a cargo pier on the last land row
             AddDoneQuest(save, "Tutorial_01");
             AddDoneQuest(save, "Tutorial_02");
-            // The MainGUI's GUI camera takes the pointer, for the quest list's buttons.
-            MoreScenes["MainGUI"] = new[] { ".:Camera" };
             StartHarbour(save); // the server's first sign-in: dlb_level -1, never claimed
 
             // CGameLogic's first bonus: the quest, and the dialog telling of it.

@@ -19,7 +19,7 @@ namespace HarborMaster.Tests.HarborMaster
     internal static class Scenes
     {
         /// <summary>
-        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d); ".:Camera" gives the screen its GUI camera.
+        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d).
         /// </summary>
         private static readonly Dictionary<string, string[]> s_Screens = new Dictionary<string, string[]>
         {
@@ -78,18 +78,13 @@ namespace HarborMaster.Tests.HarborMaster
         internal static GameObject Screen(string _scene, params string[] _elements)
         {
             GameObject screen = new GameObject(_scene);
-            // ".:Camera": the screen's own GUI camera, there before its CGuiScreen wakes; orthographic,
-            // as CGuiCreator.CreateGuiScreen makes it.
-            if (_elements.Contains(".:Camera"))
-            {
-                screen.AddComponent<Camera>().orthographic = true;
-                screen.GetComponent<Camera>().orthographicSize = 384;
-            }
+            screen.SetActive(false); // the scene's objects wake once all of them are loaded
+            // The GUI camera that CGuiScreen finds on itself, orthographic as CGuiCreator.CreateGuiScreen makes it.
+            screen.AddComponent<Camera>().orthographic = true;
+            screen.GetComponent<Camera>().orthographicSize = 384;
             SetField(screen.AddComponent<CGuiScreen>(), "m_SceneName", _scene);
-            // As a scene loads: the objects awake once all of them and their fields are there.
-            screen.SetActive(false);
             List<KeyValuePair<GameObject, string>> links = new List<KeyValuePair<GameObject, string>>();
-            foreach (string element in _elements.Where(e => e != ".:Camera"))
+            foreach (string element in _elements)
             {
                 string[] parts = element.Split('|');
                 string[] nameAndTypes = parts[0].Split(':');
@@ -119,10 +114,17 @@ namespace HarborMaster.Tests.HarborMaster
                     links.Add(new KeyValuePair<GameObject, string>(go, parts[i]));
                 }
             }
-            // "|m_Field=Value": a field of the element's first component, a number or another scene object's path.
+            // "|m_Field=Value": a field of the element's first component, a number or another scene object's path;
+            // "|pos=x,y": the element's place in its parent (elements sit at the parent's origin otherwise).
             foreach (KeyValuePair<GameObject, string> link in links)
             {
                 string[] fieldAndPath = link.Value.Split('=');
+                if (fieldAndPath[0] == "pos")
+                {
+                    float[] xy = fieldAndPath[1].Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    link.Key.transform.localPosition = new Vector3(xy[0], xy[1], 0f);
+                    continue;
+                }
                 Component owner = link.Key.GetComponents<Component>()[1];
                 FieldInfo field = Field(owner.GetType(), fieldAndPath[0]);
                 if (field.FieldType.IsPrimitive || field.FieldType == typeof(string))
@@ -228,7 +230,8 @@ namespace HarborMaster.Tests.HarborMaster
             Server = GameServer.Start();
             Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
             EngineLoop.LevelLoaded += _scene => Scenes.Give(_scene, MoreScenes);
-            PlayerPrefs.DeleteKey(CLoginDataManager.PLAYERPREFS_KEY_LAST_LOGIN);
+            PlayerPrefs.DeleteAll(); // a new player's device: no last login, no pending purchase
+            PaymentTests.HandlerReset.Reset(); // a program that starts has no payment handler yet
         }
 
         public override void Dispose()
@@ -294,11 +297,12 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         /// <summary>
-        /// The player clicks where _camera shows the world point _at: the pointer there, Fire1 down for a frame, then up.
+        /// The player clicks where _camera shows the world point _at: the pointer there for a frame, Fire1 down for a frame, then up.
         /// </summary>
         protected static void Click(Camera _camera, Vector3 _at)
         {
             Input.mousePosition = _camera.WorldToScreenPoint(_at);
+            EngineLoop.RunFrame();
             Input.s_Buttons.Add("Fire1");
             EngineLoop.RunFrame();
             Input.s_Buttons.Remove("Fire1");
@@ -307,7 +311,7 @@ namespace HarborMaster.Tests.HarborMaster
 
         /// <summary>
         /// The player taps _button where its screen's camera shows it: the button itself takes the
-        /// press and sends its event up through its parents (a screen with a camera: ".:Camera").
+        /// press and sends its event up through its parents.
         /// </summary>
         protected static void Tap(CGuiButton _button)
         {
