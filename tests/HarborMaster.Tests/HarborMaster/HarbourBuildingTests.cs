@@ -60,7 +60,7 @@ namespace HarborMaster.Tests.HarborMaster
         public void APremiumBuildingGoesIntoTheGarageAndComesOutAgain()
         {
             CSerializedGame save = Save(100, 10, 0);
-            AddBuilding(save, 1, 50, 1, new SGridPos(6, 6)); // Buildings.xml: the premium Lighthouse
+            AddBuilding(save, 1, 50, 1, new SGridPos(20, 20)); // Buildings.xml: the premium Lighthouse, away from the screen centre where the MainGUI elements sit
             AddDoneQuest(save, "Tutorial_01");
             AddDoneQuest(save, "Tutorial_02"); // Globals.xml LastTutorialQuest
             StartHarbour(save);
