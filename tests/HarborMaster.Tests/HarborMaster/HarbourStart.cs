@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -212,6 +213,8 @@ namespace HarborMaster.Tests.HarborMaster
         /// The elements of the scenes a test class's jobs open, beyond those Scenes lists (same format).
         /// </summary>
         protected readonly Dictionary<string, string[]> MoreScenes = new Dictionary<string, string[]>();
+        private static readonly string s_PersistentDataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+        private readonly string m_Devices = Path.Combine(Path.GetTempPath(), "HarbourDevices-" + Guid.NewGuid().ToString("N"));
 
         protected HarbourTestBase()
         {
@@ -228,6 +231,8 @@ namespace HarborMaster.Tests.HarborMaster
             base.Dispose();
             Environment.SetEnvironmentVariable("http_proxy", null);
             Server.Stop();
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", s_PersistentDataPath);
+            if (Directory.Exists(m_Devices)) Directory.Delete(m_Devices, true);
         }
 
         /// <summary>
@@ -241,9 +246,38 @@ namespace HarborMaster.Tests.HarborMaster
                 Server.NewUserGame = _save.ToJSON().ToString();
             }
             new GameObject("GameInit").AddComponent<CRGameInit>();
-            CTitleScreen title = null;
-            Assert.True(EngineLoop.RunUntil(() => (title = CLogicManager.Instance.GetLogic<CTitleScreen>()) != null && title.m_bStarted, 30));
-            title.OnGuiButtonReleased(null, "BtnPlayAnon");
+            Started<CTitleScreen>().OnGuiButtonReleased(null, "BtnPlayAnon");
+            return HarbourUp();
+        }
+
+        /// <summary>
+        /// Ends the running program as closing the app would (its objects and managers go, PlayerPrefs
+        /// stay) and starts it again.
+        /// </summary>
+        protected void Restart()
+        {
+            Application.RegisterLogCallback(null);
+            ScreenTests.CloseScreens();
+            MasterManagerReset.Reset();
+            EngineLoop.Reset();
+            EngineLoop.LevelLoaded += _scene => Scenes.Give(_scene, MoreScenes);
+            new GameObject("GameInit").AddComponent<CRGameInit>();
+        }
+
+        /// <summary>
+        /// The program runs on the device named _name from here on: its PlayerPrefs live in a folder of
+        /// their own (the engine stand-in's UNITY_PERSISTENT_DATA_PATH), kept until the test ends.
+        /// </summary>
+        protected void UseDevice(string _name)
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(m_Devices, _name));
+        }
+
+        /// <summary>
+        /// Returns once the loadup has brought up the harbour (HandleLoadupAfterSignInComplete ran).
+        /// </summary>
+        protected CGameLogic HarbourUp()
+        {
             Assert.True(EngineLoop.RunUntil(() => CGameLogic.currentInstance != null && CGameLogic.currentInstance.LoadupAfterSignInComplete, 3000));
             Assert.Null(CLogicManager.Instance.GetLogic<CErrorScreenLogic>());
             UserId = CUserInfoManager.Instance.userId;
