@@ -316,6 +316,7 @@ namespace UnityEngine
             Application.s_LoadedLevelName = ""; Application.s_LoadedLevel = 0;
             QuitRequested = false; s_QuitSent = false;
             Resources.s_Cache.Clear();
+            TouchScreenKeyboard.s_Shown = null;
         }
 
         internal static void QueueDestroy(Object obj, float due)

@@ -496,10 +496,12 @@ namespace UnityEngine
         public bool active { get; set; }
         public bool done { get; set; }
         public bool wasCanceled { get; set; }
-        public static bool visible { get { return false; } }
+        /// <summary>The keyboard last opened: on screen while active, and what the player types goes into its text.</summary>
+        internal static TouchScreenKeyboard s_Shown;
+        public static bool visible { get { return s_Shown != null && s_Shown.active; } }
         public static bool hideInput { get; set; }
         public static Rect area { get { return new Rect(); } }
-        public static TouchScreenKeyboard Open(string text) { return new TouchScreenKeyboard { text = text, active = true }; }
+        public static TouchScreenKeyboard Open(string text) { return s_Shown = new TouchScreenKeyboard { text = text, active = true }; }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType) { return Open(text); }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection) { return Open(text); }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline) { return Open(text); }

@@ -123,7 +123,7 @@ namespace HarborMaster.Tests.HarborMaster
     }
 
     /// <summary>
-    /// KPIs, error logging, settings, the account and the external interface with app tracking,
+    /// KPIs, error logging, settings and the external interface with app tracking,
     /// on CRGameInit's managers against the server stand-in.
     /// </summary>
     public class AccountAndServiceTests : ServiceTestBase
@@ -232,90 +232,6 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.True(EngineLoop.RunUntil(() => JSON.Parse(Server.GetGame(UserId))["h"]["na"].Value == "Seaport", 3000));
             JSONNode prefs = JSON.Parse(Server.GetGame(UserId))["x"];
             Assert.True(prefs["s"].AsBool && prefs["m"].AsBool && prefs["a"].AsBool);
-        }
-
-        [Fact]
-        public void AnAnonymousAccountAsksToBeLinkedAndIsDeleted()
-        {
-            SignInAnonymously();
-            CLoginDataManager login = CLoginDataManager.Instance;
-            login.lastLogin = CLoginDataManager.ELastLogin.ANON;
-
-            // The create-account dialog's input (LoginCreateAccount_Dialog is not written), then the
-            // link procedure: portal login (the project's dummy plug-in) and user_info.php?cmd=link.
-            login.portalUsername = "skipper";
-            login.portalPassword = "s3cret";
-            login.portalEmail = "skipper@mail.example";
-            CSollafenLinkAccountProcedureManager.Instance.BeginLinkProcedure();
-            Assert.True(EngineLoop.RunUntil(() => Server.Calls.Any(c => c.Query.Contains("cmd=link")), 600));
-            GameServer.Call link = Server.Calls.Single(c => c.Query.Contains("cmd=link"));
-            Assert.Equal(login.deviceId, JSON.Parse(Form(link, "p"))["udid"].Value);
-            Assert.Equal(CMiscUtils.MD5(Form(link, "p") + CMiscUtils.Calculate(CAlvarioInteractionManagerImpl.NAME)), Form(link, "s"));
-            // The dummy portal gives no access token, so the server refuses to link: the password is
-            // dropped and the waiting popup closes.
-            Assert.True(EngineLoop.RunUntil(() => login.portalPassword == string.Empty, 60));
-            ScreenTests.Opened<CWaitingInfoPopup>();
-            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CWaitingInfoPopup>() == null, 10));
-
-            // ProfileMenu BtnDelete: an anonymous user confirms with yes.
-            CExternalInterfaceManager.Instance.ProcessDeleteAccount();
-            ScreenTests.Opened<CYesNoDialog>().OnGuiButtonReleased(null, "BtnYes");
-            Assert.True(EngineLoop.RunUntil(() => login.lastLogin == CLoginDataManager.ELastLogin.NONE, 600));
-            Assert.Contains(Server.Calls, c => c.Query.Contains("cmd=delete"));
-            Assert.Equal(string.Empty, login.portalUsername);
-            Assert.NotEqual(UserId, RequestUserInfo(login.deviceId)); // the server forgot the account
-        }
-
-        [Fact]
-        public void TheSignInStandInLetsOnlyARegisteredNameWithItsPasswordIn()
-        {
-            SollafenPluginWrapper portal = new GameObject("SollafenPluginWrapper").AddComponent<SollafenPluginWrapper>();
-            string name = "captain-" + Guid.NewGuid().ToString("N");
-            bool? registered = null, wrong = null, right = null;
-            portal.OAuthRegister(name, "harbour7", "captain@mail.example", (ok, error) => registered = ok);
-            string token = portal.GetAccessToken();
-            portal.OAuthLogin(name, "harbour8", (ok, error) => wrong = ok);
-            Assert.Equal(string.Empty, portal.GetAccessToken());
-            portal.OAuthLogin(name, "harbour7", (ok, error) => right = ok);
-            Assert.True(EngineLoop.RunUntil(() => right != null, 10));
-            Assert.True(registered.Value && right.Value);
-            Assert.False(wrong.Value);
-            Assert.NotEqual(string.Empty, token);
-            Assert.Equal(token, portal.GetAccessToken());
-        }
-
-        [Fact]
-        public void LoggingOutSendsWhatIsQueuedAndClearsTheLoginData()
-        {
-            CRequestUserInfoParams portal = new CRequestUserInfoParams();
-            portal.oauthToken = "token";
-            portal.oauthSecret = "secret";
-            CAsyncResponse response = null;
-            CAlvarioInteractionManager.Instance.delegateUserInfoResponse += r => response = r;
-            CAlvarioInteractionManager.Instance.RequestUserInfo(portal);
-            Assert.True(EngineLoop.RunUntil(() => response != null, 600));
-            CSerializedUserInfo info = ((CRequestUserInfoResponse)response).data;
-            CUserInfoManager.Instance.DeSerialize(info);
-            CAlvarioInteractionManager.Instance.ChangeSessionId(info.sessionId);
-            UserId = info.userId;
-            CSignInData data = ((CSignInResponse)SignIn()).data;
-            StartPlaying();
-            CLoginDataManager login = CLoginDataManager.Instance;
-            login.portalUsername = "skipper";
-            login.portalPassword = "s3cret";
-            login.lastLogin = CLoginDataManager.ELastLogin.SUCCESS;
-            CSerializedPlayer player = (CSerializedPlayer)data.game.player.Clone();
-            player.vc = 77;
-            CGameServiceManager.Instance.SyncPlayerData(player);
-
-            // MainGUI LogoutBtn for a portal user: the logout dialog, yes.
-            Assert.False(CUserInfoManager.Instance.IsAnonymous);
-            CExternalInterfaceManager.Instance.ShowLogoutDialog();
-            ScreenTests.Opened<CYesNoDialog>().OnGuiButtonReleased(null, "BtnYes");
-            Assert.True(EngineLoop.RunUntil(() => login.lastLogin == CLoginDataManager.ELastLogin.NONE, 600));
-            Assert.Equal(77, JSON.Parse(Server.GetGame(UserId))["d"]["vc"].AsInt);
-            Assert.Equal(EGameServiceState.LOGGING_OUT, CGameServiceManager.Instance.state);
-            Assert.False(login.HasUsernameAndPassword());
         }
 
         [Fact]

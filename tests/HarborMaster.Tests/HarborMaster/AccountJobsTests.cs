@@ -20,6 +20,28 @@ namespace HarborMaster.Tests.HarborMaster
                 "ScrollArea_Small:CGuiScrollArea", "ScrollArea_Big:CGuiScrollArea", "BtnUp:CGuiButton", "BtnDown:CGuiButton",
                 "BtnUp_Big:CGuiButton|m_EventIdentifier=BtnUp", "BtnDown_Big:CGuiButton|m_EventIdentifier=BtnDown",
                 "GuiButton_CloseBg:CGuiButton|m_EventIdentifier=BtnBGClose", "BtnExit:CGuiButton" };
+            MoreScenes["MainGUI"] = new[] { "BtnProfile:CGuiButton", "LogoutBtn:CGuiButton" };
+            MoreScenes["ProfileMenu"] = new[] { "TB_HarborName:CGuiTextBox", "TB_ProfileName:CGuiTextBox", "TB_PortalId:CGuiTextBox", "TB_UserId:CGuiTextBox",
+                "TB_UserLevel:CGuiTextBox", "TB_UserXP:CGuiTextBox", "TB_UserXPNeed:CGuiTextBox", "TB_UserDate:CGuiTextBox", "TB_LoginDate:CGuiTextBox",
+                "TB_UserVersion:CGuiTextBox", "ImgAvatar:CGuiImage", "Anchor:CGuiElement", "SectionConnect:CGuiElement", "SectionConnect/BtnConnect:CGuiButton",
+                "SectionDelete:CGuiElement", "SectionDelete/BtnDelete:CGuiButton", "BtnClose:CGuiButton" };
+            // An element named "TB_GTC/DataPrivacyStatement" (the name the dialog looks up), first: Btn_Box finds its check box.
+            MoreScenes["LoginCreateAccount_Dialog"] = new[] { "TB_GTC\\/DataPrivacyStatement:CGuiTextBox",
+                "TB_GTC\\/DataPrivacyStatement/Btn_Box:CGuiButton|m_EventIdentifier=BtnBoxGTC", "TB_GTC\\/DataPrivacyStatement/Btn_Box/Harken:CGuiElement",
+                "TB_UserName:CGuiTextBox", "TB_UserName/TB_Input:CGuiTextBox", "TB_UserName/Tb_Username_Error:CGuiTextBox",
+                "TB_UserPassword:CGuiTextBox", "TB_UserPassword/TB_Input:CGuiTextBox", "TB_UserPassword/Tb_Passwort_Error:CGuiTextBox",
+                "TB_UserEmail:CGuiTextBox", "TB_UserEmail/TB_Input:CGuiTextBox", "TB_UserEmail/Tb_EMail_Error:CGuiTextBox",
+                "TB_SaveData:CGuiTextBox", "TB_SaveData/Btn_Box:CGuiButton|m_EventIdentifier=BtnBoxSaveData", "TB_SaveData/Btn_Box/Harken:CGuiElement",
+                "Btn_UserName:CGuiButton", "Btn_UserPassword:CGuiButton", "Btn_Email:CGuiButton", "BtnLogin:CGuiButton" };
+            MoreScenes["Login_Dialog"] = new[] { "TB_UserName:CGuiTextBox", "TB_UserName/TB_Input:CGuiTextBox", "TB_UserPassword:CGuiTextBox",
+                "TB_UserPassword/TB_Input:CGuiTextBox", "TB_PWforgotten:CGuiTextBox", "TB_SaveData:CGuiTextBox",
+                "TB_SaveData/Btn_Box:CGuiButton|m_EventIdentifier=BtnBox", "TB_SaveData/Btn_Box/Harken:CGuiElement",
+                "Btn_UserName:CGuiButton", "Btn_UserPassword:CGuiButton", "BtnLogin:CGuiButton" };
+            MoreScenes["YesNoDialog"] = new[] { "TB_Title:CGuiTextBox", "TB_Info:CGuiTextBox", "GuiButton_Yes:CGuiButton|m_EventIdentifier=BtnYes",
+                "GuiButton_Yes/TB:CGuiTextBox", "GuiButton_No:CGuiButton|m_EventIdentifier=BtnNo", "GuiButton_No/TB:CGuiTextBox" };
+            MoreScenes["WaitingInfoPopup"] = new[] { "TB_Info:CGuiTextBox" };
+            MoreScenes["PasswordConfirmDialog"] = new[] { "TB_Title:CGuiTextBox", "TB_Desc:CGuiTextBox", "TB_SubDesc:CGuiTextBox", "TB_BtnYes:CGuiTextBox",
+                "TB_Password:CGuiTextBox", "Btn_TextBox:CGuiButton", "BtnYes:CGuiButton" };
         }
 
         /// <summary>
@@ -46,6 +68,105 @@ namespace HarborMaster.Tests.HarborMaster
                 Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CGuiLogicNews>() != news, 30));
             }
             return titles.ToArray();
+        }
+
+        /// <summary>
+        /// ProfileMenu BtnConnect on an anonymous harbour: the create-account dialog, its fields typed
+        /// in, the terms ticked, then the link procedure's success dialog, whose OK reloads the harbour.
+        /// </summary>
+        private void LinkAccount(string _name, string _password)
+        {
+            Press(CMainGUI.currentInstance, "BtnProfile");
+            Press(Started<CProfileMenu>(), "BtnConnect");
+            CPortalCreateAccountDialog create = Started<CPortalCreateAccountDialog>();
+            Press(create, "Btn_UserName");
+            Type(_name);
+            Press(create, "Btn_Email");
+            Type(_name + "@mail.example");
+            Press(create, "Btn_UserPassword");
+            Type(_password);
+            Press(create, "Btn_Box");
+            Press(create, "BtnLogin");
+            CDialog linked = null;
+            Assert.True(EngineLoop.RunUntil(() => (linked = CLogicManager.Instance.GetLogic<CDialog>()) != null && linked.m_bStarted, 600));
+            Assert.Equal("LinkAccountSuccessfulDialog", linked.Identifier);
+            Press(linked, "GuiButton_Ok");
+        }
+
+        /// <summary>
+        /// The title screen's BtnLogin: the portal login dialog, the name and password typed in, login.
+        /// </summary>
+        private static void PortalLogin(string _name, string _password)
+        {
+            Press(Started<CTitleScreen>(), "BtnLogin");
+            CPortalLoginDialog login = Started<CPortalLoginDialog>();
+            Press(login, "Btn_UserName");
+            Type(_name);
+            Press(login, "Btn_UserPassword");
+            Type(_password);
+            Press(login, "BtnLogin");
+        }
+
+        [Fact]
+        public void AnAnonymousHarbourIsLinkedLogsOutAndComesBackOnlyWithTheRightPassword()
+        {
+            string name = "captain" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            StartHarbour(Save(800, 10, 100));
+            string anonymous = UserId;
+            Assert.True(CUserInfoManager.Instance.IsAnonymous);
+
+            LinkAccount(name, "harbour7");
+            HarbourUp();
+            Assert.Equal(anonymous, UserId);
+            Assert.False(CUserInfoManager.Instance.IsAnonymous);
+            Assert.NotNull(CEntityManager.Instance.HarborMasterOffice);
+
+            // A muted sound, then MainGUI LogoutBtn, yes: what is queued is sent, the login data goes and the title screen comes.
+            Press(CMainGUI.currentInstance, "SFXButton");
+            Press(CMainGUI.currentInstance, "LogoutBtn");
+            Press(Started<CYesNoDialog>(), "GuiButton_Yes");
+            Started<CTitleScreen>();
+            Assert.True(JSON.Parse(Server.GetGame(UserId))["x"]["s"].AsBool);
+            Assert.False(CLoginDataManager.Instance.HasUsernameAndPassword());
+
+            // A wrong password: the loadup's failure branch clears it and shows the error.
+            PortalLogin(name, "harbour8");
+            CDialog error = Started<CDialog>();
+            Assert.Equal("ServiceErrorReportDialog", error.Identifier);
+            Assert.Equal(CLoginDataManager.ELastLogin.FAILED, CLoginDataManager.Instance.lastLogin);
+            Assert.Equal(string.Empty, CLoginDataManager.Instance.portalPassword);
+            Press(error, "GuiButton_Ok");
+
+            PortalLogin(name, "harbour7");
+            HarbourUp();
+            Assert.Equal(anonymous, UserId);
+            Assert.NotNull(CEntityManager.Instance.HarborMasterOffice);
+        }
+
+        [Fact]
+        public void ALinkedAccountIsDeletedAfterItsPasswordIsConfirmed()
+        {
+            string name = "captain" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            StartHarbour(Save(800, 10, 100));
+            LinkAccount(name, "harbour7");
+            HarbourUp();
+
+            // ProfileMenu BtnDelete: the password typed into the confirm dialog, yes.
+            Press(CMainGUI.currentInstance, "BtnProfile");
+            Press(Started<CProfileMenu>(), "BtnDelete");
+            CPasswordConfirmDialog confirm = Started<CPasswordConfirmDialog>();
+            Press(confirm, "Btn_TextBox");
+            Type("harbour7");
+            Press(confirm, "BtnYes");
+            CDialog deleted = null;
+            Assert.True(EngineLoop.RunUntil(() => (deleted = CLogicManager.Instance.GetLogic<CDialog>()) != null && deleted.m_bStarted, 600));
+            Assert.Equal("DeleteAccountFeedbackDialog", deleted.Identifier);
+            Assert.Contains(Server.Calls, c => c.Query.Contains("cmd=delete"));
+            Assert.Null(Server.GetGame(UserId));
+            Press(deleted, "GuiButton_Ok");
+            Started<CTitleScreen>();
+            Assert.Equal(CLoginDataManager.ELastLogin.NONE, CLoginDataManager.Instance.lastLogin);
+            Assert.Equal(string.Empty, CLoginDataManager.Instance.portalUsername);
         }
 
         [Fact]

@@ -20,7 +20,8 @@ namespace HarborMaster.Tests.HarborMaster
     internal static class Scenes
     {
         /// <summary>
-        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d).
+        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d); "\\/" is a
+        /// slash within a name.
         /// </summary>
         private static readonly Dictionary<string, string[]> s_Screens = new Dictionary<string, string[]>
         {
@@ -41,7 +42,7 @@ namespace HarborMaster.Tests.HarborMaster
                 "FriendActions/ButtonsRoot/GuiButton_Visit:CGuiButton", "FriendActions/ButtonsRoot/GuiButton_Remove:CGuiButton", "SocialElements:CGuiElement", "SocialElements/socialElementsBg:CGuiImageSliced",
                 "HarborTitleBg:CGuiElement", "TB_Testmode:CGuiTextBox", "GuiTextBox_invite:CGuiTextBox", "ImgAvatar:CGuiImage",
                 "ActionElements:CGuiElement", "ActionElements/BtnBuild:CGuiButton", "Profile:CGuiElement", "SettingsElement:CGuiElement", "SettingsElement/AmbientButton:CGuiButton",
-                "SettingsElement/SndButton:CGuiButton", "SettingsElement/SFXButton:CGuiButton", "MOBILESettingsElement:CGuiElement" } },
+                "SettingsElement/SndButton:CGuiButton", "SettingsElement/SFXButton:CGuiButton|m_EventIdentifier=SFXBtn", "MOBILESettingsElement:CGuiElement" } },
             { "BuildingHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonOK:CGuiButton|m_EventIdentifier=BtnOK", "ButtonInventory:CGuiButton|m_EventIdentifier=BtnInventory", "ButtonRemove:CGuiButton|m_EventIdentifier=BtnRemove" } },
             { "BuildingConstructionHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonConstruct:CGuiButton|m_EventIdentifier=BtnConstruct", "GuiImageEnergyCost:CGuiElement" } },
             { "ForeignHarborGUI", new string[0] },
@@ -85,9 +86,9 @@ namespace HarborMaster.Tests.HarborMaster
             {
                 string[] parts = element.Split('|');
                 string[] nameAndTypes = parts[0].Split(':');
-                string[] path = nameAndTypes[0].Split('/');
+                string[] path = Names(nameAndTypes[0]);
                 GameObject go = new GameObject(path[path.Length - 1]);
-                go.transform.parent = path.Length > 1 ? Find(screen, nameAndTypes[0].Substring(0, nameAndTypes[0].LastIndexOf('/'))).transform : screen.transform;
+                go.transform.parent = Find(screen, path.Take(path.Length - 1)).transform;
                 foreach (string type in nameAndTypes[1].Split('+'))
                 {
                     go.AddComponent(ElementType(type));
@@ -122,16 +123,21 @@ namespace HarborMaster.Tests.HarborMaster
                     field.SetValue(owner, Convert.ChangeType(fieldAndPath[1], field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                     continue;
                 }
-                GameObject target = Find(screen, fieldAndPath[1]);
+                GameObject target = Find(screen, Names(fieldAndPath[1]));
                 field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(field.FieldType));
             }
             return screen;
         }
 
-        private static GameObject Find(GameObject _screen, string _path)
+        private static string[] Names(string _path)
+        {
+            return _path.Replace("\\/", "\u0001").Split('/').Select(n => n.Replace('\u0001', '/')).ToArray();
+        }
+
+        private static GameObject Find(GameObject _screen, IEnumerable<string> _names)
         {
             Transform t = _screen.transform;
-            foreach (string name in _path.Split('/'))
+            foreach (string name in _names)
             {
                 t = CUnityUtils.FindGameObject(t.gameObject, name).transform;
             }
@@ -301,6 +307,16 @@ namespace HarborMaster.Tests.HarborMaster
             CGuiButton button = _logic.FindElement<CGuiButton>(_button);
             Assert.NotNull(button);
             _logic.OnGuiButtonReleased(button, button.EventIdentifier);
+            EngineLoop.RunFrame();
+        }
+
+        /// <summary>
+        /// The player types _text on the on-screen keyboard that the game opened, in place of its text so far.
+        /// </summary>
+        protected static void Type(string _text)
+        {
+            Assert.True(TouchScreenKeyboard.visible);
+            TouchScreenKeyboard.s_Shown.text = _text;
             EngineLoop.RunFrame();
         }
 

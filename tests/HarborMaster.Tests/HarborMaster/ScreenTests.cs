@@ -137,52 +137,6 @@ namespace HarborMaster.Tests.HarborMaster
             return _server.Kpis.Count(k => JSON.Parse(k.Substring(k.IndexOf(' ') + 1))["d"]["r"].AsInt == (int)KPI.EKPIReason.REASON_TRADE_RC_To_VC);
         }
 
-        /// <summary>
-        /// The Login_Dialog scene's elements the dialog looks up: each name and password box with
-        /// its TB_Input, the store-data box and its check mark.
-        /// </summary>
-        private static CGuiScreen LoginDialogScreen()
-        {
-            GameObject screen = new GameObject("Login_Dialog");
-            foreach (string name in new[] { "TB_UserName", "TB_UserPassword", "TB_SaveData" })
-            {
-                GameObject box = new GameObject(name);
-                box.transform.parent = screen.transform;
-                box.AddComponent<CGuiTextBox>();
-                GameObject input = new GameObject("TB_Input");
-                input.transform.parent = box.transform;
-                input.AddComponent<CGuiTextBox>();
-            }
-            GameObject check = new GameObject("Btn_Box");
-            check.transform.parent = screen.transform;
-            check.AddComponent<CGuiButton>();
-            GameObject mark = new GameObject("Harken");
-            mark.transform.parent = check.transform;
-            mark.AddComponent<CGuiElement>();
-            return screen.AddComponent<CGuiScreen>();
-        }
-
-        [Fact]
-        public void PortalLoginDialogReadsNameAndPasswordFromTheirOwnBoxes()
-        {
-            StartManagers();
-            CDralaviaMasterManager.Instance.AddManager<CInputManager>("InputManager");
-            CPortalLoginDialogResult result = null;
-            CPortalLoginDialogParams p = new CPortalLoginDialogParams { username = "captain", password = "harbour7" };
-            p.delegateDialogResult = new CDralaviaGenericDelegate<Action<CPortalLoginDialogResult>>();
-            p.delegateDialogResult += r => result = r;
-            CPortalLoginDialog dialog = new CPortalLoginDialog();
-            dialog.GuiScreens.Add(LoginDialogScreen());
-            dialog.m_bScreenInit = true;
-            dialog.OnParams(p);
-            dialog.OnStart();
-            dialog.OnUpdate();
-
-            dialog.OnGuiButtonReleased(null, "BtnLogin");
-            Assert.Equal("captain", result.username);
-            Assert.Equal("harbour7", result.password);
-        }
-
         [Fact]
         public void BoughtItemsDialogSendsThePlayerToTheInventoryObjectsTab()
         {
