@@ -8,14 +8,12 @@ namespace HarborMaster.Tests.HarborMaster
 {
     /// <summary>
     /// The account's jobs (issue 18), entered from the program's start (HarbourTestBase): news, ship
-    /// transfers between friends, the portal account and payment credit. Each test runs on devices
-    /// of its own (UseDevice), so PlayerPrefs start empty.
+    /// transfers between friends, the portal account and payment credit.
     /// </summary>
     public class AccountJobsTests : HarbourTestBase
     {
         public AccountJobsTests()
         {
-            UseDevice("player");
             MoreScenes["NewsDialog"] = new[] { "TB_smallDialogTitel:CGuiTextBox", "NewsImage:CGuiElement", "TB_Info:CGuiTextBox", "TB_Info_Big:CGuiTextBox",
                 "ScrollArea_Small:CGuiScrollArea", "ScrollArea_Big:CGuiScrollArea", "BtnUp:CGuiButton", "BtnDown:CGuiButton",
                 "BtnUp_Big:CGuiButton|m_EventIdentifier=BtnUp", "BtnDown_Big:CGuiButton|m_EventIdentifier=BtnDown",

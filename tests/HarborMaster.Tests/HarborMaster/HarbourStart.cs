@@ -209,7 +209,7 @@ namespace HarborMaster.Tests.HarborMaster
     /// The program from its start: a GameObject carrying CRGameInit, the engine scenes' objects
     /// given as each scene loads, the game server stand-in reached through http_proxy, the title
     /// screen's BtnPlayAnon, then the loadup and CGameLogic bringing up the harbour that the
-    /// server holds for the new player (Save, when set).
+    /// server holds for the new player (Save, when set); on a new device (UseDevice), so PlayerPrefs start empty.
     /// </summary>
     public abstract class HarbourTestBase : GameServiceTestBase
     {
@@ -227,7 +227,8 @@ namespace HarborMaster.Tests.HarborMaster
             Server = GameServer.Start();
             Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
             EngineLoop.LevelLoaded += _scene => Scenes.Give(_scene, MoreScenes);
-            PlayerPrefs.DeleteKey(CLoginDataManager.PLAYERPREFS_KEY_LAST_LOGIN);
+            UseDevice("player");
+            PaymentTests.HandlerReset.Reset(); // the program's payment handler is made anew in each run
         }
 
         public override void Dispose()
@@ -267,6 +268,7 @@ namespace HarborMaster.Tests.HarborMaster
             MasterManagerReset.Reset();
             EngineLoop.Reset();
             EngineLoop.LevelLoaded += _scene => Scenes.Give(_scene, MoreScenes);
+            PaymentTests.HandlerReset.Reset();
             new GameObject("GameInit").AddComponent<CRGameInit>();
         }
 
