@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using GameServerStandIn;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -18,7 +19,8 @@ namespace HarborMaster.Tests.HarborMaster
                 "ScrollArea_Small:CGuiScrollArea", "ScrollArea_Big:CGuiScrollArea", "BtnUp:CGuiButton", "BtnDown:CGuiButton",
                 "BtnUp_Big:CGuiButton|m_EventIdentifier=BtnUp", "BtnDown_Big:CGuiButton|m_EventIdentifier=BtnDown",
                 "GuiButton_CloseBg:CGuiButton|m_EventIdentifier=BtnBGClose", "BtnExit:CGuiButton" };
-            MoreScenes["MainGUI"] = new[] { "BtnProfile:CGuiButton", "LogoutBtn:CGuiButton" };
+            MoreScenes["MainGUI"] = new[] { "BtnProfile:CGuiButton", "LogoutBtn:CGuiButton", "addCoins:CGuiButton" };
+            MoreScenes["PaymentDialog"] = new[] { "PaymentBG:CGuiElement", "BtnClose:CGuiButton" };
             MoreScenes["ProfileMenu"] = new[] { "TB_HarborName:CGuiTextBox", "TB_ProfileName:CGuiTextBox", "TB_PortalId:CGuiTextBox", "TB_UserId:CGuiTextBox",
                 "TB_UserLevel:CGuiTextBox", "TB_UserXP:CGuiTextBox", "TB_UserXPNeed:CGuiTextBox", "TB_UserDate:CGuiTextBox", "TB_LoginDate:CGuiTextBox",
                 "TB_UserVersion:CGuiTextBox", "ImgAvatar:CGuiImage", "Anchor:CGuiElement", "SectionConnect:CGuiElement", "SectionConnect/BtnConnect:CGuiButton",
@@ -165,6 +167,48 @@ namespace HarborMaster.Tests.HarborMaster
             Started<CTitleScreen>();
             Assert.Equal(CLoginDataManager.ELastLogin.NONE, CLoginDataManager.Instance.lastLogin);
             Assert.Equal(string.Empty, CLoginDataManager.Instance.portalUsername);
+        }
+
+        /// <summary>
+        /// The store pays the order (the test's own call), then MainGUI's add-RC button and the payment
+        /// dialog's second pack; returns the identifier of the dialog that tells the payment server's answer.
+        /// </summary>
+        private static string BuySecondPack(string _orderId)
+        {
+            GooglePurchase purchase = new GooglePurchase();
+            purchase.orderId = _orderId;
+            purchase.productId = "rc_package_2";
+            purchase.originalJson = "{\"orderId\":\"" + _orderId + "\",\"productId\":\"rc_package_2\"}";
+            purchase.signature = "signature-" + _orderId;
+            GoogleIAB.TestPayNextPurchase(purchase);
+            Press(CMainGUI.currentInstance, "addCoins");
+            Press(Started<CPaymentDialog>(), "GuiButton_TemplatePayment(Clone)1");
+            CDialog answer = null;
+            Assert.True(EngineLoop.RunUntil(() => (answer = CLogicManager.Instance.GetLogic<CDialog>()) != null && answer.m_bStarted, 600));
+            Press(answer, "GuiButton_Ok");
+            return answer.Identifier;
+        }
+
+        [Fact]
+        public void APaidPackageCreditsItsRCOnceAtTheNextSignInOnlyIfThePaymentServerSaysOk()
+        {
+            CSerializedGame save = Save(800, 10, 100);
+            save.player.rc = 5;
+            StartHarbour(save);
+            Assert.Equal("PaymentRefused", BuySecondPack("GPA.6"));
+            Server.PaymentAnswer = "ok";
+            Assert.Equal("PaymentSuccess", BuySecondPack("GPA.7"));
+            Assert.Equal(5, CPlayerManager.Instance.RC);
+            GameServer.Call payment = Server.Calls.Last(c => c.Path.EndsWith("/mobilepay.php"));
+            Assert.Equal(new[] { "rc_package_2", UserId }, new[] { payment.Form["packid"], payment.Form["user"] });
+
+            Restart();
+            HarbourUp();
+            Assert.Equal(55, CPlayerManager.Instance.RC); // payment_packages.xml: rc_package_2 gives 50 RC
+            Restart();
+            HarbourUp();
+            Assert.Equal(55, CPlayerManager.Instance.RC);
+            Assert.Equal(2, Server.Calls.Count(c => c.Path.EndsWith("/mobilepay.php")));
         }
 
         [Fact]

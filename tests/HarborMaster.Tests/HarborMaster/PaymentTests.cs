@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using GameServerStandIn;
-using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
@@ -9,7 +7,8 @@ namespace HarborMaster.Tests.HarborMaster
 {
     /// <summary>
     /// In-app payment (issue 10) against the billing stand-in (stubs/Billing), which pays nothing
-    /// unless the test says so. Data: Assets/Resources/Data/payment_packages.xml.
+    /// unless the test says so. Data: Assets/Resources/Data/payment_packages.xml. The paid purchase
+    /// through the game: AccountJobsTests.
     /// </summary>
     public class PaymentTests : GameServiceTestBase
     {
@@ -59,72 +58,6 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(rc, CPlayerManager.Instance.RC);
         }
 
-        [Fact]
-        public void APaidPurchaseIsSentToThePaymentServerAndOnlyItsOkAddsThePackagesRCOnce()
-        {
-            GameServer server = GameServer.Start();
-            Environment.SetEnvironmentVariable("http_proxy", server.ProxyUrl);
-            try
-            {
-                StartManagers();
-                CDralaviaMasterManager.Instance.AddManager<global::Dralavia.Plugins.CMobileAppTrackingManager>("MobileAppTrackingManager");
-                string userId = RequestUserInfo("device-pay");
-                CSerializedPlayer player = new CSerializedPlayer();
-                player.rc = 5;
-                server.SetGame(userId, "{\"d\":" + player.ToJSON().ToString() + "}");
-                CHMPaymentHandler handler = CHMPaymentHandler.Instance;
-                handler.InitPayment();
-                // What the loadup sets: the service location's "ovr" and the user's payment data.
-                PaymentCommunication.Instance.useLocalDummyBackend = true;
-                PaymentCommunication.Instance.SetUserData("7", "en", "1", userId);
-
-                string receipt = Buy(handler, "GPA.1");
-                handler.Update();
-                Assert.True(EngineLoop.RunUntil(() => !PlayerPrefs.HasKey(CHMPaymentHandler.PLAYERPREFS_PURCHASE_DATA), 600));
-                GameServer.Call payment = server.Calls.Single(c => c.Path.EndsWith("/mobilepay.php"));
-                Assert.Equal("rc_package_2", payment.Form["packid"]);
-                Assert.Equal(userId, payment.Form["user"]);
-                Assert.Equal(receipt, payment.Form["request"]);
-                Assert.Equal(5, SignedInRC());
-
-                server.PaymentAnswer = "ok";
-                Buy(handler, "GPA.2");
-                handler.Update();
-                Assert.True(EngineLoop.RunUntil(() => !PlayerPrefs.HasKey(CHMPaymentHandler.PLAYERPREFS_PURCHASE_DATA), 600));
-                handler.Update();
-                EngineLoop.RunFrames(30);
-                Assert.Equal(2, server.Calls.Count(c => c.Path.EndsWith("/mobilepay.php")));
-                Assert.True(CLogicQueueManager.Instance.IsLogicQueuedOrActive("PaymentSuccess"));
-                Assert.Equal(55, SignedInRC()); // payment_packages.xml: rc_package_2 gives 50 RC
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("http_proxy", null);
-                server.Stop();
-            }
-        }
-
-        /// <summary>
-        /// A purchase the store pays because the test says so; returns the receipt stored for the
-        /// payment server.
-        /// </summary>
-        private static string Buy(CHMPaymentHandler _handler, string _orderId)
-        {
-            GooglePurchase purchase = new GooglePurchase();
-            purchase.orderId = _orderId;
-            purchase.productId = "rc_package_2";
-            purchase.originalJson = "{\"orderId\":\"" + _orderId + "\",\"productId\":\"rc_package_2\"}";
-            purchase.signature = "signature-" + _orderId;
-            GoogleIAB.TestPayNextPurchase(purchase);
-            _handler.PurchaseProduct(1);
-            JSONNode stored = JSON.Parse(PlayerPrefs.GetString(CHMPaymentHandler.PLAYERPREFS_PURCHASE_DATA, "{}"));
-            Assert.Equal("rc_package_2", stored["id"].Value);
-            JSONNode receipt = JSON.Parse(stored["rcpt"].Value);
-            Assert.Equal(purchase.originalJson, receipt["json"].Value);
-            Assert.Equal(purchase.signature, receipt["signature"].Value);
-            return stored["rcpt"].Value;
-        }
-
         /// <summary>
         /// user_info as the loadup does it; returns the user id, the session takes the answer.
         /// </summary>
@@ -141,12 +74,6 @@ namespace HarborMaster.Tests.HarborMaster
             CSerializedUserInfo info = ((CRequestUserInfoResponse)response).data;
             CAlvarioInteractionManager.Instance.ChangeSessionId(info.sessionId);
             return info.userId;
-        }
-
-        private static int SignedInRC()
-        {
-            CGameServiceManager.Instance.ClearAndReset();
-            return ((CSignInResponse)SignIn()).data.game.player.rc;
         }
 
         /// <summary>
