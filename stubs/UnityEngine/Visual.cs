@@ -315,8 +315,10 @@ namespace UnityEngine
     {
         public string text { get; set; } = "";
         public bool active { get; set; }
-        public static bool visible { get { return false; } }
-        public static TouchScreenKeyboard Open(string text) { return new TouchScreenKeyboard { text = text, active = true }; }
+        /// <summary>The keyboard last opened: on screen while active, and what the player types goes into its text.</summary>
+        internal static TouchScreenKeyboard s_Shown;
+        public static bool visible { get { return s_Shown != null && s_Shown.active; } }
+        public static TouchScreenKeyboard Open(string text) { return s_Shown = new TouchScreenKeyboard { text = text, active = true }; }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder) { return Open(text); }
     }
 

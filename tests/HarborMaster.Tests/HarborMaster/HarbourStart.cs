@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -19,7 +20,8 @@ namespace HarborMaster.Tests.HarborMaster
     internal static class Scenes
     {
         /// <summary>
-        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d).
+        /// Each GUI scene's elements: "Parent/Name:Type+Type" (types of the GUI framework and tk2d); "\\/" is a
+        /// slash within a name.
         /// </summary>
         private static readonly Dictionary<string, string[]> s_Screens = new Dictionary<string, string[]>
         {
@@ -40,7 +42,7 @@ namespace HarborMaster.Tests.HarborMaster
                 "FriendActions/ButtonsRoot/GuiButton_Visit:CGuiButton", "FriendActions/ButtonsRoot/GuiButton_Remove:CGuiButton", "SocialElements:CGuiElement", "SocialElements/socialElementsBg:CGuiImageSliced",
                 "HarborTitleBg:CGuiElement", "TB_Testmode:CGuiTextBox", "GuiTextBox_invite:CGuiTextBox", "ImgAvatar:CGuiImage",
                 "ActionElements:CGuiElement", "ActionElements/BtnBuild:CGuiButton", "Profile:CGuiElement", "SettingsElement:CGuiElement", "SettingsElement/AmbientButton:CGuiButton",
-                "SettingsElement/SndButton:CGuiButton", "SettingsElement/SFXButton:CGuiButton", "MOBILESettingsElement:CGuiElement" } },
+                "SettingsElement/SndButton:CGuiButton", "SettingsElement/SFXButton:CGuiButton|m_EventIdentifier=SFXBtn", "MOBILESettingsElement:CGuiElement" } },
             { "BuildingHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonOK:CGuiButton|m_EventIdentifier=BtnOK", "ButtonInventory:CGuiButton|m_EventIdentifier=BtnInventory", "ButtonRemove:CGuiButton|m_EventIdentifier=BtnRemove" } },
             { "BuildingConstructionHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonConstruct:CGuiButton|m_EventIdentifier=BtnConstruct", "GuiImageEnergyCost:CGuiElement" } },
             { "ForeignHarborGUI", new string[0] },
@@ -88,9 +90,9 @@ namespace HarborMaster.Tests.HarborMaster
             {
                 string[] parts = element.Split('|');
                 string[] nameAndTypes = parts[0].Split(':');
-                string[] path = nameAndTypes[0].Split('/');
+                string[] path = Names(nameAndTypes[0]);
                 GameObject go = new GameObject(path[path.Length - 1]);
-                go.transform.parent = path.Length > 1 ? Find(screen, nameAndTypes[0].Substring(0, nameAndTypes[0].LastIndexOf('/'))).transform : screen.transform;
+                go.transform.parent = Find(screen, path.Take(path.Length - 1)).transform;
                 foreach (string type in nameAndTypes[1].Split('+'))
                 {
                     go.AddComponent(ElementType(type));
@@ -132,17 +134,22 @@ namespace HarborMaster.Tests.HarborMaster
                     field.SetValue(owner, Convert.ChangeType(fieldAndPath[1], field.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                     continue;
                 }
-                GameObject target = Find(screen, fieldAndPath[1]);
+                GameObject target = Find(screen, Names(fieldAndPath[1]));
                 field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)target : target.GetComponent(field.FieldType));
             }
             screen.SetActive(true);
             return screen;
         }
 
-        private static GameObject Find(GameObject _screen, string _path)
+        private static string[] Names(string _path)
+        {
+            return _path.Replace("\\/", "\u0001").Split('/').Select(n => n.Replace('\u0001', '/')).ToArray();
+        }
+
+        private static GameObject Find(GameObject _screen, IEnumerable<string> _names)
         {
             Transform t = _screen.transform;
-            foreach (string name in _path.Split('/'))
+            foreach (string name in _names)
             {
                 t = CUnityUtils.FindGameObject(t.gameObject, name).transform;
             }
@@ -214,7 +221,7 @@ namespace HarborMaster.Tests.HarborMaster
     /// The program from its start: a GameObject carrying CRGameInit, the engine scenes' objects
     /// given as each scene loads, the game server stand-in reached through http_proxy, the title
     /// screen's BtnPlayAnon, then the loadup and CGameLogic bringing up the harbour that the
-    /// server holds for the new player (Save, when set).
+    /// server holds for the new player (Save, when set); on a new device (UseDevice), so PlayerPrefs start empty.
     /// </summary>
     public abstract class HarbourTestBase : GameServiceTestBase
     {
@@ -224,14 +231,16 @@ namespace HarborMaster.Tests.HarborMaster
         /// The elements of the scenes a test class's jobs open, beyond those Scenes lists (same format).
         /// </summary>
         protected readonly Dictionary<string, string[]> MoreScenes = new Dictionary<string, string[]>();
+        private static readonly string s_PersistentDataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+        private readonly string m_Devices = Path.Combine(Path.GetTempPath(), "HarbourDevices-" + Guid.NewGuid().ToString("N"));
 
         protected HarbourTestBase()
         {
             Server = GameServer.Start();
             Environment.SetEnvironmentVariable("http_proxy", Server.ProxyUrl);
             EngineLoop.LevelLoaded += _scene => Scenes.Give(_scene, MoreScenes);
-            PlayerPrefs.DeleteAll(); // a new player's device: no last login, no pending purchase
-            PaymentTests.HandlerReset.Reset(); // a program that starts has no payment handler yet
+            UseDevice("player");
+            PaymentTests.HandlerReset.Reset(); // the program's payment handler is made anew in each run
         }
 
         public override void Dispose()
@@ -241,6 +250,8 @@ namespace HarborMaster.Tests.HarborMaster
             base.Dispose();
             Environment.SetEnvironmentVariable("http_proxy", null);
             Server.Stop();
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", s_PersistentDataPath);
+            if (Directory.Exists(m_Devices)) Directory.Delete(m_Devices, true);
         }
 
         /// <summary>
@@ -254,9 +265,39 @@ namespace HarborMaster.Tests.HarborMaster
                 Server.NewUserGame = _save.ToJSON().ToString();
             }
             new GameObject("GameInit").AddComponent<CRGameInit>();
-            CTitleScreen title = null;
-            Assert.True(EngineLoop.RunUntil(() => (title = CLogicManager.Instance.GetLogic<CTitleScreen>()) != null && title.m_bStarted, 30));
-            title.OnGuiButtonReleased(null, "BtnPlayAnon");
+            Started<CTitleScreen>().OnGuiButtonReleased(null, "BtnPlayAnon");
+            return HarbourUp();
+        }
+
+        /// <summary>
+        /// Ends the running program as closing the app would (its objects and managers go, PlayerPrefs
+        /// stay) and starts it again.
+        /// </summary>
+        protected void Restart()
+        {
+            Application.RegisterLogCallback(null);
+            ScreenTests.CloseScreens();
+            MasterManagerReset.Reset();
+            EngineLoop.Reset();
+            EngineLoop.LevelLoaded += _scene => Scenes.Give(_scene, MoreScenes);
+            PaymentTests.HandlerReset.Reset();
+            new GameObject("GameInit").AddComponent<CRGameInit>();
+        }
+
+        /// <summary>
+        /// The program runs on the device named _name from here on: its PlayerPrefs live in a folder of
+        /// their own (the engine stand-in's UNITY_PERSISTENT_DATA_PATH), kept until the test ends.
+        /// </summary>
+        protected void UseDevice(string _name)
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(m_Devices, _name));
+        }
+
+        /// <summary>
+        /// Returns once the loadup has brought up the harbour (HandleLoadupAfterSignInComplete ran).
+        /// </summary>
+        protected CGameLogic HarbourUp()
+        {
             Assert.True(EngineLoop.RunUntil(() => CGameLogic.currentInstance != null && CGameLogic.currentInstance.LoadupAfterSignInComplete, 3000));
             Assert.Null(CLogicManager.Instance.GetLogic<CErrorScreenLogic>());
             UserId = CUserInfoManager.Instance.userId;
@@ -293,6 +334,16 @@ namespace HarborMaster.Tests.HarborMaster
             CGuiButton button = CMainGUI.currentInstance.FindElement("RootOverheadButtons").GetComponentsInChildren<CIsoPositionSyncer>()
                 .Where(s => s.syncToEntity == _entity).SelectMany(s => s.GetComponentsInChildren<CGuiButton>()).Single(b => b.EventIdentifier == _event);
             CMainGUI.currentInstance.OnGuiButtonReleased(button, button.EventIdentifier);
+            EngineLoop.RunFrame();
+        }
+
+        /// <summary>
+        /// The player types _text on the on-screen keyboard that the game opened, in place of its text so far.
+        /// </summary>
+        protected static void Type(string _text)
+        {
+            Assert.True(TouchScreenKeyboard.visible);
+            TouchScreenKeyboard.s_Shown.text = _text;
             EngineLoop.RunFrame();
         }
 
