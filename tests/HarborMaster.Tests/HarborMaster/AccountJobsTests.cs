@@ -275,6 +275,40 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(b, friend.Friend.Id);
             Tap(friend.GetComponentInChildren<CGuiButton>());
             Press(map, "BtnTravel");
+            Assert.Equal(b, sent.receiverPortalId);
+            Assert.True(EngineLoop.RunUntil(() => sent.state == CEntityShip.EState.OFFSHORE, 3000));
+            // The trip's SENDING message goes out with A's next update.
+            Assert.True(EngineLoop.RunUntil(() => Server.Calls.Any(c => c.Form != null && c.Form.ContainsKey("msg") && c.Form["msg"].Contains("\"rp\":\"" + b + "\"")), 3000));
+
+            // B: its keep-alive brings A's ship in as a visitor on the radar.
+            UseDevice("b");
+            Restart();
+            HarbourUp();
+            CEntityShip visitor = null;
+            Assert.True(EngineLoop.RunUntil(() => (visitor = CEntityManager.Instance.FindTransferedShip(a, 2)) != null, 1500));
+            Assert.Equal(CEntityShip.EState.READY_TO_ENTER_HARBOR, visitor.state);
+            Assert.True(visitor.GetProducer<CTimeLimitedVisitProducer>().IsRunning);
+
+            // B rejects it from the ship menu: the entry's reject button, yes.
+            Press(CMainGUI.currentInstance, "BtnRadar");
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu") != null && CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu").m_bStarted, 30));
+            EngineLoop.RunFrames(2);
+            CShipMenuButton entry = CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu").FindElement("ShopList").GetComponentsInChildren<CShipMenuButton>().Single(e => e.ship == visitor);
+            Tap(CUnityUtils.FindScript<CGuiButton>(entry.gameObject, "BtnRejectShip"));
+            Press(Started<CYesNoDialog>(), "GuiButton_Yes");
+            Assert.Null(CEntityManager.Instance.FindTransferedShip(a, 2));
+            Assert.True(EngineLoop.RunUntil(() => Server.Calls.Any(c => c.Form != null && c.Form.ContainsKey("msg") && c.Form["msg"].Contains("\"rp\":\"" + a + "\"")), 3000));
+
+            // A: its keep-alive brings the RETURNING message, and the trip comes home with rejected cargo.
+            UseDevice("a");
+            Restart();
+            HarbourUp();
+            sent = (CEntityShip)CEntityManager.Instance.GetEntityByUID(2);
+            COffshoreProducer trip = sent.GetProducer<COffshoreProducer>();
+            Assert.True(EngineLoop.RunUntil(() => trip.destination == CRTypes.EWorldLocation.OTHER_PLAYER_REJECTED, 1500));
+            trip.SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => sent.IsReadyToEnterHarbor());
+            Assert.Equal(CRTypes.EWorldLocation.OTHER_PLAYER_REJECTED, sent.cargo);
         }
     }
 }
