@@ -237,8 +237,11 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(new[] { "News 3" }, CloseNews());
         }
 
-        [Fact]
-        public void AShipSentToAFriendVisitsTheFriendsHarbourAndComesBackRejected()
+        /// <summary>
+        /// Player A (device "a") sends its small cargo ship (uid 2) from its pier to friend B (device "b",
+        /// whose harbour is _saveB); B's keep-alive brings it in: the visitor in B's running harbour.
+        /// </summary>
+        private CEntityShip SendShipToFriend(CSerializedGame _saveB, out string _a)
         {
             // Player A: a small cargo ship ready to depart from its pier.
             UseDevice("a");
@@ -252,11 +255,11 @@ namespace HarborMaster.Tests.HarborMaster
             ship.numTravelsDone = 1;
             saveA.ships.Add(ship);
             StartHarbour(saveA);
-            string a = UserId;
+            string a = _a = UserId;
 
             // Player B on a device of its own; then A and B are friends, and A starts again to fetch its friends.
             UseDevice("b");
-            Server.NewUserGame = Save(100, 10, 0).ToJSON().ToString();
+            Server.NewUserGame = _saveB.ToJSON().ToString();
             Restart();
             Started<CTitleScreen>().OnGuiButtonReleased(null, "BtnPlayAnon");
             HarbourUp();
@@ -278,7 +281,7 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(b, sent.receiverPortalId);
             Assert.True(EngineLoop.RunUntil(() => sent.state == CEntityShip.EState.OFFSHORE, 3000));
             // The trip's SENDING message goes out with A's next update.
-            Assert.True(EngineLoop.RunUntil(() => Server.Calls.Any(c => c.Form != null && c.Form.ContainsKey("msg") && c.Form["msg"].Contains("\"rp\":\"" + b + "\"")), 3000));
+            Assert.True(EngineLoop.RunUntil(() => SentTo(b) != null, 3000));
 
             // B: its keep-alive brings A's ship in as a visitor on the radar.
             UseDevice("b");
@@ -288,27 +291,82 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.True(EngineLoop.RunUntil(() => (visitor = CEntityManager.Instance.FindTransferedShip(a, 2)) != null, 1500));
             Assert.Equal(CEntityShip.EState.READY_TO_ENTER_HARBOR, visitor.state);
             Assert.True(visitor.GetProducer<CTimeLimitedVisitProducer>().IsRunning);
+            return visitor;
+        }
 
-            // B rejects it from the ship menu: the entry's reject button, yes.
+        /// <summary>
+        /// The ship transfer message for _receiver that an update sent to the server held, or null.
+        /// </summary>
+        private JSONNode SentTo(string _receiver)
+        {
+            return Server.Calls.Where(c => c.Form != null && c.Form.ContainsKey("msg")).Select(c => JSON.Parse(c.Form["msg"])).Where(m => m["t"].Value == "upd" && m["d"]["t"] != null)
+                .SelectMany(m => Enumerable.Range(0, m["d"]["t"].Count).Select(i => m["d"]["t"][i])).FirstOrDefault(t => t["rp"].Value == _receiver);
+        }
+
+        /// <summary>
+        /// MainGUI's radar button opens the ship menu: _ship's entry in it.
+        /// </summary>
+        private static CShipMenuButton ShipMenuEntry(CEntityShip _ship)
+        {
             Press(CMainGUI.currentInstance, "BtnRadar");
             Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu") != null && CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu").m_bStarted, 30));
             EngineLoop.RunFrames(2);
-            CShipMenuButton entry = CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu").FindElement("ShopList").GetComponentsInChildren<CShipMenuButton>().Single(e => e.ship == visitor);
-            Tap(CUnityUtils.FindScript<CGuiButton>(entry.gameObject, "BtnRejectShip"));
+            return CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu").FindElement("ShopList").GetComponentsInChildren<CShipMenuButton>().Single(e => e.ship == _ship);
+        }
+
+        [Fact]
+        public void AShipSentToAFriendVisitsTheFriendsHarbourAndComesBackRejected()
+        {
+            string a;
+            CEntityShip visitor = SendShipToFriend(Save(100, 10, 0), out a);
+
+            // B rejects it from the ship menu: the entry's reject button, yes.
+            Tap(CUnityUtils.FindScript<CGuiButton>(ShipMenuEntry(visitor).gameObject, "BtnRejectShip"));
             Press(Started<CYesNoDialog>(), "GuiButton_Yes");
             Assert.Null(CEntityManager.Instance.FindTransferedShip(a, 2));
-            Assert.True(EngineLoop.RunUntil(() => Server.Calls.Any(c => c.Form != null && c.Form.ContainsKey("msg") && c.Form["msg"].Contains("\"rp\":\"" + a + "\"")), 3000));
+            Assert.True(EngineLoop.RunUntil(() => SentTo(a) != null, 3000));
+            Assert.Equal((int)CSerializedShipTransferMessage.ETransferShipState.REJECTED, SentTo(a)["s"].AsInt);
 
             // A: its keep-alive brings the RETURNING message, and the trip comes home with rejected cargo.
             UseDevice("a");
             Restart();
             HarbourUp();
-            sent = (CEntityShip)CEntityManager.Instance.GetEntityByUID(2);
+            CEntityShip sent = (CEntityShip)CEntityManager.Instance.GetEntityByUID(2);
             COffshoreProducer trip = sent.GetProducer<COffshoreProducer>();
             Assert.True(EngineLoop.RunUntil(() => trip.destination == CRTypes.EWorldLocation.OTHER_PLAYER_REJECTED, 1500));
             trip.SetTimeRemain(SRTimeSpan.Zero);
             RunUntil(() => sent.IsReadyToEnterHarbor());
             Assert.Equal(CRTypes.EWorldLocation.OTHER_PLAYER_REJECTED, sent.cargo);
+        }
+
+        [Fact]
+        public void AVisitingShipCalledInAndSentOnReturnsClearedToItsOwner()
+        {
+            string a;
+            CSerializedGame saveB = Save(100, 10, 0);
+            AddBuilding(saveB, 1, 10, 1, new SGridPos(20, 31)); // a small cargo pier
+            CEntityShip visitor = SendShipToFriend(saveB, out a);
+
+            // B calls it in from the ship menu; it docks with no cargo to unload, is loaded, and its start button sends it home.
+            Tap(ShipMenuEntry(visitor).button);
+            Assert.True(EngineLoop.RunUntil(() => visitor.state == CEntityShip.EState.READY_FOR_LOADING, 3000));
+            EngineLoop.RunFrames(2);
+            PressOverhead(visitor, "shipLoading");
+            visitor.GetProducer<CShipLoader>().SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => visitor.state == CEntityShip.EState.READY_FOR_DEPARTURE);
+            EngineLoop.RunFrames(2);
+            PressOverhead(visitor, "shipStart");
+            Assert.True(EngineLoop.RunUntil(() => SentTo(a) != null, 3000));
+            Assert.Equal((int)CSerializedShipTransferMessage.ETransferShipState.CLEARED, SentTo(a)["s"].AsInt);
+
+            // A: its keep-alive brings the RETURNING CLEARED message, for which the code holds nothing: the trip runs on.
+            UseDevice("a");
+            Restart();
+            HarbourUp();
+            int calls = Server.Calls.Count;
+            Assert.True(EngineLoop.RunUntil(() => Server.Calls.Skip(calls).Any(c => c.Form != null && c.Form.ContainsKey("msg") && c.Form["msg"].Contains("\"t\":\"kpa\"")), 1500));
+            EngineLoop.RunFrames(30);
+            Assert.Equal(CRTypes.EWorldLocation.OTHER_PLAYER, ((CEntityShip)CEntityManager.Instance.GetEntityByUID(2)).GetProducer<COffshoreProducer>().destination);
         }
     }
 }
