@@ -37,21 +37,12 @@ namespace HarborMaster.Tests.HarborMaster
                 "TB_UserPassword/TB_Input:CGuiTextBox", "TB_PWforgotten:CGuiTextBox", "TB_SaveData:CGuiTextBox",
                 "TB_SaveData/Btn_Box:CGuiButton|m_EventIdentifier=BtnBox", "TB_SaveData/Btn_Box/Harken:CGuiElement",
                 "Btn_UserName:CGuiButton", "Btn_UserPassword:CGuiButton", "BtnLogin:CGuiButton" };
-            MoreScenes["YesNoDialog"] = new[] { "TB_Title:CGuiTextBox", "TB_Info:CGuiTextBox", "GuiButton_Yes:CGuiButton|m_EventIdentifier=BtnYes",
-                "GuiButton_Yes/TB:CGuiTextBox", "GuiButton_No:CGuiButton|m_EventIdentifier=BtnNo", "GuiButton_No/TB:CGuiTextBox" };
             MoreScenes["WaitingInfoPopup"] = new[] { "TB_Info:CGuiTextBox" };
-            MoreScenes["MainGUI"] = MoreScenes["MainGUI"].Concat(new[] { "BtnRadar:CGuiButton" }).ToArray();
             MoreScenes["WorldMap"] = new[] { "WaterRoot:CGuiElement", "ShipObjectImage:CGuiImage", "TxtTravelTime:CGuiTextBox", "Destination:CGuiElement", "Items:CGuiElement",
                 "Item_01:CGuiImage", "Item_02:CGuiImage", "Item_03:CGuiImage", "Item_04:CGuiImage", "Item_05:CGuiImage", "Bonus:CGuiElement", "BonusResource:CGuiImage+Animation",
                 "DestinationFlag:CGuiImage", "DestinationPlayerAvatar:CGuiElement+MeshRenderer", "TB_Destination:CGuiTextBox", "BtnTravel:CGuiButton|pos=300,-200",
                 "socialElementsBg:CGuiImageSliced", "FriendsList:CGuiWorldMapFriendsList|m_ArrowLeftGameObject=FriendsList/ArrowLeft|m_iNumElementsHorizontal=5|m_NumElementsPerPage=5|pos=-200,-300",
                 "FriendsList/ArrowLeft:CGuiButton|pos=-150,0" };
-            MoreScenes["ShipMenu"] = new[] { "MenuBG:CGuiElement", "TB_Empty:CGuiElement", "ShopList:CRShopList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3",
-                "ShipMenuButtonTemplate:CGuiElement+CShipMenuButton", "ShipMenuButtonTemplate/GuiImageSliced_BG:CGuiImageSliced", "ShipMenuButtonTemplate/Icon_Ship:CGuiImage",
-                "ShipMenuButtonTemplate/TB_ShipName:CGuiTextBox", "ShipMenuButtonTemplate/TB_TravelTime:CGuiTextBox", "ShipMenuButtonTemplate/TB_TravelDestination:CGuiTextBox",
-                "ShipMenuButtonTemplate/TB_TimeLimit:CGuiTextBox", "ShipMenuButtonTemplate/RCBuyButtonBG:CGuiElement", "ShipMenuButtonTemplate/RCBuyButtonBG/TB_RCBuy:CGuiTextBox",
-                "ShipMenuButtonTemplate/RCBuyButton:CGuiButton|m_EventIdentifier=rcBuy", "ShipMenuButtonTemplate/Btn_CallIn:CGuiElement", "ShipMenuButtonTemplate/BtnRejectShip:CGuiButton|pos=150,0",
-                "ShipMenuButtonTemplate/MainButton:CGuiButton|m_EventIdentifier=shipListButton" };
             MoreScenes["PasswordConfirmDialog"] = new[] { "TB_Title:CGuiTextBox", "TB_Desc:CGuiTextBox", "TB_SubDesc:CGuiTextBox", "TB_BtnYes:CGuiTextBox",
                 "TB_Password:CGuiTextBox", "Btn_TextBox:CGuiButton", "BtnYes:CGuiButton" };
         }
@@ -247,13 +238,7 @@ namespace HarborMaster.Tests.HarborMaster
             UseDevice("a");
             CSerializedGame saveA = Save(100, 10, 0);
             AddBuilding(saveA, 1, 10, 1, new SGridPos(20, 31)); // a small cargo pier on the last land row
-            CSerializedShip ship = new CSerializedShip();
-            ship.uid = 2;
-            ship.id = 1000000; // Ships.xml: the small cargo ship
-            ship.state = CEntityShip.EState.READY_FOR_DEPARTURE;
-            ship.destinationUID = 1;
-            ship.numTravelsDone = 1;
-            saveA.ships.Add(ship);
+            AddShip(saveA, 2, CEntityShip.EState.READY_FOR_DEPARTURE, 1, 1);
             StartHarbour(saveA);
             string a = _a = UserId;
 

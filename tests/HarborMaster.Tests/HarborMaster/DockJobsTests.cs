@@ -22,28 +22,6 @@ namespace HarborMaster.Tests.HarborMaster
                 "InfoNavigationRoot:CBuildingInfoComponentNavigation", "InfoProductionRoot:CBuildingInfoComponentInfoProduction", "CollectorRoot:CBuildingInfoComponentCollector", "BtnCloseBg:CGuiButton" };
             MoreScenes["ShipShopTabbed"] = new[] { "TB_HarborShopTitel:CGuiTextBox", "TabFreighters:CGuiShopTab+CGuiElement|ShopList=TabFreighters/List|RootElement=TabFreighters|CategoryName=Freighters|CategoryButton=TabFreighters/BtnTab",
                 "TabFreighters/BtnTab:CGuiButton", "TabFreighters/List:CGuiList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=6" };
-            MoreScenes["YesNoDialog"] = new[] { "TB_Title:CGuiTextBox", "TB_Info:CGuiTextBox", "GuiButton_Yes:CGuiButton|m_EventIdentifier=BtnYes", "GuiButton_Yes/TB:CGuiTextBox",
-                "GuiButton_No:CGuiButton|m_EventIdentifier=BtnNo", "GuiButton_No/TB:CGuiTextBox" };
-        }
-
-        /// <summary>A ship of the save out on a trip (Ships.xml: small cargo ship).</summary>
-        private static void AddShipOnTrip(CSerializedGame _save, int _uid)
-        {
-            CSerializedShip ship = new CSerializedShip();
-            ship.uid = _uid;
-            ship.id = 1000000;
-            ship.state = CEntityShip.EState.OFFSHORE;
-            ship.numTravelsDone = 0;
-            _save.ships.Add(ship);
-            CSerializedProducer trip = new CSerializedProducer();
-            trip.uid = _uid;
-            trip.ownerUid = _uid;
-            trip.typeId = CEntityFactory.GetTypeId(typeof(COffshoreProducer));
-            trip.state = CRProducerBase.EState.RUNNING;
-            trip.beginTime = SRDateTime.Now().Seconds - 10;
-            trip.duration = 600;
-            trip.userdata2 = (int)CRTypes.EWorldLocation.CYPRUS;
-            _save.producers.Add(trip);
         }
 
         [Fact]
@@ -91,18 +69,6 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(600, player.VC);
         }
 
-        /// <summary>A ship of the save worn out by its trips, unloaded at a cargo pier and waiting there.</summary>
-        private static void AddWornShipAtPier(CSerializedGame _save, int _uid, int _pierUid)
-        {
-            CSerializedShip ship = new CSerializedShip();
-            ship.uid = _uid;
-            ship.id = 1000000;
-            ship.state = CEntityShip.EState.READY_FOR_REPAIR_OR_WRECKING;
-            ship.destinationUID = _pierUid;
-            ship.numTravelsDone = 5; // Globals.xml ShipTravelsUntilRepairRequired
-            _save.ships.Add(ship);
-        }
-
         [Fact]
         public void OneShipIsRepairedAtTheFloatingDockAndAnotherWreckedAtTheWharf()
         {
@@ -111,8 +77,8 @@ namespace HarborMaster.Tests.HarborMaster
             AddBuilding(save, 2, 10, 1, new SGridPos(24, 31));
             AddBuilding(save, 3, 70, 1, new SGridPos(14, 34)); // the small floating dock on the water
             AddBuilding(save, 4, 80, 1, new SGridPos(4, 31)); // the small wrecking wharf on the shore
-            AddWornShipAtPier(save, 5, 1);
-            AddWornShipAtPier(save, 6, 2);
+            AddShip(save, 5, CEntityShip.EState.READY_FOR_REPAIR_OR_WRECKING, 1, 5); // worn out by its trips (Globals.xml ShipTravelsUntilRepairRequired), waiting at a pier
+            AddShip(save, 6, CEntityShip.EState.READY_FOR_REPAIR_OR_WRECKING, 2, 5);
             StartHarbour(save);
             CPlayerManager player = CPlayerManager.Instance;
             CEntityShip repaired = (CEntityShip)CEntityManager.Instance.GetEntityByUID(5);

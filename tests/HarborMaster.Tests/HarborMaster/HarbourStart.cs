@@ -41,11 +41,19 @@ namespace HarborMaster.Tests.HarborMaster
                 "FriendsList:CGuiFriendsList|m_ArrowLeftGameObject=FriendsList/ArrowLeft|m_iNumElementsHorizontal=5|m_NumElementsPerPage=5", "FriendsList/ArrowLeft:CGuiButton", "FriendActions:CGuiElement", "FriendActions/ButtonsRoot:CGuiElement",
                 "FriendActions/ButtonsRoot/GuiButton_Visit:CGuiButton", "FriendActions/ButtonsRoot/GuiButton_Remove:CGuiButton", "SocialElements:CGuiElement", "SocialElements/socialElementsBg:CGuiImageSliced",
                 "HarborTitleBg:CGuiElement", "TB_Testmode:CGuiTextBox", "GuiTextBox_invite:CGuiTextBox", "ImgAvatar:CGuiImage",
-                "ActionElements:CGuiElement", "ActionElements/BtnBuild:CGuiButton", "Profile:CGuiElement", "SettingsElement:CGuiElement", "SettingsElement/AmbientButton:CGuiButton",
+                "ActionElements:CGuiElement", "ActionElements/BtnBuild:CGuiButton", "BtnRadar:CGuiButton", "Profile:CGuiElement", "SettingsElement:CGuiElement", "SettingsElement/AmbientButton:CGuiButton",
                 "SettingsElement/SndButton:CGuiButton", "SettingsElement/SFXButton:CGuiButton|m_EventIdentifier=SFXBtn", "MOBILESettingsElement:CGuiElement" } },
             { "BuildingHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonOK:CGuiButton|m_EventIdentifier=BtnOK", "ButtonInventory:CGuiButton|m_EventIdentifier=BtnInventory", "ButtonRemove:CGuiButton|m_EventIdentifier=BtnRemove" } },
             { "BuildingConstructionHUD", new[] { "MenuBar:CGuiElement+CIsoPositionSyncer", "ButtonConstruct:CGuiButton|m_EventIdentifier=BtnConstruct", "GuiImageEnergyCost:CGuiElement" } },
             { "ForeignHarborGUI", new string[0] },
+            { "YesNoDialog", new[] { "TB_Title:CGuiTextBox", "TB_Info:CGuiTextBox", "GuiButton_Yes:CGuiButton|m_EventIdentifier=BtnYes",
+        "GuiButton_Yes/TB:CGuiTextBox", "GuiButton_No:CGuiButton|m_EventIdentifier=BtnNo", "GuiButton_No/TB:CGuiTextBox" } },
+            { "ShipMenu", new[] { "MenuBG:CGuiElement", "TB_Empty:CGuiElement", "ShopList:CRShopList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3",
+        "ShipMenuButtonTemplate:CGuiElement+CShipMenuButton", "ShipMenuButtonTemplate/GuiImageSliced_BG:CGuiImageSliced", "ShipMenuButtonTemplate/Icon_Ship:CGuiImage",
+        "ShipMenuButtonTemplate/TB_ShipName:CGuiTextBox", "ShipMenuButtonTemplate/TB_TravelTime:CGuiTextBox", "ShipMenuButtonTemplate/TB_TravelDestination:CGuiTextBox",
+        "ShipMenuButtonTemplate/TB_TimeLimit:CGuiTextBox", "ShipMenuButtonTemplate/RCBuyButtonBG:CGuiElement", "ShipMenuButtonTemplate/RCBuyButtonBG/TB_RCBuy:CGuiTextBox",
+        "ShipMenuButtonTemplate/RCBuyButton:CGuiButton|m_EventIdentifier=rcBuy", "ShipMenuButtonTemplate/Btn_CallIn:CGuiElement", "ShipMenuButtonTemplate/BtnRejectShip:CGuiButton|pos=150,0",
+        "ShipMenuButtonTemplate/MainButton:CGuiButton|m_EventIdentifier=shipListButton" } },
             { "SmallDialog", new[] { "TB_smallDialogTitel:CGuiTextBox", "TB_Info:CGuiTextBox", "GuiButton_CloseBg:CGuiButton|m_EventIdentifier=BtnBGClose",
                 "GuiButton_Ok:CGuiButton|m_EventIdentifier=BtnOk", "GuiButton_Ok/TB:CGuiTextBox" } },
             { "ShopMenu", new[] { "TB_HarborShopTitel:CGuiTextBox", "TabProduction:CGuiShopTab+CGuiElement|ShopList=TabProduction/List|RootElement=TabProduction|CategoryName=production|CategoryButton=TabProduction/BtnTab",
@@ -409,6 +417,38 @@ namespace HarborMaster.Tests.HarborMaster
             game.harbor.harborName = "Home";
             AddBuilding(game, 0, 1, 1, new SGridPos(2, 2)); // the harbour master at stage 1
             return game;
+        }
+
+        /// <summary>
+        /// A small cargo ship of the save (Ships.xml) in _state, at the pier _pierUid if it is docked, after _travels trips.
+        /// </summary>
+        protected static CSerializedShip AddShip(CSerializedGame _game, int _uid, CEntityShip.EState _state, int _pierUid, int _travels)
+        {
+            CSerializedShip ship = new CSerializedShip();
+            ship.uid = _uid;
+            ship.id = 1000000;
+            ship.state = _state;
+            ship.destinationUID = _pierUid;
+            ship.numTravelsDone = _travels;
+            _game.ships.Add(ship);
+            return ship;
+        }
+
+        /// <summary>
+        /// A small cargo ship of the save out on a trip to Cyprus that began 10 s ago and lasts 600 s.
+        /// </summary>
+        protected static void AddShipOnTrip(CSerializedGame _game, int _uid)
+        {
+            AddShip(_game, _uid, CEntityShip.EState.OFFSHORE, 0, 0);
+            CSerializedProducer trip = new CSerializedProducer();
+            trip.uid = _uid;
+            trip.ownerUid = _uid;
+            trip.typeId = CEntityFactory.GetTypeId(typeof(COffshoreProducer));
+            trip.state = CRProducerBase.EState.RUNNING;
+            trip.beginTime = SRDateTime.Now().Seconds - 10;
+            trip.duration = 600;
+            trip.userdata2 = (int)CRTypes.EWorldLocation.CYPRUS;
+            _game.producers.Add(trip);
         }
 
         protected static CSerializedStationary AddBuilding(CSerializedGame _game, int _uid, int _id, int _stage, SGridPos _pos)

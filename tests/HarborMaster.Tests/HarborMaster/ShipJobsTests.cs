@@ -12,13 +12,6 @@ namespace HarborMaster.Tests.HarborMaster
     {
         public ShipJobsTests()
         {
-            MoreScenes["MainGUI"] = new[] { "BtnRadar:CGuiButton" };
-            MoreScenes["ShipMenu"] = new[] { "MenuBG:CGuiElement", "TB_Empty:CGuiElement", "ShopList:CRShopList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3",
-                "ShipMenuButtonTemplate:CGuiElement+CShipMenuButton", "ShipMenuButtonTemplate/GuiImageSliced_BG:CGuiImageSliced", "ShipMenuButtonTemplate/Icon_Ship:CGuiImage",
-                "ShipMenuButtonTemplate/TB_ShipName:CGuiTextBox", "ShipMenuButtonTemplate/TB_TravelTime:CGuiTextBox", "ShipMenuButtonTemplate/TB_TravelDestination:CGuiTextBox",
-                "ShipMenuButtonTemplate/TB_TimeLimit:CGuiTextBox", "ShipMenuButtonTemplate/RCBuyButtonBG:CGuiElement", "ShipMenuButtonTemplate/RCBuyButtonBG/TB_RCBuy:CGuiTextBox",
-                "ShipMenuButtonTemplate/RCBuyButton:CGuiButton|m_EventIdentifier=rcBuy", "ShipMenuButtonTemplate/Btn_CallIn:CGuiElement", "ShipMenuButtonTemplate/BtnRejectShip:CGuiButton",
-                "ShipMenuButtonTemplate/MainButton:CGuiButton|m_EventIdentifier=shipListButton" };
             MoreScenes["MissingBuildingDialog"] = new[] { "dialogBG:CGuiElement", "TB_smallDialogTitel:CGuiTextBox", "TB_Info:CGuiTextBox", "Img_Building:CGuiImage",
                 "GuiButton_Link:CGuiButton|m_EventIdentifier=BtnLink", "GuiButton_Ok:CGuiButton|m_EventIdentifier=BtnOk" };
             MoreScenes["BuildingInfoMenu"] = new[] { "BuildingInfo_BG:CGuiImageSliced", "ContentBg:CGuiImageSliced", "BtnCloseBg:CGuiButton|pos=300,250", "SafeKlicks:CGuiElement",
@@ -39,21 +32,7 @@ namespace HarborMaster.Tests.HarborMaster
         {
             CSerializedGame save = Save(100, 10, 0);
             AddBuilding(save, 1, 10, 1, new SGridPos(20, 31)); // a small cargo pier on the last land row
-            CSerializedShip ship = new CSerializedShip();
-            ship.uid = 2;
-            ship.id = 1000000; // Ships.xml: the small cargo ship
-            ship.state = CEntityShip.EState.OFFSHORE;
-            ship.numTravelsDone = 0;
-            save.ships.Add(ship);
-            CSerializedProducer trip = new CSerializedProducer();
-            trip.uid = 0;
-            trip.ownerUid = 2;
-            trip.typeId = CEntityFactory.GetTypeId(typeof(COffshoreProducer));
-            trip.state = CRProducerBase.EState.RUNNING;
-            trip.beginTime = SRDateTime.Now().Seconds - 10;
-            trip.duration = 600;
-            trip.userdata2 = (int)CRTypes.EWorldLocation.CYPRUS;
-            save.producers.Add(trip);
+            AddShipOnTrip(save, 2);
             StartHarbour(save);
             CEntityShip cargoShip = (CEntityShip)CEntityManager.Instance.GetEntityByUID(2);
             CEntityDockableBuilding pier = (CEntityDockableBuilding)CEntityManager.Instance.GetEntityByUID(1);
@@ -77,7 +56,7 @@ namespace HarborMaster.Tests.HarborMaster
 
             // The overhead button over the ship starts the unloading: Ships.xml's 60 s at the pier's stage.
             EngineLoop.RunFrames(2);
-            PressOverhead("shipUnloading");
+            PressOverhead(cargoShip, "shipUnloading");
             CShipUnloader unloader = cargoShip.GetProducer<CShipUnloader>();
             Assert.Equal(CEntityShip.EState.UNLOADING, cargoShip.state);
             Assert.Equal(60, unloader.TimeSpan.SecondsTotal);
@@ -87,7 +66,7 @@ namespace HarborMaster.Tests.HarborMaster
 
             // Then the loading button, and the ship is ready to depart.
             EngineLoop.RunFrames(2);
-            PressOverhead("shipLoading");
+            PressOverhead(cargoShip, "shipLoading");
             Assert.Equal(CEntityShip.EState.LOADING, cargoShip.state);
             cargoShip.GetProducer<CShipLoader>().SetTimeRemain(SRTimeSpan.Zero);
             RunUntil(() => cargoShip.state == CEntityShip.EState.READY_FOR_DEPARTURE);
@@ -138,17 +117,6 @@ namespace HarborMaster.Tests.HarborMaster
         private JSONNode[] Kpis()
         {
             return Server.Kpis.Where(k => k.StartsWith(UserId + " ")).Select(k => JSON.Parse(k.Substring(UserId.Length + 1))).ToArray();
-        }
-
-        /// <summary>
-        /// The player presses the overhead button with the event _event that MainGUI shows over an
-        /// entity: MainGUI's handler gets it, as it gets the overhead buttons' events.
-        /// </summary>
-        private static void PressOverhead(string _event)
-        {
-            CGuiButton button = CMainGUI.currentInstance.FindElement("RootOverheadButtons").GetComponentsInChildren<CGuiButton>().Single(b => b.EventIdentifier == _event);
-            CMainGUI.currentInstance.OnGuiButtonReleased(button, button.EventIdentifier);
-            EngineLoop.RunFrame();
         }
     }
 }
