@@ -123,7 +123,7 @@ namespace HarborMaster.Tests.HarborMaster
     }
 
     /// <summary>
-    /// KPIs, error logging, settings and the external interface with app tracking,
+    /// KPIs, error logging and the external interface with app tracking,
     /// on CRGameInit's managers against the server stand-in.
     /// </summary>
     public class AccountAndServiceTests : ServiceTestBase
@@ -207,31 +207,6 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.True(EngineLoop.RunUntil(() => Server.LogEntries.Count == 20, 600));
             EngineLoop.RunFrames(200);
             Assert.Equal(20, Server.LogEntries.Count);
-        }
-
-        [Fact]
-        public void MutingAndRenamingReachTheAudioAndTheHarbourAndAreSynced()
-        {
-            CSignInData data = SignInAnonymously();
-            CPreferencesManager.Instance.OnDeSerialize(data.game.preferences); // CGameLogic.LoadOwnHarbor
-            CHarborManager.Instance.OnDeSerialize(data.game.harbor);
-            CHarborManager.Instance.updatingEnabled = true;
-            CAudioManager audio = CAudioManager.Instance;
-            Assert.False(audio.GetCategoryMute(AudioCategory.eFx));
-            string renamed = null;
-            CHarborManager.Instance.HarborNameChanged += n => renamed = n;
-
-            // MainGUI SFXBtn, SndBtn and AmbientBtn; ProfileMenu's name dialog (its screen is not written).
-            CPreferencesManager.Instance.SoundMuted = true;
-            CPreferencesManager.Instance.MusicMuted = true;
-            CPreferencesManager.Instance.AmbientMuted = true;
-            CHarborManager.Instance.HarborName = "Seaport";
-
-            Assert.True(audio.GetCategoryMute(AudioCategory.eFx) && audio.GetCategoryMute(AudioCategory.eMusic) && audio.GetCategoryMute(AudioCategory.eAmbient));
-            Assert.Equal("Seaport", renamed);
-            Assert.True(EngineLoop.RunUntil(() => JSON.Parse(Server.GetGame(UserId))["h"]["na"].Value == "Seaport", 3000));
-            JSONNode prefs = JSON.Parse(Server.GetGame(UserId))["x"];
-            Assert.True(prefs["s"].AsBool && prefs["m"].AsBool && prefs["a"].AsBool);
         }
 
         [Fact]

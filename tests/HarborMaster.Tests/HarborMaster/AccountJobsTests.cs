@@ -13,6 +13,14 @@ namespace HarborMaster.Tests.HarborMaster
     /// </summary>
     public class AccountJobsTests : HarbourTestBase
     {
+        /// <summary>
+        /// The profile menu: the harbour's and the account's texts, the sections and their buttons.
+        /// </summary>
+        internal static readonly string[] ProfileMenu = { "TB_HarborName:CGuiTextBox", "TB_ProfileName:CGuiTextBox", "TB_PortalId:CGuiTextBox", "TB_UserId:CGuiTextBox",
+            "TB_UserLevel:CGuiTextBox", "TB_UserXP:CGuiTextBox", "TB_UserXPNeed:CGuiTextBox", "TB_UserDate:CGuiTextBox", "TB_LoginDate:CGuiTextBox",
+            "TB_UserVersion:CGuiTextBox", "ImgAvatar:CGuiImage", "Anchor:CGuiElement", "SectionConnect:CGuiElement", "SectionConnect/BtnConnect:CGuiButton",
+            "SectionDelete:CGuiElement", "SectionDelete/BtnDelete:CGuiButton", "BtnClose:CGuiButton" };
+
         public AccountJobsTests()
         {
             MoreScenes["NewsDialog"] = new[] { "TB_smallDialogTitel:CGuiTextBox", "NewsImage:CGuiElement", "TB_Info:CGuiTextBox", "TB_Info_Big:CGuiTextBox",
@@ -21,10 +29,7 @@ namespace HarborMaster.Tests.HarborMaster
                 "GuiButton_CloseBg:CGuiButton|m_EventIdentifier=BtnBGClose", "BtnExit:CGuiButton" };
             MoreScenes["MainGUI"] = new[] { "BtnProfile:CGuiButton", "LogoutBtn:CGuiButton", "addCoins:CGuiButton" };
             MoreScenes["PaymentDialog"] = new[] { "PaymentBG:CGuiElement", "BtnClose:CGuiButton" };
-            MoreScenes["ProfileMenu"] = new[] { "TB_HarborName:CGuiTextBox", "TB_ProfileName:CGuiTextBox", "TB_PortalId:CGuiTextBox", "TB_UserId:CGuiTextBox",
-                "TB_UserLevel:CGuiTextBox", "TB_UserXP:CGuiTextBox", "TB_UserXPNeed:CGuiTextBox", "TB_UserDate:CGuiTextBox", "TB_LoginDate:CGuiTextBox",
-                "TB_UserVersion:CGuiTextBox", "ImgAvatar:CGuiImage", "Anchor:CGuiElement", "SectionConnect:CGuiElement", "SectionConnect/BtnConnect:CGuiButton",
-                "SectionDelete:CGuiElement", "SectionDelete/BtnDelete:CGuiButton", "BtnClose:CGuiButton" };
+            MoreScenes["ProfileMenu"] = ProfileMenu;
             // An element named "TB_GTC/DataPrivacyStatement" (the name the dialog looks up), first: Btn_Box finds its check box.
             MoreScenes["LoginCreateAccount_Dialog"] = new[] { "TB_GTC\\/DataPrivacyStatement:CGuiTextBox",
                 "TB_GTC\\/DataPrivacyStatement/Btn_Box:CGuiButton|m_EventIdentifier=BtnBoxGTC", "TB_GTC\\/DataPrivacyStatement/Btn_Box/Harken:CGuiElement",

@@ -11,6 +11,16 @@ namespace HarborMaster.Tests.HarborMaster
     /// </summary>
     public class HarbourBuildingTests : HarbourTestBase
     {
+        /// <summary>
+        /// The inventory: the collections tab and the objects tab with the garage list and its row template.
+        /// </summary>
+        internal static readonly string[] Inventory = { "RootClaimIcons:CGuiElement", "TB_Empty:CGuiTextBox", "BtnTabCollection:CGuiButton", "BtnTabObjects:CGuiButton",
+            "TabCollection:CGuiShopTab+CGuiElement|ShopList=TabCollection/CollectionList|RootElement=TabCollection|CategoryName=Collection|CategoryButton=BtnTabCollection",
+            "TabCollection/CollectionList:CGuiList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3",
+            "TabObjects:CGuiShopTab+CGuiElement|ShopList=TabObjects/ObjList|RootElement=TabObjects|CategoryName=Objects|CategoryButton=BtnTabObjects",
+            "TabObjects/ObjList:CGuiList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=6", "InventoryObjectsTemplate:CGuiElement", "InventoryObjectsTemplate/BtnGarage:CGuiButton",
+            "InventoryObjectsTemplate/ButtonInfo:CGuiButton|m_EventIdentifier=BtnInfo", "InventoryObjectsTemplate/Tx_Object_Name:CGuiTextBox", "InventoryObjectsTemplate/Img_Object:CGuiImage" };
+
         public HarbourBuildingTests()
         {
             MoreScenes["MainGUI"] = new[] { "ActionElements/BtnChange:CGuiButton" };
@@ -21,13 +31,7 @@ namespace HarborMaster.Tests.HarborMaster
                 "Task_00:CGuiElement", "Task_00/TB_QuestText:CGuiTextBox", "Task_00/TaskCompletedArrow:CGuiElement", "Task_00/IconBuildings:CGuiImage", "Task_00/IconResources:CGuiImage",
                 "QuestSucceedBtn:CGuiButton|m_EventIdentifier=Btn_FinishQuest", "QuestGiver:CGuiImage", "RewardList:CRShopList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=3",
                 "ClaimIconsRoot:CGuiElement" };
-            // The inventory: the collections tab and the objects tab with the garage list and its row template.
-            MoreScenes["Inventory_02"] = new[] { "RootClaimIcons:CGuiElement", "TB_Empty:CGuiTextBox", "BtnTabCollection:CGuiButton", "BtnTabObjects:CGuiButton",
-                "TabCollection:CGuiShopTab+CGuiElement|ShopList=TabCollection/CollectionList|RootElement=TabCollection|CategoryName=Collection|CategoryButton=BtnTabCollection",
-                "TabCollection/CollectionList:CGuiList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3",
-                "TabObjects:CGuiShopTab+CGuiElement|ShopList=TabObjects/ObjList|RootElement=TabObjects|CategoryName=Objects|CategoryButton=BtnTabObjects",
-                "TabObjects/ObjList:CGuiList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=6", "InventoryObjectsTemplate:CGuiElement", "InventoryObjectsTemplate/BtnGarage:CGuiButton",
-                "InventoryObjectsTemplate/ButtonInfo:CGuiButton|m_EventIdentifier=BtnInfo", "InventoryObjectsTemplate/Tx_Object_Name:CGuiTextBox", "InventoryObjectsTemplate/Img_Object:CGuiImage" };
+            MoreScenes["Inventory_02"] = Inventory;
             // The harbour master's info menu: its panels, the upgrade panel's cost list and button
             // (a GUI camera on the screen takes the pointer).
             MoreScenes["BuildingInfoMenu"] = new[] { "BuildingInfo_BG:CGuiImageSliced", "ContentBg:CGuiImageSliced", "BtnCloseBg:CGuiButton|m_EventIdentifier=BtnBGClose", "SafeKlicks:CGuiElement",
@@ -49,7 +53,7 @@ namespace HarborMaster.Tests.HarborMaster
         /// <summary>
         /// A resource list at _path: its root and its icon template (image, text, RC button).
         /// </summary>
-        private static string[] ResourceList(string _path)
+        internal static string[] ResourceList(string _path)
         {
             return new[] { _path + ":CGuiResourceList|m_iconTemplate=" + _path + "/Icon|m_resourceListRoot=" + _path + "/Root", _path + "/Root:CGuiElement",
                 _path + "/Icon:CGuiResourceIcon+CGuiElement|ResourceImage=" + _path + "/Icon/Image|RCButton=" + _path + "/Icon/RCButton|ResourceTextBox=" + _path + "/Icon/TB",
