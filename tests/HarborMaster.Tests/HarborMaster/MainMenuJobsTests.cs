@@ -20,6 +20,7 @@ namespace HarborMaster.Tests.HarborMaster
             MoreScenes["MissingResourcesDialog"] = HarbourBuildingTests.ResourceList("ResListMissing").Concat(HarbourBuildingTests.ResourceList("ResListMissing_02")).Concat(new[] {
                 "dialogBG:CGuiElement", "TB_smallDialogTitel:CGuiTextBox", "TB_Info:CGuiTextBox", "GuiButton_Link:CGuiButton|m_EventIdentifier=BtnLink", "TB_Link:CGuiTextBox",
                 "GuiButton_Ok:CGuiButton|m_EventIdentifier=BtnOk" }).ToArray();
+            MoreScenes["BoughtItemsDialog"] = new[] { "GuiNull:CGuiElement", "ShopList:CRShopList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=3", "btnOpenInventory:CGuiButton" };
             MoreScenes["ProfileMenu"] = AccountJobsTests.ProfileMenu.Concat(new[] { "changeName:CGuiButton" }).ToArray();
             MoreScenes["InputDialog"] = new[] { "dialogBG:CGuiElement", "TB_Title:CGuiTextBox", "TB_Input:CGuiTextBox", "TB_Head:CGuiTextBox", "TB_Desc:CGuiTextBox",
                 "GuiButton_ChangeName:CGuiButton|m_EventIdentifier=BtnYes", "GuiButton_ChangeName/TB:CGuiTextBox" };
@@ -103,6 +104,29 @@ namespace HarborMaster.Tests.HarborMaster
             RunUntil(() => JSON.Parse(Server.GetGame(UserId))["h"]["na"].Value == "Seaport");
             JSONNode prefs = JSON.Parse(Server.GetGame(UserId))["x"];
             Assert.True(prefs["s"].AsBool && prefs["m"].AsBool && prefs["a"].AsBool);
+        }
+
+        [Fact]
+        public void BoughtItemsDialogSendsThePlayerToTheInventoryObjectsTab()
+        {
+            // A lighthouse bought into the garage since the last login, the tutorial done.
+            CSerializedGame save = Save(100, 10, 0);
+            CSerializedGarageEntity bought = new CSerializedGarageEntity();
+            bought.uid = 1;
+            bought.timestamp = SRDateTime.Now().Seconds;
+            bought.entityData = CSerializedEntity.CreateInstanceFromId(50);
+            bought.entityData.id = 50;
+            save.garage.Add(bought);
+            AddDoneQuest(save, "Tutorial_01");
+            AddDoneQuest(save, "Tutorial_02"); // Globals.xml LastTutorialQuest
+            StartHarbour(save);
+
+            CBoughtItemsDialog dialog = Started<CBoughtItemsDialog>();
+            Assert.Single(dialog.FindElement("ShopList").GetComponentsInChildren<CGuiTextBox>(), t => t.name == "TB_LevelUpEntityInfo");
+            Press(dialog, "btnOpenInventory");
+            Started<InventoryMenu>();
+            Assert.Null(CLogicManager.Instance.GetLogic<CBoughtItemsDialog>());
+            Assert.Equal("Objects", InventoryMenuParams.SelectedTab);
         }
     }
 }

@@ -1,30 +1,12 @@
-using System;
-using System.Linq;
-using System.Reflection;
-using GameServerStandIn;
-using SimpleJSON;
 using UnityEngine;
-using Xunit;
 
 namespace HarborMaster.Tests.HarborMaster
 {
     /// <summary>
-    /// The screens the menus open (issue 9). Engine scenes are not written, so a screen's own
-    /// elements are missing; the tests follow the logics the buttons add and their rules.
+    /// What the tests that open screens share (their jobs: MainMenuJobsTests and the other job tests).
     /// </summary>
-    public class ScreenTests : GameServiceTestBase
+    internal static class ScreenTests
     {
-        /// <summary>
-        /// The logic once it runs, marked as its scene's screen would mark it on attaching.
-        /// </summary>
-        internal static T Opened<T>() where T : CLogic
-        {
-            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<T>() != null, 30));
-            T logic = CLogicManager.Instance.GetLogic<T>();
-            logic.m_bScreenInit = true;
-            return logic;
-        }
-
         /// <summary>
         /// Closes the screens while the managers their OnEnd uses still run; a logic still waiting
         /// for its screen would hold back the removal.
@@ -41,26 +23,6 @@ namespace HarborMaster.Tests.HarborMaster
                     EngineLoop.RunFrame();
                 }
             }
-        }
-
-        public override void Dispose()
-        {
-            CloseScreens();
-            base.Dispose();
-        }
-
-        [Fact]
-        public void BoughtItemsDialogSendsThePlayerToTheInventoryObjectsTab()
-        {
-            StartManagers();
-            InventoryMenuParams.SelectedTab = "Collection";
-            CLogicManager.Instance.AddLogicExclusive<CBoughtItemsDialog>(new CBoughtItemsDialogParams());
-            CBoughtItemsDialog dialog = Opened<CBoughtItemsDialog>();
-
-            dialog.OnGuiButtonReleased(null, "btnOpenInventory");
-            Opened<InventoryMenu>();
-            Assert.Null(CLogicManager.Instance.GetLogic<CBoughtItemsDialog>());
-            Assert.Equal("Objects", InventoryMenuParams.SelectedTab);
         }
     }
 }
