@@ -15,7 +15,8 @@ namespace HarborMaster.Tests.HarborMaster
         {
             MoreScenes["MainGUI"] = new[] { "BtnMaps:CGuiButton", "addVC:CGuiButton", "BtnProfile:CGuiButton" };
             MoreScenes["MapSelect"] = new[] { "BtnClose:CGuiButton" };
-            MoreScenes["Inventory_02"] = HarbourBuildingTests.Inventory;
+            MoreScenes["ShopMenu"] = new[] { "BtnClose:CGuiButton" };
+            MoreScenes["Inventory_02"] = HarbourBuildingTests.Inventory.Concat(new[] { "BtnClose:CGuiButton" }).ToArray();
             MoreScenes["TradeRCToVCDialog"] = new[] { "dialogBG:CGuiElement", "TB_RC:CGuiTextBox", "TB_VC:CGuiTextBox", "BtnPlus:CGuiButton", "BtnMinus:CGuiButton", "BtnYes:CGuiButton" };
             MoreScenes["MissingResourcesDialog"] = HarbourBuildingTests.ResourceList("ResListMissing").Concat(HarbourBuildingTests.ResourceList("ResListMissing_02")).Concat(new[] {
                 "dialogBG:CGuiElement", "TB_smallDialogTitel:CGuiTextBox", "TB_Info:CGuiTextBox", "GuiButton_Link:CGuiButton|m_EventIdentifier=BtnLink", "TB_Link:CGuiTextBox",
@@ -32,14 +33,14 @@ namespace HarborMaster.Tests.HarborMaster
             StartHarbour(Save(100, 10, 0));
             CMainGUI gui = CMainGUI.currentInstance;
 
+            // Each screen opened and closed by its own BtnClose; the inventory opens on its collections tab.
             Press(gui, "BtnBuild");
-            CLogicManager.Instance.RemoveLogic(Started<CGuiShopMenu>());
+            Press(Started<CGuiShopMenu>(), "BtnClose");
             Press(gui, "BtnMaps");
             Press(Started<CMapSelectLogic>(), "BtnClose");
-            InventoryMenuParams.SelectedTab = "Objects";
             Press(gui, "GuiButton_Inventory");
+            Press(Started<InventoryMenu>(), "BtnClose");
             Assert.Equal("Collection", InventoryMenuParams.SelectedTab);
-            CLogicManager.Instance.RemoveLogic(Started<InventoryMenu>());
             Press(gui, "addVC");
             Assert.Equal("TradeRCToVC", Started<CTradeRCToVCDialog>().Identifier);
         }
