@@ -43,11 +43,6 @@ namespace HarborMaster.Tests.HarborMaster
                 "TB_SaveData/Btn_Box:CGuiButton|m_EventIdentifier=BtnBox", "TB_SaveData/Btn_Box/Harken:CGuiElement",
                 "Btn_UserName:CGuiButton", "Btn_UserPassword:CGuiButton", "BtnLogin:CGuiButton" };
             MoreScenes["WaitingInfoPopup"] = new[] { "TB_Info:CGuiTextBox" };
-            MoreScenes["WorldMap"] = new[] { "WaterRoot:CGuiElement", "ShipObjectImage:CGuiImage", "TxtTravelTime:CGuiTextBox", "Destination:CGuiElement", "Items:CGuiElement",
-                "Item_01:CGuiImage", "Item_02:CGuiImage", "Item_03:CGuiImage", "Item_04:CGuiImage", "Item_05:CGuiImage", "Bonus:CGuiElement", "BonusResource:CGuiImage+Animation",
-                "DestinationFlag:CGuiImage", "DestinationPlayerAvatar:CGuiElement+MeshRenderer", "TB_Destination:CGuiTextBox", "BtnTravel:CGuiButton|pos=300,-200",
-                "socialElementsBg:CGuiImageSliced", "FriendsList:CGuiWorldMapFriendsList|m_ArrowLeftGameObject=FriendsList/ArrowLeft|m_iNumElementsHorizontal=5|m_NumElementsPerPage=5|pos=-200,-300",
-                "FriendsList/ArrowLeft:CGuiButton|pos=-150,0" };
             MoreScenes["PasswordConfirmDialog"] = new[] { "TB_Title:CGuiTextBox", "TB_Desc:CGuiTextBox", "TB_SubDesc:CGuiTextBox", "TB_BtnYes:CGuiTextBox",
                 "TB_Password:CGuiTextBox", "Btn_TextBox:CGuiButton", "BtnYes:CGuiButton" };
         }
@@ -242,7 +237,7 @@ namespace HarborMaster.Tests.HarborMaster
             // Player A: a small cargo ship ready to depart from its pier.
             UseDevice("a");
             CSerializedGame saveA = Save(100, 10, 0);
-            AddBuilding(saveA, 1, 10, 1, new SGridPos(20, 31)); // a small cargo pier on the last land row
+            AddBuilding(saveA, 1, 11, 1, new SGridPos(20, 31)); // a small cargo pier on the last land row
             AddShip(saveA, 2, CEntityShip.EState.READY_FOR_DEPARTURE, 1, 1);
             StartHarbour(saveA);
             string a = _a = UserId;
@@ -293,17 +288,6 @@ namespace HarborMaster.Tests.HarborMaster
                 .SelectMany(m => Enumerable.Range(0, m["d"]["t"].Count).Select(i => m["d"]["t"][i])).FirstOrDefault(t => t["rp"].Value == _receiver);
         }
 
-        /// <summary>
-        /// MainGUI's radar button opens the ship menu: _ship's entry in it.
-        /// </summary>
-        private static CShipMenuButton ShipMenuEntry(CEntityShip _ship)
-        {
-            Press(CMainGUI.currentInstance, "BtnRadar");
-            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu") != null && CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu").m_bStarted, 30));
-            EngineLoop.RunFrames(2);
-            return CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu").FindElement("ShopList").GetComponentsInChildren<CShipMenuButton>().Single(e => e.ship == _ship);
-        }
-
         [Fact]
         public void AShipSentToAFriendVisitsTheFriendsHarbourAndComesBackRejected()
         {
@@ -334,14 +318,15 @@ namespace HarborMaster.Tests.HarborMaster
         {
             string a;
             CSerializedGame saveB = Save(100, 10, 0);
-            AddBuilding(saveB, 1, 10, 1, new SGridPos(20, 31)); // a small cargo pier
+            AddBuilding(saveB, 1, 11, 1, new SGridPos(20, 31)); // a small cargo pier
             CEntityShip visitor = SendShipToFriend(saveB, out a);
 
-            // B calls it in from the ship menu; it docks with no cargo to unload, is loaded, and its start button sends it home.
+            // B calls it in from the ship menu; it docks with no cargo to unload, is loaded (yes to the load's costs), and its start button sends it home.
             Tap(ShipMenuEntry(visitor).button);
             Assert.True(EngineLoop.RunUntil(() => visitor.state == CEntityShip.EState.READY_FOR_LOADING, 3000));
             EngineLoop.RunFrames(2);
             PressOverhead(visitor, "shipLoading");
+            Press(Started<CResourcesYesNoDialog>(), "GuiButton_Yes");
             visitor.GetProducer<CShipLoader>().SetTimeRemain(SRTimeSpan.Zero);
             RunUntil(() => visitor.state == CEntityShip.EState.READY_FOR_DEPARTURE);
             EngineLoop.RunFrames(2);

@@ -47,7 +47,7 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(new[] { 1, 2 }, data.GetWorldLocationDesc(CRTypes.EWorldLocation.CYPRUS).items);
             Assert.Equal(2, data.GetNumDailyLoginBonusLevels());
 
-            CEntityDescriptionStationary pier = CEntityFactory.Instance.GetStationaryDescription(10);
+            CEntityDescriptionStationary pier = CEntityFactory.Instance.GetStationaryDescription(11);
             Assert.Equal(CEntityFactory.GetTypeId(typeof(CEntityCargoPierSmall)), pier.m_ClassId);
             Assert.Equal(100, pier.GetStageResourceCosts(1).GetRowByType(CRTypes.EResourceType.VC).amount);
             Assert.Equal(CRTypes.EShipSize.SMALL, CEntityFactory.Instance.GetShipDescription(1000000).size);
@@ -65,7 +65,7 @@ namespace HarborMaster.Tests.HarborMaster
             game.player.xp = 150;
             CSerializedStationary building = new CSerializedStationary();
             building.uid = 7;
-            building.id = 10;
+            building.id = 11;
             building.gridPos = new SGridPos(3, 4);
             building.stage = 1;
             game.stationaries.Add(building);
@@ -109,7 +109,7 @@ namespace HarborMaster.Tests.HarborMaster
             m.AddManager<CPlayerManager>("PlayerManager");
             CPlayerManager player = CPlayerManager.Instance;
             CConstructionDescription fountain = CEntityFactory.Instance.GetStationaryDescription(30).m_Stages[1].constructionDesc;
-            CConstructionDescription pier = CEntityFactory.Instance.GetStationaryDescription(10).m_Stages[1].constructionDesc;
+            CConstructionDescription pier = CEntityFactory.Instance.GetStationaryDescription(11).m_Stages[1].constructionDesc;
 
             Assert.Equal(CanConstructResult.LevelTooLow, fountain.CanConstruct(false, null).result);
 

@@ -73,10 +73,10 @@ namespace HarborMaster.Tests.HarborMaster
         public void OneShipIsRepairedAtTheFloatingDockAndAnotherWreckedAtTheWharf()
         {
             CSerializedGame save = Save(800, 10, 100);
-            AddBuilding(save, 1, 10, 1, new SGridPos(20, 31)); // two small cargo piers
-            AddBuilding(save, 2, 10, 1, new SGridPos(24, 31));
-            AddBuilding(save, 3, 70, 1, new SGridPos(14, 34)); // the small floating dock on the water
-            AddBuilding(save, 4, 80, 1, new SGridPos(4, 31)); // the small wrecking wharf on the shore
+            AddBuilding(save, 1, 11, 1, new SGridPos(20, 31)); // two small cargo piers
+            AddBuilding(save, 2, 11, 1, new SGridPos(24, 31));
+            AddBuilding(save, 3, 51, 1, new SGridPos(14, 34)); // the small floating dock on the water
+            AddBuilding(save, 4, 31, 1, new SGridPos(4, 31)); // the small wrecking wharf on the shore
             AddShip(save, 5, CEntityShip.EState.READY_FOR_REPAIR_OR_WRECKING, 1, 5); // worn out by its trips (Globals.xml ShipTravelsUntilRepairRequired), waiting at a pier
             AddShip(save, 6, CEntityShip.EState.READY_FOR_REPAIR_OR_WRECKING, 2, 5);
             StartHarbour(save);

@@ -110,7 +110,7 @@ namespace HarborMaster.Tests.HarborMaster
         public void TheFirstDailyLoginBonusIsAQuestThatPaysLevel0()
         {
             CSerializedGame save = Save(100, 10, 0);
-            AddBuilding(save, 1, 10, 1, new SGridPos(20, 31)); // a cargo pier on the last land row
+            AddBuilding(save, 1, 11, 1, new SGridPos(20, 31)); // a cargo pier on the last land row
             AddDoneQuest(save, "Tutorial_01");
             AddDoneQuest(save, "Tutorial_02");
             StartHarbour(save); // the server's first sign-in: dlb_level -1, never claimed

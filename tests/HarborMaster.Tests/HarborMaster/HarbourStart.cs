@@ -58,6 +58,14 @@ namespace HarborMaster.Tests.HarborMaster
                 "GuiButton_Ok:CGuiButton|m_EventIdentifier=BtnOk", "GuiButton_Ok/TB:CGuiTextBox" } },
             { "ShopMenu", new[] { "TB_HarborShopTitel:CGuiTextBox", "TabProduction:CGuiShopTab+CGuiElement|ShopList=TabProduction/List|RootElement=TabProduction|CategoryName=production|CategoryButton=TabProduction/BtnTab",
                 "TabProduction/BtnTab:CGuiButton", "TabProduction/List:CGuiList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=6" } },
+            { "ResourcesYesNoDialog", new[] { "dialogBG:CGuiElement", "TB_Title:CGuiTextBox", "TB_Info:CGuiTextBox", "ResList:CGuiResourceList|m_resourceListRoot=ResList/Root|m_iconTemplate=ResList/Icon",
+                "ResList/Root:CGuiElement", "ResList/Icon:CGuiResourceIcon+CGuiElement|ResourceImage=ResList/Icon/Image|ResourceTextBox=ResList/Icon/TB", "ResList/Icon/Image:CGuiImage", "ResList/Icon/TB:CGuiTextBox",
+                "GuiButton_Yes:CGuiButton|m_EventIdentifier=BtnYes", "GuiButton_No:CGuiButton|m_EventIdentifier=BtnNo" } },
+            { "WorldMap", new[] { "WaterRoot:CGuiElement", "ShipObjectImage:CGuiImage", "TxtTravelTime:CGuiTextBox", "Destination:CGuiElement", "Items:CGuiElement",
+                "Item_01:CGuiImage", "Item_02:CGuiImage", "Item_03:CGuiImage", "Item_04:CGuiImage", "Item_05:CGuiImage", "Bonus:CGuiElement", "Bonus/shine_01:CGuiElement", "Bonus/shine_02:CGuiElement",
+                "BonusResource:CGuiImage+Animation", "DestinationFlag:CGuiImage", "DestinationPlayerAvatar:CGuiElement+MeshRenderer", "TB_Destination:CGuiTextBox", "BtnTravel:CGuiButton|pos=300,-200",
+                "socialElementsBg:CGuiImageSliced", "FriendsList:CGuiWorldMapFriendsList|m_ArrowLeftGameObject=FriendsList/ArrowLeft|m_iNumElementsHorizontal=5|m_NumElementsPerPage=5|pos=-200,-300",
+                "FriendsList/ArrowLeft:CGuiButton|pos=-150,0" }.Concat(Enumerable.Range(0, 38).Select(i => "BtnCountry_" + i.ToString("00") + ":CGuiButton+Animation")).ToArray() }, // a country's animation plays while it is boosted
             { "MessageHUD", new[] { "TB_Message:CGuiTextBox" } },
             { "MessageHUDExtended", new[] { "MessageAnchor:CGuiElement", "AchievementObject:CGuiElement", "AchievementObject/tbHEADLINE:CGuiTextBox",
                 "AchievementObject/TB_Message:CGuiTextBox", "MessageObject:CGuiElement", "MessageObject/tbHEADLINE:CGuiTextBox", "MessageObject/TB_Message:CGuiTextBox" } },
@@ -343,6 +351,17 @@ namespace HarborMaster.Tests.HarborMaster
                 .Where(s => s.syncToEntity == _entity).SelectMany(s => s.GetComponentsInChildren<CGuiButton>()).Single(b => b.EventIdentifier == _event);
             CMainGUI.currentInstance.OnGuiButtonReleased(button, button.EventIdentifier);
             EngineLoop.RunFrame();
+        }
+
+        /// <summary>
+        /// MainGUI's radar button opens the ship menu: _ship's entry in it.
+        /// </summary>
+        protected static CShipMenuButton ShipMenuEntry(CEntityShip _ship)
+        {
+            Press(CMainGUI.currentInstance, "BtnRadar");
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu") != null && CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu").m_bStarted, 30));
+            EngineLoop.RunFrames(2);
+            return CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu").FindElement("ShopList").GetComponentsInChildren<CShipMenuButton>().Single(e => e.ship == _ship);
         }
 
         /// <summary>

@@ -28,12 +28,13 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         [Fact]
-        public void AShipFromTheSaveDocksAtAPierUnloadsAndLoads()
+        public void AShipFromTheSaveDocksUnloadsLoadsAndComesBackFromACountryOfTheMap()
         {
             CSerializedGame save = Save(100, 10, 0);
-            AddBuilding(save, 1, 10, 1, new SGridPos(20, 31)); // a small cargo pier on the last land row
+            AddBuilding(save, 1, 11, 1, new SGridPos(20, 31)); // a small cargo pier on the last land row
             AddShipOnTrip(save, 2);
             StartHarbour(save);
+            CPlayerManager player = CPlayerManager.Instance;
             CEntityShip cargoShip = (CEntityShip)CEntityManager.Instance.GetEntityByUID(2);
             CEntityDockableBuilding pier = (CEntityDockableBuilding)CEntityManager.Instance.GetEntityByUID(1);
             Assert.Equal(CEntityShip.EState.OFFSHORE, cargoShip.state);
@@ -43,34 +44,93 @@ namespace HarborMaster.Tests.HarborMaster
             RunUntil(() => cargoShip.IsReadyToEnterHarbor());
             Assert.Equal(CRTypes.EWorldLocation.CYPRUS, cargoShip.cargo);
 
-            // MainGUI's radar button opens the ship menu; the ship's button calls it in.
-            Press(CMainGUI.currentInstance, "BtnRadar");
-            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu") != null && CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu").m_bStarted, 30));
-            CLogicGui menu = CLogicManager.Instance.GetLogicBySceneName<CLogicGui>("ShipMenu");
-            EngineLoop.RunFrames(2);
-            CShipMenuButton entry = menu.FindElement("ShopList").GetComponentsInChildren<CShipMenuButton>().Single(b => b.ship == cargoShip);
-            Tap(entry.button);
+            // The ship's button in the radar's ship menu calls it in; it docks at the pier.
+            Tap(ShipMenuEntry(cargoShip).button);
             Assert.True(EngineLoop.RunUntil(() => cargoShip.state == CEntityShip.EState.READY_FOR_UNLOADING, 3000));
             Assert.Same(pier, cargoShip.pier);
             Assert.Equal(pier.GetDockingPosition(), cargoShip.GridPosition);
 
-            // The overhead button over the ship starts the unloading: Ships.xml's 60 s at the pier's stage.
-            EngineLoop.RunFrames(2);
-            PressOverhead(cargoShip, "shipUnloading");
-            CShipUnloader unloader = cargoShip.GetProducer<CShipUnloader>();
-            Assert.Equal(CEntityShip.EState.UNLOADING, cargoShip.state);
-            Assert.Equal(60, unloader.TimeSpan.SecondsTotal);
-            unloader.SetTimeRemain(SRTimeSpan.Zero);
-            RunUntil(() => cargoShip.state == CEntityShip.EState.READY_FOR_LOADING);
+            // The overhead button over the ship unloads it; the save's trip holds no start time, so the world of day 0 boosts: coal in Cyprus.
+            Unload(cargoShip, CRTypes.EResourceType.COAL);
             Assert.Equal(CRTypes.EWorldLocation.NONE, cargoShip.cargo);
 
-            // Then the loading button, and the ship is ready to depart.
+            // The loading button asks to pay the loader's 20 VC; yes pays them and loads, and the ship is ready to depart.
             EngineLoop.RunFrames(2);
             PressOverhead(cargoShip, "shipLoading");
+            CResourcesYesNoDialog confirm = Started<CResourcesYesNoDialog>();
+            Assert.Equal("20", confirm.FindElement("icon_VC").GetComponent<CGuiResourceIcon>().ResourceTextBox.Text);
+            Assert.Equal(CEntityShip.EState.READY_FOR_LOADING, cargoShip.state);
+            Press(confirm, "GuiButton_Yes");
             Assert.Equal(CEntityShip.EState.LOADING, cargoShip.state);
+            Assert.Equal(80, player.VC);
             cargoShip.GetProducer<CShipLoader>().SetTimeRemain(SRTimeSpan.Zero);
             RunUntil(() => cargoShip.state == CEntityShip.EState.READY_FOR_DEPARTURE);
             Assert.Equal(1, cargoShip.numTravelsDone);
+
+            // The start button opens the world map; a country past the first three (one whose animation shows today's boost, if any), travel.
+            EngineLoop.RunFrames(2);
+            PressOverhead(cargoShip, "shipStart");
+            CGuiWorldMap map = Started<CGuiWorldMap>();
+            int country = Enumerable.Range(3, 35).FirstOrDefault(i => map.FindElement("BtnCountry_" + i.ToString("00")).GetComponent<Animation>().isPlaying);
+            country = country == 0 ? 37 : country;
+            Press(map, "BtnCountry_" + country.ToString("00"));
+            Press(map, "BtnTravel");
+            Assert.True(EngineLoop.RunUntil(() => cargoShip.state == CEntityShip.EState.OFFSHORE, 3000));
+
+            // It comes back with that country as cargo, is called in and unloads, the country's boosted resource 1.5 times.
+            cargoShip.GetProducer<COffshoreProducer>().SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => cargoShip.IsReadyToEnterHarbor());
+            Assert.Equal((CRTypes.EWorldLocation)country, cargoShip.cargo);
+            Tap(ShipMenuEntry(cargoShip).button);
+            Assert.True(EngineLoop.RunUntil(() => cargoShip.state == CEntityShip.EState.READY_FOR_UNLOADING, 3000));
+            Unload(cargoShip, CWorldManager.Instance.GetCurrentWorld().GetResourceBoost((CRTypes.EWorldLocation)country));
+        }
+
+        /// <summary>
+        /// The player unloads _ship by its overhead button: Ships.xml's 60 s, then each raw resource rises by the unloader's 10, _boost's by 15.
+        /// </summary>
+        private static void Unload(CEntityShip _ship, CRTypes.EResourceType _boost)
+        {
+            CRTypes.EResourceType[] raw = { CRTypes.EResourceType.COAL, CRTypes.EResourceType.OIL, CRTypes.EResourceType.ORE, CRTypes.EResourceType.WOOD };
+            int[] before = raw.Select(t => CPlayerManager.Instance.GetResourceAmount(t)).ToArray();
+            EngineLoop.RunFrames(2);
+            PressOverhead(_ship, "shipUnloading");
+            CShipUnloader unloader = _ship.GetProducer<CShipUnloader>();
+            Assert.Equal(CEntityShip.EState.UNLOADING, _ship.state);
+            Assert.Equal(60, unloader.TimeSpan.SecondsTotal);
+            unloader.SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => _ship.state == CEntityShip.EState.READY_FOR_LOADING);
+            Assert.Equal(raw.Select((t, i) => before[i] + (t == _boost ? 15 : 10)), raw.Select(t => CPlayerManager.Instance.GetResourceAmount(t)));
+        }
+
+        [Fact]
+        public void WithThePierAndTheFloatingDockTakenTheShipsGetTheDialogsThatLeadToThem()
+        {
+            CSerializedGame save = Save(100, 10, 0);
+            AddBuilding(save, 1, 11, 1, new SGridPos(20, 31)); // the only small cargo pier
+            AddBuilding(save, 2, 51, 1, new SGridPos(14, 34)); // the only small floating dock
+            AddShip(save, 3, CEntityShip.EState.READY_FOR_REPAIR_OR_WRECKING, 1, 5); // worn out at the pier
+            AddShip(save, 4, CEntityShip.EState.READY_FOR_REPAIRING, 2, 5); // waiting at the floating dock
+            AddShipOnTrip(save, 5);
+            StartHarbour(save);
+            CEntityShip worn = (CEntityShip)CEntityManager.Instance.GetEntityByUID(3);
+            CEntityShip back = (CEntityShip)CEntityManager.Instance.GetEntityByUID(5);
+
+            // Repair for the worn ship: the floating dock is taken, so its dialog; its link takes the camera to the dock.
+            EngineLoop.RunFrames(2);
+            PressOverhead(worn, "shipRepair");
+            Press(Started<CMissingBuildingDialog>(), "GuiButton_Link");
+            RunUntil(() => CCamera2DSmooth.Instance.PositionTargetValue == (Vector2)CEntityManager.Instance.GetEntityByUID(2).Visual.transform.position);
+            Assert.Same(worn.pier, CEntityManager.Instance.GetEntityByUID(1));
+
+            // The ship back from its trip, called in: every pier is taken, so the no-free-pier dialog, whose link leads to the pier.
+            back.GetProducer<COffshoreProducer>().SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => back.IsReadyToEnterHarbor());
+            Tap(ShipMenuEntry(back).button);
+            Press(Started<CMissingBuildingDialog>(), "GuiButton_Link");
+            RunUntil(() => CCamera2DSmooth.Instance.PositionTargetValue == (Vector2)CEntityManager.Instance.GetEntityByUID(1).Visual.transform.position);
+            Assert.True(back.IsReadyToEnterHarbor());
+            Assert.Null(CLogicManager.Instance.GetLogic<CErrorScreenLogic>());
         }
 
         [Fact]
