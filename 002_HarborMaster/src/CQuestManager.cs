@@ -579,6 +579,12 @@ public class CQuestManager : CSerializableManagerBase
 			
 			m_Quests.Remove (q);
 			GameObject.Destroy (q.gameObject);			
+
+			// An ended main chain quest makes way for the next one of the chain.
+			if (FindIndexOfQuestInMainChain (q.uid) != -1)
+			{
+				ValidateQuestChains ();
+			}
 		}
 	}
 	

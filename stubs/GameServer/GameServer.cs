@@ -4,7 +4,8 @@
 // game reaches through the http_proxy variable: it takes absolute and plain request URIs, matches on
 // the path's file name, keeps what the game sends in memory and answers from it. Payment answers
 // unpaid ("refused") unless a test sets PaymentAnswer; an "ok" credits the package's RC, read from
-// Assets/Resources/Data/payment_packages.xml, to the user's save.
+// Assets/Resources/Data/payment_packages.xml, to the user's save. The daily bonus claimed (the quest's
+// QUEST_COMPLETED KPI) sets the user's last claim and bonus level, answered at sign-in.
 // Usage: dotnet run --project stubs/GameServer -- [--port N]   (prints the proxy URL, serves until killed)
 using System;
 using System.Collections.Generic;
@@ -28,6 +29,9 @@ namespace GameServerStandIn
         private const string GameServiceSalt = "PUGGCTnzrFreivprErdhrfg";
         private const string UserInfoSalt = "PNyinevbVagrenpgvbaZnantreVzcy";
         private const string LogSalt = "PUGGCYbtZnantre";
+        // The game's id of its daily login bonus quest: the checksum (CChecksumCalculator) of CRGlobals.DAILY_LOGIN_BONUS_QUEST_PREFAB_NAME.
+        private const string DailyBonusQuestId = "-413621503";
+        private const string QuestCompletedKpi = "10"; // KPI.EKPIType.QUEST_COMPLETED
         public const string Refused = "refused";
 
         public sealed class Call
@@ -42,7 +46,7 @@ namespace GameServerStandIn
         {
             public string Id, Name, Img, PortalId, Udid, Token;
             public JsonObject Game;
-            public int Registered, LastLogin = -1, LastUpd = -1, LastReq = -1;
+            public int Registered, LastLogin = -1, LastUpd = -1, LastReq = -1, BonusClaim = -1, BonusLevel = -1;
         }
 
         private sealed class Help
@@ -76,8 +80,16 @@ namespace GameServerStandIn
         public string PaymentAnswer { get; set; } = Refused;
         /// <summary>The harbour (save JSON) a player new to the server starts with; the default saves under Assets when null.</summary>
         public string NewUserGame { get; set; }
+        /// <summary>When a player new to the server last claimed the daily bonus (unix seconds) and at which level; -1: never.</summary>
+        public int NewUserBonusClaim { get; set; } = -1;
+        public int NewUserBonusLevel { get; set; } = -1;
+        /// <summary>When a player new to the server last sent an update (unix seconds); -1: never.</summary>
+        public int NewUserLastUpdate { get; set; } = -1;
         /// <summary>RC of each payment package id, as the payment backend knows them: the products of payment_packages.xml.</summary>
         public Dictionary<string, int> PaymentPackages { get; } = LoadPaymentPackages();
+        /// <summary>The levels of Assets/Resources/Data/daily_login_bonus.xml that the bonus goes round, as the game counts them (CRStaticDataManager.GetNumDailyLoginBonusLevels).</summary>
+        private static readonly int s_BonusLevels = DataFile("daily_login_bonus.xml") == null ? 1
+            : XDocument.Load(DataFile("daily_login_bonus.xml")).Root.Elements("level").Select(l => (string)l.Attribute("idx")).Distinct().Count() - 1;
 
         public IReadOnlyList<Call> Calls { get { lock (m_Lock) return m_Calls.ToArray(); } }
         public IReadOnlyList<string> Kpis { get { lock (m_Lock) return m_Kpis.ToArray(); } }
@@ -281,21 +293,31 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// Each product's RC from Assets/Resources/Data/payment_packages.xml, the Assets folder found as the engine
-        /// stand-in finds it (walking up from the working directory, else from the program's folder); none without it.
+        /// Each product's RC from Assets/Resources/Data/payment_packages.xml; none without it.
         /// </summary>
         private static Dictionary<string, int> LoadPaymentPackages()
         {
             Dictionary<string, int> packages = new Dictionary<string, int>();
-            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-                for (DirectoryInfo dir = new DirectoryInfo(start); dir != null && packages.Count == 0; dir = dir.Parent)
-                {
-                    string file = Path.Combine(dir.FullName, "Assets", "Resources", "Data", "payment_packages.xml");
-                    if (File.Exists(file))
-                        foreach (XElement product in XDocument.Load(file).Root.Elements("packagelist").Elements())
-                            packages[(string)product.Attribute("id")] = (int)product.Attribute("rc");
-                }
+            string file = DataFile("payment_packages.xml");
+            if (file != null)
+                foreach (XElement product in XDocument.Load(file).Root.Elements("packagelist").Elements())
+                    packages[(string)product.Attribute("id")] = (int)product.Attribute("rc");
             return packages;
+        }
+
+        /// <summary>
+        /// The file _name in Assets/Resources/Data/, the Assets folder found as the engine stand-in finds it (walking up
+        /// from the working directory, else from the program's folder); null without it.
+        /// </summary>
+        private static string DataFile(string _name)
+        {
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+                for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                {
+                    string file = Path.Combine(dir.FullName, "Assets", "Resources", "Data", _name);
+                    if (File.Exists(file)) return file;
+                }
+            return null;
         }
 
         private string UserInfo(string _cmd, User _user, IReadOnlyDictionary<string, string> _form, string _origin)
@@ -330,6 +352,9 @@ namespace GameServerStandIn
                 user = GetOrAddUser((m_NextId++).ToString());
                 user.Udid = udid;
                 if (NewUserGame != null) user.Game = (JsonObject)JsonNode.Parse(NewUserGame);
+                user.BonusClaim = NewUserBonusClaim;
+                user.BonusLevel = NewUserBonusLevel;
+                user.LastUpd = NewUserLastUpdate;
                 if (token != null) MakePortalUser(user, token);
             }
             if (user.Img == null) user.Img = _origin + "/img/avatar_" + user.Id + ".png";
@@ -431,8 +456,8 @@ namespace GameServerStandIn
                     signIn["last_upd"] = _user.LastUpd;
                     signIn["last_req"] = _user.LastReq;
                     signIn["last_login"] = _user.LastLogin;
-                    signIn["dlb_last_claim"] = -1;
-                    signIn["dlb_level"] = -1;
+                    signIn["dlb_last_claim"] = _user.BonusClaim;
+                    signIn["dlb_level"] = _user.BonusLevel;
                     signIn["registered"] = _user.Registered;
                     string[] visitors = m_Helps.Where(h => h.Owner == _user.Id && h.Time >= _user.LastLogin).Select(h => h.Helper).Distinct().ToArray();
                     if (visitors.Length > 0) signIn["visits"] = new JsonObject { ["visitors"] = new JsonArray(visitors.Select(v => (JsonNode)v).ToArray()) };
@@ -482,7 +507,17 @@ namespace GameServerStandIn
                     if (single == null) game[_section] = single = new JsonObject();
                     Merge(single, _entry);
                     return;
-                case "k": m_Kpis.Add(_user.Id + " " + Json(_entry)); return;
+                case "k":
+                    m_Kpis.Add(_user.Id + " " + Json(_entry));
+                    JsonObject kpi = _entry["d"] as JsonObject;
+                    if (Str(_entry["t"]) == QuestCompletedKpi && kpi != null && Str(kpi["q"]) == DailyBonusQuestId && Str(kpi["c"]) == "1")
+                    {
+                        // The daily bonus claimed: the game's rule (CGameLogic.HandleOnQuestEnded) takes the next level
+                        // round the levels, or level 0 when whole days were left out between the last claim and this sign-in.
+                        _user.BonusLevel = _user.LastLogin - _user.BonusClaim >= 2 * 24 * 60 * 60 ? 0 : (_user.BonusLevel + 1) % s_BonusLevels;
+                        _user.BonusClaim = _now;
+                    }
+                    return;
                 case "t":
                     string receiver = Str(_entry["rp"]) ?? "";
                     if (!m_Transfers.ContainsKey(receiver)) m_Transfers[receiver] = new List<JsonNode>();

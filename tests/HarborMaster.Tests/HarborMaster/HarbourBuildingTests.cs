@@ -21,16 +21,21 @@ namespace HarborMaster.Tests.HarborMaster
             "TabObjects/ObjList:CGuiList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=6", "InventoryObjectsTemplate:CGuiElement", "InventoryObjectsTemplate/BtnGarage:CGuiButton",
             "InventoryObjectsTemplate/ButtonInfo:CGuiButton|m_EventIdentifier=BtnInfo", "InventoryObjectsTemplate/Tx_Object_Name:CGuiTextBox", "InventoryObjectsTemplate/Img_Object:CGuiImage" };
 
+        /// <summary>
+        /// The quest window: its task row, reward list and finish button.
+        /// </summary>
+        internal static readonly string[] QuestWindow = { "HarborShopBG:CGuiImageSliced", "background:CGuiImage", "TB_HarborShopTitel:CGuiTextBox", "TB_MainQuestText:CGuiTextBox",
+            "Task_00:CGuiElement", "Task_00/TB_QuestText:CGuiTextBox", "Task_00/TaskCompletedArrow:CGuiElement", "Task_00/IconBuildings:CGuiImage", "Task_00/IconResources:CGuiImage",
+            "QuestSucceedBtn:CGuiButton|m_EventIdentifier=Btn_FinishQuest", "QuestGiver:CGuiImage", "RewardList:CRShopList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=3",
+            "ClaimIconsRoot:CGuiElement" };
+
         public HarbourBuildingTests()
         {
             MoreScenes["MainGUI"] = new[] { "ActionElements/BtnChange:CGuiButton" };
             // The daily bonus dialog and the quest window.
             MoreScenes["DailyBonusDialog"] = ResourceList("ResListMissing").Concat(new[] { "HarborShopBG:CGuiImageSliced", "TB_HarborShopTitel:CGuiTextBox", "TB_MainQuestText:CGuiTextBox",
                 "QuestSucceedBtn:CGuiButton|m_EventIdentifier=Btn_FinishQuest" }).ToArray();
-            MoreScenes["HarborQuests"] = new[] { "HarborShopBG:CGuiImageSliced", "background:CGuiImage", "TB_HarborShopTitel:CGuiTextBox", "TB_MainQuestText:CGuiTextBox",
-                "Task_00:CGuiElement", "Task_00/TB_QuestText:CGuiTextBox", "Task_00/TaskCompletedArrow:CGuiElement", "Task_00/IconBuildings:CGuiImage", "Task_00/IconResources:CGuiImage",
-                "QuestSucceedBtn:CGuiButton|m_EventIdentifier=Btn_FinishQuest", "QuestGiver:CGuiImage", "RewardList:CRShopList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=3",
-                "ClaimIconsRoot:CGuiElement" };
+            MoreScenes["HarborQuests"] = QuestWindow;
             MoreScenes["Inventory_02"] = Inventory;
             // The harbour master's info menu: its panels, the upgrade panel's cost list and button
             // (a GUI camera on the screen takes the pointer).
@@ -106,34 +111,66 @@ namespace HarborMaster.Tests.HarborMaster
                 KpiTypes().Where(t => t >= (int)KPI.EKPIType.GARAGE_ENTRY_ADDED && t <= (int)KPI.EKPIType.ENTITY_PUT_INTO_GARAGE).OrderBy(t => t).ToArray());
         }
 
-        [Fact]
-        public void TheFirstDailyLoginBonusIsAQuestThatPaysLevel0()
+        /// <summary>
+        /// A harbour past the tutorial with a cargo pier on the last land row: it has a daily login bonus.
+        /// </summary>
+        private static CSerializedGame PierSave()
         {
             CSerializedGame save = Save(100, 10, 0);
-            AddBuilding(save, 1, 10, 1, new SGridPos(20, 31)); // a cargo pier on the last land row
+            AddBuilding(save, 1, 10, 1, new SGridPos(20, 31));
             AddDoneQuest(save, "Tutorial_01");
             AddDoneQuest(save, "Tutorial_02");
-            StartHarbour(save); // the server's first sign-in: dlb_level -1, never claimed
+            return save;
+        }
+
+        private static CQuest BonusQuest()
+        {
+            return CQuestManager.Instance.GetActiveQuest(CQuestManager.Instance.GetQuestId(CRGlobals.DAILY_LOGIN_BONUS_QUEST_PREFAB_NAME));
+        }
+
+        /// <summary>
+        /// The VC of the dialog that tells of the bonus paid.
+        /// </summary>
+        private static string PaidVC()
+        {
+            return Started<CDailyLoginBonusDialog>().FindElement("ResListMissing").GetComponentsInChildren<CGuiResourceIcon>().Single(i => i.name == "icon_VC").ResourceTextBox.Text;
+        }
+
+        [Fact]
+        public void TheFirstDailyLoginBonusPaysLevel0AndIsNotOfferedAgainTheSameDay()
+        {
+            StartHarbour(PierSave()); // the server's first sign-in: dlb_level -1, never claimed
 
             // CGameLogic's first bonus: the quest, and the dialog telling of it.
-            CQuest quest = CQuestManager.Instance.GetActiveQuest(CQuestManager.Instance.GetQuestId(CRGlobals.DAILY_LOGIN_BONUS_QUEST_PREFAB_NAME));
+            CQuest quest = BonusQuest();
             Assert.NotNull(quest);
             CDailyLoginBonusDialog dialog = Started<CDailyLoginBonusDialog>();
             Press(dialog, "QuestSucceedBtn");
             Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CDailyLoginBonusDialog>() == null, 30));
 
-            // Its quest button in the MainGUI's quest list, then the quest window's finish button:
-            // daily_login_bonus.xml level 0 (the level after -1), 50 VC.
-            Assert.True(EngineLoop.RunUntil(() => quest.RewardCollectable, 30));
-            CGuiButton questButton = CMainGUI.currentInstance.FindElement("QuestArea").GetComponentsInChildren<CGuiButton>().Single(b => b.UserData == quest);
-            Click(questButton.GetCamera(), questButton.transform.position);
-            CQuestLogic window = Started<CQuestLogic>();
-            Assert.Same(quest, window.Quest);
-            Press(window, "QuestSucceedBtn");
+            // Collected: daily_login_bonus.xml level 0 (the level after -1), 50 VC.
+            CollectQuest(quest);
             Assert.Equal(150, CPlayerManager.Instance.VC);
-            RunUntil(() => JSON.Parse(Server.GetGame(UserId))["d"]["vc"].AsInt == 150);
-            CDailyLoginBonusDialog paid = Started<CDailyLoginBonusDialog>();
-            Assert.Equal("50", paid.FindElement("ResListMissing").GetComponentsInChildren<CGuiResourceIcon>().Single(i => i.name == "icon_VC").ResourceTextBox.Text);
+            Assert.Equal("50", PaidVC());
+            RunUntil(() => KpiTypes().Contains((int)KPI.EKPIType.QUEST_COMPLETED) && JSON.Parse(Server.GetGame(UserId))["d"]["vc"].AsInt == 150);
+
+            // A second start the same day: the server holds the claim, no bonus.
+            Restart();
+            HarbourUp();
+            EngineLoop.RunFrames(30);
+            Assert.Null(BonusQuest());
+            Assert.False(CLogicQueueManager.Instance.IsLogicQueuedOrActive<CDailyLoginBonusDialog>());
+        }
+
+        [Fact]
+        public void AClaimTheDayBeforeBringsTheNextLevelsBonus()
+        {
+            Server.NewUserBonusClaim = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 24 * 60 * 60;
+            Server.NewUserBonusLevel = 0;
+            StartHarbour(PierSave());
+            CollectQuest(BonusQuest());
+            Assert.Equal(200, CPlayerManager.Instance.VC); // level 1: 100 VC
+            Assert.Equal("100", PaidVC());
         }
 
         [Fact]
@@ -144,7 +181,7 @@ namespace HarborMaster.Tests.HarborMaster
             AddDoneQuest(save, "Tutorial_02");
             StartHarbour(save);
             EngineLoop.RunFrames(30);
-            Assert.Null(CQuestManager.Instance.GetActiveQuest(CQuestManager.Instance.GetQuestId(CRGlobals.DAILY_LOGIN_BONUS_QUEST_PREFAB_NAME)));
+            Assert.Null(BonusQuest());
             Assert.False(CLogicQueueManager.Instance.IsLogicQueuedOrActive<CDailyLoginBonusDialog>());
         }
 

@@ -31,7 +31,7 @@ namespace HarborMaster.Tests.HarborMaster
                 "QuestArea/BtnQuestTemplate/ImgIconDone:CGuiImage", "QuestArea/BtnQuestTemplate/QuestGiverPortrait_01:CGuiImage", "QuestArea/BtnQuestTemplate/QuestBubble:CGuiImageSliced",
                 "QuestArea/BtnQuestTemplate/TxQuestBubble:CGuiTextBox", "QuestArea/BtnQuestTemplate/QuestGiverBg:CGuiElement+Animation", "QuestArea/BtnQuestTemplate/Shine:CGuiElement+Animation", "QuestArea/QuestListRoot:CRShopList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3", "QuestArea/BtnArrowUp:CGuiButton", "QuestArea/BtnArrowDown:CGuiButton",
                 "GuiButton_Inventory:CGuiButton|m_EventIdentifier=BtnInventory", "GuiButton_Inventory/BullsEye_active:CGuiImage",
-                "GuiButton_Achievments:CGuiButton", "GuiButton_Achievments/BullsEye_active:CGuiImage", "TB_PlayerLevel:CGuiTextBox", "TB_PlayerFPLevel:CGuiTextBox", "SettingsBg:CGuiImageSliced",
+                "GuiButton_Achievments:CGuiButton|m_EventIdentifier=BtnAchievement", "GuiButton_Achievments/BullsEye_active:CGuiImage", "TB_PlayerLevel:CGuiTextBox", "TB_PlayerFPLevel:CGuiTextBox", "SettingsBg:CGuiImageSliced",
                 "StartPos:CGuiElement", "TargetPos:CGuiElement", "GuiElement_RadarActive:CGuiElement", "Lvl_PlayerInfo:CGuiElement",
                 "Fillbar_XP:CGuiImage", "FP_PlayerInfo:CGuiElement", "Fillbar_PlayerFP:CGuiImage", "Energy_PlayerInfo:CGuiElement",
                 "Fillbar_Energy:CGuiImage", "TB_EnergyTime:CGuiTextBox", "FP_Energy_PlayerInfo:CGuiElement", "Fillbar_FPEnergy:CGuiImage",
@@ -406,6 +406,19 @@ namespace HarborMaster.Tests.HarborMaster
         protected int[] KpiTypes()
         {
             return Server.Kpis.Where(k => k.StartsWith(UserId + " ")).Select(k => JSON.Parse(k.Substring(UserId.Length + 1))["t"].AsInt).ToArray();
+        }
+
+        /// <summary>
+        /// The player collects _quest's reward once it can be had: its button in MainGUI's quest list, then the
+        /// quest window's (HarborQuests) finish button.
+        /// </summary>
+        protected static void CollectQuest(CQuest _quest)
+        {
+            Assert.True(EngineLoop.RunUntil(() => _quest.RewardCollectable, 30));
+            Tap(CMainGUI.currentInstance.FindElement("QuestArea").GetComponentsInChildren<CGuiButton>().Single(b => b.UserData == _quest));
+            CQuestLogic window = Started<CQuestLogic>();
+            Assert.Same(_quest, window.Quest);
+            Press(window, "QuestSucceedBtn");
         }
 
         protected static CSerializedGame Save(int _vc, int _energy, int _xp)

@@ -1,45 +1,32 @@
-using System;
-using System.Diagnostics;
-using System.Threading;
+using System.Linq;
+using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
 namespace HarborMaster.Tests.HarborMaster
 {
     /// <summary>
-    /// Quests, the tutorial chain and achievements on the engine stand-in, with the local game
-    /// service. Data: Assets/Resources/Data/Quests (Tutorial_01/02: own 150/200 coins, reward
-    /// 5 RC; GenericQuest_01), QuestChains_data.json, GenericQuests.xml and Achievement_Level2
-    /// (reach level 2, 300 XP, reward 10 VC).
+    /// Quests, the tutorial chain and achievements, from the program's start (HarbourTestBase). Data:
+    /// Assets/Resources/Data/Quests (Tutorial_01/02: own 150/200 coins, reward 5 RC; GenericQuest_01),
+    /// QuestChains_data.json, GenericQuests.xml and Achievement_Level2 (reach level 2, 300 XP, reward 10 VC).
     /// </summary>
-    public class QuestTests : GameServiceTestBase
+    public class QuestTests : HarbourTestBase
     {
-        private static CSignInData StartGame()
+        public QuestTests()
         {
-            CRGlobals.GAME_SERVICE_TYPE = "LOCAL";
-            StartManagers();
-            CDralaviaMasterManager.Instance.AddManager<CKPIManager>("KPIManager");
-            CDralaviaMasterManager.Instance.AddManager<CAchievementManager>("AchievementManager");
-            CSignInData data = ((CSignInResponse)SignIn()).data;
-            StartPlaying();
-            CQuestManager.Instance.updatingEnabled = true;
-            return data;
-        }
-
-        /// <summary>
-        /// The quest, player and achievement part of CGameLogic's LoadOwnHarbor and ReloadGameData.
-        /// </summary>
-        private static void LoadHarbor(CSerializedGame _game)
-        {
-            CQuestManagerSerialData quests = new CQuestManagerSerialData();
-            quests.quests = _game.quests;
-            CQuestManager.Instance.OnDeSerialize(quests);
-            CPlayerManager.Instance.OnDeSerialize(_game.player);
-            CAchievementManagerSerialData achievements = new CAchievementManagerSerialData();
-            achievements.achievements = _game.achievements;
-            CAchievementManager.Instance.OnDeSerialize(achievements);
-            CQuestManager.Instance.ValidateQuestChains();
-            CQuestManager.Instance.SetQuestUpdatesEnabled(true);
+            MoreScenes["HarborQuests"] = HarbourBuildingTests.QuestWindow;
+            MoreScenes["LevelupDialog"] = new[] { "GuiNull:CGuiElement", "TB_smallDialogTitel:CGuiTextBox", "TB_Info:CGuiTextBox", "GuiButton_Ok:CGuiButton|m_EventIdentifier=BtnOk",
+                "ShopList:CRShopList|m_iNumElementsHorizontal=3|m_NumElementsPerPage=3" };
+            // The achievements screen: its list and the row template with its collect button.
+            MoreScenes["Achievement"] = new[] { "CurLvlTxt:CGuiTextBox", "MaxLvlTxt:CGuiTextBox", "BtnClose:CGuiButton",
+                "CollectionList:CGuiList|m_iNumElementsHorizontal=1|m_NumElementsPerPage=3",
+                "Achievement_Template:CGuiAchievementsCollection+CGuiElement|Background=Achievement_Template/Bg|AlvarioLogo=Achievement_Template/AlvarioLogo|CollectButton=Achievement_Template/BtnCollect"
+                    + "|RewardList=Achievement_Template/Rewards|TitleTextBox=Achievement_Template/TB_Title|RootElement=Achievement_Template|ProgressTextBox=Achievement_Template/TB_Progress"
+                    + "|ProgressImg=Achievement_Template/ProgressImg",
+                "Achievement_Template/Bg:CGuiImageSliced+tk2dSlicedSprite", "Achievement_Template/AlvarioLogo:CGuiElement", "Achievement_Template/TB_Title:CGuiTextBox",
+                "Achievement_Template/TB_Progress:CGuiTextBox", "Achievement_Template/ProgressImg:CGuiImageSliced", "Achievement_Template/BtnCollect:CGuiButton",
+                "Achievement_Template/BtnCollect/GuiImageSliced_disable:CGuiImageSliced", "Achievement_Template/BtnCollect/GuiImageSliced_disable/TB:CGuiTextBox" }
+                .Concat(HarbourBuildingTests.ResourceList("Achievement_Template/Rewards")).ToArray();
         }
 
         private static CQuest ActiveQuest(string _name)
@@ -47,116 +34,77 @@ namespace HarborMaster.Tests.HarborMaster
             return CQuestManager.Instance.GetActiveQuest(CQuestManager.Instance.GetQuestId(_name));
         }
 
+        private static CGuiAchievements OpenAchievements()
+        {
+            Press(CMainGUI.currentInstance, "GuiButton_Achievments");
+            return Started<CGuiAchievements>();
+        }
+
         /// <summary>
-        /// Brings the player to the 150 coins Tutorial_01 asks for and collects its reward.
+        /// The player presses the collect button of the achievements' one row.
         /// </summary>
-        private static void FinishFirstQuest(CQuest _quest)
+        private static void Collect(CGuiAchievements _screen)
         {
-            CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.VC, 50, false, null);
-            Assert.True(EngineLoop.RunUntil(() => _quest.RewardCollectable, 10));
-            _quest.CollectReward();
-        }
-
-        private static bool SavedAsDone(int _uid)
-        {
-            SimpleJSON.JSONNode quests = SimpleJSON.JSON.Parse(PlayerPrefs.GetString("localDB", "{}"))["q"];
-            for (int i = 0; quests != null && i < quests.Count; i++)
-            {
-                if (quests[i]["u"].AsInt == _uid && quests[i]["d"].AsBool) return true;
-            }
-            return false;
+            CGuiButton collect = _screen.FindElement("CollectionList").GetComponentsInChildren<CGuiAchievementsCollection>().Single().CollectButton;
+            _screen.OnGuiButtonReleased(collect, collect.EventIdentifier);
         }
 
         [Fact]
-        public void AMetQuestPaysItsRewardEndsAndKeepsItsStateThroughSerialize()
+        public void TheTutorialsNextQuestStartsInTheSameSessionOnceTheFirstIsCollected()
         {
-            LoadHarbor(StartGame().game);
-            Assert.Contains("GenericQuest_01", CQuestManager.Instance.GetQuestNames());
-            CQuest quest = ActiveQuest("Tutorial_01");
-            EngineLoop.RunFrames(3);
-            Assert.False(quest.RewardCollectable);
-            Assert.Equal(new[] { false }, quest.GetStates());
-
-            int rc = CPlayerManager.Instance.RC;
-            FinishFirstQuest(quest);
-            Assert.Equal(rc + 5, CPlayerManager.Instance.RC);
-            quest.CollectReward();
-            Assert.Equal(rc + 5, CPlayerManager.Instance.RC);
-
-            CQuest copy = CQuestManager.Instance.CreateQuestFromPrefab("Tutorial_01");
-            copy.DeSerialize(new CSerializedQuest(quest.Serialize().ToJSON()));
-            copy.Update();
-            Assert.True(copy.IsDone && copy.IsSuccessfull);
-            Assert.False(copy.RewardCollectable);
-
-            Assert.True(EngineLoop.RunUntil(() => ActiveQuest("Tutorial_01") == null, 10));
-            Assert.True(CQuestManager.Instance.IsQuestCompleted(quest.uid));
-        }
-
-        [Fact]
-        public void TheNextTutorialQuestStartsOnceTheFirstHasEnded()
-        {
-            LoadHarbor(StartGame().game);
+            StartHarbour(Save(150, 10, 0)); // Tutorial_01's 150 coins owned
             CQuest first = ActiveQuest("Tutorial_01");
             Assert.Null(ActiveQuest("Tutorial_02"));
-            FinishFirstQuest(first);
-            Assert.True(EngineLoop.RunUntil(() => ActiveQuest("Tutorial_01") == null, 10));
-            // The ended quest is synced to the game service, and the next harbour load reads it back.
-            Assert.True(EngineLoop.RunUntil(() => SavedAsDone(first.uid), 400));
-
-            CGameServiceManager.Instance.ClearAndReset();
-            CSignInData data = ((CSignInResponse)SignIn()).data;
-            LoadHarbor(data.game);
-
-            Assert.True(CQuestManager.Instance.IsQuestCompleted(first.uid));
-            Assert.NotNull(ActiveQuest("Tutorial_02"));
+            int rc = CPlayerManager.Instance.RC;
+            CollectQuest(first);
+            Assert.Equal(rc + 5, CPlayerManager.Instance.RC);
+            Assert.True(EngineLoop.RunUntil(() => ActiveQuest("Tutorial_02") != null, 30));
             Assert.Null(ActiveQuest("Tutorial_01"));
+            Assert.True(CQuestManager.Instance.IsQuestCompleted(first.uid));
+            // The server keeps the first as done and the second as open.
+            RunUntil(() => JSON.Parse(Server.GetGame(UserId))["q"].Count == 2);
+            JSONNode quests = JSON.Parse(Server.GetGame(UserId))["q"];
+            Assert.Equal(new[] { true, false }, new[] { quests[0]["d"].AsBool, quests[1]["d"].AsBool });
         }
 
         [Fact]
-        public void AGenericQuestSpawnsForAPlayerPastTheTutorialAndInItsLevelRange()
+        public void AGenericQuestSpawnsForAReturningPlayerPastTheTutorial()
         {
-            CSignInData data = StartGame();
-            foreach (string name in new[] { "Tutorial_01", "Tutorial_02" })
-            {
-                CSerializedQuest done = new CSerializedQuest();
-                done.uid = CQuestManager.Instance.GetQuestId(name);
-                done.isDone = true;
-                data.game.quests.Add(done);
-            }
-            data.game.player.xp = 100; // level 1 of levels.xml; GenericQuest_01 spawns at levels 1 to 4
-            LoadHarbor(data.game);
-            Assert.Null(ActiveQuest("GenericQuest_01"));
-
-            // The spawner looks every 5 seconds of real time; the spawn time is waived here.
-            CQuestManager.Instance.TriggerGenericQuestSpawn();
-            Stopwatch clock = Stopwatch.StartNew();
-            while (ActiveQuest("GenericQuest_01") == null && clock.Elapsed.TotalSeconds < 10)
-            {
-                EngineLoop.RunFrame();
-                Thread.Sleep(50);
-            }
-            Assert.NotNull(ActiveQuest("GenericQuest_01"));
+            CSerializedGame save = Save(100, 10, 100); // level 1 of levels.xml; GenericQuest_01 spawns at levels 1 to 4
+            AddDoneQuest(save, "Tutorial_01");
+            AddDoneQuest(save, "Tutorial_02");
+            Server.NewUserLastUpdate = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 3600; // away longer than the spawn time
+            StartHarbour(save);
+            RunUntil(() => ActiveQuest("GenericQuest_01") != null);
         }
 
         [Fact]
-        public void AnAchievementBecomesClaimableWhenItsConditionIsMetAndPaysOnce()
+        public void AnAchievementMetByPlayIsClaimedOnceFromMainGUIAndPaysOnce()
         {
-            LoadHarbor(StartGame().game);
-            CAchievement achievement = CAchievementManager.Instance.GetAchievement("Achievement_Level2");
-            int vc = CPlayerManager.Instance.VC;
-            EngineLoop.RunFrames(3);
-            Assert.False(achievement.IsDone);
-            achievement.Claim();
-            Assert.Equal(vc, CPlayerManager.Instance.VC);
+            CSerializedGame save = Save(100, 10, 290); // 10 XP short of level 2
+            AddBuilding(save, 1, 40, 0, new SGridPos(5, 5)); // a sawmill being built: its stage 1 pays 10 XP
+            StartHarbour(save);
+            CPlayerManager player = CPlayerManager.Instance;
 
-            CPlayerManager.Instance.AdjustResourceAmount(CRTypes.EResourceType.XP, 300, false, null);
-            Assert.Equal(2, CPlayerManager.Instance.Level);
-            Assert.True(EngineLoop.RunUntil(() => achievement.IsDone, 10));
-            achievement.Claim();
-            achievement.Claim();
-            Assert.True(achievement.IsClaimed);
-            Assert.Equal(vc + 10, CPlayerManager.Instance.VC);
+            // Not met: the collect button pays nothing.
+            CGuiAchievements screen = OpenAchievements();
+            Collect(screen);
+            Assert.Equal(100, player.VC);
+            Press(screen, "BtnClose");
+            Assert.True(EngineLoop.RunUntil(() => CLogicManager.Instance.GetLogic<CGuiAchievements>() == null, 30));
+
+            CEntityBuilding sawmill = (CEntityBuilding)CEntityManager.Instance.GetEntityByUID(1);
+            RunUntil(() => sawmill.IsDuringConstruction());
+            sawmill.GetProducer<CRBuildingUpdgrader>().SetTimeRemain(SRTimeSpan.Zero);
+            RunUntil(() => player.Level == 2);
+            Press(Started<CLevelupDialog>(), "GuiButton_Ok");
+            Assert.True(EngineLoop.RunUntil(() => CUnityUtils.FindScript<CGuiImage>(CMainGUI.currentInstance.FindElement("GuiButton_Achievments").gameObject, "BullsEye_active").RenderActive, 30));
+
+            // Met: collected once, pays once.
+            screen = OpenAchievements();
+            Collect(screen);
+            Collect(screen);
+            Assert.Equal(110, player.VC);
         }
     }
 }
