@@ -82,7 +82,7 @@ public class CVisitManager : CDralaviaManagerBase
 	}
 
 	/// <summary>
-	/// Counts a help production started in the visited harbor and sends it as a help action.
+	/// Counts a help production started in the visited harbor and sends it as a help action with its yield.
 	/// </summary>
 	public void AddHelpProducer(CForeignHarborProducer _producer)
 	{
@@ -99,6 +99,11 @@ public class CVisitManager : CDralaviaManagerBase
 		helpAction.helperID = CUserInfoManager.Instance.userId;
 		helpAction.helpedEntityOwnerID = visitedPlayer.Id;
 		helpAction.helpedEntityUID = _producer.uid;
+		// The help's yield goes with it ("r"); the server pays it to the owner at the owner's next sign-in.
+		if (_producer.outTable != null)
+		{
+			helpAction.resourceItemList = _producer.outTable.GenerateResourceItems();
+		}
 		CGameServiceManager.Instance.SyncHelpAction(helpAction);
 	}
 }

@@ -54,7 +54,8 @@ namespace GameServerStandIn
 
         private static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         private static readonly byte[] s_Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==");
-        private static readonly int[] s_Mirror = { 0, 1, 3, 2, 5, 4 }; // Friend.EState as the other side sees it
+        private const int NoRelation = -1; // Friend.EState.NONE; the other states as the game numbers them
+        private static readonly int[] s_Mirror = { NoRelation, 0, 1, 3, 2, 5, 4 }; // Friend.EState (from NONE) as the other side sees it
 
         private readonly object m_Lock = new object();
         private readonly TcpListener m_Listener;
@@ -357,7 +358,7 @@ namespace GameServerStandIn
             {
                 JsonArray list = new JsonArray();
                 foreach (User other in m_Users.Values)
-                    if (other != _user && State(_user.Id, other.Id) != 0) list.Add(FriendJson(_user, other));
+                    if (other != _user && State(_user.Id, other.Id) != NoRelation) list.Add(FriendJson(_user, other));
                 return Json(list);
             }
             User friend;
@@ -379,8 +380,8 @@ namespace GameServerStandIn
                     SetState(_user.Id, friend.Id, _cmd == "accept" ? 1 : 4);
                     break;
                 case "delete":
-                    if (state == 0) return "-19";
-                    SetState(_user.Id, friend.Id, 0);
+                    if (state == NoRelation) return "-19";
+                    SetState(_user.Id, friend.Id, NoRelation);
                     break;
                 default:
                     return "-1";
@@ -434,8 +435,8 @@ namespace GameServerStandIn
                     signIn["dlb_last_claim"] = -1;
                     signIn["dlb_level"] = -1;
                     signIn["registered"] = _user.Registered;
-                    string[] visitors = m_Helps.Where(h => h.Owner == _user.Id && h.Time >= _user.LastLogin).Select(h => h.Helper).Distinct().ToArray();
-                    if (visitors.Length > 0) signIn["visits"] = new JsonObject { ["visitors"] = new JsonArray(visitors.Select(v => (JsonNode)v).ToArray()) };
+                    Help[] visits = m_Helps.Where(h => h.Owner == _user.Id && h.Time >= _user.LastLogin).ToArray();
+                    if (visits.Length > 0) signIn["visits"] = new JsonObject { ["visitors"] = new JsonArray(visits.Select(h => h.Helper).Distinct().Select(v => (JsonNode)v).ToArray()), ["r"] = Gained(visits) };
                     _user.LastLogin = now;
                     return signIn;
                 case "upd":
@@ -469,6 +470,23 @@ namespace GameServerStandIn
                     return new JsonObject { ["now"] = now, ["t"] = transfers };
             }
             return -1;
+        }
+
+        /// <summary>
+        /// What the helps brought their owner: the resources each help action carries ("r", as the game's
+        /// CResourceItemData: type "t", sub type "s", amount "a"), summed by type and sub type.
+        /// </summary>
+        private static JsonArray Gained(IEnumerable<Help> _helps)
+        {
+            JsonArray gained = new JsonArray();
+            foreach (var type in _helps.SelectMany(h => (h.Node["r"] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
+                .GroupBy(r => new { t = Str(r["t"]), s = Str(r["s"]) }))
+            {
+                JsonObject item = new JsonObject { ["t"] = int.Parse(type.Key.t), ["a"] = type.Sum(r => int.Parse(Str(r["a"]))) };
+                if (type.Key.s != null) item["s"] = int.Parse(type.Key.s);
+                gained.Add(item);
+            }
+            return gained;
         }
 
         /// <summary>One entry of an "upd" section: merged into the save, or kept as KPI, transfer or help action.</summary>
@@ -556,13 +574,13 @@ namespace GameServerStandIn
         private int State(string _user, string _other)
         {
             int state;
-            return m_FriendStates.TryGetValue(_user + "|" + _other, out state) ? state : 0;
+            return m_FriendStates.TryGetValue(_user + "|" + _other, out state) ? state : NoRelation;
         }
 
         private void SetState(string _user, string _other, int _state)
         {
             m_FriendStates[_user + "|" + _other] = _state;
-            m_FriendStates[_other + "|" + _user] = s_Mirror[_state];
+            m_FriendStates[_other + "|" + _user] = s_Mirror[_state + 1];
         }
 
         private static int Now() { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }

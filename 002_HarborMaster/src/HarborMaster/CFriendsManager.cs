@@ -203,9 +203,9 @@ namespace HarborMaster {
             // The server id is the cache key, so a repeated entry updates the existing Friend in
             // place instead of adding a second one.
             string id = (string)a_NewFriend["id"];
-            // -1 marks a missing "st" field; then the cached state is kept rather than
-            // overwritten.
-            int state = a_NewFriend.GetProp("st", -1);
+            // A missing "st" field keeps the cached state; an explicit -1 is NONE, no relation
+            // (the answer to a delete), so the friend leaves GetFriends.
+            int state = a_NewFriend.GetProp("st", int.MinValue);
             Friend player_friend = null;
             if (!m_Friends.TryGetValue(id, out player_friend)) {
                 player_friend = new Friend();
@@ -227,7 +227,7 @@ namespace HarborMaster {
             if (a_NewFriend["v"] != null) {
                 player_friend.HelpActions = a_NewFriend["v"].AsInt;
             }
-            if (state != -1)
+            if (state != int.MinValue)
             {
                 player_friend.StateFromInt(state);
             }

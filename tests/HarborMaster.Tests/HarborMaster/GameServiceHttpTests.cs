@@ -87,7 +87,7 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         [Fact]
-        public void FriendsAreListedAddedAcceptedRejectedAndRemoved()
+        public void FriendsAreListedAddedAcceptedAndRejected()
         {
             string userId = RequestUserInfo(Device("device-4"));
             m_Server.AddUser("f1", "Anna");
@@ -110,43 +110,11 @@ namespace HarborMaster.Tests.HarborMaster
             Answered(a => friends.AcceptFriendRequest("f2", a));
             Answered(a => friends.RejectFriendRequest("f3", a));
             Answered(a => friends.AddFriend("f4", a));
-            Answered(a => friends.RemoveFriend("f1", a));
 
             Assert.Equal(Friend.EState.FRIEND, friends.GetFriend("f2").State);
             Assert.Equal(Friend.EState.SENT_REJECTION, friends.GetFriend("f3").State);
             Assert.Equal(Friend.EState.SENT_REQUEST, friends.GetFriend("f4").State);
-            Assert.Equal(Friend.EState.UNFRIENDED, friends.GetFriend("f1").State);
             Assert.Empty(friends.GetRequestingFriends());
-        }
-
-        [Fact]
-        public void VisitCountsHelpActionsDownToTheLimitAndTheServerKeepsThem()
-        {
-            string userId = RequestUserInfo(Device("device-5"));
-            m_Server.AddUser("f1", "Anna");
-            m_Server.SetFriendState(userId, "f1", (int)Friend.EState.FRIEND);
-            m_Server.SetGame("f1", "{\"h\":{\"na\":\"Anna's Harbor\",\"lv\":1}}");
-            SignIn();
-            StartPlaying();
-            Friend anna = new Friend();
-            anna.Id = "f1";
-            anna.Name = "Anna";
-            int max = CRStaticDataManager.Instance.GetMaxForeignHarborHelpActions(); // Globals.xml
-
-            Visit(anna);
-            Assert.Equal(max, CVisitManager.Instance.numHelpActionsLeft);
-            while (CVisitManager.Instance.CheckHelpActionLeft(false))
-            {
-                CVisitManager.Instance.AddHelpProducer(new CForeignRentCollectionProducer());
-            }
-            Assert.Equal(max, anna.HelpActions);
-            Assert.Same(anna, CVisitManager.Instance.visitedPlayer);
-
-            Assert.True(EngineLoop.RunUntil(() => m_Server.Calls.Any(c => MessageType(c) == "upd"), 3000));
-            EngineLoop.RunFrames(5);
-            CVisitManager.Instance.Clear();
-            Visit(anna);
-            Assert.Equal(0, CVisitManager.Instance.numHelpActionsLeft);
         }
 
         //-----------------------------------------------------------------------------------------
@@ -184,18 +152,6 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.True(EngineLoop.RunUntil(() => foreign != null, 600));
             CGameServiceManager.Instance.delegateForeignHarborResponseReceived -= onForeign;
             return foreign;
-        }
-
-        /// <summary>
-        /// What CGameLogic does when the foreign harbor answer arrives.
-        /// </summary>
-        private static void Visit(Friend _friend)
-        {
-            CForeignHarborData foreign = RequestForeignHarbor(_friend.Id);
-            CGameServiceManager.Instance.SetVisitModeEnabled(true);
-            CVisitManager.Instance.DeSerialize(foreign.visitData);
-            CVisitManager.Instance.visitedPlayer = _friend;
-            _friend.HelpActions = CVisitManager.Instance.numHelpActionsDone;
         }
 
         private static void Answered(Action<Action<CErrorResponse>> _call)

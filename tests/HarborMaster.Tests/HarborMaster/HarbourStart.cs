@@ -39,7 +39,7 @@ namespace HarborMaster.Tests.HarborMaster
                 "TB_Energy:CGuiTextBox", "TB_Wood:CGuiTextBox", "TB_Coal:CGuiTextBox", "TB_Ore:CGuiTextBox", "TB_Oil:CGuiTextBox",
                 "RootClaimIcons:CGuiElement", "RootClaimIconsFront:CGuiElement", "RootOverheadButtons:CGuiElement", "RootOverheadProgressBars:CGuiElement",
                 "FriendsList:CGuiFriendsList|m_ArrowLeftGameObject=FriendsList/ArrowLeft|m_iNumElementsHorizontal=5|m_NumElementsPerPage=5", "FriendsList/ArrowLeft:CGuiButton", "FriendActions:CGuiElement", "FriendActions/ButtonsRoot:CGuiElement",
-                "FriendActions/ButtonsRoot/GuiButton_Visit:CGuiButton", "FriendActions/ButtonsRoot/GuiButton_Remove:CGuiButton", "SocialElements:CGuiElement", "SocialElements/socialElementsBg:CGuiImageSliced",
+                "FriendActions/ButtonsRoot/GuiButton_Visit:CGuiButton|m_EventIdentifier=BtnVisit", "FriendActions/ButtonsRoot/GuiButton_Remove:CGuiButton|m_EventIdentifier=BtnRemoveFriend", "SocialElements:CGuiElement", "SocialElements/socialElementsBg:CGuiImageSliced",
                 "HarborTitleBg:CGuiElement", "TB_Testmode:CGuiTextBox", "GuiTextBox_invite:CGuiTextBox", "ImgAvatar:CGuiImage",
                 "ActionElements:CGuiElement", "ActionElements/BtnBuild:CGuiButton", "BtnRadar:CGuiButton", "Profile:CGuiElement", "SettingsElement:CGuiElement", "SettingsElement/AmbientButton:CGuiButton|m_EventIdentifier=AmbientBtn",
                 "SettingsElement/SndButton:CGuiButton|m_EventIdentifier=SndBtn", "SettingsElement/SFXButton:CGuiButton|m_EventIdentifier=SFXBtn", "MOBILESettingsElement:CGuiElement" } },
