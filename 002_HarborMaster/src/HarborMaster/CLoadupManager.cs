@@ -140,7 +140,9 @@ namespace HarborMaster
 
 		private void PerformPortalLogin_Internal()
 		{
-			PortalLogin();
+			// The title screen's login has set lastLogin NONE; a reload (ReloadGame) chooses as the start does:
+			// the title screen after a failed login, the device id's login for an anonymous player.
+			if (CLoginDataManager.Instance.lastLogin == CLoginDataManager.ELastLogin.NONE) PortalLogin(); else OnReceivedParams_LogIn();
 		}
 
 		/// <summary>

@@ -137,7 +137,8 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.True(JSON.Parse(Server.GetGame(UserId))["x"]["s"].AsBool);
             Assert.False(CLoginDataManager.Instance.HasUsernameAndPassword());
 
-            // A wrong password: the loadup's failure branch clears it and shows the error.
+            // The next start, a wrong password: the loadup's failure branch clears it and shows the error, whose OK leads back to the title screen.
+            Restart();
             PortalLogin(name, "harbour8");
             CDialog error = Started<CDialog>();
             Assert.Equal("ServiceErrorReportDialog", error.Identifier);
@@ -149,6 +150,25 @@ namespace HarborMaster.Tests.HarborMaster
             HarbourUp();
             Assert.Equal(anonymous, UserId);
             Assert.NotNull(CEntityManager.Instance.HarborMasterOffice);
+        }
+
+        [Fact]
+        public void AnAnonymousHarbourSignsInAgainAfterAFatalServiceError()
+        {
+            StartHarbour(Save(800, 10, 100));
+            string anonymous = UserId;
+            CGameLogic first = CGameLogic.currentInstance;
+
+            // The server's answers fail their checksum: the next update's error is fatal, and its OK reloads the game.
+            Server.BreakChecksum = true;
+            CDialog error = null;
+            Assert.True(EngineLoop.RunUntil(() => (error = CLogicManager.Instance.GetLogic<CDialog>()) != null && error.m_bStarted, 3000));
+            Assert.Equal("ServiceErrorReportDialog", error.Identifier);
+            Server.BreakChecksum = false;
+            Press(error, "GuiButton_Ok");
+            Assert.True(EngineLoop.RunUntil(() => CGameLogic.currentInstance != first, 3000));
+            HarbourUp();
+            Assert.Equal(anonymous, UserId);
         }
 
         [Fact]

@@ -7,7 +7,7 @@ namespace HarborMaster.Tests.HarborMaster
 {
     /// <summary>
     /// The jobs on placed buildings, from the program's start (HarbourTestBase): the harbour master's
-    /// upgrade, the garage, the daily login bonus.
+    /// upgrade, the garage, the daily login bonus, the last tutorial quest.
     /// </summary>
     public class HarbourBuildingTests : HarbourTestBase
     {
@@ -134,6 +134,25 @@ namespace HarborMaster.Tests.HarborMaster
             RunUntil(() => JSON.Parse(Server.GetGame(UserId))["d"]["vc"].AsInt == 150);
             CDailyLoginBonusDialog paid = Started<CDailyLoginBonusDialog>();
             Assert.Equal("50", paid.FindElement("ResListMissing").GetComponentsInChildren<CGuiResourceIcon>().Single(i => i.name == "icon_VC").ResourceTextBox.Text);
+        }
+
+        [Fact]
+        public void TheLastTutorialQuestEndsWithTheTutorialDoneEventToTheTracking()
+        {
+            CSerializedGame save = Save(200, 10, 0); // Tutorial_02 (Globals.xml LastTutorialQuest) asks for 200 coins
+            AddDoneQuest(save, "Tutorial_01");
+            StartHarbour(save);
+            MobileAppTrackingPluginWrapper tracking = Object.FindObjectOfType<MobileAppTrackingPluginWrapper>();
+
+            // Its quest button in the MainGUI's quest list, then the quest window's finish button.
+            CQuest quest = CQuestManager.Instance.GetActiveQuest(CQuestManager.Instance.GetQuestId("Tutorial_02"));
+            Assert.True(EngineLoop.RunUntil(() => quest.RewardCollectable, 30));
+            CGuiButton questButton = CMainGUI.currentInstance.FindElement("QuestArea").GetComponentsInChildren<CGuiButton>().Single(b => b.UserData == quest);
+            Click(questButton.GetCamera(), questButton.transform.position);
+            Assert.DoesNotContain(tracking.Calls, c => (string)c[0] == "TutorialDone");
+            Press(Started<CQuestLogic>(), "QuestSucceedBtn");
+            Assert.True(EngineLoop.RunUntil(() => tracking.Calls.Any(c => (string)c[0] == "TutorialDone"), 30));
+            Assert.True(CQuestManager.Instance.IsQuestCompleted(quest.uid));
         }
 
         [Fact]
