@@ -128,11 +128,17 @@ public class CDynamicMap
     private List<SGridPos> m_NextPathPositions;
     private int m_NumberPositions;
 
-    //precalculated neigbour positions. (local storage)
+    //precalculated neigbour positions for odd rows. (local storage)
     private static readonly SGridPos[] m_NeighbourDirs =
     {
         new SGridPos(0, -1),new SGridPos(0, 1),new SGridPos(0, 2),new SGridPos(0, -2),new SGridPos(-1, 0),
         new SGridPos(1, -1), new SGridPos(1, 1), new SGridPos(1, 0)
+    };
+    //precalculated neigbour positions for even rows. (local storage)
+    private static readonly SGridPos[] m_NeighbourDirsEven =
+    {
+        new SGridPos(0, -1),new SGridPos(0, 1),new SGridPos(0, 2),new SGridPos(0, -2),new SGridPos(1, 0),
+        new SGridPos(-1, -1), new SGridPos(-1, 1), new SGridPos(-1, 0)
     };
 
     /// <summary>
@@ -345,7 +351,7 @@ public class CDynamicMap
                     m_StartNode = node;
                 }
                 //init target position
-                else if (TargetPos == node.Pos)
+                if (TargetPos == node.Pos)
                 {
                     m_TargetNode = node;
                 }      
@@ -462,6 +468,7 @@ public class CDynamicMap
         {
             // Any message position must lie inside the grid, or the index goes out of range.
             var node = m_MapNodes[message.pos.x * Height + message.pos.y];
+            node.Walkable = message.Walkable;
 
             preds.Clear();
             ListNeighbourNodes(node, preds);
@@ -469,11 +476,17 @@ public class CDynamicMap
             {
                 float cost = MovementCost(node, neighborNode);
 
-                // Here, for a node that became blocked, RHS is lowered using the heuristic and not
-                // the movement cost.
+                // For a node that became blocked, each neighbour's RHS is worked out again without
+                // the step into the blocked node.
                 if (!message.Walkable)
                 {
-                    node.RHS = Mathf.Min(node.RHS, Heuristic(node, neighborNode) + neighborNode.G);
+                    if (neighborNode != m_TargetNode)
+                    {
+                        float value1;
+                        GetLowestRhsNode(neighborNode, out value1);
+                        neighborNode.RHS = value1;
+                    }
+                    UpdateNode(neighborNode);
                 }
                 else if (Mathf.Approximately(node.RHS, cost + neighborNode.G) && node != m_TargetNode)
                 {
@@ -605,7 +618,7 @@ public class CDynamicMap
                     ListNeighbourNodes(node, preds);
                     for (int i = 0; i < preds.Count; i++)
                     {
-                        float cost = MovementCost(node, preds[i]);
+                        float cost = MovementCost(preds[i], node);
                         preds[i].RHS = Mathf.Min(preds[i].RHS, cost + node.G);
                         UpdateNode(preds[i]);
                     }
@@ -627,7 +640,7 @@ public class CDynamicMap
                     ListNeighbourNodes(node, preds);
                     for (int i = 0; i < preds.Count; i++)
                     {
-                        float cost = MovementCost(node, preds[i]);
+                        float cost = MovementCost(preds[i], node);
                         if (Mathf.Approximately(preds[i].RHS, cost + gold) && preds[i] != m_TargetNode)
                         {
                             float value;
@@ -724,10 +737,10 @@ public class CDynamicMap
     /// </summary>
     public void StartSearch()
     {
-        // m_LastPosNode is taken before Initialize resets the start node, so Update measures how
+        // m_LastPosNode is taken after Initialize sets the start node, so Update measures how
         // far the ship moved from this point.
-        m_LastPosNode = m_StartNode;
         Initialize();
+        m_LastPosNode = m_StartNode;
         ComputeShortestPath();
     }
 
@@ -795,9 +808,9 @@ public class CDynamicMap
             return;
         }
 
-        // The direction set is lopsided: (-1,-1) and (-1,1) are absent and (0,±2) are present, so
-        // neighbour links are not symmetric.
-        foreach (var dir in m_NeighbourDirs)
+        // Staggered rows: the direction set depends on whether the row y is odd or even, and (0,±2)
+        // is the cell directly above or below, so neighbour links are symmetric.
+        foreach (var dir in ((node.Pos.y & 1) == 1 ? m_NeighbourDirs : m_NeighbourDirsEven))
         {
             SGridPos pos = dir + node.Pos;
             if (pos.x == node.Pos.x && pos.y == node.Pos.y)
