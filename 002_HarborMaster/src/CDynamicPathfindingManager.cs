@@ -172,7 +172,10 @@ public partial class CDynamicPathfindingManager : CDralaviaManagerBase
 
 				if (shouldCreateANewOne)
 				{
-					m_CompletedMapPool.Add (activeMap);
+					lock (m_AreWeFinished)
+					{
+						m_CompletedMapPool.Add (activeMap);
+					}
 				}
 			}
 			m_IgnoreMessages.Clear ();
