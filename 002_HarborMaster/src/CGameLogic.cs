@@ -815,7 +815,7 @@ public class CGameLogic : CLogicBase
 
     private void CalculateCameraBorders(int gridLevel)
     {
-        string minBorderName = string.Format("BorderBottom_{0:00}", 0);
+        string minBorderName = string.Format("BorderBottom_{0:00}", gridLevel);
         GameObject minBorderObj = GameObject.Find(minBorderName);
         GameObject maxBorderObj = GameObject.Find("BorderTop");
         GameObject camRoot = GameObject.Find("CamRoot");
