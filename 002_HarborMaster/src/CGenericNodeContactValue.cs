@@ -64,7 +64,7 @@ public class CGenericNodeContactValue<T> : CGenericNodeContact<T>
 			// save none.
 			if (!typeof(T).IsClass || typeof(T).Equals(typeof(String)) || typeof(T).Equals(typeof(Tk2dImageIdentifier)))
 			{
-				XmlHelper.AddAttribute(myNode, "defaultValue", DefaultValue.ToString());
+				XmlHelper.AddAttribute(myNode, "defaultValue", DefaultValue != null ? DefaultValue.ToString() : String.Empty);
 			}
 		}
 	}
