@@ -184,19 +184,20 @@ public class CGuiTextInput {
         foreach (CGuiTextInputForm _inputForm in m_InputForms) {
             if (_inputForm.m_InputTextBox == _textBox) {
                 m_currentInputForm = _inputForm;
-                CDralaviaDebug.Log("change: " + m_currentInputForm.m_InputTextBox.Text + " m_currentInputForm.m_sPlainText " + m_currentInputForm.m_sPlainText);
+                CDralaviaDebug.Log("change: " + m_currentInputForm.m_InputTextBox.Text);
 
                 _maxChars = m_currentInputForm.m_iMaxChars;
-                // Allowed characters are replaced only when the new form has some, so the previous
-                // form's set stays in force otherwise.
+                // Allowed characters follow the new form; a form without a set has no restriction.
                 if (m_currentInputForm.m_allowedChars != null) {
                     _allowedChars = new List<char>(m_currentInputForm.m_allowedChars);
+                } else {
+                    _allowedChars = null;
                 }
 
                 var inputTextFieldParams = new CTextFieldModificationParams();
-                // The keyboard reopens with the display text, which for secret forms is the masked
-                // text rather than the plain text.
-                inputTextFieldParams.text = m_currentInputForm.m_InputTextBox.Text;
+                // The keyboard reopens with the display text, or with the plain text for secret
+                // forms, whose display text is masked.
+                inputTextFieldParams.text = m_currentInputForm.m_bEnableSecretString ? m_currentInputForm.m_sPlainText : m_currentInputForm.m_InputTextBox.Text;
                 inputTextFieldParams.keyboardType = m_currentInputForm.m_KeyboardType;
                 inputTextFieldParams.autocorrection = !m_currentInputForm.m_bEnableSecretString;
                 inputTextFieldParams.multiline = false;
