@@ -48,9 +48,9 @@ public class CHarborValuesDescription
 			throw new GameConfigException("Harbor value table contains a duplicate entry for harbor value " + harborValueParsed.ToString());
 		}
 
-		// float.Parse uses the current culture, so a decimal written as "1.5" can fail or be
-		// misread where the separator is a comma.
-		float amount = float.Parse(node.GetAttributeSafe("amount"));
+		// The amount is parsed with the invariant culture, so a decimal is written as "1.5"
+		// whatever the device culture.
+		float amount = float.Parse(node.GetAttributeSafe("amount"), System.Globalization.CultureInfo.InvariantCulture);
 		mHarborValues[harborValueParsed] = amount;
 	}
 	
