@@ -31,6 +31,7 @@ public class CMessageHUD : CGuiLogicBase
 		CDralaviaDebug.Assert(m_tbMessage != null);
 		m_tbMessage.RenderActive = false;
 		m_tbMessage.Enabled = false;
+		StartPauseTimer();
 	}
 	
 	public override void OnEnd()
@@ -103,8 +104,7 @@ public class CMessageHUD : CGuiLogicBase
 	
 	protected void StartPauseTimer()
 	{
-		// Nothing here drains messages queued before start; they wait until a later banner
-		// finishes.
+		// Also called from OnStart, so messages queued before start are shown after this pause.
 		if (m_queue.Count > 0)
 		{
 			m_pauseTimer = 1f;
