@@ -102,6 +102,13 @@ public class CMessageHUDExtended : CGuiLogicBase
 		}
         
 		
+		if (m_current != null)
+		{
+			HOTween.Kill(m_current.m_guiRoot.transform);
+			m_current.m_guiRoot.RenderActive = false;
+			m_current.m_guiRoot.Enabled = false;
+		}
+		
 		switch(_messageData.Type)
 		{
             case MessageHUDType.MESSAGE:
@@ -145,7 +152,7 @@ public class CMessageHUDExtended : CGuiLogicBase
 		
 		// From tweens from 300 units right of the anchor back to it, e.g. anchor x 100 slides in
 		// from 400.
-		HOTween.From(m_current.m_guiRoot.transform, 0.8f, new TweenParms().Prop("localPosition", new PlugVector3X(positionTarget.x, EaseType.EaseOutBack, true)).Delay(0));
+		HOTween.From(m_current.m_guiRoot.transform, 0.8f, new TweenParms().Prop("localPosition", new PlugVector3X(positionTarget.x, EaseType.EaseOutBack, false)).Delay(0));
 	}
 	
 	private void BackToPosition()
@@ -155,7 +162,7 @@ public class CMessageHUDExtended : CGuiLogicBase
 		// Slides 300 units left of where it rests; hiding waits for the tween to finish.
 		positionTarget.x = positionTarget.x - 300;
 		
-		HOTween.To(m_current.m_guiRoot.transform, 0.5f, new TweenParms().Prop("localPosition", new PlugVector3X(positionTarget.x, EaseType.EaseInBack, true)).Delay(0).OnComplete(CompleteDelegate));
+		HOTween.To(m_current.m_guiRoot.transform, 0.5f, new TweenParms().Prop("localPosition", new PlugVector3X(positionTarget.x, EaseType.EaseInBack, false)).Delay(0).OnComplete(CompleteDelegate));
 	}
 	
 	public override void OnUpdate()
@@ -201,8 +208,8 @@ public class CMessageHUDExtended : CGuiLogicBase
 	
 	void CompleteDelegate()
 	{
-		// Hides whatever m_current is when the tween ends; a new banner shown within 0.5 seconds
-		// of the slide-out could be hidden here.
+		// Hides whatever m_current is when the tween ends; showing a new banner kills this tween
+		// first, so it cannot hide the new banner.
 		m_current.m_guiRoot.RenderActive = false;
 		m_current.m_guiRoot.Enabled = false;
 	}
