@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Dralavia.Xml;
 using HarborMaster;
 
@@ -67,21 +68,20 @@ public class CProducerDescription
 		attribute = nodeAttributes.GetNamedItem("amount");
 		if (attribute != null)
 		{
-			// Convert.ToSingle uses the current culture, so "1.5" may parse differently on a
-			// locale that uses a comma for decimals.
-			m_Amount = Convert.ToSingle( attribute.InnerText);
+			// Parsed with the invariant culture, so "1.5" reads the same on every locale.
+			m_Amount = Convert.ToSingle( attribute.InnerText, CultureInfo.InvariantCulture);
 		}
 		
 		attribute = nodeAttributes.GetNamedItem("claimlimit");
 		if (attribute != null)
 		{
-			m_ClaimLimit = Convert.ToSingle( attribute.InnerText);
+			m_ClaimLimit = Convert.ToSingle( attribute.InnerText, CultureInfo.InvariantCulture);
 		}
 		
 		attribute = nodeAttributes.GetNamedItem("time");
 		if (attribute != null)
 		{
-			m_Time = Convert.ToSingle( attribute.InnerText);
+			m_Time = Convert.ToSingle( attribute.InnerText, CultureInfo.InvariantCulture);
 		}
 		
 		attribute = nodeAttributes.GetNamedItem("autoclaim");
