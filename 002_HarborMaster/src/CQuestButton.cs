@@ -85,7 +85,7 @@ public class CQuestButton : CGuiElement
 			guiButton.transform
 			, 0.8f
 			, new TweenParms()
-			.Prop("localPosition", new PlugVector3X( pos.x, EaseType.EaseOutBack, true ))
+			.Prop("localPosition", new PlugVector3X( pos.x, EaseType.EaseOutBack, false ))
 			.Delay(0.75f)
 			);
 
@@ -115,7 +115,11 @@ public class CQuestButton : CGuiElement
 			shine.Enabled = _visible;
 		}
 
-		// This is reached even when the shine is missing, so the prefab must contain it.
+		// The animation is only driven when the shine exists.
+		if ( shine == null )
+		{
+			return;
+		}
 		Animation anim = shine.GetComponentInChildren<Animation>();
 
 		if ( _visible )
