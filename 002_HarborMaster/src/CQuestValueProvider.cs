@@ -53,7 +53,7 @@ public class CQuestValueProvider : CQuestInputNode
 	// The startup value (if used)
 	private float m_StartupValue = 0f;
 
-	// Set to true when the startup value was ever set to a value greater than zero
+	// Set to true once a startup value was captured or restored; zero is a valid amount
 	private bool m_HaveValidStartupValue = false;
 
 	/// <summary>
@@ -81,7 +81,6 @@ public class CQuestValueProvider : CQuestInputNode
 			{	
 				// Return startup value
 				// Always try to return the startup value until it is recieved. 
-				// Startup value recieved means: any startup value is > 0 ever
 				return m_StartupValue;
 			}
 			else
@@ -190,9 +189,9 @@ public class CQuestValueProvider : CQuestInputNode
 		// First check wether a non-zero startup value was recieved
 		if (UseStartupValue)
 		{
-			// Captures the current live value on each frame until it is above zero or a valid
-			// value was already restored. For example, coal of 0, then 0, then 40 stores 0, 0 and
-			// finally 40.
+			// Captures the current live value on the first update, unless a valid value was
+			// already restored. Quests update only after the player data has loaded, so a live
+			// value of 0 is what the player owns and is kept.
 			bool storeStartup = !m_HaveValidStartupValue;
 
 			if (m_StartupValue > 0)
@@ -415,8 +414,12 @@ public class CQuestValueProvider : CQuestInputNode
 		
 		if (m_UseStartupValue)
 		{
-			// storing knowledge for existing startup value
-			serialized.Add("u", true);
+			// storing knowledge for existing startup value; a save taken before the first capture
+			// leaves "u" out, so the value is captured after loading.
+			if (m_HaveValidStartupValue)
+			{
+				serialized.Add("u", true);
+			}
 			serialized.Add("s", m_StartupValue);
 		}
 	}
