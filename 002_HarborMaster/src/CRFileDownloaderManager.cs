@@ -153,37 +153,32 @@ public class CRFileDownloaderManager : CDralaviaManagerBase
 			String FileNameWithout_Extension = SeparatedExtension[ 0 ];
 			bool bFileInQueue = false;
 			
-			// Files with an extension, such as finished .ogg songs, are never protected here, so
-			// they are deleted too. Only extensionless files, i.e. downloads in progress, are
-			// matched against the current and queued downloads.
-			if( SeparatedExtension.Length <= 1 )
+			// A file, a finished .ogg song or a download in progress without extension, is kept
+			// while it is the current or a queued download; other songs are deleted.
+			if( m_CurrentDownloadInfo.FileName != null )
 			{
+				String[] Files2 = m_CurrentDownloadInfo.FileName.Split(FilePathSeperator , StringSplitOptions.None);			
+				String ss = Files2[ Files2.Length -1];			
+				String[] CMDsplits = ss.Split( FileNameExtension , StringSplitOptions.None );							
+				String fileCheck = CMDsplits[ 0 ];
 				
-				if( m_CurrentDownloadInfo.FileName != null )
+				if( fileCheck == FileNameWithout_Extension )
 				{
-					String[] Files2 = m_CurrentDownloadInfo.FileName.Split(FilePathSeperator , StringSplitOptions.None);			
-					String ss = Files2[ Files2.Length -1];			
-					String[] CMDsplits = ss.Split( FileNameExtension , StringSplitOptions.None );							
-					String fileCheck = CMDsplits[ 0 ];
-					
-					if( fileCheck == FileNameWithout_Extension )
-					{
-						bFileInQueue = true;
-					}					
-				}
-				
-				foreach( var itm in m_lQueue )
-				{							
-					String[] Files2 = itm.FileName.Split(FilePathSeperator , StringSplitOptions.None);			
+					bFileInQueue = true;
+				}					
+			}
+			
+			foreach( var itm in m_lQueue )
+			{							
+				String[] Files2 = itm.FileName.Split(FilePathSeperator , StringSplitOptions.None);			
 
-					String ss = Files2[ Files2.Length -1];			
-					String[] CMDsplits = ss.Split( FileNameExtension , StringSplitOptions.None );							
-					String fileCheck = CMDsplits[ 0 ];
-					
-					if( fileCheck == FileNameWithout_Extension )
-					{
-						bFileInQueue = true;
-					}
+				String ss = Files2[ Files2.Length -1];			
+				String[] CMDsplits = ss.Split( FileNameExtension , StringSplitOptions.None );							
+				String fileCheck = CMDsplits[ 0 ];
+				
+				if( fileCheck == FileNameWithout_Extension )
+				{
+					bFileInQueue = true;
 				}
 			}
 			
