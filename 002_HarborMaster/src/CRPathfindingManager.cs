@@ -6,8 +6,8 @@ using System.Diagnostics;
 public class CRPathfindingManager : CDralaviaManagerBase
 {
 /// <summary>
-/// Cached route for one start/end pair; both lists are shared by every job that hits this entry, so
-/// callers must not modify them.
+/// Cached route for one start/end pair, stored without any position offset; m_Result is shared by
+/// every job that hits this entry, so callers must not modify it.
 /// </summary>
 public class CPathData
 {
@@ -228,9 +228,16 @@ void ThreadFunc(object _ThreadIndex)
 
                     if ( CacheRetrieve(job) )
                     {
-                        // Cache hits return shared lists and skip the position offset, so the
-                        // offset from the first request for a pair also applies to later ones.
+                        // Cache hits share the route list; positions are copied and this job's own
+                        // offset is applied to the copy.
                         m_NumCacheHits++;
+                        if ( job.m_Positions.Count > 0 )
+                        {
+                            job.m_Positions = new List<Vector3>(job.m_Positions);
+                            Vector3 hitLastPos = job.m_Positions[job.m_Positions.Count - 1];
+                            hitLastPos += new Vector3(job.m_PositionOffset.x, job.m_PositionOffset.y, 0);
+                            job.m_Positions[job.m_Positions.Count - 1] = hitLastPos;
+                        }
                     }
                     else
                     {
@@ -245,16 +252,17 @@ void ThreadFunc(object _ThreadIndex)
                             if ( job.m_Result.Count > 0 )
                             {
                                 job.m_Positions = GetPositions(job.m_Grid, job.m_Result);
+                                CacheAdd(job);
 
                                 if ( job.m_Positions != null && job.m_Positions.Count > 0 )
                                 {
+                                    job.m_Positions = new List<Vector3>(job.m_Positions);
                                     // The offset moves only the final point, e.g. an offset of
                                     // (5,0) turns a last tile centre at (100,40) into (105,40).
                                     Vector3 lastPos = job.m_Positions[job.m_Positions.Count - 1];
                                     lastPos += new Vector3(job.m_PositionOffset.x, job.m_PositionOffset.y, 0);
                                     job.m_Positions[job.m_Positions.Count - 1] = lastPos;
                                 }
-                                CacheAdd(job);
                             }
                         }
                     }
@@ -618,7 +626,18 @@ void CacheAdd(CPathfindingJob _Job)
 
         lock ( map )
         {
-            map.Add(_Job.m_Start.m_Pos, dict);
+            Dictionary<SGridPos, CPathData> existing;
+            if ( map.TryGetValue(_Job.m_Start.m_Pos, out existing) )
+            {
+                lock ( existing )
+                {
+                    existing[_Job.m_End.m_Pos] = data;
+                }
+            }
+            else
+            {
+                map.Add(_Job.m_Start.m_Pos, dict);
+            }
         }
     }
 }
