@@ -57,9 +57,10 @@ public class CSerializedEntityList<T> where T : ISerializable, new()
         {
             if ( aIndex < 0 || aIndex >= m_EntityLists.Count )
                 throw new ArgumentOutOfRangeException( "Index " + aIndex + " is out of bounds." );
-            // Replacing through the indexer does not update the uid map, so GetByUID can return
-            // the old entry.
+            // Replacing through the indexer also updates the uid map, so GetByUID sees the new entry.
+            m_EntityMap.Remove( m_EntityLists[ aIndex ].uniqueId );
             m_EntityLists[ aIndex ] = value;
+            m_EntityMap[ value.uniqueId ] = value;
 
         }
     }
