@@ -45,7 +45,7 @@ public class CShipRepairer : CResourceProducer
 		CEntityDescriptionShip shipDescription = this.ship.DescriptionContainer.ShipDescription;
 		// The repair payout reuses the ship's construction reward. It must be set before
 		// base.OnClaim pays out m_outTable.
-		CResourceTable cResourceTable = shipDescription.constructionDesc.resourceReward.Clone();
+		CResourceTable cResourceTable = (shipDescription.constructionDesc.resourceReward != null) ? shipDescription.constructionDesc.resourceReward.Clone() : null;
 		if (cResourceTable != null)
 		{
 			this.m_outTable = cResourceTable;
