@@ -158,8 +158,10 @@ namespace Dralavia.Http
 				CHttpRequest2 request = this.mRetryList[i];
 				
 				// Move the request to the end of the current queue
-				this.mRequestList.Remove(request);
-				this.mRequestList.Add(request);
+				if (this.mRequestList.Remove(request))
+				{
+					this.mRequestList.Add(request);
+				}
 			}
 			
 			this.mRetryList.Clear();
