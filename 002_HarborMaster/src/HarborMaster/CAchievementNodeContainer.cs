@@ -169,8 +169,12 @@ namespace HarborMaster
 			{
 				CQuestNode questNode = node as CQuestNode;
 
-				// Every node is treated as a quest node here; a node of another type would be null
-				// at this point.
+				// Nodes that are not quest nodes have nothing to save here.
+				if (questNode == null)
+				{
+					continue;
+				}
+
 				CSerializedQuestNode iSerializeable = questNode.GetISerializeable();
 				if (iSerializeable == null)
 				{
