@@ -21,6 +21,7 @@ namespace HarborMaster
 		private CUIDAllocator<CGarageEntity> m_UIDAllocator = new CUIDAllocator<CGarageEntity>(false);
 
 		private SRDateTime m_LastNotificationDate = SRDateTime.Invalid;
+		private List<CGarageEntity> m_FreshEntities = new List<CGarageEntity>();
 
 		public CGarageManager()
 		{
@@ -83,6 +84,7 @@ namespace HarborMaster
 			if (_entity.Timestamp == SRDateTime.Invalid)
 			{
 				_entity.Timestamp = SRDateTime.Now();
+				m_FreshEntities.Add(_entity);
 			}
 			_kpi.entityUID = _entity.uid;
 			CKPIManager.Instance.AddKPI(_kpi);
@@ -122,7 +124,7 @@ namespace HarborMaster
 
 			foreach (CGarageEntity entity in m_Garage.entities)
 			{
-				if(entity.Timestamp.Seconds <= m_LastNotificationDate.Seconds) {
+				if(entity.Timestamp.Seconds <= m_LastNotificationDate.Seconds && !m_FreshEntities.Contains(entity)) {
 					continue;
 				}
 
@@ -139,6 +141,7 @@ namespace HarborMaster
 				CLogicQueueManager.Instance.QueueLogic<CBoughtItemsDialog>(dialogParams);
 			}
 
+			m_FreshEntities.Clear();
 			UpdateLastNotificationDate(SRDateTime.Now());
 		}
 
