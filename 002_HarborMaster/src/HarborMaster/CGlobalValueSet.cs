@@ -1,5 +1,6 @@
 using Dralavia.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace HarborMaster
 {
@@ -59,7 +60,7 @@ namespace HarborMaster
 				else if (type == "float")
 				{
 					cGlobalValue.type = typeof(float);
-					cGlobalValue.m_Value = float.Parse(element.GetAttribute("value"));
+					cGlobalValue.m_Value = float.Parse(element.GetAttribute("value"), CultureInfo.InvariantCulture);
 				}
 				else if (type == "group")
 				{
