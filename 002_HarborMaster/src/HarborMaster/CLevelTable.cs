@@ -56,7 +56,7 @@ namespace HarborMaster
 				{
 					// The stored xp is the product, truncated toward zero: xp 1000 with xpmult 1.5
 					// gives 1500, with 1.25 on 999 gives 1248.
-					float mult = float.Parse(tmp.GetAttributeSafe("xpmult"));
+					float mult = float.Parse(tmp.GetAttributeSafe("xpmult"), System.Globalization.CultureInfo.InvariantCulture);
 
 					data.xp = (int)(data.xp*mult);
 				}
