@@ -50,9 +50,7 @@ namespace HarborMaster
 		public override void Update()
 		{
 			base.Update();
-			// Reset each frame, so the inner check is always true and OnTrigger runs on every
-			// update while Trigger stays true.
-			this.m_Triggered = false;
+			// Reset only while Trigger is false, so OnTrigger runs once on the rising edge.
 
 			CGenericNodeContactValue<bool> trigger		= GetInput("Trigger") as CGenericNodeContactValue<bool>;
 			CGenericNodeContactValue<bool> outTriggered	= GetOutput("Triggered") as CGenericNodeContactValue<bool>;
@@ -64,6 +62,10 @@ namespace HarborMaster
 					OnTrigger();
 				}
 				this.m_Triggered = true;
+			}
+			else
+			{
+				this.m_Triggered = false;
 			}
 
 			// The output is only ever set to true here, never cleared, so it stays latched after
