@@ -160,7 +160,11 @@ namespace HarborMaster
 			}
 
 			// A missing or bad duration keeps the default of 300.
-			XmlHelper.ParseInt(myNode, "duration", out m_duration);
+			int duration;
+			if(XmlHelper.ParseInt(myNode, "duration", out duration))
+			{
+				m_duration = duration;
+			}
 		}
 
 		public override void SerializeToSavegame(CSerializedQuestNode serialized)
