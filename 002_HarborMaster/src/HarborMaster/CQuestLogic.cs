@@ -277,6 +277,13 @@ namespace HarborMaster
 				// An auto-completed quest shows a single task whose text is replaced by localized
 				// string 50.
 				limit = 1;
+				// Without tasks, the single line gets no image and shows as fulfilled.
+				if (tasktexts.Length == 0)
+				{
+					tasktexts = new string[1];
+					taskstates = new bool[] { true };
+					taskimage = new KeyValuePair<EDisplayType, string>[1];
+				}
 				tasktexts[0] = CSingleton<CDralaviaLocaManager>.GetInstance().Get(50);
 			}
 
