@@ -29,9 +29,9 @@ namespace HarborMaster
             CGenericNodeContactValue<int> outputMinutes = GetOutput("Minutes") as CGenericNodeContactValue<int>;
             CGenericNodeContactValue<int> outputSeconds = GetOutput("Seconds") as CGenericNodeContactValue<int>;
 
-            // An unset start time is set to now on first update, so the timer runs even without a
-            // Start signal.
-            if (m_StartTime == SRDateTime.Invalid)
+            // An unset start time is set to now on first update when no Start input exists, so the
+            // timer still runs without a Start signal.
+            if (inputStart == null && m_StartTime == SRDateTime.Invalid)
             {
                 m_StartTime = SRDateTime.Now();
             }
@@ -56,8 +56,7 @@ namespace HarborMaster
 
             if (inputStart != null)
             {
-                // Start only takes effect on a rising edge while no start time is set, which after
-                // the earlier assignment never happens here.
+                // Start only takes effect on a rising edge while no start time is set.
                 if (inputStart.Value && !m_LastStartState && m_StartTime == SRDateTime.Invalid)
                 {
                     m_StartTime = SRDateTime.Now();
