@@ -87,8 +87,8 @@ namespace HarborMaster
         {
             base.DeSerializeFromSaveGame(serialized);
 
-            // Saved as a float but read back with AsInt.
-            m_Sum = serialized["s"].AsInt;
+            // Saved as a float and read back with AsFloat.
+            m_Sum = serialized["s"].AsFloat;
         }
 
         #endregion saving
