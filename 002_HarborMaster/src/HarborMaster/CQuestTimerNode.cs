@@ -14,8 +14,8 @@ namespace HarborMaster
         private Int32      m_ElapsedTime;
 
         /// <summary>
-        /// Time is counted only while enabled. Pausing keeps m_ElapsedTime, but m_StartTime still
-        /// points to the last update, so the gap while paused is added back on the next enabled
+        /// Time is counted only while enabled. Pausing keeps m_ElapsedTime and clears m_StartTime,
+        /// so the gap while paused is not counted on the next enabled
         /// update.
         /// </summary>
         public override void Update()
@@ -52,6 +52,10 @@ namespace HarborMaster
                         m_StartTime = now;
                     }
                 }
+            }
+            else
+            {
+                m_StartTime = SRDateTime.Invalid;
             }
 
             if( time != null )
