@@ -13,7 +13,7 @@ namespace HarborMaster
         int m_titleLocaId;
         string m_imageName = string.Empty;
         /// <summary>
-        /// Set when the dialog is queued; it is not saved, so a reload can queue the dialog again.
+        /// Set when the dialog is queued; it is not saved, so a reload can queue the dialog again if it was not yet shown.
         /// </summary>
         bool m_bTriggered;
         /// <summary>
@@ -31,7 +31,7 @@ namespace HarborMaster
             var trigger = GetInput( "Trigger" ) as CGenericNodeContactValue<bool>;
             var outTriggered = GetOutput( "Triggered" ) as CGenericNodeContactValue<bool>;
             
-            if ( !m_bTriggered && trigger != null && trigger.Value )
+            if ( !m_bTriggered && !m_bDialogTriggered && trigger != null && trigger.Value )
             {
                 // Set before queueing so the dialog is queued only once even while the trigger
                 // stays true.
