@@ -203,9 +203,14 @@ namespace HarborMaster
                 ComputeHarborValueCaps();
             }
 
-            // Throws if a value was never filled in. That is possible when the first computation
+            // A value that was never filled in reads as 0. That is possible when the first computation
             // returns early for a foreign harbor, because the dictionary stays empty.
-            return m_HarborValuesCurrent[ harborValueEnum ];
+            float value;
+            if ( m_HarborValuesCurrent.TryGetValue( harborValueEnum, out value ) )
+            {
+                return value;
+            }
+            return 0;
         }
 
 
