@@ -70,14 +70,15 @@ namespace HarborMaster
 		}
 
 		/// <summary>
-		/// Always writes the full record and ignores _other; "c" and "h" are never written, so a
-		/// clone loses claimed and helperID.
+		/// Always writes the full record and ignores _other.
 		/// </summary>
 		public JSONNode ToJSONDiff( ISerializable _other )
 		{
 			JSONClass node = new JSONClass();
 
 			// create basic info
+			node["c"].AsBool = claimed;
+			node["h"] = helperID;
 			node["o"] = helpedEntityOwnerID;
 
 			// write help id in case of help send
