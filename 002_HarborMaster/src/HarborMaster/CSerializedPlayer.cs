@@ -52,9 +52,11 @@ namespace HarborMaster
 				if( _node["or"] != null || _bComplete ) ore		= _node.GetProp("or").AsInt;
 
 				if( _node["xp"] != null || _bComplete ) xp		= _node.GetProp("xp").AsInt;
-				// fp is only read when present, even on a complete load; level and friendLevel are
-				// written but never read back here.
+				// fp, l and fl are only read when present, even on a complete load.
 				if( _node["fp"] != null )							fp = _node.GetProp("fp").AsInt;
+
+				if( _node["l"] != null )							level = _node.GetProp("l").AsInt;
+				if( _node["fl"] != null )							friendLevel = _node.GetProp("fl").AsInt;
 			}
 			catch( JSONException e )
 			{
