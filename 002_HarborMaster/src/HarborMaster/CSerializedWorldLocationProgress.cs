@@ -41,10 +41,10 @@ namespace HarborMaster
 				if (_node["t"] != null)
 					numTravels = _node["t"].AsInt;
 
-				// Items are appended, not replaced; reading into an existing instance adds to the
-				// list.
+				// Items are replaced, not appended; a present list is always the full list.
 				if (_node["i"] != null)
 				{
+					discoveredItems.Clear();
 					JSONArray rItems = _node["i"].AsArray;
 					for (int itemIdx = 0; itemIdx < rItems.Count; ++itemIdx)
 					{
