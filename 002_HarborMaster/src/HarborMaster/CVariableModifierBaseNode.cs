@@ -43,7 +43,7 @@ namespace HarborMaster
 		override public void Serialize(XmlNode myNode, Dictionary<CNodeContact, XmlElement> serializedContacts, bool useReflection)
 		{
 			base.Serialize(myNode, serializedContacts, useReflection);
-			XmlHelper.AddAttribute(myNode, "variableName", mVariableName.ToString());
+			XmlHelper.AddAttribute(myNode, "variableName", mVariableName ?? string.Empty);
 		}
 		
 		override public void DeSerialize(XmlNode myNode)
