@@ -50,6 +50,13 @@ namespace HarborMaster.GameService
     {
       SLogEntry entry = new SLogEntry();
       entry.Serializable = _serializable;
+      SLogEntry existingEntry = GetLogEntry(_serializable.uniqueId);
+      if (existingEntry != null)
+      {
+        existingEntry.Timestamp = entry.Timestamp;
+        existingEntry.Serializable = _serializable;
+        return;
+      }
       AddOrUpdate(entry);
     }
 
