@@ -22,11 +22,13 @@ namespace MelveLio
         public Vector2 iconDistance = new Vector2(50.0f, 0.0f);
         private List<CGuiResourceIcon> m_resourceListIcons = new List<CGuiResourceIcon>();
         private List<GameObject> m_addedIcons = new List<GameObject>();
+        private Vector3 m_rootStartPosition;
 				
         public void Awake ()
         {
             CDralaviaDebug.Assert (m_resourceListRoot != null, "ResListRoot missing");
             CDralaviaDebug.Assert (m_iconTemplate != null, "TemplateIcon missing");
+            m_rootStartPosition = m_resourceListRoot.transform.localPosition;
             // The template and every prebuilt icon start hidden; GetOrCreateResourceIcon shows
             // only those requested.
             m_iconTemplate.GetComponent<CGuiElement> ().Enabled = false;
@@ -124,6 +126,8 @@ namespace MelveLio
             if (!CInventoryManager.Instance.Inventory.HasItem (desc.Id)) {
                 // Items not in the inventory are drawn with saturation 0.
                 resicon.GetResourceImage ().Sprite.renderer.material.SetFloat ("Saturation", 0.0f);
+            } else {
+                resicon.GetResourceImage ().Sprite.renderer.material.SetFloat ("Saturation", 1.0f);
             }
             if (resicon.ResourceTextBox != null) {
                 resicon.ResourceTextBox.LocaId = desc.TitleLocaId;
@@ -138,9 +142,11 @@ namespace MelveLio
             CGuiResourceIcon resourceIcon = null;
 
             // A child whose name matches the sprite name is reused as is and not counted in
-            // m_resourceListIcons, so it does not shift later icons.
+            // m_resourceListIcons, so it does not shift later icons. A hidden clone from
+            // m_addedIcons is placed and counted again like a new icon.
             GameObject icon = CUnityUtils.FindGameObject (this.gameObject, resource );
-            if (icon != null)
+            bool reuseClone = icon != null && m_addedIcons.Contains (icon) && !m_resourceListIcons.Contains (icon.GetComponent<CGuiResourceIcon> ());
+            if (icon != null && !reuseClone)
             {
                 resourceIcon = icon.GetComponent<CGuiResourceIcon>();
                 CDralaviaDebug.Assert(resourceIcon != null, "The game object " + resource + " is missing a CGuiResourceIcon component.");
@@ -149,9 +155,10 @@ namespace MelveLio
                 return resourceIcon;
             }
 
-            GameObject m_iconSpriteInstance = (GameObject)UnityEngine.Object.Instantiate(m_iconTemplate.gameObject);
+            GameObject m_iconSpriteInstance = reuseClone ? icon : (GameObject)UnityEngine.Object.Instantiate(m_iconTemplate.gameObject);
             // Tracked so ClearResourceList can hide it later.
-            m_addedIcons.Add (m_iconSpriteInstance);
+            if (!reuseClone)
+                m_addedIcons.Add (m_iconSpriteInstance);
             CDralaviaDebug.Assert (m_iconSpriteInstance != null);
 
             m_iconSpriteInstance.GetComponent<CGuiElement>().Enabled = true;
@@ -159,8 +166,9 @@ namespace MelveLio
 
             m_iconSpriteInstance.name = resource;
             resourceIcon = m_iconSpriteInstance.GetComponent<CGuiResourceIcon>();
-            resourceIcon.Init();
-            if (_isCollectable) {
+            if (!reuseClone)
+                resourceIcon.Init();
+            if (_isCollectable && !reuseClone) {
                 resourceIcon.SwitchResourceImageToCollectable ();
             }
 
@@ -210,6 +218,12 @@ namespace MelveLio
             // Clones are only hidden, not destroyed, and stay in m_addedIcons; newly added icons
             // start again at position zero, while reused scene icons stay visible.
             m_resourceListIcons.Clear ();
+            Vector3 rootPos = m_resourceListRoot.transform.localPosition;
+            if (centerHorizontal)
+                rootPos.x = m_rootStartPosition.x;
+            if (centerVertical)
+                rootPos.y = m_rootStartPosition.y;
+            m_resourceListRoot.transform.localPosition = rootPos;
             foreach (var go in m_addedIcons) {
                 var el = go.GetComponent<CGuiElement> ();
                 el.RenderActive = false;
