@@ -213,7 +213,7 @@ namespace MelveLio
 		{		
 			float CurSelectedY = ( m_FirstScrolledElement.transform.localPosition.y + m_SnapDimensions.y * 0.5f ) / m_SnapDimensions.y;
 			
-			int temp = -Mathf.FloorToInt(CurSelectedY);
+			int temp = Mathf.FloorToInt(CurSelectedY);
 			return temp;
 		}
 		else
@@ -819,6 +819,7 @@ namespace MelveLio
 					if ( motionSpeedPixel.sqrMagnitude > 1.0f )
 					{
 						m_LastMotionSpeedPixel = motionSpeedPixel;
+						m_ScrollToElement = false;
 						
 						if(m_LastMotionSpeedPixel.sqrMagnitude > MaxSpeedFrame*MaxSpeedFrame)
 						{
