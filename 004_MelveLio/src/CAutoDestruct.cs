@@ -12,10 +12,10 @@ public class CAutoDestruct : MonoBehaviour {
 		if (LifeTime == 0f)
 			LifeTime = CUnityUtils.ParticleGetTotaLifeTime (gameObject);
 
-		if (spriteAnimations == null)
+		if (spriteAnimations == null || spriteAnimations.Length == 0)
 			spriteAnimations = gameObject.GetComponentsInChildren<tk2dAnimatedSprite> ();
 
-		if (Animations == null)
+		if (Animations == null || Animations.Length == 0)
 			Animations = gameObject.GetComponentsInChildren<Animation> ();
 	}
 
