@@ -311,13 +311,13 @@ public class CCamera2D : MonoBehaviour
     {
 
         // The matrices are reset first so the mirror is not multiplied in again on every frame.
+        Camera unityCamera                      = GetComponent<Camera>();
+
+        unityCamera.ResetWorldToCameraMatrix();
+        unityCamera.ResetProjectionMatrix();
+
         if (FlippedCamera) 
         {
-            Camera unityCamera                  = GetComponent<Camera>();
-
-            unityCamera.ResetWorldToCameraMatrix();
-            unityCamera.ResetProjectionMatrix();
-
             // Scaling X by -1 mirrors the picture left to right.
             unityCamera.projectionMatrix        = unityCamera.projectionMatrix * Matrix4x4.Scale(new Vector3(-1, 1, 1));
         }
@@ -713,7 +713,7 @@ public class CCamera2D : MonoBehaviour
             Vector3 worlDiff                = worldPoint2 - worldPoint;
 
             newScrollDeltaPosition.x        = worlDiff.x;
-            newScrollDeltaPosition.y        = worlDiff.z;
+            newScrollDeltaPosition.y        = (m_CameraType == CameraType.Vertical) ? worlDiff.y : worlDiff.z;
 
             // A frozen axis ignores drag on that axis.
             if (m_bScrollingFreezeXActive == true)
@@ -841,8 +841,8 @@ public class CCamera2DIsometric : CCamera2DSmooth
         }
 
         // Scales the raw input delta by ortho size / 100. Example: ortho 200 doubles the delta. It
-        // uses the CCamera2D singleton's size, not this instance's.
-        Vector2 newVec                      = CInputManager.Instance.CurrentScrollDeltaPosition * (CCamera2D.Instance.OrthoSize / 100.0f);
+        // uses the size of the shared Unity camera.
+        Vector2 newVec                      = CInputManager.Instance.CurrentScrollDeltaPosition * (OrthoSize / 100.0f);
         newVec                              = Quaternion.Euler(0, 0, m_vRotation.z) * newVec;
 
         return newVec;
