@@ -86,9 +86,8 @@ public class CCamera2DSmooth : CCamera2D
 	bool _cameraFlipped,
 	int _cullingmask)
 	{
-		// This overload drops the tolerance and smoothing arguments and always uses
-		// CameraType.Vertical.
-		Activate(_leftBottomBorderPos,_rightTopRightPos,_initOrthoSize,_cameraFlipped,_cullingmask,CameraType.Vertical);
+		// This overload always uses CameraType.Vertical.
+		Activate(_leftBottomBorderPos,_rightTopRightPos,_borderTolerance,_borderToleranceSmoothFactor,_orthoSizeSmoothFactor,_positionSmoothFactor,_initOrthoSize,_cameraFlipped,_cullingmask,CameraType.Vertical);
 	}
 	
 	public virtual void Activate(
