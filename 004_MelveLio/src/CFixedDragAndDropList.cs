@@ -510,13 +510,13 @@ public class CFixedDragAndDropList<T> : CGuiElement where T : CGuiElement
 
             int iCounter = 0;
 
-            // A drop only counts on another element whose index lies on the current page, tested
-            // at the last recorded pointer position.
+            // A drop only counts on another element, which without swipe must have its index on
+            // the current page, tested at the last recorded pointer position.
             foreach (T element in m_Elements)
             {
                 if (element != m_DraggingElement && element.HitTest(m_LastMousePos) &&
-                    iCounter >= m_CurrentPage * m_NumElementsPerPage &&
-                    iCounter < (m_CurrentPage * m_NumElementsPerPage) + m_NumElementsPerPage)
+                    (m_SwipeEnabled || (iCounter >= m_CurrentPage * m_NumElementsPerPage &&
+                    iCounter < (m_CurrentPage * m_NumElementsPerPage) + m_NumElementsPerPage)))
                 {
                     // The list is reordered before the stop event so listeners already see the new
                     // order. Exactly one stop event fires per drag, with a null target when
@@ -1010,9 +1010,12 @@ public class CFixedDragAndDropList<T> : CGuiElement where T : CGuiElement
 
                 if (!IsVertical)
                 {
-                    T firstElement = m_Elements.First.Value;
-                    Vector2 vFirstElementSize = firstElement.Size;
-                    m_vListTargetPosition = new Vector2(-vFirstElementSize.x, 0);
+                    if (m_Elements.First != null)
+                    {
+                        T firstElement = m_Elements.First.Value;
+                        Vector2 vFirstElementSize = firstElement.Size;
+                        m_vListTargetPosition = new Vector2(-vFirstElementSize.x, 0);
+                    }
                     m_vListTargetPosition = new Vector2(-GetPageSize(), 0);
                 }
                 else
