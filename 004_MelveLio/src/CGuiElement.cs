@@ -323,7 +323,7 @@ public class CGuiElement : CGuiCallbackReceiver
 			{
 				return comp as CGuiTextComponent;
 			}
-			if(null != parent.transform)
+			if(null != parent.transform.parent)
 			{
 				parent = parent.transform.parent.gameObject;
 			}
