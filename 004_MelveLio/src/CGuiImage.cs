@@ -106,7 +106,7 @@ public class CGuiImage : CGuiElement
 		m_Sprite.scale *= _fScaleRatioX;
 
 		Vector2 _NewSize = Size;
-		_NewSize.x *= _fScaleRatioX;
+		_NewSize *= _fScaleRatioX;
 		Size = _NewSize;
 	}
 
@@ -118,7 +118,7 @@ public class CGuiImage : CGuiElement
 		m_Sprite.scale *= _fScaleRatioY;
 
 		Vector2 _NewSize = Size;
-		_NewSize.y *= _fScaleRatioY;
+		_NewSize *= _fScaleRatioY;
 		Size = _NewSize;
 	}
 
