@@ -141,7 +141,7 @@ public class CGuiScreen : CGuiCallbackReceiver
 	// Use this for initialization
 	private void Start ()
 	{
-		if(m_SceneName == null)
+		if(string.IsNullOrEmpty(m_SceneName))
 		{
 			m_SceneName		 = Application.loadedLevelName;
 		}
