@@ -186,11 +186,17 @@ public class CLogicManager : CDralaviaManagerBase
         // OnEnd before the instance is cleared.
         RemoveAllLogics();
 
-        // This loop does not end while a command keeps failing, for example while the manager is
-        // blocked or a logic has m_bScreenInit false.
-        while( itsDelayedCommands.Count > 0 )
+        // This loop stops once a pass leaves the queue no shorter, for example while the debug
+        // logger window is visible or a logic has m_bScreenInit false.
+        int pendingCount = itsDelayedCommands.Count;
+        while( pendingCount > 0 )
         {
             OnUpdateManager( 0.0f );
+            if( itsDelayedCommands.Count >= pendingCount )
+            {
+                break;
+            }
+            pendingCount = itsDelayedCommands.Count;
         }
 
         itsInstance = null;
