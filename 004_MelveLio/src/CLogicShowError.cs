@@ -89,6 +89,7 @@ public class CLogicShowError : CLogicGui
     }
 
     bool                            textBoxInitialized = false;
+    bool                            itsFireReleased = false;
 
     public override void OnUpdate()
     {
@@ -105,7 +106,11 @@ public class CLogicShowError : CLogicGui
             }
         }
 
-        if( Input.GetButton( "Fire1" ) )
+        if( Input.GetButton( "Fire1" ) == false )
+        {
+            itsFireReleased = true;
+        }
+        else if( itsFireReleased )
         {
             if( itsFatalInfo == false )
             {
