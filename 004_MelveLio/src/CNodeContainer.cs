@@ -329,8 +329,15 @@ public class CNodeContainer
             if (Dralavia.Xml.XmlHelper.ParseString(xmlNode, "factoryType", out factoryType))
             {
                 // An unknown factory name makes the factory call throw instead of returning null;
-                // nothing here catches that.
-                link = CreateLinkFromFactoryName<CNodeLink>(factoryType);
+                // the catch turns that into the logged fallback below.
+                try
+                {
+                    link = CreateLinkFromFactoryName<CNodeLink>(factoryType);
+                }
+                catch (Exception)
+                {
+                    link = null;
+                }
             }
 
             if (link == null)
@@ -366,6 +373,7 @@ public class CNodeContainer
         // ID in this container.
         CNode startNode = GetNode(startID);
         CNode endNode = GetNode(endID);
+        if (startNode == null || endNode == null) return null;
 
         CNodeContact outputContact = startNode.GetOutput(outputName);
         CNodeContact inputContact = endNode.GetInput(inputName);
@@ -387,7 +395,8 @@ public class CNodeContainer
     {
         // Contains compares by reference, so a second link object with the same endpoints is not
         // treated as a duplicate.
-        if (!m_Links.Contains(link) &&
+        if (link != null &&
+            !m_Links.Contains(link) &&
             IsValidLink(link))
         {
             // Both contacts and the container list are updated together; RemoveLink undoes all
@@ -407,6 +416,8 @@ public class CNodeContainer
     /// <param name="node">The node.</param>
     public virtual void AddNode(CNode node)
     {
+        // A node entry that could not be created is left out.
+        if (node == null) return;
         m_Nodes.Add(node);
     }
 
