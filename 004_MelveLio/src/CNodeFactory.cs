@@ -46,9 +46,22 @@ public static class CNodeFactory
         foreach (Assembly myAssembly in assemblies)
         {
             // GetTypes throws ReflectionTypeLoadException if an assembly has types that cannot be
-            // loaded, which stops registration in the static constructor.
-            foreach (Type t in myAssembly.GetTypes())
+            // loaded; the types that did load are still registered.
+            Type[] types;
+            try
             {
+                types = myAssembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types;
+            }
+            foreach (Type t in types)
+            {
+                if (t == null)
+                {
+                    continue;
+                }
                 // The else-if chain puts each type in at most one registry, checked in the order
                 // node, contact, link.
                 if (t.IsSubclassOf(typeof(CNode)) || t == typeof(CNode))
@@ -69,9 +82,9 @@ public static class CNodeFactory
 
     private static void RegisterNodeClass(Type t)
     {
-        // Here the attribute is inherited, so a subclass without its own attribute registers under
-        // its base's factory name and is rejected below as a duplicate.
-        object[] factoryAttribute = t.GetCustomAttributes(typeof(NodeFactoryAttribute), true);
+        // Here the attribute is not inherited, so a subclass without its own attribute is not
+        // registered under its base's factory name.
+        object[] factoryAttribute = t.GetCustomAttributes(typeof(NodeFactoryAttribute), false);
         if (factoryAttribute != null && factoryAttribute.Length > 0)
         {
             NodeFactoryAttribute att = factoryAttribute[0] as NodeFactoryAttribute;
