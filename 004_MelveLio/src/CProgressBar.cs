@@ -149,7 +149,7 @@ public class CProgressBar
 
     public void SetValue (float _fValue)
     {
-        float fValue = (m_fMin + _fValue) / m_fMax;
+        float fValue = (_fValue - m_fMin) / (m_fMax - m_fMin);
 
         SetValueNormalized (fValue);
 
@@ -222,6 +222,15 @@ public class CProgressBar
                     vertices[1] = new Vector2(m_OrigVerts[0].x + fValue*m_VertSize.x, m_OrigVerts[0].y);
                     vertices[2] = m_OrigVerts[2];
                     vertices[3] = new Vector2(m_OrigVerts[2].x + fValue*m_VertSize.x, m_OrigVerts[2].y);
+                }
+                break;
+
+            case EVertMode.GROW_RIGHT_TO_LEFT:
+                {
+                    vertices[0] = new Vector2(m_OrigVerts[1].x - fValue*m_VertSize.x, m_OrigVerts[0].y);
+                    vertices[1] = m_OrigVerts[1];
+                    vertices[2] = new Vector2(m_OrigVerts[3].x - fValue*m_VertSize.x, m_OrigVerts[2].y);
+                    vertices[3] = m_OrigVerts[3];
                 }
                 break;
 
