@@ -505,9 +505,9 @@ public class CUnityUtils
             center += pos;
         }
 
-        // Only x is centred. y and z are reset, so the object moves horizontally only. At least
-        // one position is needed to avoid dividing by zero.
-        center.x = center.x / positions.Count;
+        // Only x is centred. y and z are reset, so the object moves horizontally only. With no
+        // positions the object stays where it is.
+        center.x = positions.Count > 0 ? center.x / positions.Count : 0.0f;
         center.y = 0;
         center.z = 0;
         _gameobject.transform.localPosition -= center;
@@ -1067,9 +1067,9 @@ public class CUnityUtils
                 Transform child = _Object.GetChild(i);
                 if (child != null)
                 {
-                    // Children at x = 0 are not mirrored, even for a vertical flip. Only children
-                    // off the x axis get their y or x mirrored.
-                    if (child.localPosition.x != 0.0f)
+                    // Children already on the mirror axis are left as they are. Only children
+                    // off it get their y or x mirrored.
+                    if ((_flipX ? child.localPosition.x : child.localPosition.y) != 0.0f)
                     {
                         Vector3 v = child.localPosition;
                         if (_flipX == true)
@@ -1703,9 +1703,9 @@ public class CUnityUtils
             return -1.0f;
 
         float mag = Vector3.Magnitude(_StartVelocity);
-        // Apex height from v²·sin/(2g), with wind y added to gravity. A gravity of 0 is answered
+        // Apex height from v²·sin²/(2g), with wind y added to gravity. A gravity of 0 is answered
         // with -1 instead of dividing by zero, so -1 is also a possible real result.
-        float maxY = _StartPos.y + Mathf.Sin(Mathf.Deg2Rad * _fAngle) * .5f * (mag * mag / (_fGravity + _windAcc.y));
+        float maxY = _StartPos.y + Mathf.Sin(Mathf.Deg2Rad * _fAngle) * Mathf.Sin(Mathf.Deg2Rad * _fAngle) * .5f * (mag * mag / (_fGravity + _windAcc.y));
         return maxY;
     }
 
@@ -1895,8 +1895,8 @@ public class CUnityUtils
         }
 
         //precalc solve function
-        float p = (_StartVelocity.y * _fSpeedFactor) / (_fGravity * 0.5f);
-        float q = (_StartPos.y - _yPos) / (_fGravity * 0.5f);
+        float p = _StartVelocity.y / ((_fGravity + _windAcc.y) * _fSpeedFactor);
+        float q = (_yPos - _StartPos.y) / ((_fGravity + _windAcc.y) * 0.5f * _fSpeedFactor * _fSpeedFactor);
 
         // get positiv and negativ result
         float t1 = p + Mathf.Sqrt(p * p - q);
@@ -1907,11 +1907,11 @@ public class CUnityUtils
         {
             // first collision maybe no hill improve
             Vector3 collisionPos = GetTrajectoryPosition(_StartPos, _StartVelocity, t1, _fGravity, _fSpeedFactor, _windAcc);
-            return collisionPos.y;
+            return collisionPos.x;
         }
         else if (t2 > 0.0f)
         {
-            return GetTrajectoryPosition(_StartPos, _StartVelocity, t2, _fGravity, _fSpeedFactor, _windAcc).y;
+            return GetTrajectoryPosition(_StartPos, _StartVelocity, t2, _fGravity, _fSpeedFactor, _windAcc).x;
         }
 
         return 0.0f;
