@@ -512,6 +512,7 @@ public class DownloadManager : MonoBehaviour
                     {
                         files[i].Replace('\\', '/');
                         String dest = m_Datapath + files[i].Substring(Application.dataPath.Length + 1).Replace('\\', '/');
+                        if (dest.StartsWith(m_Datapath + "Data/")) continue;
 
                         // check if file already exists
                         if (!File.Exists(dest))
@@ -531,7 +532,10 @@ public class DownloadManager : MonoBehaviour
                         }
                     }
                 }
-                ActState = DownloadState.CopiedAll;
+                if (ActState != DownloadState.Finish)
+                {
+                    ActState = DownloadState.CopiedAll;
+                }
             }
             break;
             case DownloadState.CopiedAll:
