@@ -91,10 +91,10 @@ namespace MelveLio
 
             vPosition = vPosition + m_vClipRectAdditionalOffset;
 
-            float left = vPosition.x - m_VisiblePaddingLeft;
-            // The bottom edge is moved by the top padding and the paddings are added unscaled
-            // here, while width and height scale them by lossyScale.
-            float bottom = vPosition.y - m_VisiblePaddingTop;
+            float left = vPosition.x - m_VisiblePaddingLeft * base.gameObject.transform.lossyScale.x;
+            // The bottom edge is moved by the bottom padding, scaled by lossyScale like width
+            // and height.
+            float bottom = vPosition.y - m_VisiblePaddingBottom * base.gameObject.transform.lossyScale.y;
             float width = (Size.x + m_VisiblePaddingLeft + m_VisiblePaddingright) * base.gameObject.transform.lossyScale.x;
             float height = (Size.y + m_VisiblePaddingBottom + m_VisiblePaddingTop) * base.gameObject.transform.lossyScale.y;
 
