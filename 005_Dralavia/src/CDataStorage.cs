@@ -299,8 +299,12 @@ public class CDataStorage
     {
         CDataHeader header = GetHeaderEntry(_BlockId);
         CDataBlock first = PrepareBlocksAndGetFirst(header);
+        if (first == null)
+            return;
 
         // A shorter write does not release surplus blocks left over from an earlier, longer chain.
+        if (header.Length != _Data.Length || header.Version != _Version)
+            header.SetHasChanged(true);
         header.SetLength(_Data.Length);
         header.Version = _Version;
 
@@ -312,9 +316,15 @@ public class CDataStorage
 
         while (startidx < header.Length)
         {
-            // Reuses the existing link where there is one, otherwise takes a fresh block; a -1
-            // from a full store would make the next index access throw.
-            curblock.NextBlockIdx = curblock.NextBlockIdx >= 0 ? curblock.NextBlockIdx : GetNextFreeBlock();
+            // Reuses the existing link where there is one, otherwise takes a fresh block; a full
+            // store drops the entry, which then reads as absent, rather than keep part of the data.
+            int nextIdx = curblock.NextBlockIdx >= 0 ? curblock.NextBlockIdx : GetNextFreeBlock();
+            if (nextIdx < 0)
+            {
+                ClearBlock(_BlockId);
+                return;
+            }
+            curblock.NextBlockIdx = nextIdx;
             curblock = m_BlockList[curblock.NextBlockIdx];
             startidx = curblock.WriteData(_Data, startidx, m_RawDataLength);
 
@@ -357,6 +367,9 @@ public class CDataStorage
             _Data = null;
             return _Data;
         }
+
+        if (header.BlockIdx < 0)
+            return null;
 
         CDataBlock block = GetFirstBlock(header);
         CDataBlock block2 = block;
@@ -432,13 +445,15 @@ public class CDataStorage
     private CDataBlock PrepareBlocksAndGetFirst(CDataHeader _Header)
     {
         CDataBlock first = null;
-        // A header with no chain gets a fresh first block; on failure start is -1 and the indexing
-        // below throws.
+        // A header with no chain gets a fresh first block; on failure null is returned.
         if (_Header.BlockIdx < 0)
         {
             int start = GetNextFreeBlock();
             if (start < 0)
+            {
                 LogError("No more free blocks available");
+                return null;
+            }
 
             first = m_BlockList[start];
             _Header.BlockIdx = start;
@@ -686,6 +701,8 @@ public class CDataStorage
                 Data = new byte[_BufferSize];
 
             int numRemaining = Math.Min(source.Length - dataindex, _BufferSize);
+            if (numRemaining != Length)
+                SetHasChanged(true);
             SetLength(numRemaining);
 
             Buffer.BlockCopy(source, dataindex, Data, 0, numRemaining);
@@ -706,8 +723,8 @@ public class CDataStorage
         internal int ReadData(ref byte[] dest, int dataindex, int _BufferSize)
         {
 
-            int numRemaining = Math.Min(dest.Length - dataindex, _BufferSize);
-            // Reading also overwrites the stored length, clamped to what fits in dest.
+            int numRemaining = Math.Min(Math.Min(dest.Length - dataindex, _BufferSize), Length);
+            // Reading also overwrites the stored length, clamped to it and to what fits in dest.
             SetLength(numRemaining);
 
             if (numRemaining == 0)
