@@ -231,7 +231,7 @@ public abstract class CDralaviaHeap<T> : ICollection<T> where T : IComparable<T>
                 // check if it is fine
                 iIndex = m_Count - 1;
                 m_Count--;
-                if (_HeapifyDown(i) == i)
+                if (i < m_Count && _HeapifyDown(i) == i)
                     // assign the first item id again...
                     iIndex = _HeapifyUp(i);
                 return true;
@@ -251,7 +251,7 @@ public abstract class CDralaviaHeap<T> : ICollection<T> where T : IComparable<T>
         // check if it is fine
         iIndex = m_Count - 1;
         m_Count--;
-        if (_HeapifyDown(index) == index)
+        if (index < m_Count && _HeapifyDown(index) == index)
             // assign the first item id again...
             iIndex = _HeapifyUp(index);
         return true;
