@@ -57,7 +57,7 @@ public class CDralaviaLocaBinaryIO : CSingleton<CDralaviaLocaBinaryIO>, IDralavi
             {
                 throw new EDralaviaLanguageNotFound("Language " + _Language + " could not be loaded", e);
             }
-            BinaryReader reader = new BinaryReader(file);
+            using (BinaryReader reader = new BinaryReader(file))
             // Each record is an Int32 id, a length-prefixed string and one separator byte, as
             // CDralaviaLocaConverter writes. A cut-off record throws EndOfStreamException.
             while (reader.BaseStream.Position < reader.BaseStream.Length)
