@@ -487,13 +487,14 @@ public class CDralaviaLocaXmlIO : CSingleton<CDralaviaLocaXmlIO>,IDralaviaLocaIO
 	
 	
 	/// <summary>
-	/// Passing an id that already exists writes the node to the file before the dictionary Add
-	/// throws, leaving a duplicate in the XML.
+	/// Passing an id that already exists throws before anything is written to the file.
 	/// </summary>
 	public int Create(string localizedText, string comment, int id)
 	{
 		if(localizedTexts == null)
 			DumpLocalizedTexts();
+		if(localizedTexts.ContainsKey(id))
+			throw new ArgumentException("That Loca Id already exists. id: " + id);
 		//create xml document
 		
 		int i;
