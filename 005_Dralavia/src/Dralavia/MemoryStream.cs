@@ -48,9 +48,9 @@ namespace Dralavia
                 mBufferLength = _DataLen;
 
                 Position = 0;
-                // Length is set to the whole array, not _DataLen, while reads and writes are
-                // bounded by _DataLen through mBufferLength.
-                Length = _Data.Length;
+                // Length is set to _DataLen, matching the bound that reads and writes get
+                // through mBufferLength.
+                Length = _DataLen;
                 mCanResize = false;
             }
 
@@ -134,8 +134,8 @@ namespace Dralavia
                         Position += _Offset;
                         break;
                     case SeekOrigin.End:
-                        // End is measured from the buffer capacity, not from Length.
-                        Position = mBufferLength + _Offset;
+                        // End is measured from Length, not from the buffer capacity.
+                        Position = Length + _Offset;
                         break;
                 }
             }
@@ -205,7 +205,7 @@ namespace Dralavia
                 int spaceleft = AvailableSpace() - 1;
                 if (spaceleft >= 0)
                 {
-                    mBuffer[Position] = buffer;
+                    mBuffer[mBufferOffset + Position] = buffer;
                     Position += 1;
                     if (Position > Length)
                     {
@@ -227,8 +227,8 @@ namespace Dralavia
 
             public override int Read(byte[] _Buffer, int _Offset, int _Count)
             {
-                int spaceleft = AvailableSpace() - _Count;
-                // All or nothing: a read longer than the remaining capacity returns 0 and leaves
+                int spaceleft = (Length - Position) - _Count;
+                // All or nothing: a read longer than the remaining data returns 0 and leaves
                 // Position unchanged.
                 if (spaceleft >= 0)
                 {
