@@ -670,7 +670,8 @@ public class CUtils {
         PropertyInfo[] props1 = type.GetProperties();
         foreach(PropertyInfo pInfo in props1)
         {
-            summary += "\n" + prefix + "  " + String.Format("{0,-25} ", pInfo.Name) + pInfo.GetValue(obj, null).ToString();
+            if (pInfo.GetIndexParameters().Length > 0) { continue; }
+            summary += "\n" + prefix + "  " + String.Format("{0,-25} ", pInfo.Name) + pInfo.GetValue(obj, null);
         }
         
         FieldInfo[] fields1 = type.GetFields();
