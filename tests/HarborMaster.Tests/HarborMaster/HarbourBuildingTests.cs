@@ -205,6 +205,24 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         [Fact]
+        public void AHarbourAtGridLevel1IsScrolledWithinThatLevelsBorders()
+        {
+            // The Terrain scene's camera border markers (x/z plane): the top one and the bottom ones of grid levels 0 and 1.
+            EngineLoop.LevelLoaded += _scene =>
+            {
+                if (_scene != "Terrain") return;
+                new GameObject("BorderTop").transform.localPosition = new Vector3(5000f, 0f, 9000f);
+                new GameObject("BorderBottom_00").transform.localPosition = new Vector3(4000f, 0f, 7000f);
+                new GameObject("BorderBottom_01").transform.localPosition = new Vector3(3000f, 0f, 6000f);
+            };
+            CSerializedGame save = Save(100, 10, 0);
+            save.harbor.gridLevel = 1;
+            StartHarbour(save);
+            Assert.Equal(new Vector2(4000f, 7500f), CCamera2DSmooth.Instance.ArenaPos);
+            Assert.Equal(new Vector2(2000f, 3000f), CCamera2DSmooth.Instance.ArenaSize);
+        }
+
+        [Fact]
         public void TheHarbourMasterIsUpgradedOnceAndCannotBeRemoved()
         {
             StartHarbour(Save(800, 10, 300)); // level 2 of levels.xml
