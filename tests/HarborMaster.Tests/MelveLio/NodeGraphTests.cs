@@ -60,6 +60,17 @@ namespace HarborMaster.Tests.MelveLio
         }
 
         [Fact]
+        public void AGraphLoadsPastANodeItCannotBuildAndALinkOfAnUnknownFactoryName()
+        {
+            Graph graph = new Graph();
+            graph.Load("Data/test_graph_lost_parts.xml");
+
+            Assert.Equal(2, graph.Nodes.Count);
+            CNodeLink link = Assert.Single(graph.Links);
+            Assert.Same(link, graph.GetLink(1, "Value", 2, "In"));
+        }
+
+        [Fact]
         public void LinksIntoAnOccupiedInputOrBetweenOtherTypesAreRefused()
         {
             Graph graph = new Graph();
