@@ -143,8 +143,12 @@ public class CQuestNodeContainer : CNodeContainer, IHarborWorldNodeContainer
 		{
 			CQuestNode node = n as CQuestNode;
 			
-			// Assumes every node in a quest graph is a CQuestNode; any other node type makes this
-			// null.
+			// Nodes that are not quest nodes have nothing to save here.
+			if (node == null)
+			{
+				continue;
+			}
+			
 			CSerializedQuestNode iSerializeableNode = node.GetISerializeable ();
 			
 			if (iSerializeableNode == null)
