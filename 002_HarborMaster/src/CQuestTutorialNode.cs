@@ -39,13 +39,15 @@ public class CQuestTutorialNode : CQuestNode
     }
 
     /// <summary>
-    /// A node whose XML lacks the attribute keeps its current flag value, which starts as true,
-    /// assuming ParseBool leaves the out value unchanged on failure.
+    /// A node whose XML lacks the attribute or holds a bad value keeps its current flag value,
+    /// which starts as true.
     /// </summary>
     public override void DeSerialize(XmlNode myNode)
     {
         base.DeSerialize(myNode);
 
-        XmlHelper.ParseBool(myNode, "serializeToSaveGame", out this.m_SerializeToSaveGame);
+        bool serializeToSaveGame;
+        if (XmlHelper.ParseBool(myNode, "serializeToSaveGame", out serializeToSaveGame))
+            this.m_SerializeToSaveGame = serializeToSaveGame;
     }
 }
