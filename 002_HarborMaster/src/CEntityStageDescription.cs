@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Dralavia.Xml;
 using UnityEngine;
 
@@ -23,7 +24,7 @@ public class CEntityStageDescription
 
 		if (namedItem != null) {
 			// A value that fails to parse leaves efficiency at 0, not the default 1.
-			float.TryParse (namedItem.InnerText, out efficiency);
+			float.TryParse (namedItem.InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out efficiency);
 		}
 
 		namedItem = attributes.GetNamedItem ("autoupgrade");
