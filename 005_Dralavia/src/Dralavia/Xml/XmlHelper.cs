@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Dralavia.Xml
 {
@@ -50,7 +51,7 @@ namespace Dralavia.Xml
         {
             string text;
             _Value = 0f;
-            return ParseString(_Node, _Name, out text) && Parsed(float.TryParse(text, out _Value), _Node, _Name, text);
+            return ParseString(_Node, _Name, out text) && Parsed(float.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _Value), _Node, _Name, text);
         }
 
         public static bool ParseBool(XmlNode _Node, string _Name, out bool _Value)
