@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using SimpleJSON;
 using UnityEngine;
@@ -54,6 +55,27 @@ namespace HarborMaster.Tests.HarborMaster
             Assert.Equal(3, CInventoryManager.Instance.GetItemsForCollection(1).Count);
 
             Assert.Throws<GameConfigException>(() => CEntityFactory.Instance.AddDescription(pier));
+        }
+
+        [Fact]
+        public void StaticDataReadsDotDecimalsOnACommaCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                AddStaticDataManagers();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            Assert.Equal(1.5f, CRStaticDataManager.Instance.GetFloat("CountryResourceBoostFactor"));
+            Assert.Equal(0.25f, CEntityFactory.Instance.GetShipDescription(1000000).RepairFactor);
+            float tourists = 0f;
+            Assert.True(CEntityFactory.Instance.GetStationaryDescription(30).GetHarborValuesDescription().GetHarborValue(CRTypes.EHarborValue.TOURISTSFACTOR, ref tourists));
+            Assert.Equal(0.1f, tourists);
         }
 
         [Fact]
