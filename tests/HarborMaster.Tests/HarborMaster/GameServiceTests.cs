@@ -124,6 +124,29 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         [Fact]
+        public void LocalServiceKeepsAWorldLocationsDiscoveredItemsOnce()
+        {
+            CRGlobals.GAME_SERVICE_TYPE = "LOCAL";
+            StartManagers();
+            SignIn();
+            StartPlaying();
+
+            CSerializedWorldLocationProgress progress = new CSerializedWorldLocationProgress();
+            progress.location = CRTypes.EWorldLocation.CYPRUS;
+            progress.discoveredItems.Add(1);
+            CGameServiceManager.Instance.SyncWorldLocationProgress(progress);
+            Assert.True(EngineLoop.RunUntil(() => JSON.Parse(PlayerPrefs.GetString("localDB", "{}"))["w"].Count == 1, 400));
+            progress = (CSerializedWorldLocationProgress)progress.Clone();
+            progress.discoveredItems.Add(2);
+            CGameServiceManager.Instance.SyncWorldLocationProgress(progress);
+            Assert.True(EngineLoop.RunUntil(() => JSON.Parse(PlayerPrefs.GetString("localDB", "{}"))["w"][0]["i"].Count >= 2, 400));
+
+            CGameServiceManager.Instance.ClearAndReset();
+            CSignInData data = ((CSignInResponse)SignIn()).data;
+            Assert.Equal(new[] { 1, 2 }, data.game.worldLocationProgress.GetByUID((int)CRTypes.EWorldLocation.CYPRUS).discoveredItems);
+        }
+
+        [Fact]
         public void LocalServiceAnswersKeepAlive()
         {
             CRGlobals.GAME_SERVICE_TYPE = "LOCAL";
