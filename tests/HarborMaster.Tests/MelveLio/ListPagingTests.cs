@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -73,6 +74,22 @@ namespace HarborMaster.Tests.MelveLio
             EngineLoop.RunFrames(2);
             Assert.Equal(1, m_List.CurrentPage);
             Assert.Equal(new[] { 2, 3 }, ShownItems());
+        }
+
+        [Fact]
+        public void RemovingEveryElementOnALaterPageStepsBackWithoutErrors()
+        {
+            BuildShop();
+            m_List.SetPage(2);
+            var errors = new List<System.Exception>();
+            CLogicManager.Instance.DelegateErrorOccured += _error => errors.Add(_error);
+            while (m_List.Elements.Count > 0)
+            {
+                m_List.RemoveElement(m_List.Elements.Last.Value);
+            }
+            EngineLoop.RunFrames(3);
+            Assert.Empty(errors);
+            Assert.Equal(0, m_List.CurrentPage);
         }
     }
 }
