@@ -49,5 +49,50 @@ namespace HarborMaster.Tests.Dralavia
                 File.Delete(file);
             }
         }
+
+        [Fact]
+        public void DataStorageReadsAnIdNeverWrittenAsAbsent()
+        {
+            CDataStorage storage = new CDataStorage(8, 4, 64);
+            storage.WriteDataBlock(0, Encoding.UTF8.GetBytes("harbour"));
+
+            Assert.Null(storage.ReadDataBlock(1, null));
+        }
+
+        [Fact]
+        public void DataStorageSavesANewVersionOfUnchangedData()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "dralavia-storage-" + Guid.NewGuid().ToString("N") + ".dat");
+            byte[] data = Encoding.UTF8.GetBytes("harbour");
+            try
+            {
+                CDataStorage storage = new CDataStorage(8, 4, 64);
+                storage.WriteDataBlock(0, data, 1);
+                storage.Save(file);
+                storage.WriteDataBlock(0, data, 2);
+                storage.Save(file);
+
+                CDataStorage loaded = new CDataStorage(8, 4, 64);
+                loaded.Load(file);
+                Assert.Equal(data, loaded.ReadDataBlock(0, null, 2));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void DataStorageWritingMoreThanItHoldsLeavesTheEntryAbsent()
+        {
+            // Two 64-byte blocks hold 104 bytes; 120 need a chain of three.
+            CDataStorage storage = new CDataStorage(2, 4, 64);
+            storage.WriteDataBlock(0, Enumerable.Range(0, 120).Select(i => (byte)i).ToArray());
+
+            Assert.Null(storage.ReadDataBlock(0, null));
+            byte[] small = Encoding.UTF8.GetBytes("harbour");
+            storage.WriteDataBlock(1, small);
+            Assert.Equal(small, storage.ReadDataBlock(1, null));
+        }
     }
 }
