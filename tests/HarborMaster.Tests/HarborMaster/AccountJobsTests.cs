@@ -8,7 +8,7 @@ using Xunit;
 namespace HarborMaster.Tests.HarborMaster
 {
     /// <summary>
-    /// The account's jobs (issue 18), entered from the program's start (HarbourTestBase): news, ship
+    /// The account's jobs, entered from the program's start (HarbourTestBase): news, ship
     /// transfers between friends, the portal account and payment credit.
     /// </summary>
     public class AccountJobsTests : HarbourTestBase

@@ -8,7 +8,7 @@ using Xunit;
 namespace HarborMaster.Tests.HarborMaster
 {
     /// <summary>
-    /// Static data, save format, economy and login data (issue 6), on the shipped Assets/ data and
+    /// Static data, save format, economy and login data, on the shipped Assets/ data and
     /// a fresh master manager per test.
     /// </summary>
     public class CoreDataTests : IDisposable

@@ -6,7 +6,7 @@ using Xunit;
 namespace HarborMaster.Tests.HarborMaster
 {
     /// <summary>
-    /// The friends' jobs (issue 24), entered from the program's start (HarbourTestBase): MainGUI's
+    /// The friends' jobs, entered from the program's start (HarbourTestBase): MainGUI's
     /// friends list and its FriendActions, the visit of a friend's harbour and the visits summary.
     /// </summary>
     public class FriendJobsTests : HarbourTestBase

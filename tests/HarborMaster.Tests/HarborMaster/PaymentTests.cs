@@ -6,7 +6,7 @@ using Xunit;
 namespace HarborMaster.Tests.HarborMaster
 {
     /// <summary>
-    /// In-app payment (issue 10) against the billing stand-in (stubs/Billing), which pays nothing
+    /// In-app payment against the billing stand-in (stubs/Billing), which pays nothing
     /// unless the test says so. Data: Assets/Resources/Data/payment_packages.xml. The paid purchase
     /// through the game: AccountJobsTests.
     /// </summary>
