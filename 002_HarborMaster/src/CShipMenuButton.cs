@@ -78,9 +78,9 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 		this.m_travelDestinationText = CUnityUtils.FindScript<CGuiTextBox>(base.gameObject, "TB_TravelDestination");
 		CDralaviaDebug.Assert(this.m_travelDestinationText != null, "TB_TravelDestination is missing");
 		this.m_timeLimitText = CUnityUtils.FindScript<CGuiTextBox>(base.gameObject, "TB_TimeLimit");
-		GameObject gameObject = CUnityUtils.FindGameObject(base.gameObject, "RCBuyButtonBG");
+		GameObject rcBuyButtonBG = CUnityUtils.FindGameObject(base.gameObject, "RCBuyButtonBG");
 		// TB_RCBuy is searched under RCBuyButtonBG, not under the button's own root.
-		this.m_rcBuyText = CUnityUtils.FindScript<CGuiTextBox>(gameObject, "TB_RCBuy");
+		this.m_rcBuyText = CUnityUtils.FindScript<CGuiTextBox>(rcBuyButtonBG, "TB_RCBuy");
 		this.m_rcBuyButton = CUnityUtils.FindScript<CGuiButton>(base.gameObject, "RCBuyButton");
 		this.m_rcBuyButton.GuiCallbackReceiver = this;
 		this.m_callInElement = CUnityUtils.FindScript<CGuiElement>(base.gameObject, "Btn_CallIn");
@@ -221,19 +221,19 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 				{
 					// A ship travelling to another player shows that player's resolved name in
 					// place of a location name.
-					string text = CFriendsManager.GetInstance().GetFriendNameFromID(this.ship.receiverPortalId);
+					string friendName = CFriendsManager.GetInstance().GetFriendNameFromID(this.ship.receiverPortalId);
 					this.m_travelDestinationText.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get(21100, new object[]
 					{
-						text
+						friendName
 					});
 				}
 				else
 				{
 					int locaIdForLocation = CRTypes.GetLocaIdForLocation(producer.destination);
-					string text2 = CSingleton<CDralaviaLocaManager>.GetInstance().Get(locaIdForLocation);
+					string locationName = CSingleton<CDralaviaLocaManager>.GetInstance().Get(locaIdForLocation);
 					this.m_travelDestinationText.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get(21100, new object[]
 					{
-						text2
+						locationName
 					});
 				}
 			}
@@ -254,18 +254,18 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 				// visiting from another player, quest ship, then own cargo ship.
 				if (this.ship.IsReceiverOtherPlayer())
 				{
-					string text3 = CFriendsManager.GetInstance().GetFriendNameFromID(this.ship.receiverPortalId);
+					string friendName = CFriendsManager.GetInstance().GetFriendNameFromID(this.ship.receiverPortalId);
 					this.m_travelDestinationText.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get(21102, new object[]
 					{
-						text3
+						friendName
 					});
 				}
 				else if (this.ship.IsOwnerOtherPlayer())
 				{
-					string text4 = CFriendsManager.GetInstance().GetFriendNameFromID(this.ship.ownerPortalId);
+					string friendName = CFriendsManager.GetInstance().GetFriendNameFromID(this.ship.ownerPortalId);
 					this.m_travelDestinationText.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get(21103, new object[]
 					{
-						text4
+						friendName
 					});
 					// Only visitors from other players and running quest visits can be rejected,
 					// and both also show the visit time limit.
@@ -295,10 +295,10 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 					this.m_travelDestinationText.RenderActive = renderActive;
 					this.m_travelDestinationText.Enabled = renderActive;
 					int locaIdForLocation2 = CRTypes.GetLocaIdForLocation(this.ship.cargo);
-					string text5 = CSingleton<CDralaviaLocaManager>.GetInstance().Get(locaIdForLocation2);
+					string locationName = CSingleton<CDralaviaLocaManager>.GetInstance().Get(locaIdForLocation2);
 					this.m_travelDestinationText.Text = CSingleton<CDralaviaLocaManager>.GetInstance().Get(21101, new object[]
 					{
-						text5
+						locationName
 					});
 				}
 			}
@@ -331,15 +331,15 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 	{
 		// Paying to skip travel is offered only for the player's own ships, or ships from quests,
 		// while they are offshore. Foreign ships cannot be skipped.
-		bool flag = !this.m_ship.IsOwnerOtherPlayer() && this.m_state == CShipMenuButton.EState.OFFSHORE;
-		this.m_rcBuyButton.RenderActive = flag;
-		this.m_rcBuyButton.Enabled = flag;
+		bool canBuyWithRc = !this.m_ship.IsOwnerOtherPlayer() && this.m_state == CShipMenuButton.EState.OFFSHORE;
+		this.m_rcBuyButton.RenderActive = canBuyWithRc;
+		this.m_rcBuyButton.Enabled = canBuyWithRc;
 		if (this.m_state == CShipMenuButton.EState.OFFSHORE)
 		{
 			COffshoreProducer producer = this.m_ship.GetProducer<COffshoreProducer>();
 			SRTimeSpan timeRemain = producer.GetTimeRemain();
 			this.m_travelTimeText.Text = timeRemain.GetTimeString();
-			if (flag)
+			if (canBuyWithRc)
 			{
 				// The price is recomputed every frame from the remaining seconds, so the label
 				// counts down with the timer.
@@ -394,8 +394,7 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 		// OnUpdate.
 		if (this.ship.state == CEntityShip.EState.READY_TO_ENTER_HARBOR)
 		{
-			bool flag = this.ship.TryEnterHarbor();
-			if (flag)
+			if (this.ship.TryEnterHarbor())
 			{
 				if (this.delegateShipCalledIn != null && this.delegateShipCalledIn.Valid)
 				{
@@ -411,7 +410,7 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 	private void OnRejectPressed()
 	{
 		CEntityDescriptionShip shipDescription = this.ship.DescriptionContainer.ShipDescription;
-		string text = CSingleton<CDralaviaLocaManager>.GetInstance().Get(shipDescription.m_LocaId);
+		string shipName = CSingleton<CDralaviaLocaManager>.GetInstance().Get(shipDescription.m_LocaId);
 		CYesNoDialogParams cYesNoDialogParams = new CYesNoDialogParams();
 		cYesNoDialogParams.userData = this.ship;
 		cYesNoDialogParams.identifier = "YesNoRejectShip";
@@ -419,7 +418,7 @@ public class CShipMenuButton : CBaseShopButton, IGuiCallbackReceiver
 		cYesNoDialogParams.descLocaId = 10118;
 		cYesNoDialogParams.DescriptionLocaParams = new object[]
 		{
-			text
+			shipName
 		};
 		CLogicManager.Instance.AddLogicExclusive<CYesNoDialog>(cYesNoDialogParams);
 		// The result handler is attached to the params object after the dialog is created.
