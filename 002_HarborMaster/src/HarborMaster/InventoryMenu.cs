@@ -81,7 +81,6 @@ namespace HarborMaster
 		private void HandleButton(string buttonName, CGuiButton button)
 		{
 			CGuiInventoryCollection cGuiInventoryCollection = null;
-			CInventoryItemDescription cInventoryItemDescription = null;
 			// Both the close button and a tap on the background close the screen.
 			if (buttonName == "BtnClose" || buttonName == "BtnBGClose")
 			{
@@ -103,28 +102,27 @@ namespace HarborMaster
 			{
 				// Every item must be owned before anything is removed, so a claim never takes only
 				// part of a set. A collection with no items passes this check.
-				foreach (CInventoryItemDescription item2 in CInventoryManager.Instance.GetItemsForCollection(cGuiInventoryCollection.Collection.CollectionId))
+				foreach (CInventoryItemDescription itemDescription in CInventoryManager.Instance.GetItemsForCollection(cGuiInventoryCollection.Collection.CollectionId))
 				{
-					cInventoryItemDescription = item2;
-					if (!inventory.HasItem(cInventoryItemDescription.Id))
+					if (!inventory.HasItem(itemDescription.Id))
 					{
 						return;
 					}
 				}
 				// Each item is removed once and the reward is granted once, both tagged with the
 				// collection id for KPI tracking.
-				foreach (CInventoryItemDescription item3 in CInventoryManager.Instance.GetItemsForCollection(cGuiInventoryCollection.Collection.CollectionId))
+				foreach (CInventoryItemDescription itemDescription in CInventoryManager.Instance.GetItemsForCollection(cGuiInventoryCollection.Collection.CollectionId))
 				{
-					inventory.RemoveItem(item3.Id, new CResourceKPI(EKPIReason.REASON_COLLECTION, cGuiInventoryCollection.Collection.CollectionId, -1));
+					inventory.RemoveItem(itemDescription.Id, new CResourceKPI(EKPIReason.REASON_COLLECTION, cGuiInventoryCollection.Collection.CollectionId, -1));
 				}
 				CPlayerManager.Instance.AdjustResourceAmount(cGuiInventoryCollection.Collection.Reward, false, new CResourceKPI(EKPIReason.REASON_COLLECTION, cGuiInventoryCollection.Collection.CollectionId, -1));
 				CPlayerManager.Instance.NotifyResourceGenerated(CRTypes.EResourceGenerationCause.SetCollected, cGuiInventoryCollection.Collection.CollectionId, cGuiInventoryCollection.Collection.Reward);
 				// Reward items become flying claim icons that start at the collection's reward
 				// list.
-				List<CResourceItemData> list = cGuiInventoryCollection.Collection.Reward.GenerateResourceItems();
-				foreach (CResourceItemData item4 in list)
+				List<CResourceItemData> rewardItems = cGuiInventoryCollection.Collection.Reward.GenerateResourceItems();
+				foreach (CResourceItemData rewardItem in rewardItems)
 				{
-					SpawnClaimIcon(item4, cGuiInventoryCollection.RewardList.transform.position);
+					SpawnClaimIcon(rewardItem, cGuiInventoryCollection.RewardList.transform.position);
 				}
 				CCollectionKPI value = new CCollectionKPI(cGuiInventoryCollection.Collection.CollectionId);
 				CKPIManager.Instance.AddKPI(value);
@@ -144,34 +142,34 @@ namespace HarborMaster
 
 		private void CreateCollections()
 		{
-			List<CGuiInventoryCollection> list = new List<CGuiInventoryCollection>();
-			List<CGuiInventoryCollection> list2 = new List<CGuiInventoryCollection>();
+			List<CGuiInventoryCollection> completeCollections = new List<CGuiInventoryCollection>();
+			List<CGuiInventoryCollection> incompleteCollections = new List<CGuiInventoryCollection>();
 			// Collections that are already complete are listed before incomplete ones. Order
 			// inside each group follows the manager.
 			foreach (CInventoryCollection collection in CInventoryManager.Instance.Collections)
 			{
 				GameObject original = Resources.Load<GameObject>("InventoryCollection_Template");
-				GameObject gameObject = UnityEngine.Object.Instantiate(original) as GameObject;
-				CGuiInventoryCollection component = gameObject.GetComponent<CGuiInventoryCollection>();
-				component.SetCollection(collection);
-				if (component.HasAllItems())
+				GameObject collectionObject = UnityEngine.Object.Instantiate(original) as GameObject;
+				CGuiInventoryCollection guiCollection = collectionObject.GetComponent<CGuiInventoryCollection>();
+				guiCollection.SetCollection(collection);
+				if (guiCollection.HasAllItems())
 				{
-					list.Add(component);
+					completeCollections.Add(guiCollection);
 				}
 				else
 				{
-					list2.Add(component);
+					incompleteCollections.Add(guiCollection);
 				}
 			}
-			foreach (CGuiInventoryCollection item in list)
+			foreach (CGuiInventoryCollection item in completeCollections)
 			{
 				collectionList.AppendElement(item.RootElement);
 				collections.Add(item);
 			}
-			foreach (CGuiInventoryCollection item2 in list2)
+			foreach (CGuiInventoryCollection item in incompleteCollections)
 			{
-				collectionList.AppendElement(item2.RootElement);
-				collections.Add(item2);
+				collectionList.AppendElement(item.RootElement);
+				collections.Add(item);
 			}
 		}
 
@@ -191,15 +189,15 @@ namespace HarborMaster
 			for (int i = 0; i < numEntities; i++)
 			{
 				CGarageEntity entity = CGarageManager.Instance.GetEntity(i);
-				GameObject gameObject = UnityEngine.Object.Instantiate(cGuiElement.gameObject) as GameObject;
-				CGuiElement component = gameObject.GetComponent<CGuiElement>();
-				CGarageButton cGarageButton = gameObject.AddComponent<CGarageButton>();
+				GameObject rowObject = UnityEngine.Object.Instantiate(cGuiElement.gameObject) as GameObject;
+				CGuiElement rowElement = rowObject.GetComponent<CGuiElement>();
+				CGarageButton cGarageButton = rowObject.AddComponent<CGarageButton>();
 				cGarageButton.SetDescription(entity, entity.DescriptionContainer.Description);
 				// Clones take the list's layer so they render with the list.
 				CUnityUtils.SetLayerRecursive(cGarageButton.gameObject, objectList.gameObject.layer);
-				objectList.AppendElement(component);
-				component.RenderActive = true;
-				component.Enabled = true;
+				objectList.AppendElement(rowElement);
+				rowElement.RenderActive = true;
+				rowElement.Enabled = true;
 			}
 		}
 
@@ -222,11 +220,11 @@ namespace HarborMaster
 		/// </summary>
 		protected void SelectTab(string categoryName)
 		{
-			bool flag = false;
+			bool tabFound = false;
 			foreach (CGuiShopTab item in this.tabs)
 			{
 				bool isSelected = item.CategoryName == categoryName;
-				flag |= isSelected;
+				tabFound |= isSelected;
 				item.RootElement.RenderActive = isSelected;
 				item.RootElement.Enabled = isSelected;
 				item.CategoryButton.NextState = ((!isSelected) ? CStateObjects.EState.STATE_NORMAL : CStateObjects.EState.STATE_ALERT);
@@ -242,7 +240,7 @@ namespace HarborMaster
 			}
 			// With no match, the first tab is shown without being stored, and other tabs keep the
 			// hidden state set above.
-			if (!flag)
+			if (!tabFound)
 			{
 				CDralaviaDebug.LogWarning("Could not find tab '" + categoryName + "'");
 				if (this.tabs.Count > 0)
@@ -299,11 +297,11 @@ namespace HarborMaster
 					}
 				}
 				// Only the visible tab's list receives the button, after any tab switch above.
-				foreach (CGuiShopTab item2 in this.tabs)
+				foreach (CGuiShopTab item in this.tabs)
 				{
-					if (item2.RootElement.Enabled)
+					if (item.RootElement.Enabled)
 					{
-						item2.ShopList.OnGuiButtonReleased(button, buttonName);
+						item.ShopList.OnGuiButtonReleased(button, buttonName);
 					}
 				}
 			}
