@@ -74,20 +74,20 @@ public class CShipUnloader : CResourceProducer
 		CDralaviaDebug.Assert(this.ship.pier != null);
 		CEntityDescriptionStationary stationaryDescription = this.ship.pier.DescriptionContainer.StationaryDescription;
 		float stageEfficiency = stationaryDescription.GetStageEfficiency(this.ship.pier.CurrentStage);
-		float num = 1f;
+		float bonusFactor = 1f;
 		CRTypes.EShipType type = this.ship.DescriptionContainer.ShipDescription.type;
 		if (type != CRTypes.EShipType.CARGO)
 		{
 			if (type == CRTypes.EShipType.TOURIST)
 			{
-				num += CPlayerManager.Instance.TouristFactor;
+				bonusFactor += CPlayerManager.Instance.TouristFactor;
 			}
 		}
 		else
 		{
-			num += CPlayerManager.Instance.IndustryFactor;
+			bonusFactor += CPlayerManager.Instance.IndustryFactor;
 		}
-		base.efficiency = num;
+		base.efficiency = bonusFactor;
 		if (this.ship.cargo == CRTypes.EWorldLocation.OTHER_PLAYER_REJECTED)
 		{
 			base.efficiency *= 0.5f;
@@ -100,7 +100,7 @@ public class CShipUnloader : CResourceProducer
 			" time efficiency: ",
 			stageEfficiency,
 			" unload bonus factor: ",
-			num,
+			bonusFactor,
 			" total time: ",
 			sRTimeSpan.SecondsTotal
 		}));
@@ -138,18 +138,18 @@ public class CShipUnloader : CResourceProducer
 					}
 				}
 			}
-			float num = 0f;
+			float collectionItemChance = 0f;
 			if (this.ship.shipType == CRTypes.EShipType.CARGO)
 			{
-				num = CRStaticDataManager.Instance.GetFloat("CollectionItemChanceCargoShip");
+				collectionItemChance = CRStaticDataManager.Instance.GetFloat("CollectionItemChanceCargoShip");
 			}
 			else
 			{
-				num = CRStaticDataManager.Instance.GetFloat("CollectionItemChanceTouristShip");
+				collectionItemChance = CRStaticDataManager.Instance.GetFloat("CollectionItemChanceTouristShip");
 			}
 			// Random.value is in [0,1], so a chance of 0 can still hit when the value is exactly
 			// 0.
-			if (UnityEngine.Random.value <= num)
+			if (UnityEngine.Random.value <= collectionItemChance)
 			{
 				CResourceItemData cResourceItemData2 = this.CreateLocationSpecificCollectionItem(cargo);
 				CDralaviaDebug.Log("Adding collection item to unloading resources: " + cResourceItemData2.subResourceType);
@@ -164,11 +164,11 @@ public class CShipUnloader : CResourceProducer
 		// The location's item list must not be empty. Range with an upper bound of 0 returns 0,
 		// and indexing would then fail.
 		int index = UnityEngine.Random.Range(0, worldLocationDesc.items.Count);
-		int num = worldLocationDesc.items[index];
+		int itemId = worldLocationDesc.items[index];
 		CResourceItemData cResourceItemData = new CResourceItemData(CRTypes.EResourceType.COLLECTABLE, 1);
-		cResourceItemData.subResourceType = num;
+		cResourceItemData.subResourceType = itemId;
 		// Drawing an item also marks it as discovered at that location.
-		CWorldManager.Instance.SetItemDiscoveredAtLocation(location, num);
+		CWorldManager.Instance.SetItemDiscoveredAtLocation(location, itemId);
 		return cResourceItemData;
 	}
 }
