@@ -585,8 +585,8 @@ public class CRProducerBase : CFactoryItem
 		// The divisor is the duration minus 1, with a minimum of 1, so progress reaches 1 one
 		// second early. For example, with 10 s, progress is 9/9 = 1 after 9 s; with 1 s or less,
 		// the divisor is 1.
-		int num = UnityEngine.Mathf.Clamp(this.m_TimeSpan.SecondsTotal - 1, 1, 2147483647);
-		return UnityEngine.Mathf.Clamp((float)timeProduced.SecondsTotal / (float)num, 0f, 1f);
+		int divisor = UnityEngine.Mathf.Clamp(this.m_TimeSpan.SecondsTotal - 1, 1, int.MaxValue);
+		return UnityEngine.Mathf.Clamp((float)timeProduced.SecondsTotal / (float)divisor, 0f, 1f);
 	}
 
 	protected virtual void OnReadyForProduction()
@@ -724,13 +724,13 @@ public class CRProducerBase : CFactoryItem
 
 	public virtual string ToStringDetailed()
 	{
-		int num = (this.m_Owner != null) ? this.m_Owner.uid : -1;
+		int ownerUid = (this.m_Owner != null) ? this.m_Owner.uid : -1;
 		return string.Concat(new object[]
 		{
 			"[",
 			this.uid,
 			"] [",
-			num,
+			ownerUid,
 			"] ",
 			base.GetType(),
 			" State:",
