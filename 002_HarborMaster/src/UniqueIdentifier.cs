@@ -104,15 +104,15 @@ public class UniqueIdentifier
   /// </summary>
   private bool IsAllowedIdentifier(string identifier)
   {
-    bool flag = true;
+    bool isAllowed = true;
     for (int index = 0; index < this.m_ExcludedIdentifiers.Count; ++index)
     {
       if (identifier == this.m_ExcludedIdentifiers[index])
       {
-        flag = false;
+        isAllowed = false;
         break;
       }
     }
-    return flag;
+    return isAllowed;
   }
 }
