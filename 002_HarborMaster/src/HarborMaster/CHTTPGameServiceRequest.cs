@@ -56,8 +56,7 @@ namespace HarborMaster
 			}
 			this.ReleaseResources();
 			this.mResponseType = _type;
-			long num = this.mService.GenerateSequenceNumber();
-			this.mSequenceNumberAsString = num.ToString();
+			this.mSequenceNumberAsString = this.mService.GenerateSequenceNumber().ToString();
 			SimpleJSON.JSONNode jSONNode = new SimpleJSON.JSONClass();
 			jSONNode["t"] = _type;
 			jSONNode["d"] = _data;
@@ -66,11 +65,11 @@ namespace HarborMaster
 			jSONNode["p"].AsInt = CRGlobals.GetPlatformId();
 			jSONNode["ts"].AsInt = SRDateTime.Now().Seconds;
 			jSONNode["sid"] = CAlvarioInteractionManager.Instance.sessionId;
-			string text = jSONNode.ToString();
-			CDralaviaDebug.Log("CHTTPGameServiceRequest: PostRequest msg=" + text);
-			string fieldValue = CMiscUtils.MD5(text + CMiscUtils.Calculate(NAME));
+			string message = jSONNode.ToString();
+			CDralaviaDebug.Log("CHTTPGameServiceRequest: PostRequest msg=" + message);
+			string fieldValue = CMiscUtils.MD5(message + CMiscUtils.Calculate(NAME));
 			UnityEngine.WWWForm wWWForm = new UnityEngine.WWWForm();
-			wWWForm.AddField("msg", text);
+			wWWForm.AddField("msg", message);
 			wWWForm.AddField("sum", fieldValue);
 			Dralavia.Http.CHttpRequest2 cHttpRequest = new Dralavia.Http.CHttpRequest2(this.mService.GetServiceUri(), new Action<Dralavia.Http.CHttpRequest2>(this.OnRequestDone));
 			cHttpRequest.form = wWWForm;
