@@ -32,9 +32,7 @@ namespace HarborMaster
 
 		public long GenerateSequenceNumber()
 		{
-			long num = CHTTPGameService.mSequenceNumber + 1L;
-			CHTTPGameService.mSequenceNumber = num;
-			return num;
+			return ++CHTTPGameService.mSequenceNumber;
 		}
 	}
 }
