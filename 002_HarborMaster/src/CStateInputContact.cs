@@ -91,11 +91,11 @@ public class CStateInputContact : CGenericNodeContactValue<bool>
 	public override void DeSerialize(Dralavia.Xml.XmlNode myNode)
 	{
 		base.DeSerialize(myNode);
-		int num = 0;
+		int locaId = 0;
 		// TextLocaID keeps its current value when the attribute is absent or does not parse.
-		if (XmlHelper.ParseInt(myNode, "TextLocaID", out num))
+		if (XmlHelper.ParseInt(myNode, "TextLocaID", out locaId))
 		{
-			TextLocaID = num;
+			TextLocaID = locaId;
 		}
 		XmlHelper.ParseBool(myNode, "isHidden", out m_isHidden);
 		XmlHelper.ParseString(myNode, "displayImageName", out m_displayImageName);
