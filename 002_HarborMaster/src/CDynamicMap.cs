@@ -224,18 +224,18 @@ public class CDynamicMap
             // fraction is kept for the lerp. Example: m_Time 0.7 plus 0.6 gives 1.3, so one step
             // and 0.3 is kept.
             m_Time += travelledDistance;
-            int num = (int) m_Time;
-            m_Time -= num;
+            int steps = (int) m_Time;
+            m_Time -= steps;
 
             //check if we have any updates for our min heap in the meantime. They should come in synchonously from the main thread.
-            if (num > 0)
+            if (steps > 0)
             {
                 // The node looked ahead on the previous call is the node we were interpolating
                 // towards, so it is taken first and uses up one step.
                 if (m_NewMStartNode != null)
                 {
                     m_StartNode = m_NewMStartNode;
-                    num--;
+                    steps--;
                     m_NewMStartNode = null;
                 }
             }
@@ -244,13 +244,13 @@ public class CDynamicMap
             float rhs;
             // Each further step follows the neighbour with the lowest G plus movement cost, which
             // is the current best path to the target.
-            while (num > 0 && m_StartNode != m_TargetNode)
+            while (steps > 0 && m_StartNode != m_TargetNode)
             {
                 var newStartNode = GetLowestRhsNode(m_StartNode, out rhs);
                 if (newStartNode != null)
                 {
                     m_StartNode = newStartNode;
-                    num--;
+                    steps--;
                 }
                 else
                 {
@@ -556,12 +556,12 @@ public class CDynamicMap
         try
         {
             nextPositionsList().Clear(); //flush the list
-            int num = NumberPositions;
+            int positionsLeft = NumberPositions;
 
             float temp;
             var prebNode = m_StartNode;
 
-            while (num-- > 0 && prebNode != null)
+            while (positionsLeft-- > 0 && prebNode != null)
             {
                 nextPositionsList().Add(prebNode.Pos);
                 prebNode = GetLowestRhsNode(prebNode, out temp);
