@@ -905,9 +905,9 @@ public class CUnityUtils
         T o_objekt = FindScript<T>(_Parent, _ObjectName);
 
         // The assertion fires only when _bCheck is set and nothing was found.
-        bool flag = !_bCheck || o_objekt != null;
+        bool checkPassed = !_bCheck || o_objekt != null;
         string message = "GameObject '" + _ObjectName + "' with parent '"  + _Parent.name + "' is missing or is missing a component of type " + typeof(T);
-        CDralaviaDebug.Assert(flag, message);
+        CDralaviaDebug.Assert(checkPassed, message);
 
         return o_objekt;
     }
