@@ -693,12 +693,10 @@ public class CUtils {
     
     public static string DumpList<X>(IList<X> list, string prefix)
     {
-        X obj;
         string summary = prefix + "Dump of List<" + typeof(X).ToString() + "> with " + list.Count + " elements";
         
-        foreach(X obj1 in list)
+        foreach(X obj in list)
         {
-            obj = obj1;
             summary += "\n" + prefix + DumpObject<X>(obj, prefix + "  ");
         }
         
