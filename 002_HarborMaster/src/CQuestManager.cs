@@ -547,12 +547,12 @@ public class CQuestManager : CSerializableManagerBase
 				if (CDralaviaGenericDelegate< Action< CQuest, bool > >.IsValid (this.OnQuestEnded))
 				{
 					this.OnQuestEnded.Invoke ( q, q.IsSuccessfull );
-					q.OnFinished ();
-					
-					// log KPI
-					CQuestKPI questKpi = new CQuestKPI (EKPIType.QUEST_COMPLETED, q.uid, q.IsSuccessfull);
-					CKPIManager.Instance.AddKPI (questKpi);
 				}
+				q.OnFinished ();
+				
+				// log KPI
+				CQuestKPI questKpi = new CQuestKPI (EKPIType.QUEST_COMPLETED, q.uid, q.IsSuccessfull);
+				CKPIManager.Instance.AddKPI (questKpi);
 				
 				questsToRemove.Add (q);
 			}

@@ -83,6 +83,8 @@ public class CClippingSettings
 		// Shaders are static and found once; later calls reuse them and only log if still missing.
 		FindShader(ref m_shaderNormal, "dralavia/ScissoredBlendVertexColor");
 		FindShader(ref m_shaderReversePM, "dralavia/ScissoredPremulVertexColor");
+		FindShader(ref m_shaderReverse, "dralavia/ScissoredBlendShader2Colors");
+		FindShader(ref m_shaderText, "dralavia/ScissoredTextShaderRemoveOutline");
 		FindShader(ref m_shaderTextOutlineRemoved, "dralavia/ScissoredPackedTextMeshOutlineRemoved");
 		FindShader(ref m_shaderTextOutlined, "dralavia/ScissoredPackedTextMeshOutlined");
 	}

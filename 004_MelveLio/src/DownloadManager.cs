@@ -642,7 +642,7 @@ public class DownloadManager : MonoBehaviour
             killWWW();
         }
         
-        String url = "http://" + serveraddress + "/download.php?rnd=" + UnityEngine.Random.Range(1000, 10000) + "&buildid=" + m_ActBuildNumber + path;
+        String url = "https://" + serveraddress + "/download.php?rnd=" + UnityEngine.Random.Range(1000, 10000) + "&buildid=" + m_ActBuildNumber + path;
         WriteLog("GetWWW: " + url);
 
         m_WWWObject = new WWW(url);

@@ -90,10 +90,15 @@ public class FifoStream : Stream
     {
         // Closing only empties the queue and returns its chunks to the pool, so the stream stays
         // usable afterwards.
-        Flush();
+        Clear();
     }
 
+    // Written bytes are queued at once, so there is nothing to flush; the queue stays readable.
     public override void Flush()
+    {
+    }
+
+    private void Clear()
     {
         lock (this)
         {

@@ -50,6 +50,10 @@ namespace HarborMaster
 			for(int i = 0; i < numAffectedCountries; ++i)
 			{
 				int index = (start + i * step) % (int)CRTypes.EWorldLocation.NUM_COUNTRIES;
+				// A step of 0, or one sharing a divisor with the count, comes back to a boosted
+				// location; the next unboosted one is taken instead.
+				while(mWorldLocationResourceBoosts.ContainsKey((CRTypes.EWorldLocation)index))
+					index = (index + 1) % (int)CRTypes.EWorldLocation.NUM_COUNTRIES;
 				
 				CRTypes.EWorldLocation location = (CRTypes.EWorldLocation) index;
 				

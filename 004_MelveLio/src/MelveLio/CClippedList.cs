@@ -72,6 +72,11 @@ namespace MelveLio
             base.Start();
 
             UpdateClipRect();
+            // Elements appended before Start got the clip rect of that time.
+            foreach (T element in m_Elements)
+            {
+                m_ClippingSettings.Apply(element.gameObject);
+            }
         }
 
         /// <summary>
@@ -120,8 +125,11 @@ namespace MelveLio
         {
             if(element != null)
             {
-                // Needs UpdateClipRect to have run in Start; appending before that finds no clip
-                // settings.
+                // Appending before Start makes the clip settings here; Start updates and reapplies them.
+                if (m_ClippingSettings == null)
+                {
+                    UpdateClipRect();
+                }
                 m_ClippingSettings.Apply(element.gameObject);
             }
             

@@ -476,12 +476,26 @@ public class CUtils {
     }
     
     /// <summary>
+    /// Fills _Buffer from the stream. A stream may hand out fewer bytes per Read, so this reads
+    /// until the buffer is full or the stream ends.
+    /// </summary>
+    private static void ReadFully(Stream _Stream, byte[] _Buffer)
+    {
+        int offset = 0;
+        int read;
+        while (offset < _Buffer.Length && (read = _Stream.Read(_Buffer, offset, _Buffer.Length - offset)) > 0)
+        {
+            offset += read;
+        }
+    }
+
+    /// <summary>
     /// Read a Long from a stream
     /// </summary>
     public static long ReadFromStreamLong(Stream _Stream)
     {
         byte[] inArray = new byte[8];
-        _Stream.Read(inArray, 0, 8);
+        ReadFully(_Stream, inArray);
         return FromBigEndianArrayLong(inArray);
     }
     
@@ -491,7 +505,7 @@ public class CUtils {
     public static int ReadFromStreamInt(Stream _Stream)
     {
         byte[] inArray = new byte[4];
-        _Stream.Read(inArray, 0, 4);
+        ReadFully(_Stream, inArray);
         return FromBigEndianArrayInt(inArray);
     }
     
@@ -501,7 +515,7 @@ public class CUtils {
     public static short ReadFromStreamShort(Stream _Stream)
     {
         byte[] inArray = new byte[2];
-        _Stream.Read(inArray, 0, 2);
+        ReadFully(_Stream, inArray);
         return FromBigEndianArrayShort(inArray);
     }
 
@@ -512,7 +526,7 @@ public class CUtils {
     {
         int length = ReadFromStreamInt(_Stream);
         byte[] bytes = new byte[length];
-        _Stream.Read(bytes, 0, bytes.Length);
+        ReadFully(_Stream, bytes);
         return bytes;
     }
 
@@ -532,7 +546,7 @@ public class CUtils {
     public static char ReadFromStreamChar(Stream _Stream)
     {
         byte[] inArray = new byte[2];
-        _Stream.Read(inArray, 0, 2);
+        ReadFully(_Stream, inArray);
         return FromBigEndianArrayChar(inArray);
     }
     
@@ -542,7 +556,7 @@ public class CUtils {
     public static float ReadFromStreamFloat(Stream _Stream)
     {
         byte[] inArray = new byte[4];
-        _Stream.Read(inArray, 0, 4);
+        ReadFully(_Stream, inArray);
         return FromBigEndianArrayFloat(inArray);
     }
     
@@ -552,7 +566,7 @@ public class CUtils {
     public static double ReadFromStreamDouble(Stream _Stream)
     {
         byte[] inArray = new byte[8];
-        _Stream.Read(inArray, 0, 8);
+        ReadFully(_Stream, inArray);
         return FromBigEndianArrayDouble(inArray);
     }
     

@@ -157,6 +157,23 @@ namespace HarborMaster.Tests.HarborMaster
         }
 
         [Fact]
+        public void EachDaysWorldBoostsTheConfiguredNumberOfCountries()
+        {
+            AddStaticDataManagers();
+            // The draws of day 20410 give a step of 0, those of day 20424 a step of 19 (half of the 38 countries).
+            foreach (int day in new[] { 20410, 20424 })
+            {
+                CWorld world = new CWorld(day);
+                int boosted = 0;
+                for (int i = 0; i < (int)CRTypes.EWorldLocation.NUM_COUNTRIES; i++)
+                {
+                    boosted += world.GetResourceBoost((CRTypes.EWorldLocation)i) != CRTypes.EResourceType.NONE ? 1 : 0;
+                }
+                Assert.Equal(CRStaticDataManager.Instance.GetInt("NumCountriesWithResourceBoost"), boosted);
+            }
+        }
+
+        [Fact]
         public void LoginDataIsStoredEncryptedAndReadBack()
         {
             PlayerPrefs.DeleteKey(CLoginDataManager.PLAYERPREFS_KEY_LOGINDATA);

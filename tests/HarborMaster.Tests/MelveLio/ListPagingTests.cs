@@ -66,6 +66,27 @@ namespace HarborMaster.Tests.MelveLio
         }
 
         [Fact]
+        public void ElementsAppendedBeforeTheListStartsGetTheirScissoredShaders()
+        {
+            AddManager<CGuiManager>();
+            AddManager<CLogicManager>();
+            StartGuiLogic<ShopLogic>();
+            GameObject screen;
+            m_List = BuildScreenWith<CGuiList>(out screen);
+            // Before the list's first frame: a two-colour sprite and a text whose outline is removed.
+            List<Renderer> renderers = new List<Renderer>();
+            foreach (string shader in new[] { "dralavia/BlendShader2Colors", "dralavia/TextShaderRemoveOutline" })
+            {
+                GameObject item = new GameObject(shader);
+                renderers.Add(item.AddComponent<MeshRenderer>());
+                renderers[renderers.Count - 1].sharedMaterial = new Material(Shader.Find(shader));
+                m_List.AppendElement(item.AddComponent<CGuiElement>());
+            }
+            EngineLoop.RunFrame();
+            Assert.Equal(new[] { "dralavia/ScissoredBlendShader2Colors", "dralavia/ScissoredTextShaderRemoveOutline" }, renderers.Select(r => r.material.shader.name));
+        }
+
+        [Fact]
         public void RemovingTheLastPagesElementsStepsBackAPage()
         {
             BuildShop();
